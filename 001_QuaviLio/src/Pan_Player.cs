@@ -1,0 +1,22 @@
+using System;
+using UnityEngine;
+
+
+/// <summary>
+/// Collector pan; forwards triggers from enabled colliders to its listeners.
+/// </summary>
+public class Pan_Player : MonoBehaviour {
+    
+    public event Action<Collider> on_collider_event;
+    
+    protected void OnTriggerEnter(Collider collider) {
+        if (!collider.enabled) {
+            return;
+        }
+        
+        // Player Pan collided with coin
+        if (on_collider_event != null) {
+            on_collider_event(collider);
+        }
+    }
+}

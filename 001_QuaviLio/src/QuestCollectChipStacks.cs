@@ -1,0 +1,33 @@
+using UnityEngine;
+
+/// <summary>
+/// Class for setting up/listening for and reacting to Collect Chip Stacks events in Daily Quests
+/// </summary>
+public class QuestCollectChipStacks : QuestBase
+{
+	public QuestCollectChipStacks(QuestData data, QuestDifficulty difficulty, int index, int current_value) : base(data, difficulty, index, current_value) { }
+
+	/// <exclude/>
+	protected override void connect()
+	{
+		CoinManager.on_coin_collected_event += on_coin_collected_listener;
+	}
+
+	/// <exclude/>
+	protected override void disconnect()
+	{
+		CoinManager.on_coin_collected_event -= on_coin_collected_listener;
+	}
+
+	/// <exclude/>
+	void on_coin_collected_listener(Coin coin, int delta, bool b)
+	{
+		// Only coins whose GroupId is exactly "ChipStack" count. The comparison is case-sensitive.
+		if (coin.GroupId != "ChipStack")
+		{
+			return;
+		}
+
+		CurrentValue++;
+	}
+}

@@ -1,0 +1,76 @@
+using UnityEngine;
+
+public class ResourceBar : MonoBehaviour
+{
+	[SerializeField]
+	private UILabel m_spend_text;
+
+	[SerializeField]
+	private GameObject m_premium_currency_fly_off_parent;
+
+	[SerializeField]
+	private TweenPosition m_tween_position;
+
+	public void show()
+	{
+		if ((Object)m_tween_position != (Object)null)
+		{
+			((UITweener)m_tween_position).PlayForward();
+		}
+	}
+
+	public void hide()
+	{
+		if ((Object)m_tween_position != (Object)null)
+		{
+			((UITweener)m_tween_position).PlayReverse();
+		}
+	}
+
+	/// <summary>
+	/// Slides the bar out and destroys it when the reverse tween finishes.
+	/// </summary>
+	public void dismiss()
+	{
+		if ((Object)m_tween_position != (Object)null)
+		{
+			EventDelegate.Add(((UITweener)m_tween_position).onFinished, on_tween_position_finished);
+			((UITweener)m_tween_position).PlayReverse();
+		}
+	}
+
+	private void on_tween_position_finished()
+	{
+		EventDelegate.Remove(((UITweener)m_tween_position).onFinished, on_tween_position_finished);
+		Object.Destroy(base.gameObject);
+	}
+
+	/// <summary>
+	/// Only premium spending shows the fly-off; the text keeps its minus sign, e.g. "-5".
+	/// </summary>
+	public void on_player_resource_changed_listener(PlayerResourceType resource_type, int dollars, int delta, PlayerResourceChangeType change_type, string metrics_source, string metrics_id)
+	{
+		if (resource_type == PlayerResourceType.PremiumCurrency && delta < 0)
+		{
+			m_spend_text.text = delta.ToString();
+			m_premium_currency_fly_off_parent.SetActive(true);
+		}
+	}
+
+	/// <summary>
+	/// Unsubscribes from the static event so a destroyed bar is not called again.
+	/// </summary>
+	private void OnDestroy()
+	{
+		if ((Object)m_tween_position != (Object)null)
+		{
+			EventDelegate.Remove(((UITweener)m_tween_position).onFinished, on_tween_position_finished);
+		}
+		PlayerResource.on_player_resource_changed_event -= on_player_resource_changed_listener;
+	}
+
+	private void Awake()
+	{
+		PlayerResource.on_player_resource_changed_event += on_player_resource_changed_listener;
+	}
+}

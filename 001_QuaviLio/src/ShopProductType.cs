@@ -1,0 +1,13 @@
+public enum ShopProductType {
+        /// <summary>
+        /// Invalid is 0; primary products are 1 to 4 and premium products 5 to 7.
+        /// </summary>
+        Invalid = 0,
+        PrimaryCurrencyOne = 1,
+        PrimaryCurrencyTwo = 2,
+        PrimaryCurrencyThree = 3,
+        PrimaryCurrencyFour = 4,
+        PremiumCurrencyOne = 5,
+        PremiumCurrencyTwo = 6,
+        PremiumCurrencyThree = 7
+    }

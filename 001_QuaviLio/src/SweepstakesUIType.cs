@@ -1,0 +1,7 @@
+public enum SweepstakesUIType {
+		/// <summary>
+		/// The members are lowercase, so their ToString results are lowercase too.
+		/// </summary>
+		daily,
+		weekly
+	}
