@@ -1,0 +1,153 @@
+// Stand-in for UnityEngine.Resources, ScriptableObject and TextAsset (the engine is not here). A settings asset
+// (ScriptableObject) is made from the JSON file of its serialized fields, Resources/<path>.json, in the folders
+// given by the setting UNITY_RESOURCES_PATH (separated by the path separator) and in Resources/ beside the program;
+// a text asset from Resources/<path>.txt|.json|.bytes; a prefab, texture, sound or other art comes back as a blank
+// placeholder of the asked type (art is not in the repo).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public class ScriptableObject : Object
+    {
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            so.name = "";
+            Engine.Call(so, "Awake");
+            Engine.Call(so, "OnEnable");
+            return so;
+        }
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+    }
+
+    public class TextAsset : Object
+    {
+        private readonly byte[] m_bytes;
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text ?? ""); }
+        internal TextAsset(byte[] bytes) { m_bytes = bytes; }
+        public string text { get { return Encoding.UTF8.GetString(m_bytes); } }
+        public byte[] bytes { get { return m_bytes; } }
+    }
+
+    public class Resources
+    {
+        private static readonly Dictionary<string, Object> s_loaded = new Dictionary<string, Object>();
+
+        private static IEnumerable<string> Roots()
+        {
+            string setting = Environment.GetEnvironmentVariable("UNITY_RESOURCES_PATH");
+            if (setting != null)
+                foreach (string root in setting.Split(Path.PathSeparator, StringSplitOptions.RemoveEmptyEntries)) yield return root;
+            yield return Path.Combine(AppContext.BaseDirectory, "Resources");
+        }
+        private static string FindFile(string path, params string[] extensions)
+        {
+            foreach (string root in Roots())
+                foreach (string ext in extensions)
+                {
+                    string file = Path.Combine(root, path + ext);
+                    if (File.Exists(file)) return file;
+                }
+            return null;
+        }
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            string key = systemTypeInstance.FullName + ":" + path;
+            if (s_loaded.TryGetValue(key, out Object cached) && cached != null) return cached;
+            Object asset = Make(path, systemTypeInstance);
+            if (asset != null) { asset.name = Path.GetFileName(path); s_loaded[key] = asset; }
+            return asset;
+        }
+        private static Object Make(string path, Type type)
+        {
+            if (typeof(ScriptableObject).IsAssignableFrom(type) && type != typeof(ScriptableObject))
+            {
+                string file = FindFile(path, ".json");
+                if (file == null) return null;
+                var so = (ScriptableObject)Activator.CreateInstance(type, true);
+                using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file))) Fill(so, doc.RootElement);
+                Engine.Call(so, "Awake");
+                Engine.Call(so, "OnEnable");
+                return so;
+            }
+            if (type == typeof(TextAsset) || type == typeof(Object))
+            {
+                string file = FindFile(path, ".txt", ".json", ".bytes", ".xml", ".csv");
+                if (file != null) return new TextAsset(File.ReadAllBytes(file));
+                if (type == typeof(TextAsset)) return null;
+                return new GameObject(Path.GetFileName(path), false);
+            }
+            if (type == typeof(GameObject)) return new GameObject(Path.GetFileName(path), false);
+            if (typeof(Component).IsAssignableFrom(type)) return new GameObject(Path.GetFileName(path), false).AddComponent(type);
+            if (type.IsAbstract) return null;
+            return (Object)Activator.CreateInstance(type, true);
+        }
+        public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
+        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
+        public static Object[] LoadAll(string path, Type systemTypeInstance)
+        {
+            var names = new SortedSet<string>();
+            foreach (string root in Roots())
+            {
+                string dir = Path.Combine(root, path);
+                if (Directory.Exists(dir))
+                    foreach (string file in Directory.GetFiles(dir)) names.Add(Path.Combine(path, Path.GetFileNameWithoutExtension(file)));
+            }
+            return names.Select(n => Load(n, systemTypeInstance)).Where(o => o != null).ToArray();
+        }
+        public static void UnloadAsset(Object assetToUnload) { foreach (var kv in s_loaded.Where(kv => kv.Value == (object)assetToUnload).ToList()) s_loaded.Remove(kv.Key); }
+        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
+
+        /// Sets an object's fields from a JSON object of its serialized fields (Unity's names, m_… included).
+        internal static void Fill(object target, JsonElement json)
+        {
+            foreach (JsonProperty p in json.EnumerateObject())
+            {
+                FieldInfo field = null;
+                for (Type t = target.GetType(); t != null && field == null; t = t.BaseType)
+                    field = t.GetField(p.Name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (field == null) { Debug.LogWarning("Resources: " + target.GetType().Name + " has no field " + p.Name); continue; }
+                field.SetValue(target, Convert(p.Value, field.FieldType));
+            }
+        }
+        private static object Convert(JsonElement v, Type type)
+        {
+            if (v.ValueKind == JsonValueKind.Null) return type.IsValueType ? Activator.CreateInstance(type) : null;
+            if (type == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
+            if (type == typeof(bool)) return v.ValueKind == JsonValueKind.Number ? v.GetInt32() != 0 : v.GetBoolean();
+            if (type.IsEnum) return v.ValueKind == JsonValueKind.String ? Enum.Parse(type, v.GetString()) : Enum.ToObject(type, v.GetInt64());
+            if (type.IsPrimitive || type == typeof(decimal)) return System.Convert.ChangeType(v.GetDouble(), type, System.Globalization.CultureInfo.InvariantCulture);
+            if (type.IsArray)
+            {
+                Type element = type.GetElementType();
+                var items = v.EnumerateArray().Select(e => Convert(e, element)).ToArray();
+                Array array = Array.CreateInstance(element, items.Length);
+                for (int i = 0; i < items.Length; i++) array.SetValue(items[i], i);
+                return array;
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                var list = (IList)Activator.CreateInstance(type);
+                foreach (JsonElement e in v.EnumerateArray()) list.Add(Convert(e, type.GetGenericArguments()[0]));
+                return list;
+            }
+            if (typeof(Object).IsAssignableFrom(type))
+                return v.ValueKind == JsonValueKind.String ? Load(v.GetString(), type) : null;
+            object value = type.IsValueType ? Activator.CreateInstance(type) : (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type));
+            Fill(value, v);
+            return value;
+        }
+    }
+}
