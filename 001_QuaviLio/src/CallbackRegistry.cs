@@ -76,7 +76,6 @@ public class CallbackRegistry : ICallbackRegistry
 			{
 				callbackRegistry = find_next_registry(ref transform);
 			}
-			transform = transform.parent;
 		}
 		return find_next_registry(ref transform);
 	}

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 
 using UnityEngine;
 

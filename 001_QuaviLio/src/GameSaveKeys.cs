@@ -13,6 +13,11 @@ public static class GameSaveKeys
 		/// Zero maps to an empty key, which get_save_key turns into null.
 		/// </summary>
 		Invalid = 0,
+		/// <summary>
+		/// Other names for Invalid, so that an id field left empty means no key.
+		/// </summary>
+		NULL_KEY = Invalid,
+		None = Invalid,
 
 		// Reserved for things that usually don't need to be saved like a transient cherts2 or hoard2 value
 		PlayerCoins = 1,
@@ -119,6 +124,7 @@ public static class GameSaveKeys
 		FTUETutorialSection02 = 2012,
 		FTUETutorialSection03 = 2013,
 		FTUETutorialSection04 = 2014,
+		ImpulseSavePremiumItem = 2015,
 
 		// Runes created after New User Experience (3000) launch but that don't fit into another rune category.
 		TutorialCurrentSectionActivated = 3002,
@@ -134,6 +140,10 @@ public static class GameSaveKeys
 		GlobalLastDisplayTime = 3012,
 		FrequencyCapDisplayTime = 3013,
 		FrequencyCapTimesShown = 3014,
+		QuitInterstitialDisplayed = 3015,
+		StarterPackDisabledFromPurchase = 3016,
+		StarterPackSaleTimesShown = 3017,
+		StarterPackSaleLastShown = 3018,
 	}
 
 	// 'static' dictionary
@@ -236,6 +246,7 @@ public static class GameSaveKeys
 		{ Ids.FTUETutorialSection02, "AB::FTUETutorialSection02"},
 		{ Ids.FTUETutorialSection03, "AB::FTUETutorialSection03"},
 		{ Ids.FTUETutorialSection04, "AB::FTUETutorialSection04"},
+		{ Ids.ImpulseSavePremiumItem, "AB::ImpulseSavePremiumItem"},
 
 		// NUE Set
 		{ Ids.TutorialCurrentSectionActivated, "Tutorial.CurrentSectionActivated"},
@@ -255,6 +266,12 @@ public static class GameSaveKeys
 		{ Ids.GlobalLastDisplayTime, "Ads.GlobalLastDisplayTime"},
 		{ Ids.FrequencyCapDisplayTime, "Ads.FrequencyCapDisplayTime"},
 		{ Ids.FrequencyCapTimesShown, "Ads.FrequencyCapTimesShown"},
+		{ Ids.QuitInterstitialDisplayed, "Ads.QuitInterstitialDisplayed"},
+
+		// Starter Pack Sale
+		{ Ids.StarterPackDisabledFromPurchase, "StarterPack.DisabledFromPurchase"},
+		{ Ids.StarterPackSaleTimesShown, "StarterPack.SaleTimesShown"},
+		{ Ids.StarterPackSaleLastShown, "StarterPack.SaleLastShown"},
 	};
 
 	/// <summary>

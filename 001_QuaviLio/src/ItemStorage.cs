@@ -127,7 +127,7 @@ public class ItemStorage : MonoBehaviourSingleton<ItemStorage> {
 		}
 		var machineID = MachineProxy.CurrentMachineIdentifier;
 		// define how many collectables we will create based on Save Manager
-		var num_collectables = SaveSystemHelper.get_int(NUM_COLLECTABLES_ON_FIELD_SAVE_KEY + machineID, defaultData: 0);
+		var num_collectables = SaveSystemHelper.get_int(NUM_COLLECTABLES_ON_FIELD_SAVE_KEY + machineID, 0);
 		CollectablesOnField = new List< ItemCollectable >(num_collectables);
 
 		// True only once per install on this machine, because the key is written after the first

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 
 /**
 Utility to help with asset loading for the mobile UI game screens. The Menus level in

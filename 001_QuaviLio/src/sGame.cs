@@ -2,6 +2,7 @@ using UnityEngine;
 using GAUtilExtensions;
 using System;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 using GameFoundCore.Scripts;
 
 /// <summary>

@@ -11,6 +11,9 @@ public enum LogLevel {
 	LogMessage,
 	LogDebug,
 	LogVerbose,	
+	// Other names that callers use for the same levels.
+	wtf = LogFatal, Error = LogError, error = LogError, ERROR = LogError, Warning = LogWarning, WARNING = LogWarning,
+	Info = LogMessage, Log = LogMessage, Debug = LogDebug, DEBUG = LogDebug,
 };
 
 public class DefaultLogger {

@@ -165,7 +165,7 @@ namespace UnityEngine
                 return;
             }
             if (value == null) value = New(type);
-            WriteObject(w, value, value.GetType() == type || !type.IsAssignableFrom(value.GetType()) ? type : type, depth);
+            WriteObject(w, value, type, depth);
         }
         private static void WriteUnityStruct(Utf8JsonWriter w, object value)
         {

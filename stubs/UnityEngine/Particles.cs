@@ -82,8 +82,9 @@ namespace UnityEngine
             return gameObject.GetComponentsInChildren<ParticleSystem>(true);
         }
 
-        // Unity starts the system when it is enabled on an active object and playOnAwake is set.
-        private void OnEnable() { if (m_play_on_awake) PlayOne(); }
+        // Unity starts the system when it wakes on an active object and playOnAwake is set (the frame loop sends
+        // OnEnable to Behaviours only, and a ParticleSystem is a Component).
+        private void Awake() { if (m_play_on_awake) PlayOne(); }
 
         public bool isPlaying { get { Settle(); return m_playing && !m_paused; } }
         public bool isPaused { get { return m_paused; } }

@@ -50,3 +50,33 @@ public class StartupTests : EngineTestBase
 		Assert.Equal(0, Debug.ExceptionCount);
 	}
 }
+
+/// <summary>
+/// A registry component as the scene would hold one (the game's are dialogs and HUDs).
+/// </summary>
+public class TestCallbackRegistryComponent : MonoBehaviour, ICallbackRegistry
+{
+	public readonly CallbackRegistry m_registry = new CallbackRegistry();
+	public void register_callback(string name, CallbackRegistryDelegate callback) { m_registry.register_callback(name, callback); }
+	public bool call(string name, int index, GameObject game_object) { return m_registry.call(name, index, game_object); }
+	public System.Collections.Generic.IEnumerable<string> get_callbacks() { return m_registry.get_callbacks(); }
+}
+
+public class CallbackRegistryTests : EngineTestBase
+{
+	[Fact]
+	public void call_any_walks_out_to_the_next_registry_up_the_tree()
+	{
+		var outer = new GameObject("Outer").AddComponent<TestCallbackRegistryComponent>();
+		var inner = new GameObject("Inner").AddComponent<TestCallbackRegistryComponent>();
+		inner.transform.parent = outer.transform;
+		var button = new GameObject("Button");
+		button.transform.parent = inner.transform;
+		int called = 0;
+		outer.register_callback("outer_only", (index, go) => called = index);
+
+		Assert.True(CallbackRegistry.call_any("outer_only", 7, button, button));
+		Assert.Equal(7, called);
+		Assert.False(CallbackRegistry.call_any("nobody", 1, button, button));
+	}
+}
