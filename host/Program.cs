@@ -42,6 +42,11 @@ public static class Program
 		Engine.SceneNames.AddRange(s_scenes.Keys);
 		Engine.SceneLoader = load_scene;
 		Engine.LoadSceneNow(scene);
+		if (scene == "UnitTests" && UnityEngine.Object.FindObjectOfType(typeof(MonoBehaviour)) == null)
+		{
+			Debug.LogError("host: the in-game unit tests are not in the build yet");
+			return 1;
+		}
 		Engine.Run(frames, seconds);
 		Debug.Log("host: ran " + Time.frameCount + " frames, " + Debug.ErrorCount + " errors, " + Debug.ExceptionCount + " exceptions");
 		return Debug.ExceptionCount > 0 ? 1 : 0;

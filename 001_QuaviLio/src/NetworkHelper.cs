@@ -8,7 +8,8 @@ using UnityEngine;
 public static class NetworkHelper
 {
     /// <summary>
-    /// Tried in order with wrap-around. Each query tries every entry at most once.
+    /// The public time servers of the shipped game. Kept for reference but not used: no run or test of this build
+    /// may send to an outside address, so the servers come from the setting NTP_SERVER instead (see NtpServers).
     /// </summary>
     private static string[] s_ntp_servers = new string[]
 	{
@@ -32,6 +33,42 @@ public static class NetworkHelper
 		"64.250.229.100",
 		"69.25.96.13"
 	};
+	/// <summary>
+	/// The servers asked, tried in order with wrap-around; each query tries every entry at most once. Setting
+	/// (environment variable) NTP_SERVER: addresses separated by commas, default 127.0.0.1. Only loopback addresses
+	/// are taken (others are dropped with a warning), so the date is asked of a time server on this machine.
+	/// </summary>
+	private static string[] NtpServers
+	{
+		get
+		{
+			string setting = Environment.GetEnvironmentVariable("NTP_SERVER");
+			System.Collections.Generic.List<string> servers = new System.Collections.Generic.List<string>();
+			foreach (string entry in (setting ?? string.Empty).Split(','))
+			{
+				System.Net.IPAddress address;
+				if (System.Net.IPAddress.TryParse(entry.Trim(), out address) && System.Net.IPAddress.IsLoopback(address))
+					servers.Add(address.ToString());
+				else if (entry.Trim().Length > 0)
+					Debug.LogWarning("NetworkHelper: NTP_SERVER entry " + entry.Trim() + " is not a loopback address; left out");
+			}
+			if (servers.Count == 0)
+				servers.Add("127.0.0.1");
+			return servers.ToArray();
+		}
+	}
+	/// <summary>
+	/// The servers' UDP port. Setting (environment variable) NTP_PORT, default UDP_PORT_NUMBER (123).
+	/// </summary>
+	private static int NtpPort
+	{
+		get
+		{
+			int port;
+			string setting = Environment.GetEnvironmentVariable("NTP_PORT");
+			return setting != null && int.TryParse(setting.Trim(), out port) && port > 0 && port < 65536 ? port : UDP_PORT_NUMBER;
+		}
+	}
 	///Network object for processing sntp request.
 	public class NetworkObject
 	{
@@ -76,6 +113,8 @@ public static class NetworkHelper
 	private static System.Threading.Timer s_timer = null;
 	private static DateTime s_network_date = new DateTime();
 	private static float s_time_queried = float.MinValue;
+	/// <summary>The servers of the running query (NtpServers when it started).</summary>
+	private static string[] s_servers = new string[0];
 	private static int s_current_index = 0;
 	private static int s_sucessful_index = -1;
 	private static int s_failures = 0;
@@ -124,7 +163,8 @@ public static class NetworkHelper
 		s_ntp_data = null;
 		s_in_progress = true;
 		s_time_queried = Time.time;
-		s_current_index = s_sucessful_index != -1 ? s_sucessful_index : 0;
+		s_servers = NtpServers;
+		s_current_index = s_sucessful_index != -1 && s_sucessful_index < s_servers.Length ? s_sucessful_index : 0;
 		s_failures = 0;
 		connect_async();
 		// Socket callbacks run on pool threads. The coroutine polls s_ntp_data on the main thread,
@@ -144,7 +184,7 @@ public static class NetworkHelper
 			no.Socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 			// Connecting a UDP socket only sets the default remote endpoint; no packet is
 			// exchanged.
-			no.Socket.BeginConnect(s_ntp_servers[s_current_index], UDP_PORT_NUMBER, on_connect_complete, no);
+			no.Socket.BeginConnect(s_servers[s_current_index], NtpPort, on_connect_complete, no);
 		} 
 		catch (Exception err) 
 		{
@@ -267,9 +307,9 @@ public static class NetworkHelper
 		}
 		// Moves to the next server until every server has failed once. Then s_in_progress is
 		// cleared so a later query may start.
-		if (s_failures < s_ntp_servers.Length)
+		if (s_failures < s_servers.Length)
 		{
-			s_current_index = (int)MathHelper.wrap(s_current_index + 1, 0, s_ntp_servers.Length);
+			s_current_index = (int)MathHelper.wrap(s_current_index + 1, 0, s_servers.Length);
 			connect_async();
 		}
 		else
