@@ -1,22 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Base for registry entries; Name starts empty and only subclasses can set it.
+/// Base for registry entries: what an INamedValueRegistry stores and returns.
 /// </summary>
-public abstract class NamedValue
+public abstract class NamedValue : NamedValueBase
 {
-    private string m_name = string.Empty;
-
-    public string Name
-    {
-        get
-        {
-            return m_name;
-        }
-
-        protected set
-        {
-            m_name = value;
-        }
-    }
 }

@@ -2,7 +2,7 @@
 /// A named value that a NamedValueRegistry holds, so that UI bound to the name reads what the game last
 /// set.
 /// </summary>
-public class SmartValue<T> : NamedValue
+public class SmartValue<T> : CDNamedValue
 {
 	/// <summary>
 	/// A value of the given name holding the default value of T.
