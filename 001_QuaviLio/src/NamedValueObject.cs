@@ -59,6 +59,14 @@ public class NamedValueObject : NamedValue
 	}
 
 	/// <summary>
+	/// Holds a loaded asset (a prefab comes back as an Object); anything that is no GameObject is held as none.
+	/// </summary>
+	public void set_value(Object value_in)
+	{
+		set_value(value_in as GameObject);
+	}
+
+	/// <summary>
 	/// The name of the held object; empty for none.
 	/// </summary>
 	public override string get_data_as_string()
