@@ -199,7 +199,7 @@ public static class CloudSaveHandler
 	/// values are replaced by this device's values, which makes later auto-post checks compare
 	/// against what was just sent.
 	/// </summary>
-	public static void post(byte[] serialized_bytes, bool force)
+	public static void post(byte[] serialized_bytes, bool force = false)
 	{
 		if (!CloudSaveHandler.IsAutoPostActive && !force)
 		{

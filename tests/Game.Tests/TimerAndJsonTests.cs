@@ -128,9 +128,10 @@ public class TimerAndJsonTests : EngineTestBase
 		run_frames(120);
 
 		TimerManager.save_data();
-		// As a new start: nothing of the timers is left in memory.
+		// As a new start: nothing of the timers is left in memory, the save is read back from disk.
 		TimerManager.cancel_timer(heartbeat);
 		TimerManager.cancel_timer(day_wait);
+		SaveSystem.load_game_state();
 		Assert.Equal(TimeSpan.Zero, TimerManager.get_time_remaining(heartbeat));
 
 		TimerManager.init();

@@ -72,7 +72,9 @@ namespace CyleBex
 		}
 
 		/// <summary>
-		/// Writes every timer (its setup, time left or end date, and which events it has raised) to the save.
+		/// Writes every timer (its setup, time left or end date, and which events it has raised) to the save, and
+		/// the save to disk: the game calls this after its own disk write, so the timers would otherwise wait for
+		/// the next one (and be lost at a quit).
 		/// </summary>
 		public static void save_data()
 		{
@@ -97,6 +99,7 @@ namespace CyleBex
 			}
 
 			SaveSystem.set_string(SAVE_KEY, JSONUtility.encode_json(records));
+			SaveSystem.save_game_state("CoinDozerSave", false);
 		}
 
 		/// <summary>
