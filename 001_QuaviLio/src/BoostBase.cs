@@ -50,13 +50,15 @@ public abstract class BoostBase : MonoBehaviour
 	public string SpriteName			{ get { return m_sprite_name; } }
 
 	[SerializeField]
-	private BoostRarity m_rarity = BoostRarity.Normal;
+	private BoostRarity m_rarity = BoostRarity.Common;
 	public BoostRarity Rarity		{ get { return m_rarity;}}
 
 	private string m_display_cost_premium;
 	public string DisplayCostPremium	{ get { return m_display_cost_premium; } }
 
 	public abstract void trigger(float factor_multiplier);
+	/// <summary>Triggers with the normal strength (multiplier 1).</summary>
+	public void trigger() { trigger(1f); }
 
 	public abstract void init();
 	public abstract void load();

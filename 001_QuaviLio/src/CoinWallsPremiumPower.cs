@@ -33,7 +33,7 @@ public class CoinWallsPremiumPower : PremiumPower
 		s_machine = machine;
 	}
 
-	protected override void apply_effects()
+	public override void apply_effects()
 	{
 		if (s_machine != null)
 		{

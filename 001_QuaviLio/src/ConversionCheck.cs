@@ -4,6 +4,7 @@
 public enum ConversionCheck
 	{
 		Ignore,
+		Any = Ignore, // Another name for skipping the check.
 		NotConverted,
 		Converted
 	}

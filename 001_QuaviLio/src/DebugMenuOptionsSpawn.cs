@@ -159,7 +159,7 @@ public static class DebugMenuOptionsSpawn
         DebugMenuFunction debugMenuFn = new DebugMenuFunction(() =>
         {
             machine_prizes_menu(machine);
-        }, name: "machine_prizes_menu");
+        }, parentFunctionName: "machine_prizes_menu");
 
         // Loops over every collection; the machine argument is only used to rebuild this menu.
         for (int i = 0; i < CollectionsManager.Instance.Collections.Length; i++)
@@ -188,7 +188,7 @@ public static class DebugMenuOptionsSpawn
 		DebugMenuFunction debugMenuFn = new DebugMenuFunction(() =>
 		{
 			prize_line_menu(collection_index, item_prefabs);
-		}, name: "prize_line_menu");
+		}, parentFunctionName: "prize_line_menu");
 
 		// Collect
 		debugMenuFn.insert("Collect Prizes", () =>
@@ -334,9 +334,9 @@ public static class DebugMenuOptionsSpawn
 
 	private static void jackpot_letter_spawn_menu()
 	{
-		// refreshSeconds rebuilds this menu every second; the same holds for the seasonal menu.
+		// resetDelay rebuilds this menu every second; the same holds for the seasonal menu.
 		DebugMenuFunction debugMenuFn = new DebugMenuFunction(
-			jackpot_letter_spawn_menu, refreshSeconds: 1f);
+			jackpot_letter_spawn_menu, resetDelay: 1f);
 
 		debugMenuFn.insert("Collect Letters", () =>
 		{
@@ -372,7 +372,7 @@ public static class DebugMenuOptionsSpawn
 	private static void seasonal_content_spawn_menu()
 	{
 		DebugMenuFunction debugMenuFn = new DebugMenuFunction(
-			seasonal_content_spawn_menu, refreshSeconds: 1f);
+			seasonal_content_spawn_menu, resetDelay: 1f);
 
 		debugMenuFn.insert("Collect Seasonal Prizes", () =>
 		{

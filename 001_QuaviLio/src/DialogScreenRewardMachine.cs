@@ -405,12 +405,12 @@ public class DialogScreenRewardMachine : MonoBehaviour, INamedValueProvider, ICa
     /// Only the first reward decides the sprite, and only a gift-card reward gets one; every other
     /// case returns an empty string.
     /// </summary>
-    private string get_reward_sprite_name(List<RewardInfo> rewards)
+    private string get_reward_sprite_name(List<CyleBex.Sweepstakes.RewardInfo> rewards)
     {
         string sprite_name = string.Empty;
         if (!rewards.is_null_or_empty())
         {
-            RewardInfo reward = rewards[0];
+            CyleBex.Sweepstakes.RewardInfo reward = rewards[0];
 
             if (reward.RewardType == "AmazonGiftCard")
             {
@@ -428,7 +428,7 @@ public class DialogScreenRewardMachine : MonoBehaviour, INamedValueProvider, ICa
         // winner name or playing the ticket. The screen then shows the tier but no slide-in.
         if (tier.Rewards != null && tier.Rewards.Count > 0)
         {
-            RewardInfo reward = tier.Rewards.Find(x => x.RewardType == PlayerResourceType.PremiumCurrency.ToString());
+            CyleBex.Sweepstakes.RewardInfo reward = tier.Rewards.Find(x => x.RewardType == PlayerResourceType.PremiumCurrency.ToString());
 
             if (reward.IsValidObject)
             {
@@ -464,12 +464,12 @@ public class DialogScreenRewardMachine : MonoBehaviour, INamedValueProvider, ICa
 
         if (user_is_winner)
         {
-            MonoBehaviourSingleton<Sound>.Instance.play_sfx(Sound.SoundFX.SweepstakesWinningRewardTicketUserSlideIn);
+            MonoBehaviourSingleton<Sound>.Instance.play_sfx(Sound.SoundFX.SweepstakesRevealWinnerPlayer);
         }
 
         else
         {
-            MonoBehaviourSingleton<Sound>.Instance.play_sfx(Sound.SoundFX.SweepstakesWinningRewardTicketSlideIn);
+            MonoBehaviourSingleton<Sound>.Instance.play_sfx(Sound.SoundFX.SweepstakesRevealWinner);
         }
     }
 

@@ -36,7 +36,7 @@ public class GiftCoinsPremiumPower : PremiumPower
 	#endregion //Unity Methods
 
 	#region Public/Private Functions
-	protected override void apply_effects()
+	public override void apply_effects()
 	{
 		// Runs only after purchase succeeded, so the amount is granted once per paid activation.
 		m_item_handler.add_gift_coin_to_player(GiftCoinsAmount);

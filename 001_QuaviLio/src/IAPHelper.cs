@@ -44,7 +44,7 @@ public class IAPHelper : MonoBehaviourSingleton<IAPHelper>
         // Subscribed before IAPManager.initialize so events raised during initialization are not
         // lost.
         IAPManager.Instance.on_active_sale_changed_event += on_active_sale_changed_listener;
-        IAPManager.Instance.on_purchase_failed_event += on_purchase_failed_listener;
+        IAPManager.on_purchase_failed_event += on_purchase_failed_listener;
         // If ads were already bought, disable them now and skip the listener; otherwise wait for
         // the remove-ads purchase to fire.
         if(ShopManager.RemoveAdsPurchased)
@@ -164,7 +164,7 @@ public class IAPHelper : MonoBehaviourSingleton<IAPHelper>
             {
                 if(thisOffer.OfferEnabled)
                 {
-                    attempt_purchase(thisOffer, DialogShop.Source);
+                    attempt_purchase(thisOffer, DialogShop.Source.ToString());
                     return;
                 }
             }
@@ -184,7 +184,7 @@ public class IAPHelper : MonoBehaviourSingleton<IAPHelper>
 
         IAPOffer offer = IAPManager.Instance.get_offer_by_name(offer_name);
 
-        attempt_purchase(offer, DialogShop.Source);
+        attempt_purchase(offer, DialogShop.Source.ToString());
     }
     
     /// <summary>
@@ -202,7 +202,7 @@ public class IAPHelper : MonoBehaviourSingleton<IAPHelper>
     public void on_starter_pack_button_click()
     {
         IAPOffer starter_pack_offer = IAPManager.Instance.get_offer_by_name(MonoBehaviourSingleton<ProductSaleManager>.Instance.StarterPackOffer);
-        attempt_purchase(starter_pack_offer, DialogShop.Source);
+        attempt_purchase(starter_pack_offer, DialogShop.Source.ToString());
     }
 
     /// <summary>
@@ -251,7 +251,7 @@ public class IAPHelper : MonoBehaviourSingleton<IAPHelper>
             offer.on_purchase_failed_event += on_purchase_failed_listener;
 
             MonoBehaviourSingleton<CoinDozerMetricsHandler>.Instance.update_global_data();
-            Dictionary<string,string> properties_to_track = MonoBehaviourSingleton<CoinDozerMetricsHandler>.Instance.build_progression_snapshot(null);
+            Dictionary<string,string> properties_to_track = CoinDozerMetricsHandler.build_progression_snapshot(null);
             properties_to_track.Add("Source", source);
 
             Dictionary<string,int> consumable_info = offer.consumable_info;

@@ -137,6 +137,9 @@ public class ItemCollectable : MonoBehaviour
 		if (on_delete_event != null) { on_delete_event(this); }
 	}
 
+	/// <summary>What a touch on the item does (debug collect/gutter); nothing unless a kind overrides it.</summary>
+	public virtual void respond_to_touch() { }
+
 	#region Validity_Checks
 	[Conditional("UNITY_EDITOR")]
 	private void validity_checks()

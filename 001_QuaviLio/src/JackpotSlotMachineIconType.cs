@@ -27,6 +27,8 @@ public enum JackpotSlotMachineIconType : int {
 		LetterP = 16,
 		LetterO = 17,
 		LetterT = 18,
+		L = LetterJ, T = LetterT, // First and last letter, for range checks over every letter.
 		Double = 19,
-		Nothing = 20
+		Nothing = 20,
+		GameCircus = 21
 	}

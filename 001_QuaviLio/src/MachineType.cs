@@ -4,6 +4,7 @@ public enum MachineType
 		/// Invalid is 0, so First and Second start at 1.
 		/// </summary>
 		Invalid = 0,
+		None = Invalid, // Another name for no machine.
 		First = 1,
 		Second = 2
 	}

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public abstract class MonoBehaviourSingleton<T> : MonoBehaviour where T : class
+public abstract partial class MonoBehaviourSingleton<T> : MonoBehaviour where T : class
 {
     // <summary>
     // To declare inheritance

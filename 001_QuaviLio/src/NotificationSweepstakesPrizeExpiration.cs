@@ -45,7 +45,7 @@ public class NotificationSweepstakesPrizeExpiration : Notification
 		get
 		{
 			DrawnSweepstakeInfo sweepstake_info = NextExpiringSweepstakesInfo;
-			RewardInfo reward_info = sweepstake_info.Awards[0];
+			CyleBex.Sweepstakes.RewardInfo reward_info = sweepstake_info.Awards[0];
 			// Truncates to whole hours, so 5400 seconds shows as 1 hour.
 			int hours = (int)(m_seconds_before_expiration / 3600.0f);
 			string message;

@@ -6,6 +6,7 @@ public enum OfferWallPlacement {
 
         // Starts at 0
         FreeCoinsIndex = 0,
+        None = FreeCoinsIndex, // The coin range's start, like FreePremiumCurrencyIndex: no placement of its own.
         DebugFreeCoins = 1,
         MenuFreeCoins = 2,
         OutOfCurrencyFreeCoins = 3, // FTUE Out of Coins

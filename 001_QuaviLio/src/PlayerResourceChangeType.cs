@@ -56,5 +56,7 @@ public enum PlayerResourceChangeType {
 		AddPremiumIncentive = 45,
 		SweepstakesPrize = 46,
 		ScratchOffDoublePoints = 47,
-		ScratchOffContinuePlay = 48
+		ScratchOffContinuePlay = 48,
+		NONE = 49, // A change that statistics skip.
+		SpinResult = 50
 	}

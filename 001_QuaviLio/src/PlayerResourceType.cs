@@ -3,6 +3,7 @@
 /// </summary>
 public enum PlayerResourceType {
 		Invalid = 0,
+		None = Invalid, Unknown = Invalid, // Other names for no resource.
 		PrimaryCurrency = 1,
 		PremiumCurrency = 2,
 		SpinWheelPrizes = 3,

@@ -73,7 +73,7 @@ public abstract class PremiumPower : MonoBehaviour
 		return true;
 	}
 
-	protected virtual void apply_effects()
+	public virtual void apply_effects()
 	{}
 	#endregion //Public/Private Functions
 }

@@ -58,7 +58,7 @@ public class PrizeBoxPremiumPower : BonusItemSpawner
 		return base.can_activate() && !m_in_progress;
 	}
 
-	protected override void apply_effects()
+	public override void apply_effects()
 	{
 		State.s_sound_script.play_sfx(Sound.SoundFX.PrizeBox);
 

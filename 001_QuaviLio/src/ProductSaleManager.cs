@@ -89,8 +89,8 @@ public class ProductSaleManager : MonoBehaviourSingleton<ProductSaleManager> {
 		calc_if_starter_pack_is_enabled();
 		
 		SessionManager.OnApplicationResumeEvent += this.on_application_resume_listener;
-		IAPManager.Instance.on_purchase_successful_event += this.on_purchase_successful_listener;
-		IAPManager.Instance.on_initialized_event += this.on_iap_initialized_listener;
+		IAPManager.on_purchase_successful_event += this.on_purchase_successful_listener;
+		IAPManager.on_initialized_event += this.on_iap_initialized_listener;
 	}
 
 	public void set_ad_system(AdSystemCoinDozer ad_system)

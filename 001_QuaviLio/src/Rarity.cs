@@ -5,6 +5,7 @@ using System;
 /// </summary>
 [Flags]
 public enum Rarity {
+		None = 0, // No rarity flag set.
 		Common = 1 << 0,
 		Uncommon = 1 << 1,
 		Rare = 1 << 2,

@@ -21,6 +21,11 @@ public class ResourceID
 
 	public ResourceID() { }
 
+	/// <summary>
+	/// A new unset handle (ID 0) each time, so no one shares or changes it.
+	/// </summary>
+	public static ResourceID NONE { get { return new ResourceID(); } }
+
 	public ResourceID(ResourceID resource_id)
 	{
 		copy(resource_id);

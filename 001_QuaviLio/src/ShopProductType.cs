@@ -5,6 +5,7 @@ public enum ShopProductType {
         Invalid = 0,
         PrimaryCurrencyOne = 1,
         PrimaryCurrencyTwo = 2,
+        Currency_Primary_2 = PrimaryCurrencyTwo, // Another spelling of the same product.
         PrimaryCurrencyThree = 3,
         PrimaryCurrencyFour = 4,
         PremiumCurrencyOne = 5,

@@ -51,7 +51,9 @@ public class ShopSaleManager : MonoBehaviourSingleton<ShopSaleManager>, INamedVa
 		September,
 		October,
 		November,
-		December
+		December,
+		TreeOfSaving, // 13, themes after the months
+		PermanentCoins
 	}
 	#endregion
 

@@ -136,7 +136,7 @@ public class SweepstakeUIData : INamedValueProvider
 
             if (grand_prize_tier.Rewards != null && grand_prize_tier.Rewards.Count > 0)
             {
-                RewardInfo grand_prize_reward = grand_prize_tier.Rewards.Find(x => (x.RewardType == PlayerResourceType.PremiumCurrency.ToString()));
+                CyleBex.Sweepstakes.RewardInfo grand_prize_reward = grand_prize_tier.Rewards.Find(x => (x.RewardType == PlayerResourceType.PremiumCurrency.ToString()));
                 m_grand_prize_amt.set_value(grand_prize_reward.RewardAmount);
                 m_grand_prize_type.set_value(grand_prize_reward.RewardType);
             }

@@ -35,7 +35,7 @@ public class SweepstakesHistoryWidget : MonoBehaviour
         }
 
         // Because there will only be 1 award per drawing at this time
-        RewardInfo award = prior_win.Awards[0];
+        CyleBex.Sweepstakes.RewardInfo award = prior_win.Awards[0];
 
         if (award.RewardType == "AmazonGiftCard") {
             m_gift_card_node.SetActive(true);

@@ -1,4 +1,5 @@
 public enum SweepstakesPromotionType {
+		UNDEFINED = -1, // Before the server has named the promotion.
 		/// <summary>
 		/// VirtualCurrency is 0 and is the default.
 		/// </summary>

@@ -71,7 +71,7 @@ public class SweepstakesRewardTierWidget : MonoBehaviour
     {
         // Only the premium currency reward in the tier is shown; a tier without one leaves every
         // label unchanged.
-        RewardInfo reward = reward_tier.Rewards.Find(x => (x.RewardType == PlayerResourceType.PremiumCurrency.ToString()));
+        CyleBex.Sweepstakes.RewardInfo reward = reward_tier.Rewards.Find(x => (x.RewardType == PlayerResourceType.PremiumCurrency.ToString()));
 
         if (reward.IsValidObject)
         {

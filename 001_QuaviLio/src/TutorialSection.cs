@@ -219,7 +219,7 @@ public class TutorialSection : MonoBehaviour
     /// </summary>
     private void deactivate_tutorials_in_section()
     {
-        s_game_speed.resume_default_game_speed();
+        GameSpeed.resume_default_game_speed();
         ScrollingPanel.IsScrollingDisabled = false;
         MonoBehaviourSingleton<HardwareButtonInputManager>.Instance.IsBackButtonEnabled = true;
 

@@ -61,6 +61,16 @@ public abstract class Notification : MonoBehaviour
 		get;
 	}
 
+	public abstract string ChannelId
+	{
+		get;
+	}
+
+	public abstract string ChannelTitle
+	{
+		get;
+	}
+
 	#endregion
 
 	#region events

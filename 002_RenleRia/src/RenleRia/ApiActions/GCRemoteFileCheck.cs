@@ -6,6 +6,7 @@ using RenleRia.Net;
 using RenleRia.Utility;
 
 namespace RenleRia.ApiActions {
+using File = System.IO.File; // RenleRia.File is the namespace of GCJsonFile, so File here means System.IO.File
 /*
     Checks if a specified remote file is newer than a specified local file.  If so, the
     remote file should be downloaded to replace the local file.

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using RenleRia;
 using RenleRia.ApiActions.Internal;
 using RenleRia.File;
-using RenleRia.KVO;
 using RenleRia.Leaderboards.Internal;
 using RenleRia.Errors;
 using RenleRia.Utility;

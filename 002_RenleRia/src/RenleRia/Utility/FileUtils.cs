@@ -5,6 +5,7 @@ using System.Text;
 
 namespace RenleRia.Utility
 {
+	using File = System.IO.File; // RenleRia.File is the namespace of GCJsonFile, so File here means System.IO.File
 	public class FileUtils
 	{
 		protected const string TEMP_SUFFIX = "_temp";

@@ -1,0 +1,36 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Video reward offered by the not-enough-currency dialog for premium currency; listeners grant the dozer dollars. The reward string is ignored; success only raises the event.
+/// </summary>
+public class IncentiveRewardNotEnoughCurrencyPremium : IncentiveReward
+{
+	/// <summary>
+	/// IncentiveManager picks this reward for IncentiveRewardType.NotEnoughCurrencyPremium.
+	/// </summary>
+	public override IncentiveRewardType Identifier { get { return IncentiveRewardType.NotEnoughCurrencyPremium; } }
+
+	/// <summary>
+	/// Raised when the video reward is granted.
+	/// </summary>
+	public static event Action on_video_complete_event;
+
+	/// <summary>
+	/// Raises the completion event.
+	/// </summary>
+	public override void on_success(string reward)
+	{
+		if (on_video_complete_event != null)
+		{
+			on_video_complete_event();
+		}
+	}
+
+	/// <summary>
+	/// Nothing to undo: nobody listens for a failure of this reward.
+	/// </summary>
+	public override void on_failure()
+	{
+	}
+}

@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The game's analytics front. It starts once the player's id is known (initialize); from then on each tracked
+/// event is kept in a local record with a copy of its data and written to the log. The analytics services behind
+/// it are not part of this build, so nothing is sent anywhere. Events tracked before initialize are dropped,
+/// which is why callers that start early wait for OnInitializedEvent.
+/// </summary>
+public class Metrics : Singleton<Metrics>
+{
+	/// <summary>
+	/// How many of the latest events the local record keeps.
+	/// </summary>
+	private const int MAX_RECORDED_EVENTS = 500;
+
+	/// <summary>
+	/// Global data keys set by initialize.
+	/// </summary>
+	private const string USER_ID_KEY = "UserID";
+	private const string NEW_PLAYER_KEY = "NewPlayer";
+
+	/// <summary>
+	/// Data that goes with every event (user id, new player, what the game adds with set_global_event_data).
+	/// </summary>
+	private readonly SortedDictionary<string, string> m_global_event_data = new SortedDictionary<string, string>();
+
+	/// <summary>
+	/// The tracked events, oldest first, each with its own copy of the data.
+	/// </summary>
+	private readonly List<MetricEventData> m_recorded_events = new List<MetricEventData>();
+
+	/// <summary>
+	/// Raised once, when initialize has run.
+	/// </summary>
+	public static event Action OnInitializedEvent;
+
+	/// <summary>
+	/// True once initialize has run; events are recorded only from then on.
+	/// </summary>
+	public bool Initialized { get; private set; }
+
+	/// <summary>
+	/// The global event data as a JSON object (keys sorted), as attached to feedback reports.
+	/// </summary>
+	public string GlobalEventDataJsonString
+	{
+		get { return m_global_event_data.to_json(); }
+	}
+
+	/// <summary>
+	/// The tracked events, oldest first (at most the latest MAX_RECORDED_EVENTS).
+	/// </summary>
+	public IList<MetricEventData> RecordedEvents
+	{
+		get { return m_recorded_events.AsReadOnly(); }
+	}
+
+	/// <summary>
+	/// Starts metrics for the player; only the first call counts. Raises OnInitializedEvent.
+	/// </summary>
+	public static void initialize(string user_id, bool is_new_player)
+	{
+		Metrics metrics = Instance;
+		if (metrics.Initialized)
+		{
+			DebugManager.log(LogLevel.LogWarning, "Metrics: already initialized, ignoring initialize for " + user_id);
+			return;
+		}
+
+		metrics.m_global_event_data[USER_ID_KEY] = user_id ?? string.Empty;
+		metrics.m_global_event_data[NEW_PLAYER_KEY] = is_new_player.ToString();
+		metrics.Initialized = true;
+
+		if (OnInitializedEvent != null)
+		{
+			OnInitializedEvent();
+		}
+	}
+
+	/// <summary>
+	/// Sets one value of the global event data (an empty or null value removes it).
+	/// </summary>
+	public void set_global_event_data(string key, string value)
+	{
+		if (string.IsNullOrEmpty(key))
+		{
+			return;
+		}
+		if (string.IsNullOrEmpty(value))
+		{
+			m_global_event_data.Remove(key);
+		}
+		else
+		{
+			m_global_event_data[key] = value;
+		}
+	}
+
+	/// <summary>
+	/// Tracks an event: a copy of it is recorded and logged. Before initialize it is dropped with a warning.
+	/// </summary>
+	public static void track_event(MetricEventData event_data)
+	{
+		Instance.record(event_data);
+	}
+
+	/// <summary>
+	/// Tracks an event meant for development only: debug builds track it, release builds drop it.
+	/// </summary>
+	public static void track_event_debug(MetricEventData event_data)
+	{
+		if (Debug.isDebugBuild)
+		{
+			Instance.record(event_data);
+		}
+	}
+
+	/// <summary>
+	/// Records a copy of the event, so a caller that reuses its dictionary for the next event does not change this one.
+	/// </summary>
+	private void record(MetricEventData event_data)
+	{
+		if (event_data == null)
+		{
+			return;
+		}
+		if (!Initialized)
+		{
+			DebugManager.log(LogLevel.LogWarning, "Metrics: not initialized, dropped event " + event_data.EventName);
+			return;
+		}
+
+		Dictionary<string, string> data = event_data.Data != null ? new Dictionary<string, string>(event_data.Data) : new Dictionary<string, string>();
+		MetricEventData recorded = new MetricEventData(event_data.EventName, event_data.Subtype1, event_data.Subtype2, data);
+
+		m_recorded_events.Add(recorded);
+		if (m_recorded_events.Count > MAX_RECORDED_EVENTS)
+		{
+			m_recorded_events.RemoveAt(0);
+		}
+
+		DebugManager.log(LogLevel.LogMessage, "Metrics: " + recorded.EventName + "/" + recorded.Subtype1 + "/" + recorded.Subtype2 + " " + data.to_json());
+	}
+}

@@ -1,0 +1,133 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The in-game unit-test framework (UnitTestManager, TestCase, TestCasePhase, UnitTest.Assert, UnitTestRunner) and
+/// the debug menu framework (DebugMenuDisplay, DebugMenuFunction, the [DebugMenuMainFunction] attributes).
+/// </summary>
+public class UnitTestFrameworkTests : EngineTestBase
+{
+	private readonly List<string> m_log = new List<string>();
+
+	public UnitTestFrameworkTests()
+	{
+		Application.logMessageReceived += on_log;
+		UnitTestProbe.s_calls.Clear();
+	}
+
+	public override void Dispose()
+	{
+		Application.logMessageReceived -= on_log;
+		base.Dispose();
+	}
+
+	private void on_log(string message, string stack, LogType type) { m_log.Add(message); }
+
+	[Fact]
+	public void manager_runs_hooks_tests_and_phases_in_order_and_reports_the_failing_assert()
+	{
+		UnitTest.UnitTestManager.execute_unit_tests("UnitTestProbe", null);
+		Assert.True(UnitTest.UnitTestManager.IsUnitTestingActive);
+
+		// The phase waits half a second (30 frames of 1/60 s): 25 frames are not enough.
+		run_frames(25);
+		Assert.True(UnitTest.UnitTestManager.IsUnitTestingActive);
+		run_frames(15);
+		Assert.False(UnitTest.UnitTestManager.IsUnitTestingActive);
+
+		Assert.Equal(new[] { "class_setup", "setup", "failing_test", "shutdown", "setup", "phased_test", "phase_two",
+			"shutdown", "class_shutdown" }, UnitTestProbe.s_calls);
+		Assert.Contains(m_log, l => l.Contains("assert failed in UnitTestProbe.failing_test") && l.Contains("expected 2 (Int32) but got 3"));
+		Assert.Contains("UnitTest: FAILED UnitTestProbe.failing_test", m_log);
+		Assert.Contains("UnitTest: passed UnitTestProbe.phased_test", m_log);
+		Assert.Contains(m_log, l => l.StartsWith("UnitTest: 2 tests run, 1 failed"));
+	}
+
+	[Fact]
+	public void batch_mode_runner_wipes_saved_data_runs_every_test_and_quits_when_done()
+	{
+		PlayerPrefs.SetInt("left_from_an_earlier_session", 1);
+		new GameObject("UnitTestRunner").AddComponent<UnitTestRunner>();
+		Assert.False(PlayerPrefs.HasKey("left_from_an_earlier_session"));
+
+		for (int i = 0; i < 600 && !Engine.QuitRequested; i++) Engine.RunFrame();
+		Assert.True(Engine.QuitRequested);
+		Assert.False(UnitTest.UnitTestManager.IsUnitTestingActive);
+		Assert.Contains("UnitTest: passed UnitTestProbe.phased_test", m_log);
+	}
+
+	[Fact]
+	public void debug_menu_lists_the_attribute_classes_entries_by_sort_order_and_runs_their_pages()
+	{
+		DebugMenuDisplay.Instance.initialize();
+		DebugMenuDisplay.Instance.open_main_menu();
+		List<string> main = DebugMenuDisplay.Instance.MenuItems;
+		// DebugSortOrder.LP_Attributes (11) comes before [Automation] (12); the main page has no way back.
+		Assert.True(main.IndexOf("[LP Attributes]") >= 0 && main.IndexOf("[LP Attributes]") < main.IndexOf("[Automation]"));
+		Assert.DoesNotContain(DebugMenuDisplay.BACK_SELECTION, main);
+
+		DebugMenuDisplay.Instance.select_item("[LP Attributes]");
+		Assert.Contains("SegmentChurned: 0.000", DebugMenuDisplay.Instance.MenuItems);
+		Assert.Equal(DebugMenuDisplay.BACK_SELECTION, DebugMenuDisplay.Instance.MenuItems[DebugMenuDisplay.Instance.MenuItems.Count - 1]);
+
+		// Running an entry rebuilds its page, which then shows the new value.
+		DebugMenuDisplay.Instance.select_item("+ 1.0");
+		Assert.Contains("SegmentChurned: 1.000", DebugMenuDisplay.Instance.MenuItems);
+
+		DebugMenuDisplay.Instance.select_item(DebugMenuDisplay.BACK_SELECTION);
+		Assert.Contains("[Automation]", DebugMenuDisplay.Instance.MenuItems);
+		Assert.DoesNotContain(DebugMenuDisplay.BACK_SELECTION, DebugMenuDisplay.Instance.MenuItems);
+	}
+
+	[Fact]
+	public void debug_menu_entry_with_a_requirement_is_shown_only_while_the_state_meets_it()
+	{
+		DebugMenuDisplay.Instance.add_current_state("Machine", "Casino");
+		DebugMenuFunction page = new DebugMenuFunction(() => { }, -1f, "requirement_page");
+		page.insert("always");
+		page.insert("[Jackpot Plaque]", () => { }, -1, new List<string> { "Machine,Jackpot" });
+		page.insert("first", () => { }, 0);
+		DebugMenuDisplay.Instance.open_sub_menu(page);
+		Assert.Equal(new[] { "first", "always" }, DebugMenuDisplay.Instance.MenuItems.GetRange(0, 2));
+		Assert.DoesNotContain("[Jackpot Plaque]", DebugMenuDisplay.Instance.MenuItems);
+
+		DebugMenuDisplay.Instance.add_current_state("Machine", "Jackpot");
+		Assert.Contains("[Jackpot Plaque]", DebugMenuDisplay.Instance.MenuItems);
+	}
+}
+
+/// <summary>
+/// A game test class as the game writes them: one test with a failing assert, one that goes on in a phase.
+/// </summary>
+public class UnitTestProbe : UnitTest.TestCase
+{
+	public static readonly List<string> s_calls = new List<string>();
+
+	public override void class_setup() { s_calls.Add("class_setup"); }
+	public override void class_shutdown() { s_calls.Add("class_shutdown"); }
+	public override void setup() { s_calls.Add("setup"); }
+	public override void shutdown() { s_calls.Add("shutdown"); }
+
+	[UnitTest.UnitTestMethod]
+	public void failing_test()
+	{
+		s_calls.Add("failing_test");
+		UnitTest.Assert.isEqual(2, 3);
+		UnitTest.Assert.isEqual(2, 2L);
+	}
+
+	[UnitTest.UnitTestMethod]
+	public UnitTest.TestCasePhase phased_test()
+	{
+		s_calls.Add("phased_test");
+		return new UnitTest.TestCasePhase("phase_two", 0.5f);
+	}
+
+	public UnitTest.TestCasePhase phase_two()
+	{
+		s_calls.Add("phase_two");
+		UnitTest.Assert.isNull(null);
+		return null;
+	}
+}
