@@ -3,6 +3,7 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Com.Scheduler;
 
 /// <summary>
 /// Owns the five item-priced crafting chests and routes purchases of those, the gacha chest and the

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using UnityEngine;
+using Com.JalteRio.EMEffect;
 
 /// <summary>
 /// Controls behavior related to the crafting event.
