@@ -16,7 +16,7 @@ public class AdMobScript : MonoBehaviour
     
     private void Awake()
     {
-        State.s_admob_script = this;
+        StateScript.s_admob_script = this;
 
         AdMobAndroidManager.failedToReceiveAdEvent += failed_to_receive_ad_listener;
         AdMobAndroidManager.receivedAdEvent        += received_ad_listener;
@@ -43,7 +43,7 @@ public class AdMobScript : MonoBehaviour
 
         // An external banner arrived, so the internal ad is switched off; failure switches it back
         // on.
-        State.s_ad_system_script.set_internal_ad_active(false);
+        StateScript.s_ad_system_script.set_internal_ad_active(false);
 
         // Shown only if requested and no interstitial is up; otherwise it stays loaded but hidden.
         if (s_show_banner_on_recieve_ad && !AdSystem.IsInterstitialActive)
@@ -62,7 +62,7 @@ public class AdMobScript : MonoBehaviour
     private void failed_to_receive_ad_listener(string error)
     {
         DebugManager.log(LogLevel.Warning, "AdMobScript::failed_to_receive_ad_event(" + error + ")", null);
-        State.s_ad_system_script.set_internal_ad_active(true);
+        StateScript.s_ad_system_script.set_internal_ad_active(true);
         hide_banner();
         //banner failed to load
         s_banner_recieved = false;

@@ -185,7 +185,7 @@ public class AdSystem : MonoBehaviour
 	
 	void Awake()
 	{
-		State.s_ad_system_script = this;
+		StateScript.s_ad_system_script = this;
 		
 		SessionManager.OnApplicationResumeEvent += on_application_resume_listener;
 		SessionManager.OnApplicationQuitEvent += on_application_quit_listener;
@@ -417,7 +417,7 @@ public class AdSystem : MonoBehaviour
 			return false;
 		}
 		
-		if(State.get_spending_quota_complete() || IAPOfferActionRemoveAds.HasPurchased)
+		if(StateScript.get_spending_quota_complete() || IAPOfferActionRemoveAds.HasPurchased)
 		{
 			return false;
 		}
@@ -472,7 +472,7 @@ public class AdSystem : MonoBehaviour
 
 	private void playhaven_dismissed_content_listener(int request_id, DismissType dismiss_type)
 	{
-		if(Menus.QuitOnInterstitial)
+		if(Menus.IsCurrentlyQuitting)
 		{
 			// No return follows Quit, so cleanup still runs in the same frame.
 			Application.Quit();
@@ -485,7 +485,7 @@ public class AdSystem : MonoBehaviour
 
 	private void playhaven_error_handler_listener(int request_id, PlayHaven.Error playhaven_error)
 	{
-		if(Menus.QuitOnInterstitial)
+		if(Menus.IsCurrentlyQuitting)
 		{
 			Application.Quit();
 			return;
@@ -527,7 +527,7 @@ public class AdSystem : MonoBehaviour
 			on_interstitial_clicked_event(InterstitialProvider.Chartboost);
 		}
 		
-		if(Menus.QuitOnInterstitial)
+		if(Menus.IsCurrentlyQuitting)
 		{
 			Application.Quit();
 		}
@@ -538,7 +538,7 @@ public class AdSystem : MonoBehaviour
 	
 	private void chartboost_error_handler_listener(string location)
 	{
-		if(Menus.QuitOnInterstitial)
+		if(Menus.IsCurrentlyQuitting)
 		{
 			Application.Quit();
 			return;
@@ -645,7 +645,7 @@ public class AdSystem : MonoBehaviour
 		
 		InterstitialProvider provider_to_use = InterstitialProvider.Invalid;
 		//always use playhaven when spending quota has been crossed
-		if(State.get_spending_quota_complete())
+		if(StateScript.get_spending_quota_complete())
 		{
 			provider_to_use = InterstitialProvider.Playhaven;
 		}
@@ -712,7 +712,7 @@ public class AdSystem : MonoBehaviour
 	private void show_chartboost_interstitial_internal()
 	{
 		string location = null;
-		if(State.get_spending_quota_complete())
+		if(StateScript.get_spending_quota_complete())
 		{
 			location = CHARTBOOST_CROSS_PROMO_PLACEMENT_ID;
 		}
@@ -749,7 +749,7 @@ public class AdSystem : MonoBehaviour
 		s_use_interstitial_failure_fallback = use_fallback;
 		
 		//we want to show quota based on cross promo
-		if(State.get_spending_quota_complete())
+		if(StateScript.get_spending_quota_complete())
 		{
 			// Example: a placement "X" becomes "X_cp" after the spending quota is met.
 			placement_id += PLAYHAVEN_CROSS_PROMO_PLACEMENT_ID_SUFFIX;
@@ -1086,7 +1086,7 @@ public class AdSystem : MonoBehaviour
 	private IEnumerator out_of_coins_interstitial_android_coroutine()
 	{
 		//skip if it's a new player
-		if(State.IsNewPlayer)
+		if(StateScript.IsNewPlayer)
 		{
 			yield break;
 		}
@@ -1143,7 +1143,7 @@ public class AdSystem : MonoBehaviour
 			yield break;
 		}
 		
-		if(State.PlayerCoins > 0)
+		if(PlayerResourceManager.Instance.get_amount(PlayerResourceType.PrimaryCurrency) > 0)
 		{
 			m_no_coins_coroutine_population--;
 			yield break;
@@ -1302,13 +1302,13 @@ public class AdSystem : MonoBehaviour
 		}
 		
 		//force users somewhere after quota
-		if(!State.get_spending_quota_complete() && UnityHelper.get_random_chance_from_percentage(NEW_SESSION_CHARTBOOST_INTERSTITIAL_PERCENTAGE))
+		if(!StateScript.get_spending_quota_complete() && UnityHelper.get_random_chance_from_percentage(NEW_SESSION_CHARTBOOST_INTERSTITIAL_PERCENTAGE))
 		{
 			show_chartboost_interstitial();
 		}
 		else
 		{
-			if(State.s_case_study_manager_script.should_show_welcome_interstitial_a())
+			if(ABVariables.get_bool("AdSystem.WelcomeInterstitialA", true))
 			{
 				show_playhaven_interstitial(CoinDozerAppIDs.PlayHavenGameLaunchA, false);
 			}
@@ -1385,6 +1385,760 @@ public class AdSystem : MonoBehaviour
 			s_use_interstitial_failure_fallback = false;
 			show_chartboost_interstitial_internal();
 		}
+	}
+#endregion
+
+#region Ad wrappers
+	/// <summary>
+	/// Listener of a reward that a network granted or refused; the info is handed on by reference.
+	/// </summary>
+	public delegate void RewardDelegate(ref RewardInfo info);
+
+	/// <summary>
+	/// A profile with this ending is one whose player has no ads: no network interstitials and no banners.
+	/// </summary>
+	private const string NO_ADS_PROFILE_SUFFIX = ".NoAds";
+	/// <summary>
+	/// A placement with this part in its id takes the game's own interstitials in its waterfall.
+	/// </summary>
+	private const string INTERNAL_PLACEMENT_POSTFIX = "_internal";
+	/// <summary>
+	/// A placement with this part in its id takes the ad networks in its waterfall.
+	/// </summary>
+	private const string EXTERNAL_PLACEMENT_POSTFIX = "_external";
+	private const string INTERNAL_PROVIDER = "Internal";
+	private const string NO_PROVIDER = "None";
+	private const string DEBUG_FAIL_PROVIDER = "DebugForceFail";
+	private const int BANNER_REFRESH_FREQUENCY_IN_SEC = 30;
+	private const string METRIC_EVENT_NAME = "AdSystem";
+
+	/// <summary>
+	/// A network has an incentivized ad loaded for the placement (provider, placement).
+	/// </summary>
+	public static event Action<string, string> OnIncentivizedLoadedEvent = null;
+	/// <summary>
+	/// An incentivized request ended with nothing shown (provider, placement).
+	/// </summary>
+	public static event Action<string, string> OnIncentivizedFailedEvent = null;
+	/// <summary>
+	/// An incentivized ad covers the game now (provider, placement).
+	/// </summary>
+	public static event Action<string, string> OnIncentivizedDisplayedEvent = null;
+	/// <summary>
+	/// The player closed the incentivized ad (provider, placement).
+	/// </summary>
+	public static event Action<string, string> OnIncentivizedDismissedEvent = null;
+	/// <summary>
+	/// A network granted the reward of an incentivized ad.
+	/// </summary>
+	public static event RewardDelegate OnRewardGrantedEvent = null;
+	/// <summary>
+	/// A network refused the reward of an incentivized ad.
+	/// </summary>
+	public static event RewardDelegate OnRewardFailedToGrantEvent = null;
+	/// <summary>
+	/// An interstitial covers the game now (provider, placement).
+	/// </summary>
+	public static event Action<string, string> OnInterstitialDisplayedEvent = null;
+	/// <summary>
+	/// The player closed the interstitial (provider, placement).
+	/// </summary>
+	public static event Action<string, string> OnInterstitialDismissedEvent = null;
+	/// <summary>
+	/// An interstitial request ended with nothing shown (provider, placement).
+	/// </summary>
+	public static event Action<string, string> OnInterstitialFailedEvent = null;
+	/// <summary>
+	/// A banner network has a banner loaded.
+	/// </summary>
+	public static event Action OnBannerLoadedEvent = null;
+	/// <summary>
+	/// The player touched a network's banner.
+	/// </summary>
+	public static event Action OnBannerClickedEvent = null;
+
+	/// <summary>
+	/// The player backed out of the interstitial shown on quitting, so the game goes on. The same event as
+	/// AdSystemCore.on_interstitial_quit_cancelled_event.
+	/// </summary>
+	public static event Action OnInterstitialQuitCancelledEvent
+	{
+		add { Com.DortaNix.Integration.AdSystemCore.on_interstitial_quit_cancelled_event += value; }
+		remove { Com.DortaNix.Integration.AdSystemCore.on_interstitial_quit_cancelled_event -= value; }
+	}
+
+	/// <summary>
+	/// The keys of a request's extra data (e.g. "ProgressionSnapshot") that go with its metric events.
+	/// </summary>
+	public static MetricParameterKeys generic_metric_parameter_keys = new MetricParameterKeys();
+
+	/// <summary>
+	/// The placement of the interstitial shown on quitting; the game sets it with its waterfall postfix.
+	/// </summary>
+	public static string quit_interstitial_placement = "game_quit";
+
+	private static string s_profile = string.Empty;
+	private static bool s_interstitials_enabled = true;
+	private static bool s_debug_fail_incentivized = false;
+	private static bool s_is_quitting = false;
+	/// <summary>
+	/// The banner placement enabled by enable_banner; null while banners are off.
+	/// </summary>
+	private static string s_banner_id = null;
+	private static string s_banner_params = null;
+	private static bool s_banner_requested_visible = false;
+	private static bool s_internal_interstitial_listeners_added = false;
+
+	/// <summary>
+	/// The placement whose interstitial waterfall runs now, null when none; the index is the network asked last.
+	/// </summary>
+	private string m_interstitial_placement = null;
+	private int m_interstitial_network_index = -1;
+	private string m_incentivized_placement = null;
+	private int m_incentivized_network_index = -1;
+	private Dictionary<string, string> m_request_extra_data = null;
+	/// <summary>
+	/// The index of the banner network now in use in the priority cycle, -1 when none.
+	/// </summary>
+	private int m_banner_network_index = -1;
+	private bool m_banner_loaded = false;
+
+	/// <summary>
+	/// Debug: incentivized requests fail at once (the editor simulates a failed video instead of a watched one).
+	/// </summary>
+	public static bool DebugFailIncentivized
+	{
+		get { return s_debug_fail_incentivized; }
+		set { s_debug_fail_incentivized = value; }
+	}
+
+	/// <summary>
+	/// True while a network's banner is loaded and shown.
+	/// </summary>
+	public static bool BannerVisible
+	{
+		get
+		{
+			AdSystem ad_system = StateScript.s_ad_system_script;
+			return s_banner_requested_visible && ad_system != null && ad_system.m_banner_network_index >= 0 && ad_system.m_banner_loaded;
+		}
+	}
+
+	/// <summary>
+	/// The networks may show interstitials and banners: the profile is not a no-ads one.
+	/// </summary>
+	private static bool AreNetworkAdsAllowed
+	{
+		get { return !s_profile.EndsWith(NO_ADS_PROFILE_SUFFIX, StringComparison.Ordinal); }
+	}
+
+	/// <summary>
+	/// Starts every ad network beside the ad system; the networks answer to this object by its name.
+	/// </summary>
+	public static void initialize()
+	{
+		AdSystem ad_system = get_instance();
+		if(ad_system == null)
+		{
+			return;
+		}
+
+		if(!s_internal_interstitial_listeners_added)
+		{
+			s_internal_interstitial_listeners_added = true;
+			InternalInterstitial.on_show_event += on_internal_interstitial_shown_listener;
+			InternalInterstitial.on_dismiss_event += on_internal_interstitial_dismissed_listener;
+		}
+
+		foreach(AdWrapperBase network in ad_system.GetComponents<AdWrapperBase>())
+		{
+			network.initialize(ad_system.gameObject.name);
+		}
+	}
+
+	/// <summary>
+	/// Sets the ad profile (e.g. "CoinDozer.GooglePlay.NoAds"). The networks' settings for each profile come from
+	/// the ad server; a profile ending in ".NoAds" turns network interstitials and banners off.
+	/// </summary>
+	public static void request_profile(string profile)
+	{
+		s_profile = profile ?? string.Empty;
+		DebugManager.log(LogLevel.Info, "AdSystem: profile " + s_profile, null);
+
+		if(!AreNetworkAdsAllowed)
+		{
+			AdSystem ad_system = StateScript.s_ad_system_script;
+			if(ad_system != null)
+			{
+				ad_system.stop_banner();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Lets interstitials show again after disable_interstitials.
+	/// </summary>
+	public static void enable_interstitials()
+	{
+		s_interstitials_enabled = true;
+	}
+
+	/// <summary>
+	/// Keeps every interstitial request from showing anything until enable_interstitials.
+	/// </summary>
+	public static void disable_interstitials()
+	{
+		s_interstitials_enabled = false;
+	}
+
+	/// <summary>
+	/// True while an interstitial covers the game.
+	/// </summary>
+	public static bool is_interstitial_active()
+	{
+		return IsInterstitialActive;
+	}
+
+	/// <summary>
+	/// Has the networks load an interstitial for the placement ahead of its show.
+	/// </summary>
+	public static void cache_interstitial(string placement)
+	{
+		AdSystem ad_system = StateScript.s_ad_system_script;
+		if(ad_system == null || string.IsNullOrEmpty(placement) || !AreNetworkAdsAllowed)
+		{
+			return;
+		}
+
+		foreach(IInterstitial network in ad_system.GetComponents<IInterstitial>())
+		{
+			network.cache(placement, placement);
+		}
+	}
+
+	/// <summary>
+	/// Shows an interstitial for the placement. The placement's postfix names its waterfall: "_internal" the
+	/// game's own interstitials first, "_external" then the networks in their order beside the ad system. It ends
+	/// in OnInterstitialDisplayedEvent, or OnInterstitialFailedEvent when nothing shows; nothing at all while
+	/// interstitials are disabled or an interstitial is up.
+	/// </summary>
+	public static void show_interstitial(string placement, Dictionary<string, string> extra_data)
+	{
+		if(!s_interstitials_enabled || IsInterstitialActive || string.IsNullOrEmpty(placement))
+		{
+			end_quit_request(false);
+			return;
+		}
+
+		AdSystem ad_system = get_instance();
+		if(ad_system == null)
+		{
+			raise(OnInterstitialFailedEvent, NO_PROVIDER, placement);
+			end_quit_request(false);
+			return;
+		}
+
+		ad_system.m_request_extra_data = extra_data;
+
+		if(placement.Contains(INTERNAL_PLACEMENT_POSTFIX) && InternalInterstitialAdapter.show(placement, get_base_placement(placement)))
+		{
+			return;
+		}
+
+		if(!placement.Contains(EXTERNAL_PLACEMENT_POSTFIX) || !AreNetworkAdsAllowed)
+		{
+			raise(OnInterstitialFailedEvent, INTERNAL_PROVIDER, placement);
+			end_quit_request(false);
+			return;
+		}
+
+		ad_system.m_interstitial_placement = placement;
+		ad_system.m_interstitial_network_index = -1;
+		ad_system.ask_next_interstitial_network(NO_PROVIDER);
+	}
+
+	/// <summary>
+	/// True when a network has an incentivized ad loaded for the placement.
+	/// </summary>
+	public static bool has_cached_incentivized(string placement)
+	{
+		AdSystem ad_system = StateScript.s_ad_system_script;
+		if(ad_system == null || placement == null)
+		{
+			return false;
+		}
+
+		foreach(IIncentivized network in ad_system.GetComponents<IIncentivized>())
+		{
+			if(network.has_cached(placement))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Shows an incentivized ad (rewarded video, offer wall) for the placement, asking the networks in their
+	/// order until one shows it. It ends in OnIncentivizedDisplayedEvent, or OnIncentivizedFailedEvent when none
+	/// has one; the reward comes only with the network's OnRewardGrantedEvent.
+	/// </summary>
+	public static void show_incentivized(string placement, Dictionary<string, string> extra_data)
+	{
+		if(s_debug_fail_incentivized)
+		{
+			raise(OnIncentivizedFailedEvent, DEBUG_FAIL_PROVIDER, placement);
+			return;
+		}
+
+		AdSystem ad_system = get_instance();
+		if(ad_system == null || string.IsNullOrEmpty(placement))
+		{
+			raise(OnIncentivizedFailedEvent, NO_PROVIDER, placement);
+			return;
+		}
+
+		ad_system.m_request_extra_data = extra_data;
+		ad_system.m_incentivized_placement = placement;
+		ad_system.m_incentivized_network_index = -1;
+		ad_system.ask_next_incentivized_network(NO_PROVIDER);
+	}
+
+	/// <summary>
+	/// Quits the game after the quit interstitial: the game quits once it is closed or could not show. When the
+	/// player backs out of it, OnInterstitialQuitCancelledEvent is raised and the game goes on.
+	/// </summary>
+	public static void quit_game()
+	{
+		s_is_quitting = true;
+		show_interstitial(quit_interstitial_placement, null);
+	}
+
+	/// <summary>
+	/// Turns banners on for the banner placement: the banner networks beside the ad system are tried in their
+	/// order (the priority cycle) until one can create a banner.
+	/// </summary>
+	public static void enable_banner(string banner_id, string params_in)
+	{
+		s_banner_id = banner_id;
+		s_banner_params = params_in;
+		reset_banner_priority_cycle();
+	}
+
+	/// <summary>
+	/// Starts the banner priority cycle again from its first network.
+	/// </summary>
+	public static void reset_banner_priority_cycle()
+	{
+		AdSystem ad_system = StateScript.s_ad_system_script;
+		if(ad_system == null || s_banner_id == null || !AreNetworkAdsAllowed)
+		{
+			return;
+		}
+
+		ad_system.stop_banner();
+		ad_system.enable_next_banner_network();
+	}
+
+	/// <summary>
+	/// Shows the banner of the network in use (and any banner that loads later).
+	/// </summary>
+	public static void show_banner()
+	{
+		if(!AreNetworkAdsAllowed)
+		{
+			return;
+		}
+
+		s_banner_requested_visible = true;
+		IBanner banner = get_current_banner();
+		if(banner != null)
+		{
+			banner.show();
+		}
+	}
+
+	/// <summary>
+	/// Hides the banner without removing it.
+	/// </summary>
+	public static void hide_banner()
+	{
+		s_banner_requested_visible = false;
+		IBanner banner = get_current_banner();
+		if(banner != null)
+		{
+			banner.hide();
+		}
+	}
+
+	/// <summary>
+	/// Moves the network in use on to its next banner.
+	/// </summary>
+	public static void next_banner()
+	{
+		IBanner banner = get_current_banner();
+		if(banner != null)
+		{
+			banner.next();
+		}
+	}
+
+	private static AdSystem get_instance()
+	{
+		AdSystem ad_system = StateScript.s_ad_system_script;
+		if(ad_system == null)
+		{
+			DebugManager.log(LogLevel.Warning, "AdSystem: no ad system in the scene", null);
+		}
+		return ad_system;
+	}
+
+	private static IBanner get_current_banner()
+	{
+		AdSystem ad_system = StateScript.s_ad_system_script;
+		if(ad_system == null || ad_system.m_banner_network_index < 0)
+		{
+			return null;
+		}
+
+		AdWrapperBase[] networks = ad_system.GetComponents<AdWrapperBase>();
+		return ad_system.m_banner_network_index < networks.Length ? networks[ad_system.m_banner_network_index] as IBanner : null;
+	}
+
+	/// <summary>
+	/// The placement without its waterfall postfixes, the id its internal waterfall was added under.
+	/// </summary>
+	private static string get_base_placement(string placement)
+	{
+		return placement.Replace(INTERNAL_PLACEMENT_POSTFIX, string.Empty).Replace(EXTERNAL_PLACEMENT_POSTFIX, string.Empty);
+	}
+
+	private static void raise(Action<string, string> ad_event, string provider, string placement)
+	{
+		if(ad_event != null)
+		{
+			ad_event(provider, placement);
+		}
+	}
+
+	/// <summary>
+	/// Ends a pending quit: the game quits unless the player cancelled it.
+	/// </summary>
+	private static void end_quit_request(bool cancelled)
+	{
+		if(!s_is_quitting)
+		{
+			return;
+		}
+
+		s_is_quitting = false;
+		if(cancelled)
+		{
+			Com.DortaNix.Integration.AdSystemCore.interstitial_quit_cancelled();
+		}
+		else
+		{
+			Application.Quit();
+		}
+	}
+
+	/// <summary>
+	/// A network's answer names it and the placement as "Network_placement".
+	/// </summary>
+	private static void split_network_answer(string answer, out string provider, out string placement)
+	{
+		answer = answer ?? string.Empty;
+		int separator = answer.IndexOf('_');
+		provider = separator < 0 ? answer : answer.Substring(0, separator);
+		placement = separator < 0 ? string.Empty : answer.Substring(separator + 1);
+	}
+
+	/// <summary>
+	/// Asks the next interstitial network of the waterfall to show the placement; with none left the request
+	/// fails, naming the network that failed last.
+	/// </summary>
+	private void ask_next_interstitial_network(string last_provider)
+	{
+		AdWrapperBase[] networks = GetComponents<AdWrapperBase>();
+		for(int i = m_interstitial_network_index + 1; i < networks.Length; i++)
+		{
+			IInterstitial network = networks[i] as IInterstitial;
+			if(network != null)
+			{
+				m_interstitial_network_index = i;
+				network.show(m_interstitial_placement, m_interstitial_placement);
+				return;
+			}
+		}
+
+		string placement = m_interstitial_placement;
+		m_interstitial_placement = null;
+		raise(OnInterstitialFailedEvent, last_provider, placement);
+		end_quit_request(false);
+	}
+
+	private void ask_next_incentivized_network(string last_provider)
+	{
+		AdWrapperBase[] networks = GetComponents<AdWrapperBase>();
+		for(int i = m_incentivized_network_index + 1; i < networks.Length; i++)
+		{
+			IIncentivized network = networks[i] as IIncentivized;
+			if(network != null)
+			{
+				m_incentivized_network_index = i;
+				network.show(m_incentivized_placement, m_incentivized_placement);
+				return;
+			}
+		}
+
+		string placement = m_incentivized_placement;
+		m_incentivized_placement = null;
+		raise(OnIncentivizedFailedEvent, last_provider, placement);
+	}
+
+	/// <summary>
+	/// True when the answer comes from the network asked last for the pending placement.
+	/// </summary>
+	private bool is_pending_answer(string provider, string placement, string pending_placement, int network_index)
+	{
+		if(pending_placement == null || placement != pending_placement)
+		{
+			return false;
+		}
+
+		AdWrapperBase[] networks = GetComponents<AdWrapperBase>();
+		return network_index >= 0 && network_index < networks.Length && networks[network_index].get_identity() == provider;
+	}
+
+	/// <summary>
+	/// Network answer: no interstitial for the placement. A pending request moves on to the next network; a
+	/// failed cache needs nothing.
+	/// </summary>
+	private void interstitial_failed_to_load_listener(string answer)
+	{
+		string provider;
+		string placement;
+		split_network_answer(answer, out provider, out placement);
+		if(is_pending_answer(provider, placement, m_interstitial_placement, m_interstitial_network_index))
+		{
+			ask_next_interstitial_network(provider);
+		}
+	}
+
+	/// <summary>
+	/// Network answer: its interstitial covers the game now.
+	/// </summary>
+	private void interstitial_displayed_listener(string answer)
+	{
+		string provider;
+		string placement;
+		split_network_answer(answer, out provider, out placement);
+		m_interstitial_placement = null;
+		IsInterstitialActive = true;
+		raise(OnInterstitialDisplayedEvent, provider, placement);
+	}
+
+	/// <summary>
+	/// Network answer: the player closed its interstitial.
+	/// </summary>
+	private void interstitial_dismissed_listener(string answer)
+	{
+		string provider;
+		string placement;
+		split_network_answer(answer, out provider, out placement);
+		IsInterstitialActive = false;
+		raise(OnInterstitialDismissedEvent, provider, placement);
+		end_quit_request(false);
+	}
+
+	/// <summary>
+	/// Network answer: the player backed out of the quit interstitial.
+	/// </summary>
+	private void interstitial_quit_cancelled_listener(string answer)
+	{
+		IsInterstitialActive = false;
+		end_quit_request(true);
+	}
+
+	/// <summary>
+	/// Network answer: no incentivized ad for the placement; the pending request moves on to the next network.
+	/// </summary>
+	private void incentivized_failed_to_load_listener(string answer)
+	{
+		string provider;
+		string placement;
+		split_network_answer(answer, out provider, out placement);
+		if(is_pending_answer(provider, placement, m_incentivized_placement, m_incentivized_network_index))
+		{
+			ask_next_incentivized_network(provider);
+		}
+	}
+
+	/// <summary>
+	/// Network answer: it has an incentivized ad loaded for the placement.
+	/// </summary>
+	private void incentivized_loaded_listener(string answer)
+	{
+		string provider;
+		string placement;
+		split_network_answer(answer, out provider, out placement);
+		raise(OnIncentivizedLoadedEvent, provider, placement);
+	}
+
+	/// <summary>
+	/// Network answer: its incentivized ad covers the game now.
+	/// </summary>
+	private void incentivized_displayed_listener(string answer)
+	{
+		string provider;
+		string placement;
+		split_network_answer(answer, out provider, out placement);
+		m_incentivized_placement = null;
+		raise(OnIncentivizedDisplayedEvent, provider, placement);
+	}
+
+	/// <summary>
+	/// Network answer: the player closed its incentivized ad.
+	/// </summary>
+	private void incentivized_dismissed_listener(string answer)
+	{
+		string provider;
+		string placement;
+		split_network_answer(answer, out provider, out placement);
+		raise(OnIncentivizedDismissedEvent, provider, placement);
+	}
+
+	/// <summary>
+	/// Network answer for the metrics: a placement had no interstitial.
+	/// </summary>
+	private void track_interstitial_failed_to_load_listener(string answer)
+	{
+		track_network_answer("InterstitialFailedToLoad", answer);
+	}
+
+	/// <summary>
+	/// Network answer for the metrics: a placement had no incentivized ad.
+	/// </summary>
+	private void track_incentivized_failed_to_load_listener(string answer)
+	{
+		track_network_answer("IncentivizedFailedToLoad", answer);
+	}
+
+	/// <summary>
+	/// Records the answer with the keys of the request's extra data named in generic_metric_parameter_keys.
+	/// </summary>
+	private void track_network_answer(string answer_type, string answer)
+	{
+		if(!Metrics.Instance.Initialized)
+		{
+			return;
+		}
+
+		string provider;
+		string placement;
+		split_network_answer(answer, out provider, out placement);
+		Dictionary<string, string> data = generic_metric_parameter_keys.filter(m_request_extra_data);
+		data["Placement"] = placement;
+		Metrics.track_event(new MetricEventData(METRIC_EVENT_NAME, answer_type, provider, data));
+	}
+
+	/// <summary>
+	/// Banner network answer ("Network:…"): no banner loaded, or its banner closed; the priority cycle moves on to
+	/// the next network.
+	/// </summary>
+	private void failedToLoadBanner(string answer)
+	{
+		IBanner banner = get_current_banner();
+		string provider = (answer ?? string.Empty).Split(':')[0];
+		if(banner != null && ((AdWrapperBase)banner).get_identity() == provider)
+		{
+			enable_next_banner_network();
+		}
+	}
+
+	private void closedBanner(string answer)
+	{
+		failedToLoadBanner(answer);
+	}
+
+	/// <summary>
+	/// Banner network answer: its banner is loaded.
+	/// </summary>
+	private void loadedBanner(string answer)
+	{
+		m_banner_loaded = true;
+		if(OnBannerLoadedEvent != null)
+		{
+			OnBannerLoadedEvent();
+		}
+	}
+
+	/// <summary>
+	/// Banner network answer: the player touched its banner.
+	/// </summary>
+	private void clickedBanner(string answer)
+	{
+		if(OnBannerClickedEvent != null)
+		{
+			OnBannerClickedEvent();
+		}
+	}
+
+	/// <summary>
+	/// Removes the banner of the network in use and leaves the priority cycle.
+	/// </summary>
+	private void stop_banner()
+	{
+		IBanner banner = get_current_banner();
+		m_banner_network_index = -1;
+		m_banner_loaded = false;
+		if(banner != null)
+		{
+			banner.disable();
+		}
+	}
+
+	/// <summary>
+	/// Has the next banner network of the priority cycle create its banner; after the last, none is in use until
+	/// the cycle is reset.
+	/// </summary>
+	private void enable_next_banner_network()
+	{
+		IBanner previous = get_current_banner();
+		m_banner_loaded = false;
+		if(previous != null)
+		{
+			previous.disable();
+		}
+
+		AdWrapperBase[] networks = GetComponents<AdWrapperBase>();
+		for(int i = m_banner_network_index + 1; i < networks.Length; i++)
+		{
+			IBanner banner = networks[i] as IBanner;
+			m_banner_network_index = i;
+			if(banner != null && banner.enable(BANNER_REFRESH_FREQUENCY_IN_SEC, AdSystemBannerPosition.Bottom, s_banner_params))
+			{
+				if(s_banner_requested_visible && m_banner_network_index == i)
+				{
+					banner.show();
+				}
+				return;
+			}
+		}
+		m_banner_network_index = -1;
+	}
+
+	private static void on_internal_interstitial_shown_listener(InternalInterstitial interstitial)
+	{
+		IsInterstitialActive = true;
+		raise(OnInterstitialDisplayedEvent, INTERNAL_PROVIDER, interstitial.Identifier);
+	}
+
+	private static void on_internal_interstitial_dismissed_listener(InternalInterstitial interstitial)
+	{
+		IsInterstitialActive = false;
+		raise(OnInterstitialDismissedEvent, INTERNAL_PROVIDER, interstitial.Identifier);
+		end_quit_request(false);
 	}
 #endregion
 	[Serializable]

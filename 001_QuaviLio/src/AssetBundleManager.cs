@@ -329,7 +329,7 @@ public static class AssetBundleManager
 		}
 	}
 
-	public static void download_asset_bundle (AssetBundleType asset_bundle_type, bool wifi_only)
+	public static void download_asset_bundle (AssetBundleType asset_bundle_type, bool wifi_only = false) // any network unless asked
 	{
 		if (!is_valid_bundle_type (asset_bundle_type))
 			return;

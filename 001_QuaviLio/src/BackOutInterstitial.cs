@@ -5,9 +5,9 @@ using UnityEngine;
 /// </summary>
 public class BackOutInterstitial : Interstitial 
 {
-	protected override void Awake ()
+	public override void init () // set up by InterstitialInfo like the other placements (was Awake)
 	{
-		base.Awake ();
+		base.init ();
 		
 		// Starts disabled, so backing out shows nothing until something calls enable on this
 		// interstitial.

@@ -10,9 +10,9 @@ public class BannerCount : MonoBehaviour
 
 	private void Start()
 	{
-		if (State.s_ad_system_script != null)
+		if (StateScript.s_ad_system_script != null)
 		{
-			State.s_ad_system_script.internal_banner_setup(m_internal_banners);
+			StateScript.s_ad_system_script.internal_banner_setup(m_internal_banners);
 		}
 	}
 }

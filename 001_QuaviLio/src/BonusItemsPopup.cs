@@ -250,7 +250,7 @@ public class BonusItemsPopup : MonoBehaviour
 		Destroy(m_prize_box_game_object);
 		Destroy(m_coin_walls_game_object);
 		Destroy(m_gift_coins_game_object);
-		ResourceManager.unload_unused_assets_next_frame();
+		MonoBehaviourSingleton<ResourceManager>.Instance.unload_unused_assets_next_frame();
 	}
 
 	/// <summary>

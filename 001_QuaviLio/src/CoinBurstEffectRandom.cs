@@ -1,7 +1,7 @@
 using UnityEngine;
 
 public class CoinBurstEffectRandom : ItemBurstEffectRandom {
-	public CoinBurstEffectRandom(string item_group_id_source, string item_group_id_target, float proportion_of_items_to_convert, float seconds_between_item_spawns, System.Comparison<ItemCollectable> comparison = null) : base(item_group_id_source, item_group_id_target, proportion_of_items_to_convert, seconds_between_item_spawns, comparison) {
+	public CoinBurstEffectRandom(string item_group_id_source, string item_group_id_target, float proportion_of_items_to_convert = 1f, float seconds_between_item_spawns = 0f, System.Comparison<ItemCollectable> comparison = null) : base(item_group_id_source, item_group_id_target, proportion_of_items_to_convert, seconds_between_item_spawns, comparison) {
 
     }
 

@@ -90,7 +90,7 @@ public static class CoinConverter {
 		return item as Coin;
 	}
 	
-	public static void convert_random_coin_to_specific_special(GameObject coin_prefab, bool play_sfx, Coin.CoinSpawnType spawn_type = Coin.CoinSpawnType.Normal) {
+	public static void convert_random_coin_to_specific_special(GameObject coin_prefab, bool play_sfx = true, Coin.CoinSpawnType spawn_type = Coin.CoinSpawnType.Normal) {
 		Coin item = get_random_coin_to_convert();
 		if (item == null) {
 			return;

@@ -128,8 +128,8 @@ public class CoinDozerHeroWidget
 		entry1.SetVisualStyle(VISUAL_STYLE);
 		
 		// E.g. "Level 5 (40%)" over "XP: 1200 / 3000".
-		entry1.SetPrimaryText("Level " + Progression.CurrentLevel + " (" + Progression.LevelProgressPercentage + "%)");
-		entry1.SetSecondaryText("XP: " + Progression.CurrentXP + " / " + Progression.NextLevelXPRequirement);
+		entry1.SetPrimaryText("Level " + MonoBehaviourSingleton<Progression>.Instance.CurrentLevel + " (" + MonoBehaviourSingleton<Progression>.Instance.LevelProgressPercentage + "%)");
+		entry1.SetSecondaryText("XP: " + MonoBehaviourSingleton<Progression>.Instance.CurrentXP + " / " + MonoBehaviourSingleton<Progression>.Instance.NextLevelXPRequirement);
 		entry1.SetIcon(1, "http://cdn.example/coindozer/amazon/GoldStar.png");
 
 		listEntryList1.Add(entry1);
@@ -139,7 +139,7 @@ public class CoinDozerHeroWidget
 		entry1.SetContentIntent("Coins");
 		entry1.SetVisualStyle(VISUAL_STYLE);
 		
-		entry1.SetPrimaryText("Coins: " + State.PlayerCoins);
+		entry1.SetPrimaryText("Coins: " + MonoBehaviourSingleton<CoinManager>.Instance.PlayerCoins);
 		entry1.SetIcon(1, "http://cdn.example/coindozer/amazon/PileOfCoins.png");
 		
 		listEntryList1.Add(entry1);

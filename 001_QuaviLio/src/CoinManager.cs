@@ -14,6 +14,18 @@ public class CoinManager : MonoBehaviourSingleton<CoinManager>
 	
 	public static event System.Action<Coin, int, bool>	on_coin_collected_event;	// amount collected (with rescued_from_gutter flag)
 	public static event System.Action<Coin>				on_coin_guttered_event;		// gutters coins
+	/// <summary>
+	/// Coins given to the player with a source: the new balance, the amount given and where it came from.
+	/// </summary>
+	public static event System.Action<int, int, PlayerResourceChangeSource> on_coins_added_event;
+
+	/// <summary>
+	/// The player's coin balance (the primary currency).
+	/// </summary>
+	public int PlayerCoins
+	{
+		get { return MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(PlayerResourceType.PrimaryCurrency); }
+	}
 
 
 	/**
@@ -36,6 +48,55 @@ public class CoinManager : MonoBehaviourSingleton<CoinManager>
 		}
 		ItemCollectable coin_script = MachineProxy.CurrentMachine.create_item(group_id, item_id, display_only);
 		return coin_script;
+	}
+
+	/// <summary>
+	/// Gives the player coins (a negative amount takes them, if the player has that many). A gain with a
+	/// source is announced through on_coins_added_event, which picks the HUD message by the source; a
+	/// gain without one (a reward trigger) is not announced.
+	/// </summary>
+	public void add_coin_to_player(int amount, PlayerResourceChangeSource? source)
+	{
+		PlayerResourceManager player_resource_manager = MonoBehaviourSingleton<PlayerResourceManager>.Instance;
+		if (amount < 0)
+		{
+			player_resource_manager.remove_amount(PlayerResourceType.PrimaryCurrency, -amount, get_change_type(source));
+			return;
+		}
+		if (amount == 0)
+		{
+			return;
+		}
+
+		player_resource_manager.add_amount(PlayerResourceType.PrimaryCurrency, amount, get_change_type(source));
+
+		if (source.HasValue && on_coins_added_event != null)
+		{
+			on_coins_added_event(PlayerCoins, amount, source.Value);
+		}
+	}
+
+	/// <summary>
+	/// The change type the resource change is reported under for a coin source; no source is a reward.
+	/// </summary>
+	static PlayerResourceChangeType get_change_type(PlayerResourceChangeSource? source)
+	{
+		if (!source.HasValue)
+		{
+			return PlayerResourceChangeType.Reward;
+		}
+		switch (source.Value)
+		{
+			case PlayerResourceChangeSource.Debug:				return PlayerResourceChangeType.Debug;
+			case PlayerResourceChangeSource.Tutorial:			return PlayerResourceChangeType.Tutorial;
+			case PlayerResourceChangeSource.IAP:				return PlayerResourceChangeType.InAppPurchase;
+			case PlayerResourceChangeSource.MysteryBox:			return PlayerResourceChangeType.MysteryBox;
+			case PlayerResourceChangeSource.GameCenter:			return PlayerResourceChangeType.GameCenter;
+			case PlayerResourceChangeSource.OfferWall:			return PlayerResourceChangeType.OfferWall;
+			case PlayerResourceChangeSource.IncentiveAd:		return PlayerResourceChangeType.IncentiveAd;
+			case PlayerResourceChangeSource.AddCoinsIncentive:	return PlayerResourceChangeType.AddCoinsIncentive;
+			default:											return PlayerResourceChangeType.Reward;	// the daily gift
+		}
 	}
 
 	/**

@@ -68,7 +68,15 @@ public class Collection : MonoBehaviour, ISortable
 	public int PrizelineSpawnDecoyCost { get { return m_prizeline_spawn_decoy_cost; } }
 	public int PrizelineSpawnVideoDecoyCost { get { return m_prizeline_spawn_video_decoy_cost; } }
 	public ItemTypePrize FeaturedNewPrize { get { return m_featured_new_prize; } }
-	public bool FeaturedNewPrizeLineDialogEnabled { get { return m_featured_new_prize_line_dialog_enabled; } }
+	/// <summary>
+	/// Whether the line is still to be featured by the new prize line dialog: the serialized value
+	/// until the dialog (or the debug menu) sets it; then the saved value.
+	/// </summary>
+	public bool FeaturedNewPrizeLineDialogEnabled
+	{
+		get { return SaveSystemHelper.load_bool(build_key("FeaturedNewPrizeLineDialogEnabled"), m_featured_new_prize_line_dialog_enabled); }
+		set { SaveSystemHelper.save_bool(build_key("FeaturedNewPrizeLineDialogEnabled"), value); }
+	}
 
 	public CollectionDisplayInfo CollectionDisplayInfo { get { return GetComponent<CollectionDisplayInfo>(); } }
 

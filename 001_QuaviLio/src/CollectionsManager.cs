@@ -186,7 +186,7 @@ public class CollectionsManager : MonoBehaviourSingleton<CollectionsManager>
 	/// <summary>
 	/// The prefab of a prize (group id = prize line, item id); null when unknown.
 	/// </summary>
-	public ItemCollectable get_specific_prize(string group_id, string item_id)
+	public ItemTypePrize get_specific_prize(string group_id, string item_id)
 	{
 		Collection collection = find_collection_by_identifier(group_id);
 		if (collection == null) { return null; }
@@ -197,7 +197,7 @@ public class CollectionsManager : MonoBehaviourSingleton<CollectionsManager>
 	/// <summary>
 	/// The prefab of the prize with the id (group = prize line, item); null when unknown.
 	/// </summary>
-	public ItemCollectable get_specific_prize(ItemCollectableID prize_id)
+	public ItemTypePrize get_specific_prize(ItemCollectableID prize_id)
 	{
 		if (prize_id == null || prize_id.IsEmpty) { return null; }
 		return get_specific_prize(prize_id.GroupID, prize_id.ItemID);
@@ -207,19 +207,19 @@ public class CollectionsManager : MonoBehaviourSingleton<CollectionsManager>
 	/// Makes a prize of a line (the item system's create handler). A display-only prize is the
 	/// prefab itself; otherwise a new object, not yet on the field. Null for an unknown prize.
 	/// </summary>
-	public ItemCollectable create_item(string group_id, string item_id, bool display_only = false)
+	public ItemTypePrize create_item(string group_id, string item_id, bool display_only = false)
 	{
-		ItemCollectable prefab = get_specific_prize(group_id, item_id);
+		ItemTypePrize prefab = get_specific_prize(group_id, item_id);
 		if (prefab == null) { return null; }
 		if (display_only) { return prefab; }
 		return instantiate_prize(prefab);
 	}
 
-	ItemCollectable instantiate_prize(ItemCollectable prefab)
+	ItemTypePrize instantiate_prize(ItemTypePrize prefab)
 	{
 		GameObject prize_object = (GameObject)Object.Instantiate(prefab.gameObject);
 		prize_object.SetActive(true);
-		return prize_object.GetComponent<ItemCollectable>();
+		return prize_object.GetComponent<ItemTypePrize>();
 	}
 
 	/// <summary>
@@ -238,11 +238,12 @@ public class CollectionsManager : MonoBehaviourSingleton<CollectionsManager>
 	/// <summary>
 	/// Puts the prize (prize line, item id) on the field at the machine's prize spawn point; null
 	/// for an unknown prize, or unless ignore_limits, when the field holds its maximum of prizes.
+	/// (The spawn type has no default, so that a null item reads as the random prize of the other form.)
 	/// </summary>
-	public GameObject spawn_specific_prize(string prize_line_identifier, string item_id, PrizeSpawnType spawn_type = PrizeSpawnType.Normal, bool ignore_limits = false)
+	public GameObject spawn_specific_prize(string prize_line_identifier, string item_id, PrizeSpawnType spawn_type, bool ignore_limits = false)
 	{
 		if (!ignore_limits && !HasRoomForPrize) { return null; }
-		ItemCollectable prefab = get_specific_prize(prize_line_identifier, item_id);
+		ItemTypePrize prefab = get_specific_prize(prize_line_identifier, item_id);
 		if (prefab == null) { return null; }
 		return spawn_prize(prefab, spawn_type, false, -1);
 	}
@@ -398,9 +399,9 @@ public class CollectionsManager : MonoBehaviourSingleton<CollectionsManager>
 	/// (at a random x across the field with random_location): it gets the new-prize sparkle, its
 	/// spawn activators fire and on_prize_spawned_event is raised.
 	/// </summary>
-	GameObject spawn_prize(ItemCollectable prefab, PrizeSpawnType spawn_type, bool random_location, int ftue_index)
+	GameObject spawn_prize(ItemTypePrize prefab, PrizeSpawnType spawn_type, bool random_location, int ftue_index)
 	{
-		ItemCollectable prize = instantiate_prize(prefab);
+		ItemTypePrize prize = instantiate_prize(prefab);
 		prize.FTUEIndex = ftue_index;
 		if (MachineProxy.HasCurrentMachine)
 		{
@@ -415,7 +416,7 @@ public class CollectionsManager : MonoBehaviourSingleton<CollectionsManager>
 
 		Rigidbody body = prize.GetComponent<Rigidbody>();
 		GameObject sparkle = PREFAB_FX_NEW_PRIZE_SPARKLE != null ? Utility.instantiate_child_to_parent(PREFAB_FX_NEW_PRIZE_SPARKLE, prize.gameObject) : null;
-		if (body != null) { adjust_trinket_properties(prize as ItemTypePrize, sparkle, body.mass, body.drag); }
+		if (body != null) { adjust_trinket_properties(prize, sparkle, body.mass, body.drag); }
 
 		MonoBehaviourSingleton<ItemStorage>.Instance.add_item_collectable(prize);
 		Activator.activate_all_activators(prize, Activator.TriggerType.OnSpawn);

@@ -584,7 +584,7 @@ public class DebugMenu : MonoBehaviourSingleton<DebugMenu>
 	private void system_menu()
 	{
 		Dictionary<string, Action> options = new Dictionary<string, Action>();
-		options.Add("Unload Unused Resources", () => ResourceManager.unload_unused_assets_next_frame());
+		options.Add("Unload Unused Resources", () => MonoBehaviourSingleton<ResourceManager>.Instance.unload_unused_assets_next_frame());
 		options.Add("Load All Resources", () => ResourceManager.load_all_resources_debug());
 		options.Add("Begin Input Logging", begin_input_logging);
 		options.Add("End Input Logging", end_input_logging);
@@ -655,7 +655,7 @@ public class DebugMenu : MonoBehaviourSingleton<DebugMenu>
 
 	private void random_coin()
 	{
-		CoinConverter.convert_random_coin_to_specific_special(m_machine.get_random_special_coin_prefab(), true, CoinConverter.SpecialCoinSpawnType.DebugCheat);
+		CoinConverter.convert_random_coin_to_specific_special(m_machine.get_random_special_coin_prefab(), true, Coin.CoinSpawnType.DEBUG);
 	}
 
 	private void spawn_giant_coin()
@@ -665,7 +665,7 @@ public class DebugMenu : MonoBehaviourSingleton<DebugMenu>
 
 	private void dozer_dollar_coin()
 	{
-		CoinConverter.convert_random_coin_to_specific_special(m_machine.get_coin_prefab_from_type("Dollar", "DozerDollar"), true, CoinConverter.SpecialCoinSpawnType.DebugCheat);
+		CoinConverter.convert_random_coin_to_specific_special(m_machine.get_coin_prefab_from_type("Dollar", "DozerDollar"), true, Coin.CoinSpawnType.DEBUG);
 	}
 
 	private void speed_up_plow()
@@ -675,7 +675,7 @@ public class DebugMenu : MonoBehaviourSingleton<DebugMenu>
 
 	private void speed_coin()
 	{
-		CoinConverter.convert_random_coin_to_specific_special(m_machine.get_coin_prefab_from_type("Speed"), true, CoinConverter.SpecialCoinSpawnType.DebugCheat);
+		CoinConverter.convert_random_coin_to_specific_special(m_machine.get_coin_prefab_from_type("Speed"), true, Coin.CoinSpawnType.DEBUG);
 	}
 
 	private void coin_shower()
@@ -857,7 +857,7 @@ public class DebugMenu : MonoBehaviourSingleton<DebugMenu>
 			return;
 		}
 		
-		m_coin_manager.add_coin_to_player(coins, "+" + coins.ToString() + " Coins!(Cheat)");
+		m_coin_manager.add_coin_to_player(coins, PlayerResourceChangeSource.Debug); // the HUD shows "+N Free Coins!(DEBUG)"
 	}
 	
 	/// <summary>
@@ -888,7 +888,7 @@ public class DebugMenu : MonoBehaviourSingleton<DebugMenu>
 	private void show_bonus_button(string button_identifier, string premium_item_name)
 	{
 		m_bonus_item_slide_in_buttons.hide_all_bonus_buttons_immediate();
-		m_bonus_item_slide_in_buttons.show_bonus_button(button_identifier, m_machine.get_premium_item(premium_item_name));
+		m_bonus_item_slide_in_buttons.show_bonus_button(button_identifier, MonoBehaviourSingleton<BonusItemsManager>.Instance.get_item(premium_item_name));
 	}
 	#endregion
 

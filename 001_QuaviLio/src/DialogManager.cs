@@ -67,6 +67,15 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>,
 	}
 
 	/// <summary>
+	/// Opens a dialog from an older named resource id (its prefab is loaded from Resources by name).
+	/// Returns the GameObject for the dialog, or null if the prefab couldn't be found or loaded.
+	/// </summary>
+	public GameObject	open_from_id(ResourceManager.ResourceId resource_id, Dictionary<DialogParamType, object> param_list=null)
+	{
+		return open_from_prefab(ResourceManager.load_from_resources<GameObject>(resource_id), param_list);
+	}
+
+	/// <summary>
 	/// Opens the dialog from the provided prefab.  This allows us to avoid resource manager/string building
 	/// when we already have the prefab we need.
 	/// Returns the GameObject for the dialog, or null if a dialog couldn't be found or loaded.
@@ -108,7 +117,7 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>,
 		return dialog_object;
 	}
 
-	public void		open_from_object(GameObject dialog_object, bool new_object_created)
+	public void		open_from_object(GameObject dialog_object, bool new_object_created = true) // a dialog opening itself (once, at Start) counts as new
 	{
 		if (dialog_object == null) { return; }
 

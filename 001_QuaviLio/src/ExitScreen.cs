@@ -6,7 +6,7 @@ public class ExitScreen : MonoBehaviour
     public void on_yes_button_click()
     {
         // Quitting is handed to the menus script rather than done here.
-        State.s_menus_script.user_is_quitting();
+        MonoBehaviourSingleton<Menus>.Instance.user_is_quitting(0, gameObject);
     }
 
     //----------------------------------------------------------------------------------------------------

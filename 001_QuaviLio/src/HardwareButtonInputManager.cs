@@ -19,11 +19,20 @@ public class HardwareButtonInputManager : MonoBehaviourSingleton<HardwareButtonI
 		get; set;
 	}
 
+	/// <summary>
+	/// The back button alone (tutorials turn it off while they show); the press event still fires.
+	/// </summary>
+	public bool IsBackButtonEnabled
+	{
+		get; set;
+	}
+
 	private void Awake()
 	{
 		// Set the singleton instance reference
 		Instance = this;
 		AreHardwareButtonsEnabled = true;
+		IsBackButtonEnabled = true;
 	}
 
 	[Conditional("UNITY_EDITOR")]
@@ -59,7 +68,7 @@ public class HardwareButtonInputManager : MonoBehaviourSingleton<HardwareButtonI
 			on_hardware_button_pressed_event();
 		}
 
-		if (!AreHardwareButtonsEnabled)
+		if (!AreHardwareButtonsEnabled || !IsBackButtonEnabled)
 		{
 			return;
 		}

@@ -46,7 +46,7 @@ public class HauntedItemTypePrize : ItemTypePrize
 		// The prize stays hidden and kinematic until the spawn effect finishes, then it is
 		// switched back on.
 		play_effect_then_activate_method(PrizeEventEffectType.Spawn,
-			toggle_collision_and_visbility, true);
+			toggle_collision_and_visbility, new object[] { true });
 	}
 
 	public void toggle_collision_and_visbility(object[] parameters)

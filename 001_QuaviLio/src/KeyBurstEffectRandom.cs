@@ -6,7 +6,7 @@ public class KeyBurstEffectRandom : ItemBurstEffectRandom
 		 string item_group_id_source
 		, string item_group_id_target
 		, float proportion_of_items_to_convert
-		, float seconds_between_item_spawns
+		, float seconds_between_item_spawns = 0f // all in the same frame unless given
 		, System.Comparison<ItemCollectable> comparison = null
 	)
 	: base(

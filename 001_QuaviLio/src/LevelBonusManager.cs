@@ -13,6 +13,12 @@ public class LevelBonusManager : MonoBehaviourSingleton<LevelBonusManager>
 
     public int RegenLimitBonus { get; private set; }
 
+    /// <summary>
+    /// The bonus given at the last level-up, until the level-up toast that announces it has given its
+    /// reward; null when there is none to announce.
+    /// </summary>
+    public LevelBonus CurrentPendingBonus { get; private set; }
+
     private int m_level_bonus_counter;
     private NamedValueString m_level_bonus_sprite_name;
 
@@ -27,6 +33,7 @@ public class LevelBonusManager : MonoBehaviourSingleton<LevelBonusManager>
         MachineProxy.on_post_machine_set_event += on_post_machine_set_listener;
         Progression.on_level_change_event += on_level_change_listener;
         Main.on_before_save_event += on_before_save_listener;
+        ToastLevelUp.on_toast_reward_event += on_toast_reward_listener;
         StopwatchHelper.Stop();
     }
 
@@ -94,6 +101,14 @@ public class LevelBonusManager : MonoBehaviourSingleton<LevelBonusManager>
         }
 
         machine_level_up_bonuses[m_level_bonus_counter].give_bonus(should_give_unconditionally);
+        // Only the bonus of the first new level is announced, as it is the one always given.
+        if (should_give_unconditionally) {
+            CurrentPendingBonus = machine_level_up_bonuses[m_level_bonus_counter];
+        }
+    }
+
+    private void on_toast_reward_listener() {
+        CurrentPendingBonus = null;
     }
 
     /// <summary>

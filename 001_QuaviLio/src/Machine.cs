@@ -754,6 +754,17 @@ public abstract class Machine : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Speeds the plow up for a while (the speed coin); nothing without a plow.
+    /// </summary>
+    public void speed_up_plow()
+    {
+        if (Plow != null)
+        {
+            Plow.speed_up();
+        }
+    }
+
     public void raise_walls()
     {
         foreach (CoinWall coin_wall in m_walls)
@@ -894,7 +905,7 @@ public abstract class Machine : MonoBehaviour
         return m_default_coin_prefab.gameObject;
     }
 
-    public abstract GameObject get_random_special_coin_prefab(bool update_weights);
+    public abstract GameObject get_random_special_coin_prefab(bool update_weights = true); // a drawn coin updates the weights unless said
 
     public abstract void spawn_special();
 

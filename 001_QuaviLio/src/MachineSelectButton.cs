@@ -59,4 +59,5 @@ public class MachineSelectButton : MonoBehaviour, ICallbackRegistry
 	private CallbackRegistry m_callbacks = new CallbackRegistry();
 	bool ICallbackRegistry.call(string name, int index, GameObject game_object)	{ return m_callbacks.call(name, index, game_object); }
 	void ICallbackRegistry.register_callback(string name, CallbackRegistryDelegate callback) { m_callbacks.register_callback(name, callback); }
+	System.Collections.Generic.IEnumerable<string> ICallbackRegistry.get_callbacks() { return m_callbacks.get_callbacks(); }
 }

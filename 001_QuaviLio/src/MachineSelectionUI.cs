@@ -78,6 +78,8 @@ public class MachineSelectionUI : MonoBehaviour, ICDNamedValueRegistry, ICallbac
         m_callbacks.register_callback(name, callback);
     } 
 
+    System.Collections.Generic.IEnumerable<string> ICallbackRegistry.get_callbacks() { return m_callbacks.get_callbacks(); }
+
     public void Awake()
     {
         m_pick_a_dozer_shown = PlayerPrefHelper.load_bool(PICK_A_DOZER_DIALOG_SHOWN_KEY, false);

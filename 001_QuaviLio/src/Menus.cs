@@ -344,6 +344,15 @@ public class Menus : MonoBehaviourSingleton<Menus> {
 	}
 
 	/// <summary>
+	/// Closes every dialog and goes back to the main screen (the automation resets the UI this way
+	/// between its loops). The screen change still waits for LateUpdate.
+	/// </summary>
+	public void close_all_and_return_to_main_screen() {
+		MonoBehaviourSingleton<DialogManager>.Instance.close_all_dialogs();
+		set_screen(ScreenType.Main, true);
+	}
+
+	/// <summary>
 	/// The crafting screen closes even when the cooldown then rejects the press.
 	/// </summary>
 	public void puzzle_and_prizes_back_button(int index_in, GameObject object_in) {
@@ -413,9 +422,9 @@ public class Menus : MonoBehaviourSingleton<Menus> {
 	/// Only queues the change; CurrentScreen keeps its old value until LateUpdate. Requests are
 	/// dropped while autodrop is on, while the screen is locked, for the current screen, and for
 	/// Invalid. All dialogs are closed immediately rather than in LateUpdate. The A/B state for
-	/// Main is keyed by the current machine identifier rather than by the screen name.
+	/// Main is keyed by the current machine identifier rather than by the screen name. Not forced unless said.
 	/// </summary>
-	public static void set_screen(ScreenType new_screen, bool screen_was_forced_to_changed) {
+	public static void set_screen(ScreenType new_screen, bool screen_was_forced_to_changed = false) {
 		if(MachineProxy.IsAutodropOn) {
 			return;
 		}

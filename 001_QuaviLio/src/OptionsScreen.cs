@@ -26,7 +26,7 @@ public class OptionsScreen : MonoBehaviour
         // Eleven steps give slider positions 0, 0.1 up to 1.
         m_volume_slider.numberOfSteps = NUM_OF_VOLUME_LEVELS;
 
-        update_volume_slider_value(Sound.Volume);
+        update_volume_slider_value(MonoBehaviourSingleton<Sound>.Instance.MasterVolume);
 
         // Subscribed after the initial value is set so loading the saved volume does not write it
         // back.
@@ -115,7 +115,7 @@ public class OptionsScreen : MonoBehaviour
     //value change listeners
     private void on_volume_slider_changed_listener(float slider_value)
     {
-        Sound.Volume = slider_value;
+        MonoBehaviourSingleton<Sound>.Instance.MasterVolume = slider_value;
         update_volume_slider_value(slider_value);
     }
 
@@ -132,6 +132,6 @@ public class OptionsScreen : MonoBehaviour
 
     private void on_game_center_checkbox_changed_listener(bool check_box_state)
     {
-        State.s_game_center_script.toggle_game_center_enabled_state();
+        MonoBehaviourSingleton<GameCenterScript>.Instance.toggle_game_center_enabled_state();
     }
 }

@@ -22,12 +22,21 @@ public class Plow : MonoBehaviour
     private float m_max_z = 0.43f;
     [SerializeField]
     private float m_min_z = 1.48f;
+    /// <summary>
+    /// A speed-up (the speed coin) multiplies the speed by this for m_speed_up_duration seconds of
+    /// plow movement; another speed-up meanwhile adds its time.
+    /// </summary>
+    [SerializeField]
+    private float m_speed_up_factor = 2f;
+    [SerializeField]
+    private float m_speed_up_duration = 10f;
 
     private Transform m_cached_transform;
     private Rigidbody m_cached_rigidbody;
     private Plow.PlowState m_current_state;
     private Vector3 m_new_position = MathHelper.VECTOR3_ZERO;
     private float m_current_speed;
+    private float m_speed_up_remaining;
     
     public static event Action<Plow> on_plow_fully_extended_event;
     public static event Action<Plow> on_plow_fully_retracted_event;
@@ -107,6 +116,17 @@ public class Plow : MonoBehaviour
             return;
         }
 
+        // A speed-up runs out only while the plow moves.
+        if (this.m_speed_up_remaining > 0f)
+        {
+            this.m_speed_up_remaining -= Time.deltaTime;
+            if (this.m_speed_up_remaining <= 0f)
+            {
+                this.m_speed_up_remaining = 0f;
+                this.m_current_speed = this.m_speed;
+            }
+        }
+
         InstantBoostSpeedDozer boost_speed_dozer = BoostManager.get_boost(BoostType.InstantBoostSpeedDozer) as InstantBoostSpeedDozer;
         // Speed is scaled by SPEED_MULTIPLIER and by the dozer boost factor when that boost
         // exists. CycleTime applies the same multiplier.
@@ -155,6 +175,15 @@ public class Plow : MonoBehaviour
                 this.Paused = true;
             }
         }
+    }
+
+    /// <summary>
+    /// Speeds the plow up for a while (the speed coin); a speed-up while one runs adds its time.
+    /// </summary>
+    public void speed_up()
+    {
+        this.m_speed_up_remaining += this.m_speed_up_duration;
+        this.m_current_speed = this.m_speed * this.m_speed_up_factor;
     }
 
     /// <summary>

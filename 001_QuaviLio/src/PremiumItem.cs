@@ -157,6 +157,18 @@ public abstract class PremiumItem : PremiumPower
 	}
 
 	/// <summary>
+	/// An item bought through activate (the bonus items popup) pays its current premium currency
+	/// cost, recorded with its change type; false, taking nothing, when the player lacks it.
+	/// </summary>
+	protected override bool purchase()
+	{
+		int cost = PremiumCurrencyCost;
+		if (cost <= 0) { return true; }
+		PlayerResourceManager resources = MonoBehaviourSingleton<PlayerResourceManager>.Instance;
+		return resources != null && resources.remove_amount(PlayerResourceType.PremiumCurrency, cost, m_change_type, gameObject.name, m_identifier);
+	}
+
+	/// <summary>
 	/// What the item does when bought or earned.
 	/// </summary>
 	public override void apply_effects()

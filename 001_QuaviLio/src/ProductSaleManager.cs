@@ -4,6 +4,26 @@ using System;
 
 public class ProductSaleManager : MonoBehaviourSingleton<ProductSaleManager> {
 	
+	/// <summary>
+	/// Which product values the coin sales use: the original sale values for every sale, or the
+	/// original ones for the first sale and new ones after it.
+	/// </summary>
+	public enum SaleProductTypes
+	{
+		OriginalOnly,
+		OriginalThenNew
+	}
+
+	[SerializeField] private SaleProductTypes m_sale_type = SaleProductTypes.OriginalOnly;
+
+	/// <summary>
+	/// The product values the sales use, as set on the manager in the scene.
+	/// </summary>
+	public static SaleProductTypes SaleType
+	{
+		get { return MonoBehaviourSingleton<ProductSaleManager>.Instance.m_sale_type; }
+	}
+
 	public static bool IsFirstSaleActive { get; private set; }
 	public static bool IsSecondSaleActive { get; private set; }
 	public static bool IsAnySaleActive
@@ -146,7 +166,7 @@ public class ProductSaleManager : MonoBehaviourSingleton<ProductSaleManager> {
 		}
 		if(IsAnySaleActive)
 		{
-			DialogShop.open_shop(DialogShop.ShopType.CoinShop, "AutoOpen");
+			DialogShop.open_shop(ShopDisplaySource.AutoOpen);
 			return true;
 		}
 		this.m_ad_system.show_new_session_interstitial();

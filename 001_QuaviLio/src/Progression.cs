@@ -200,7 +200,7 @@ public class Progression : MonoBehaviourSingleton<Progression>
         return xp;
     }
 
-    public void add_xp(int delta, bool use_xp_cap)
+    public void add_xp(int delta, bool use_xp_cap = false) // uncapped unless asked, as the unit test expects
     {
         if (use_xp_cap)
         {

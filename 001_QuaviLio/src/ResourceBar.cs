@@ -11,6 +11,37 @@ public class ResourceBar : MonoBehaviour
 	[SerializeField]
 	private TweenPosition m_tween_position;
 
+	/// <summary>
+	/// The bars alive now; Visibility slides them all.
+	/// </summary>
+	private static readonly System.Collections.Generic.List<ResourceBar> s_bars = new System.Collections.Generic.List<ResourceBar>();
+
+	private static bool s_visibility = false;
+
+	/// <summary>
+	/// Whether the resource bar is wanted on screen: setting it slides every live bar in (show) or
+	/// out (hide); dialogs that show the bar set it while they are visible.
+	/// </summary>
+	public static bool Visibility
+	{
+		get { return s_visibility; }
+		set
+		{
+			s_visibility = value;
+			for (int i = 0; i < s_bars.Count; i++)
+			{
+				if (value)
+				{
+					s_bars[i].show();
+				}
+				else
+				{
+					s_bars[i].hide();
+				}
+			}
+		}
+	}
+
 	public void show()
 	{
 		if ((Object)m_tween_position != (Object)null)
@@ -67,10 +98,12 @@ public class ResourceBar : MonoBehaviour
 			EventDelegate.Remove(((UITweener)m_tween_position).onFinished, on_tween_position_finished);
 		}
 		PlayerResource.on_player_resource_changed_event -= on_player_resource_changed_listener;
+		s_bars.Remove(this);
 	}
 
 	private void Awake()
 	{
 		PlayerResource.on_player_resource_changed_event += on_player_resource_changed_listener;
+		s_bars.Add(this);
 	}
 }

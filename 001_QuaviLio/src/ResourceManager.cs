@@ -8,6 +8,21 @@ using System.Collections.Generic;
 public class ResourceManager : MonoBehaviourSingleton<ResourceManager> 
 {
 	/// <summary>
+	/// The older named resources, loaded by name from Resources (the prefab under Resources has the
+	/// id's name), apart from the numbered ResourceID table.
+	/// </summary>
+	public enum ResourceId
+	{
+		BonusItemsScreen,
+		PrizeBoxBonus,
+		CoinWallsBonus,
+		GiftCoinsBonus,
+		NewMachinesAddedDialog,
+		DAILY_MYSTERY_BOX_WIN,
+		CasinoPurchaseNoDozerDollars,
+	}
+
+	/// <summary>
 	/// Keyed by resource ID; each list is used as a stack through pop().
 	/// </summary>
 	Dictionary<int, List<Component>> m_pool_objects = new Dictionary<int, List<Component>>(); // pooled objects
@@ -211,6 +226,28 @@ public class ResourceManager : MonoBehaviourSingleton<ResourceManager>
 		loaded_object = bundle.LoadAsset<T>(path_with_extension);
 
 		return loaded_object;
+	}
+
+	/// <summary>
+	/// Loads the named resource (Resources/&lt;id name&gt;); null if it is missing or not a T.
+	/// </summary>
+	public static T load_from_resources<T>(ResourceId resource_id) where T : UnityEngine.Object
+	{
+		return Resources.Load(resource_id.ToString()) as T;
+	}
+
+	/// <summary>
+	/// Debug check: loads every named resource once and logs an error for each one that is missing.
+	/// </summary>
+	public static void load_all_resources_debug()
+	{
+		foreach (ResourceId resource_id in System.Enum.GetValues(typeof(ResourceId)))
+		{
+			if (load_from_resources<UnityEngine.Object>(resource_id) == null)
+			{
+				Debug.LogError("ResourceManager: resource '" + resource_id + "' is missing from Resources");
+			}
+		}
 	}
 
 	public void unload_unused_assets_next_frame()

@@ -44,6 +44,17 @@ public abstract class RewardBase : MonoBehaviour, IWeightedObject
 		get { return m_name_plural; }
 	}
 
+	[SerializeField]
+	string m_icon_name = string.Empty;
+
+	/// <summary>
+	/// Name of the sprite that shows this reward, e.g. in the dialog that announces it.
+	/// </summary>
+	public string IconName
+	{
+		get { return m_icon_name; }
+	}
+
 	public virtual float Weight
 	{
 		get { return m_weight; }
@@ -119,7 +130,7 @@ public abstract class RewardBase : MonoBehaviour, IWeightedObject
 		return game_object.GetComponents<RewardBase>();
 	}
 	
-	public static void give_all_rewards( GameObject game_object, int reward_level ) 
+	public static void give_all_rewards( GameObject game_object, int reward_level = 0 ) // 0: the first level
 	{
 		RewardBase[] rewards = get_all_rewards(game_object);
 		foreach ( RewardBase reward in rewards ) {

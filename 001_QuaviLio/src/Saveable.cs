@@ -16,10 +16,10 @@ public abstract class Saveable : MonoBehaviour
 	bool m_is_data_loaded;
 
 	// Should write load and store individual data items
-	public abstract void save_instance_data(int identifier);
+	public abstract void save_instance_data(int index); // index: the item's place in ItemStorage, which calls it by that name
 
 	// Should read each item of individual data by calling PlayerPrefsX. Should be able to deal with saved data that strings/lists with fewer items than expected.
-	public abstract void load_instance_data(int identifier);
+	public abstract void load_instance_data(int index);
 
 	public bool IsDataLoaded {get{return m_is_data_loaded;} set{m_is_data_loaded = value;}}
 }

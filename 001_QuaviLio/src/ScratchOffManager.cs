@@ -37,8 +37,8 @@ public class ScratchOffManager : MonoBehaviourSingleton<ScratchOffManager>, ICal
 	[SerializeField] private List<WeightedValueArray> m_lucky_field_values = null;
 	[SerializeField] private Animation m_backdrop_animation = null;
 	[SerializeField] private ScratchOffBackdropAnimationData[] m_backdrop_animation_data = null;
-	[SerializeField] private ResourceID m_game_start_dialog_resource_id = 0;
-	[SerializeField] private ResourceID m_resource_bar_resource_id = 0;
+	[SerializeField] private ResourceID m_game_start_dialog_resource_id = ResourceID.NONE; // ID 0, unset
+	[SerializeField] private ResourceID m_resource_bar_resource_id = ResourceID.NONE;
 	[SerializeField] private TutorialPrompt m_keep_playing_tutorial_prompt = null;
 	[SerializeField] private GameObject m_tap_fx_prefab = null;
 	[SerializeField] private Transform m_tap_fx_pool_parent = null;
@@ -1325,7 +1325,7 @@ public class ScratchOffManager : MonoBehaviourSingleton<ScratchOffManager>, ICal
 		}
 		else
 		{
-			MonoBehaviourSingleton<NotEnoughCurrencyDialogManager>.Instance.open_not_enough_currency_dialog(NotEnoughCurrencyDialogManager.CurrencyType.Premium, "ScratchOffBuyDouble", DoublePointsCost, source_widget: m_resource_bar);
+			MonoBehaviourSingleton<NotEnoughCurrencyDialogManager>.Instance.open_not_enough_currency_dialog(NotEnoughCurrencyDialogManager.CurrencyType.Premium, "ScratchOffBuyDouble", DoublePointsCost, resource_bar: m_resource_bar);
 		}
 	}
 

@@ -25,6 +25,15 @@ public class StateScript : MonoBehaviourSingleton<StateScript>
 		private set { s_is_new_player = value; }
 	}
 
+	/// <summary>
+	/// The scene's ad system; set by AdSystem.Awake, null until then.
+	/// </summary>
+	public static AdSystem s_ad_system_script = null;
+	/// <summary>
+	/// The scene's AdMob banner script; set by AdMobScript.Awake, null until then.
+	/// </summary>
+	public static AdMobScript s_admob_script = null;
+
 	private static bool s_are_new_player_values_loaded = false;
 	/// <summary>
 	/// Public field as well as a property setter; writes can bypass IsFirstAppSession.

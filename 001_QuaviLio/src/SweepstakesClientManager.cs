@@ -1261,7 +1261,7 @@ public class SweepstakesClientManager : MonoBehaviourSingleton<SweepstakesClient
         }
     }
 
-    public void on_open_entries_dialog_listener(int index, GameObject button)
+    public void on_open_entries_dialog_listener(int index = 0, GameObject button = null) // also called directly, like DialogWelcomeBack's listeners
     {
         if (HasPendingResults)
         {

@@ -92,4 +92,30 @@ public static class SystemInfoHelper
 
 		return true;
 	}
+
+	/// <summary>
+	/// The device's Android id (Settings.Secure.ANDROID_ID); empty off Android or when it cannot be read.
+	/// </summary>
+	public static string get_android_id()
+	{
+		if (Application.platform != RuntimePlatform.Android)
+		{
+			return string.Empty;
+		}
+
+		using (AndroidJavaClass unity_player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+		using (AndroidJavaObject activity = unity_player.GetStatic<AndroidJavaObject>("currentActivity"))
+		{
+			if (activity == null)
+			{
+				return string.Empty;
+			}
+
+			using (AndroidJavaObject resolver = activity.Call<AndroidJavaObject>("getContentResolver"))
+			using (AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure"))
+			{
+				return secure.CallStatic<string>("getString", resolver, "android_id") ?? string.Empty;
+			}
+		}
+	}
 }

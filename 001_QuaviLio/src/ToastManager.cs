@@ -22,6 +22,7 @@ public class ToastManager : MonoBehaviourSingleton<ToastManager>
     [SerializeField] private ResourceID m_toasts_resource_id = default;
     [SerializeField] private TweenAlpha m_tween_alpha_background = default;
     [SerializeField] private UISprite   m_faded_background       = default;
+    [SerializeField] private bool       m_is_toast_level_up_enabled = true;
     private GameObject m_toasts_object        = null;
     private int        m_faded_background_requests = 0;
 
@@ -35,6 +36,15 @@ public class ToastManager : MonoBehaviourSingleton<ToastManager>
     private List<ToastBase> m_toasts_bottom = new List<ToastBase>(NUM_TOAST_BOTTOM);
     private ToastBase[]     m_active_toasts = new ToastBase[3];
     private TimerStopwatch[] m_toast_cooldowns = new TimerStopwatch[3];
+
+    /// <summary>
+    /// Whether level-up toasts (and the unlock toasts that follow the same setting) may show; set on
+    /// the manager in the scene, on by default.
+    /// </summary>
+    public bool IsToastLevelUpEnabled
+    {
+        get { return m_is_toast_level_up_enabled; }
+    }
 
     private void Awake()
     {

@@ -296,7 +296,7 @@ public class TutorialManager : MonoBehaviourSingleton<TutorialManager>, ICallbac
         return SaveSystemHelper.load_bool(tutorial.SaveKey, false);
     }
 
-    public void set_has_been_shown(TutorialPrompt tutorial, bool value)
+    public void set_has_been_shown(TutorialPrompt tutorial, bool value = true)
     {
         if (tutorial == null || !tutorial.ResourceId.IsValid)
         {

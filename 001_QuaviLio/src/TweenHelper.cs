@@ -8,14 +8,14 @@ public static class TweenHelper
 	/// or in reverse.
 	/// </summary>
 	/// <param name="tweens">Array of tweens</param>
-	/// <param name="forward">Play each forward?</param>
-	/// <param name="reset">Reset all of them before playing?</param>
+	/// <param name="forward">Play each forward? (default: yes)</param>
+	/// <param name="reset">Reset all of them before playing? (default: yes)</param>
 	/// <returns></returns>
 	public static UITweener play_tweens
 	(
 		UITweener[] tweens,
-		bool forward,
-		bool reset
+		bool forward = true,
+		bool reset = true
 	)
 	{
 		if (tweens == null || tweens.Length == 0)

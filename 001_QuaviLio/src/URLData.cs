@@ -5,8 +5,71 @@ using System.Collections.Generic;
 /// Static lookup of cross-promotion links per store build. The per-game properties switch on the
 /// running device; the tables switch on the distribution build.
 /// </summary>
-public static class URLData
+public class URLData
 {
+	/// <summary>
+	/// Store page formats of an Android package, as GCUtilityToolsAndroid opens them.
+	/// </summary>
+	private const string GOOGLE_PLAY_URL_FORMAT = "market://details?id={0}";
+	private const string AMAZON_URL_FORMAT = "amzn://apps/android?p={0}";
+
+	private static URLData s_instance = null;
+
+	/// <summary>
+	/// The lookup by AppType (the flavours of this game and the apps it promotes), made on first use.
+	/// </summary>
+	public static URLData Instance
+	{
+		get
+		{
+			if (s_instance == null)
+			{
+				s_instance = new URLData();
+			}
+			return s_instance;
+		}
+	}
+
+	/// <summary>
+	/// The package (bundle identifier) of the app of that type. Only the running app's own package is
+	/// known to the build; any other app reads as empty, with a warning, so it never counts as installed.
+	/// </summary>
+	public string get_package_by_app_type(AppType app_type)
+	{
+		if (app_type == Platforms.AppType)
+		{
+			return Application.bundleIdentifier;
+		}
+
+		DebugManager.log(LogLevel.Warning, "URLData: No package data for '" + app_type.ToString() + "'", null);
+		return string.Empty;
+	}
+
+	/// <summary>
+	/// The store page of the app of that type for this build's store: Google Play or the Amazon
+	/// Appstore page of its package. Empty when the package is unknown, and on iOS stores, whose pages
+	/// go by a store id the build does not carry.
+	/// </summary>
+	public string get_url_by_app_type(AppType app_type)
+	{
+		string package_name = get_package_by_app_type(app_type);
+		if (string.IsNullOrEmpty(package_name))
+		{
+			return string.Empty;
+		}
+
+		switch (Config.DistributionWithoutAttributes)
+		{
+			case Config.DistributionType.Google:
+				return string.Format(GOOGLE_PLAY_URL_FORMAT, package_name);
+			case Config.DistributionType.Amazon:
+				return string.Format(AMAZON_URL_FORMAT, package_name);
+			default:
+				DebugManager.log(LogLevel.Warning, "URLData: No store URL data for '" + app_type.ToString() + "' on this platform", null);
+				return string.Empty;
+		}
+	}
+
 	// URL Schemes for internal urls, used to launch the app from another
 	private const string HORSE_FRENZY_INTERNAL_URL_IPHONE = "horsefrenzy://";
 	private const string HORSE_FRENZY_INTERNAL_URL_IPAD = "horsefrenzyforipad://";

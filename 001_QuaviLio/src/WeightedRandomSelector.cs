@@ -74,7 +74,7 @@ public class WeightedRandomSelector
 		WeightTable[name] = new Item(initial_weight, max_weight, enabled, bonus_multiplier);
 	}
 
-	public void enable_item(string name, bool enable)
+	public void enable_item(string name, bool enable = true)
 	{
 		// Unknown names are ignored.
 		if (WeightTable.ContainsKey(name))

@@ -148,6 +148,20 @@ public class UserFeedback : Singleton<UserFeedback>
     /// </summary>
     public static event Action<ErrorCodes> on_send_complete_event = null;
 
+    /// <summary>
+    /// Whether the text has the shape of an email address, by the same loose check send_feedback makes:
+    /// non-empty, no spaces, a '@' and a '.', and not the placeholder address in any case.
+    /// </summary>
+    public static bool is_email_format_valid(string email)
+    {
+        if (string.IsNullOrEmpty(email) || email.Contains(" "))
+        {
+            return false;
+        }
+
+        return email.ToLower() != GENERIC_EMAIL && email.Contains(".") && email.Contains("@");
+    }
+
 
     private int m_fail_count;
 
@@ -457,7 +471,7 @@ public class UserFeedback : Singleton<UserFeedback>
     /// cleared again afterwards. Returns null and adds a failure when building throws. The caller
     /// owns disposal of the returned message.
     /// </summary>
-    public MailMessage create_mail_message(string sender, string subject, string body, List<string> extra_filepaths)
+    public MailMessage create_mail_message(string sender, string subject, string body, List<string> extra_filepaths = null) // no extra files unless given
     {
         m_sender_email = sender;
         m_feedback_subject = subject;
