@@ -297,7 +297,7 @@ public class TutorialSection : MonoBehaviour
     }
 
     //--- Events ---//
-    private void on_coin_landed_listener()
+    private void on_coin_landed_listener(Coin landed_coin)
     {
         // Unsubscribes before activating, so only the first event after arming counts.
         CoinLandingTrigger.on_coin_landed_event -= on_coin_landed_listener;
@@ -310,7 +310,7 @@ public class TutorialSection : MonoBehaviour
         activate_tutorial_in_section();
     }
 
-    private void prize_collected_event_listener(string arg1, int arg2, bool arg3)
+    private void prize_collected_event_listener(ItemCollectable arg1, int arg2, bool arg3)
     {
         CollectionsManager.on_prize_collected_event -= prize_collected_event_listener;
         activate_tutorial_in_section();

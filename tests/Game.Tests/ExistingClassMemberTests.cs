@@ -1,0 +1,28 @@
+using Xunit;
+
+/// <summary>
+/// Members added to classes that were already in the repo: the email shape check the sweepstakes
+/// claim and affidavit dialogs make before sending a winner's address.
+/// </summary>
+public class ExistingClassMemberTests : EngineTestBase
+{
+	[Fact]
+	public void email_check_accepts_an_address()
+	{
+		Assert.True(UserFeedback.is_email_format_valid("winner.name@example.org"));
+	}
+
+	[Fact]
+	public void email_check_rejects_the_placeholder_in_any_case()
+	{
+		Assert.False(UserFeedback.is_email_format_valid("User@Mail.com"));
+	}
+
+	[Fact]
+	public void email_check_rejects_malformed_text()
+	{
+		Assert.False(UserFeedback.is_email_format_valid("winner@example org"));
+		Assert.False(UserFeedback.is_email_format_valid("winner.example.org"));
+		Assert.False(UserFeedback.is_email_format_valid(null));
+	}
+}
