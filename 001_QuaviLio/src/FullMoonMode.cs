@@ -264,11 +264,11 @@ public class FullMoonMode : MonoBehaviourSingleton<FullMoonMode>
 			if (should_coin_convert(currently_on_field: true))
 			{
 				CoinConverter.convert_coin_to_special(
-					coin: each_coin as Coin,
-					special_prefab: get_coin_convert_target(),
-					play_fx: true,
-					spawned_as: Coin.CoinSpawnType.FullMoonTransform,
-					rolls_since_last_drop: -1
+					each_coin as Coin,
+					get_coin_convert_target(),
+					true,
+					Coin.CoinSpawnType.FullMoonTransform,
+					-1
 				);
 			}
 
@@ -704,11 +704,11 @@ public class FullMoonMode : MonoBehaviourSingleton<FullMoonMode>
 				if (m_current_state.get_state_name() != FullMoonStateIDs.Ending && should_coin_convert(currently_on_field: false))
 				{
 					CoinConverter.convert_coin_to_special(
-						coin: coin,
-						special_prefab: get_coin_convert_target(),
-						play_fx: true,
-						spawned_as: Coin.CoinSpawnType.FullMoonTransform,
-						rolls_since_last_drop: -1
+						coin,
+						get_coin_convert_target(),
+						true,
+						Coin.CoinSpawnType.FullMoonTransform,
+						-1
 					);
 				}
 			}
