@@ -110,7 +110,7 @@ public class ScreenFeedback : MonoBehaviour, ICallbackProvider, INamedValueProvi
     /// This unsubscribes first, so each send click gets exactly one completion callback. Without
     /// it, repeated sends would stack up handlers.
     /// </summary>
-    private void on_send_complete_listener(UserFeedback.ErrorCodes error_code, string message)
+    private void on_send_complete_listener(UserFeedback.ErrorCodes error_code)
     {
         UserFeedback.on_send_complete_event -= on_send_complete_listener;
 

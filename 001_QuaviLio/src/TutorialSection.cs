@@ -145,7 +145,7 @@ public class TutorialSection : MonoBehaviour
             }
             else if (string.IsNullOrEmpty(current_tutorial.m_close_after_dialog_opened) == false)
             {
-                s_dialog_manager.on_dialog_opened_event += on_after_dialog_opened_listener;
+                DialogManager.on_dialog_opened_event += on_after_dialog_opened_listener;
             }
 
             return true;
@@ -395,7 +395,7 @@ public class TutorialSection : MonoBehaviour
 
         if (m_tutorial_objects[m_current_tutorial_index].m_close_after_dialog_opened == dialog_name)
         {
-            s_dialog_manager.on_dialog_opened_event -= on_after_dialog_opened_listener;
+            DialogManager.on_dialog_opened_event -= on_after_dialog_opened_listener;
             tutorial_screen_finished();
         }
     }

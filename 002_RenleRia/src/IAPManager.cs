@@ -344,20 +344,25 @@ public class IAPManager : Singleton<IAPManager>
 	}
 
 	/// <summary>
-	/// One instance of each concrete IAPSale with an IAPSaleName attribute, ordered by class name.
+	/// One instance of each sale that the offer catalogue names, in its order.
 	/// </summary>
 	private static List<IAPSale> create_sales()
 	{
 		List<IAPSale> sales = new List<IAPSale>();
-		foreach (Type type in typeof(IAPSale).Assembly.GetTypes().OrderBy(t => t.FullName, StringComparer.Ordinal))
+		IAPOfferCatalog catalog = Resources.Load<IAPOfferCatalog>(IAPOfferCatalog.RESOURCE_PATH);
+		if (catalog == null)
 		{
-			if (type.IsAbstract || !type.IsSubclassOf(typeof(IAPSale)))
-			{
-				continue;
-			}
+			return sales;
+		}
 
-			if (Attribute.GetCustomAttribute(type, typeof(IAPSaleNameAttribute)) == null)
+		// The catalogue names the sales that may run; each is the IAPSale class of that IAPSaleName.
+		foreach (string sale_name in catalog.Sales)
+		{
+			Type type = typeof(IAPSale).Assembly.GetTypes().FirstOrDefault(t => !t.IsAbstract && t.IsSubclassOf(typeof(IAPSale)) &&
+				Attribute.GetCustomAttribute(t, typeof(IAPSaleNameAttribute)) is IAPSaleNameAttribute attribute && attribute.Name == sale_name);
+			if (type == null)
 			{
+				DebugManager.log(LogLevel.LogWarning, "IAPManager: no sale named " + sale_name);
 				continue;
 			}
 

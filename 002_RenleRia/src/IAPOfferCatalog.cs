@@ -11,6 +11,7 @@ public class IAPOfferCatalog : ScriptableObject
 	public const string RESOURCE_PATH = "IAPOfferCatalog";
 
 	[SerializeField] private IAPOffer[] m_offers = new IAPOffer[0];
+	[SerializeField] private string[] m_sales = new string[0];
 
 	/// <summary>
 	/// The offers, in the catalogue's order.
@@ -18,5 +19,13 @@ public class IAPOfferCatalog : ScriptableObject
 	public IAPOffer[] Offers
 	{
 		get { return m_offers ?? new IAPOffer[0]; }
+	}
+
+	/// <summary>
+	/// The names (IAPSaleName) of the sales that may run, in order of precedence.
+	/// </summary>
+	public string[] Sales
+	{
+		get { return m_sales ?? new string[0]; }
 	}
 }

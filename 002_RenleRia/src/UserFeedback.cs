@@ -28,8 +28,21 @@ public class UserFeedback : Singleton<UserFeedback>
         InvalidSenderEmail,
         InvalidFeedbackBody,
 
-        SendFailed
+        SendFailed,
+
+        // The feedback screen's results: the warnings follow the errors, and OK is a send without error.
+        WARNING_NO_ATTACHMENT,
+        WARNING_CONNECTION_LACKING,
+        OK = Valid
     }
+
+    /// <summary>
+    /// The text the feedback screen shows for a send result.
+    /// </summary>
+    public static readonly Dictionary<ErrorCodes, string> SEND_RESULT_TEXT_VALUES = new Dictionary<ErrorCodes, string>
+    {
+        { ErrorCodes.WARNING_CONNECTION_LACKING, "No internet connection. Please try again later." }
+    };
 
     public const string FILE_NAME_GAME_SAVE = "SaveState";
     public const string FILE_NAME_ABV = "ABVariables.json";
@@ -184,6 +197,14 @@ public class UserFeedback : Singleton<UserFeedback>
     /// <param name="subject_text">The email subject to be sent.</param>
     /// <param name="body_text">The email body to be sent.</param>
     /// <param name="additional_file_paths">Additional files to accompany the feedback email.</param>
+    /// <summary>
+    /// The feedback screen's form: the screen's own report follows the player's text, after the separator.
+    /// </summary>
+    public void send_feedback(string sender_email, string subject_text, string body_text, string report_text, string[] additional_file_paths)
+    {
+        send_feedback(sender_email, subject_text, body_text + SEPARATOR + report_text, new List<string>(additional_file_paths));
+    }
+
     public void send_feedback(string sender_email, string subject_text, string body_text, List<string> additional_file_paths = null)
     {
         // bail if we are already sending
