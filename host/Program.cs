@@ -23,11 +23,13 @@ public static class Program
 		{ "Loading", new[] { "Loading" } },
 		{ "Main", new[] { "Main", SINGLETONS } },
 		{ "UnitTests", new[] { "UnitTestRunner" } },
+		// The automation options screen, which then loads Loading (AutomationStartGameButton).
+		{ "Automation", new[] { "AutomationSetup" } },
 	};
 
 	/// <summary>
 	/// Stands for every scene manager of the game (each MonoBehaviourSingleton), which the code finds with
-	/// FindObjectOfType.
+	/// FindObjectOfType, but those that the table names itself (a manager of another scene stays out of Main).
 	/// </summary>
 	private const string SINGLETONS = "*MonoBehaviourSingleton";
 
@@ -72,15 +74,24 @@ public static class Program
 	private static bool load_scene(string name)
 	{
 		if (!s_scenes.TryGetValue(name, out string[] scripts)) return false;
+		// As Unity loads a scene, every object is in it and active before the first Awake: the holders are made
+		// under an inactive root, which is then activated once (Awake and OnEnable run object by object, and
+		// FindObjectOfType finds the objects not awoken yet), and then leaves them at the scene's top level.
+		var loading = new GameObject(name);
+		loading.SetActive(false);
+		var holders = new List<GameObject>();
 		foreach (string script in scripts.SelectMany(expand))
 		{
 			Type type = Type.GetType(script + ", Game");
 			if (type == null) { Debug.Log("host: " + script + " is not in the build yet"); continue; }
 			var holder = new GameObject(script);
-			holder.SetActive(false);
+			holder.transform.SetParent(loading.transform, false);
 			wire(holder.AddComponent(type), 2);
-			holder.SetActive(true);
+			holders.Add(holder);
 		}
+		loading.SetActive(true);
+		foreach (GameObject holder in holders) holder.transform.SetParent(null, false);
+		UnityEngine.Object.DestroyImmediate(loading);
 		return true;
 	}
 
@@ -88,7 +99,8 @@ public static class Program
 	{
 		if (script != SINGLETONS) return new[] { script };
 		Assembly game = Assembly.Load("Game");
-		return game.GetTypes().Where(t => !t.IsAbstract && !t.IsGenericType && is_scene_singleton(t) && FindAny(t) == null)
+		var elsewhere = new HashSet<string>(s_scenes.Values.SelectMany(s => s));
+		return game.GetTypes().Where(t => !t.IsAbstract && !t.IsGenericType && is_scene_singleton(t) && FindAny(t) == null && !elsewhere.Contains(t.FullName))
 			.Select(t => t.FullName).OrderBy(n => n, StringComparer.Ordinal);
 	}
 

@@ -460,7 +460,7 @@ public class AdSystemCoinDozer : MonoBehaviourSingleton<AdSystemCoinDozer>
 	/// The m_is_during_pause guard makes this idempotent, so interstitial and incentivized display
 	/// events can both fire without pausing twice.
 	/// </summary>
-	void on_before_pause()
+	public void on_before_pause()
 	{
 		if (m_is_during_pause)
 		{
@@ -490,7 +490,7 @@ public class AdSystemCoinDozer : MonoBehaviourSingleton<AdSystemCoinDozer>
 		}
 	}
 
-	void on_after_pause()
+	public void on_after_pause()
 	{
 		// Resuming is skipped while another interstitial is still active. The app-resume listener
 		// retries it later.

@@ -43,6 +43,9 @@ public class BonusItemButton : MonoBehaviour, ICallbackRegistry
 
 	protected CallbackRegistry m_callbacks = new CallbackRegistry();
 
+	// set once init has run, so Start does not set up a button that its Awake already set up
+	private bool m_initialized;
+
 	public event Action<string, bool> on_button_pressed_event;
 	public event Action<string, string> on_purchase_made_event;
 	public static event Action<string, string> s_on_button_pressed_event;
@@ -71,8 +74,29 @@ public class BonusItemButton : MonoBehaviour, ICallbackRegistry
 		get {return this.m_identifier;}
 	}
 
+	/// <summary>
+	/// Nothing is set up at Awake here; a subclass that must be set up before Start overrides this
+	/// and calls init itself.
+	/// </summary>
+	public virtual void Awake()
+	{
+	}
+
 	private void Start()
 	{
+		if (!this.m_initialized)
+		{
+			this.init();
+		}
+	}
+
+	/// <summary>
+	/// Sets the button up (from Start unless a subclass's Awake did it): registers the click
+	/// callbacks and binds the item's named values.
+	/// </summary>
+	public virtual void init()
+	{
+		this.m_initialized = true;
 		// The button reacts to "ButtonClicked" only through this local registry, so it has to be
 		// registered before any early return below.
 		this.m_callbacks.register_callback("ButtonClicked", this.button_clicked);

@@ -68,6 +68,12 @@ public class BonusSystem : MonoBehaviourSingleton<BonusSystem>
 	private readonly Dictionary<string, List<string>> m_sub_bonus_names = new Dictionary<string, List<string>>();
 	private readonly List<NamedValueBase> m_prize_line_bonuses = new List<NamedValueBase>();
 
+	/// <summary>
+	/// Version of the bonus rules. The debug menu keeps it equal to Progression's version, which
+	/// is 2 once Progression loads; it is not saved.
+	/// </summary>
+	public int Version { get; set; } = 2;
+
 	/// <summary>Bonus: coin regen rate one.</summary>
 	public Bonus<int> CoinRegenRateOne { get; private set; }
 	/// <summary>Bonus: online coin regen rate one.</summary>

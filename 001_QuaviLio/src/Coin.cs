@@ -32,6 +32,15 @@ public class Coin : ItemCollectable
 	}
 
 	/// <summary>
+	/// A special coin's colour, as the progression manager names coin kinds ("Teal" are the wall
+	/// coins); ItemHandler.play_special_message shows the message of that kind.
+	/// </summary>
+	public enum Type
+	{
+		Teal
+	}
+
+	/// <summary>
 	/// The coin type a gift coin reports, whatever its prefab type is.
 	/// </summary>
 	const string GIFT_COIN_TYPE = "Gift";

@@ -813,13 +813,13 @@ public class DebugMenu : MonoBehaviourSingleton<DebugMenu>
 	/// </summary>
 	private void show_video_ad_flurry_coins()
 	{
-		Singleton<IncentiveManager>.Instance.set_current_incentive(IncentiveRewardCoins.Instance.Identifier);
+		MonoBehaviourSingleton<IncentiveManager>.Instance.set_current_incentive(IncentiveRewardCoins.Instance.Identifier);
 		m_ad_system.show_interstitial("FlurryVideo", false, true);
 	}
 
 	private void show_video_ad_flurry_dozer_dollars()
 	{
-		Singleton<IncentiveManager>.Instance.set_current_incentive(IncentiveRewardDozerDollars.Instance.Identifier);
+		MonoBehaviourSingleton<IncentiveManager>.Instance.set_current_incentive(IncentiveRewardDozerDollars.Instance.Identifier);
 		m_ad_system.show_interstitial("FlurryVideo", false, true);
 	}
 

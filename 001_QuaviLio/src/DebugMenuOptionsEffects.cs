@@ -15,9 +15,9 @@ public static class DebugMenuOptionsEffects
 		debug_menu.insert( "[Reset Field]", reset_menu );
 		debug_menu.insert( "Freeze Field", () => { ItemStorage.Instance.freeze_all_items( true ); } );
 		debug_menu.insert( "Unfreeze Field", () => { ItemStorage.Instance.freeze_all_items( false ); } );
-		// Only rare special coin prefabs are picked here, and the converted coin is tagged as a
-		// DEBUG spawn.
-		debug_menu.insert( "Random Coin", () => { CoinConverter.convert_random_coin_to_specific_special( MachineProxy.CurrentMachine.get_random_special_coin_prefab( rareOnly : true ), setRareBarFull : true, coin_spawn_type : Coin.CoinSpawnType.DEBUG ); } );
+		// The prefab is drawn as the machine draws its special coins, and the converted coin is
+		// tagged as a DEBUG spawn.
+		debug_menu.insert( "Random Coin", () => { CoinConverter.convert_random_coin_to_specific_special( MachineProxy.CurrentMachine.get_random_special_coin_prefab(), spawn_type : Coin.CoinSpawnType.DEBUG ); } );
 		debug_menu.insert( "Coin Shower", () => { Singleton<CoinEffectShower>.Instance.apply(); } );
 		debug_menu.insert( "Spawn Giant Coin", () => { Singleton<CoinEffectDropGiant>.Instance.apply_immediately(); } );
 		// The method group binds to the EarthquakeSystem instance when this menu is built, not
@@ -59,12 +59,12 @@ public static class DebugMenuOptionsEffects
 
 	static void reset_field_basic_coins()
 	{
-		MachineProxy.CurrentMachine.setup_game_board( useLayout : true, layoutIndex : -1 );
+		MachineProxy.CurrentMachine.setup_game_board( spawn_only_basic_coins : true, index : -1 );
 	}
 
 	static void reset_field_layout( int index )
 	{
-		MachineProxy.CurrentMachine.setup_game_board( useLayout : false, layoutIndex : index );
+		MachineProxy.CurrentMachine.setup_game_board( spawn_only_basic_coins : false, index : index );
 	}
 
 	static void spawn_premium_currency_coin()
@@ -82,8 +82,8 @@ public static class DebugMenuOptionsEffects
 		}
 
 		// This works like "Random Coin": it converts an existing random coin rather than dropping
-		// a new one, fills the rare bar, and tags the coin as a DEBUG spawn.
-		CoinConverter.convert_random_coin_to_specific_special( coin_prefab, setRareBarFull : true, coin_spawn_type : Coin.CoinSpawnType.DEBUG );
+		// a new one, and tags the coin as a DEBUG spawn.
+		CoinConverter.convert_random_coin_to_specific_special( coin_prefab, spawn_type : Coin.CoinSpawnType.DEBUG );
 	}
 
 	public static void timed_boosts_menu()

@@ -19,6 +19,9 @@ public class DialogPurchaseSpins : MonoBehaviour, ICallbackRegistry, INamedValue
 	void ICallbackRegistry.register_callback(string name, CallbackRegistryDelegate callback)
 	{ m_callbacks.register_callback(name, callback); }
 
+	System.Collections.Generic.IEnumerable<string> ICallbackRegistry.get_callbacks()
+	{ return m_callbacks.get_callbacks(); }
+
 	#endregion
 
 	#region Named Value Registry interface

@@ -21,14 +21,16 @@ public class FlurryWrapper : Singleton<FlurryWrapper>
 	}
 
 	/// <summary>
-	/// Both handlers ignore the ad space or placement and report to IncentiveManager.
+	/// Both handlers report to IncentiveManager. Flurry sends no amount, so a completed video counts
+	/// as a one-unit rewarded video (not an offer wall) with the ad space as the network's placement id.
 	/// </summary>
 	private void on_video_completed_handler(string ad_space)
 	{
-		Singleton<IncentiveManager>.Instance.on_video_success();
+		RewardInfo info = new RewardInfo( "Flurry", string.Empty, ad_space, false, 1, string.Empty, string.Empty );
+		MonoBehaviourSingleton<IncentiveManager>.Instance.on_video_success( ref info );
 	}
 	private void on_ad_display_failure(string placement_id)
 	{
-		Singleton<IncentiveManager>.Instance.on_failure();
+		MonoBehaviourSingleton<IncentiveManager>.Instance.on_display_failure( "Flurry", placement_id );
 	}
 }

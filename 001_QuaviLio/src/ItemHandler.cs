@@ -88,4 +88,24 @@ public class ItemHandler : Singleton<ItemHandler>
 		if (item == null) { return; }
 		Singleton<ItemCollector>.Instance.gutter_item(item);
 	}
+
+	/// <summary>
+	/// Adds gift coins to the player's waiting friend-coin gifts (as the debug "+10 Gift Coins" does).
+	/// </summary>
+	public void add_gift_coin_to_player(int amount)
+	{
+		GiftManager.get_instance().record_gift_received(GiftManager.GiftType.FriendCoin, amount);
+	}
+
+	/// <summary>
+	/// Announces a special coin's effect with its machine popup; Teal (wall) coins show the coin
+	/// walls popup, as the coin walls premium item does.
+	/// </summary>
+	public void play_special_message(Coin.Type coin_type)
+	{
+		if (coin_type == Coin.Type.Teal)
+		{
+			MonoBehaviourSingleton<PopupManager>.Instance.request_popup(true, PopupManager.PopupLocations.BottomLeft, "CoinWalls", "OriginalMachine");
+		}
+	}
 }

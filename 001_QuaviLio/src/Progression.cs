@@ -44,7 +44,7 @@ public class Progression : MonoBehaviourSingleton<Progression>
     public static event Action<int /*new_level*/, int /*old_level*/> on_level_change_event;
     public static event Action<int /*new_xp*/, int /*delta*/> on_xp_changed_event;
 
-    private int Version { get; set; }
+    public int Version { get; set; }
 
     public int CurrentXP
     {

@@ -115,7 +115,7 @@ public class WelcomeScreen : MonoBehaviour {
 		s_regen_manager = regen_manager;
 		
 		// Start off regen handles offline item regen
-		s_regen_manager.handle_offline_item_regen(ScreenType.Invalid);
+		s_regen_manager.handle_offline_item_regen();
 	}
 
 	/// <summary>

@@ -209,6 +209,27 @@ public class CoinAndCollectionTests : EngineTestBase
 		Assert.Equal(1, item.ActivationsLifetime);
 	}
 
+	/// <summary>
+	/// The gift coins power bought with dozer dollars adds its coins to the player's friend-coin
+	/// gifts through ItemHandler; one the player cannot afford grants nothing.
+	/// </summary>
+	[Fact]
+	public void gift_coins_power_adds_its_coins_to_the_player()
+	{
+		PlayerResourceManager wallet = create_wallet(6);
+		GiftCoinsPremiumPower power = new GameObject("GiftCoins").AddComponent<GiftCoinsPremiumPower>();
+		set_field(power, "m_item_handler", Singleton<ItemHandler>.Instance);
+		power.DozerDollarCost = 6;
+		power.GiftCoinsAmount = 10;
+		int before = SaveSystemHelper.get_int("Gifts.FriendCoin.Count", 0);
+
+		Assert.True(power.activate());
+		Assert.False(power.activate());
+
+		Assert.Equal(before + 10, SaveSystemHelper.get_int("Gifts.FriendCoin.Count", 0));
+		Assert.Equal(0, wallet.get_amount(PlayerResourceType.PremiumCurrency));
+	}
+
 	/// <summary>Selling a prize not held raises the cannot-sell event and pays nothing; a held one is paid.</summary>
 	[Fact]
 	public void selling_a_prize_not_held_is_refused()

@@ -161,7 +161,9 @@ namespace UnitTest
 				}
 			}
 
-			string summary = LOG_PREFIX + tests_run + " tests run, " + failed_tests.Count + " failed";
+			// A failed class setup or shutdown is listed with the failures, but is no test of its own.
+			int failed_test_count = failed_tests.FindAll(name => !name.EndsWith(".class_setup") && !name.EndsWith(".class_shutdown")).Count;
+			string summary = LOG_PREFIX + tests_run + " tests run, " + failed_test_count + " failed";
 			if (failed_tests.Count > 0)
 			{
 				Debug.LogError(summary + ": " + string.Join(", ", failed_tests.ToArray()));
