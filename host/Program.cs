@@ -28,8 +28,8 @@ public static class Program
 	};
 
 	/// <summary>
-	/// Stands for every scene manager of the game (each MonoBehaviourSingleton), which the code finds with
-	/// FindObjectOfType, but those that the table names itself (a manager of another scene stays out of Main).
+	/// Stands for every scene manager of the game (each MonoBehaviourSingleton and the like), which the code finds
+	/// with FindObjectOfType, but those that the table names itself (a manager of another scene stays out of Main).
 	/// </summary>
 	private const string SINGLETONS = "*MonoBehaviourSingleton";
 
@@ -74,24 +74,22 @@ public static class Program
 	private static bool load_scene(string name)
 	{
 		if (!s_scenes.TryGetValue(name, out string[] scripts)) return false;
-		// As Unity loads a scene, every object is in it and active before the first Awake: the holders are made
-		// under an inactive root, which is then activated once (Awake and OnEnable run object by object, and
-		// FindObjectOfType finds the objects not awoken yet), and then leaves them at the scene's top level.
-		var loading = new GameObject(name);
-		loading.SetActive(false);
-		var holders = new List<GameObject>();
+		// The scene's scripts sit under one root object named after the scene, as a scene groups its managers.
+		// As Unity loads a scene, every object is in it and active before the first Awake: the root is activated
+		// once, when all are made and wired (Awake and OnEnable run object by object, and FindObjectOfType finds
+		// the objects not awoken yet).
+		var root = new GameObject(name);
+		root.SetActive(false);
 		foreach (string script in scripts.SelectMany(expand))
 		{
 			Type type = Type.GetType(script + ", Game");
 			if (type == null) { Debug.Log("host: " + script + " is not in the build yet"); continue; }
 			var holder = new GameObject(script);
-			holder.transform.SetParent(loading.transform, false);
-			wire(holder.AddComponent(type), 2);
-			holders.Add(holder);
+			holder.transform.SetParent(root.transform, false);
+			Component component = holder.AddComponent(type);
+			wire(component, component, 2);
 		}
-		loading.SetActive(true);
-		foreach (GameObject holder in holders) holder.transform.SetParent(null, false);
-		UnityEngine.Object.DestroyImmediate(loading);
+		root.SetActive(true);
 		return true;
 	}
 
@@ -104,11 +102,16 @@ public static class Program
 			.Select(t => t.FullName).OrderBy(n => n, StringComparer.Ordinal);
 	}
 
+	/// <summary>
+	/// A MonoBehaviourSingleton, or a script that finds its own instance the same way, through a static
+	/// SingletonObject of its type (the event managers and coin effects that have a base class of their own).
+	/// </summary>
 	private static bool is_scene_singleton(Type type)
 	{
 		for (Type t = type.BaseType; t != null; t = t.BaseType)
 			if (t.IsGenericType && t.GetGenericTypeDefinition().Name.StartsWith("MonoBehaviourSingleton")) return true;
-		return false;
+		return typeof(MonoBehaviour).IsAssignableFrom(type) && type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+			.Any(f => f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition().Name.StartsWith("SingletonObject") && f.FieldType.GetGenericArguments()[0] == type);
 	}
 
 	private static UnityEngine.Object FindAny(Type type) { return UnityEngine.Object.FindObjectOfType(type); }
@@ -117,21 +120,42 @@ public static class Program
 	/// What the engine does when it loads a scene object: serialized fields get their values before Awake. The
 	/// scenes are not in the repo, so a reference the scene would set is a blank placeholder of its type (a child
 	/// object holding that component, as missing art is blank), and arrays, lists, strings and serializable classes
-	/// are empty, never null, as Unity's deserialization leaves them.
+	/// (with their own fields, in turn) are empty, never null, as Unity's deserialization leaves them.
 	/// </summary>
-	private static void wire(Component script, int depth)
+	private static void wire(object target, Component owner, int depth)
 	{
-		for (Type t = script.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+		for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
 		{
 			foreach (FieldInfo field in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 			{
 				if (field.IsInitOnly || field.IsNotSerialized || !(field.IsPublic || field.IsDefined(typeof(SerializeField), true))) continue;
-				object value = field.GetValue(script);
+				object value = field.GetValue(target);
+				if (value is Array sized && sized.Rank == 1)
+				{
+					// An array that the code sizes itself (a row of reels, say): the scene sets each of its slots.
+					for (int i = 0; i < sized.Length; i++)
+						if (sized.GetValue(i) == null) sized.SetValue(make_placeholder(sized.GetType().GetElementType(), field.Name + i, owner, depth), i);
+					continue;
+				}
 				if (value != null && !(value is UnityEngine.Object o && o == null)) continue;
-				object placeholder = make_placeholder(field.FieldType, field.Name, script, depth);
-				if (placeholder != null) field.SetValue(script, placeholder);
+				object placeholder = make_placeholder(field.FieldType, field.Name, owner, depth);
+				if (placeholder != null) field.SetValue(target, placeholder);
 			}
 		}
+	}
+
+	/// <summary>The serializable classes being filled, so that a class that holds its own type ends.</summary>
+	private static readonly HashSet<Type> s_filling = new HashSet<Type>();
+
+	/// <summary>
+	/// A scene holds a concrete script where a field names an abstract one: the first concrete subclass (by name)
+	/// of the game or of the abstract type's own library.
+	/// </summary>
+	private static Type concrete(Type type)
+	{
+		return new[] { Assembly.Load("Game"), type.Assembly }.Distinct().SelectMany(a => a.GetTypes())
+			.Where(t => !t.IsAbstract && !t.IsGenericTypeDefinition && type.IsAssignableFrom(t))
+			.OrderBy(t => t.FullName, StringComparer.Ordinal).FirstOrDefault();
 	}
 
 	private static object make_placeholder(Type type, string name, Component owner, int depth)
@@ -141,18 +165,22 @@ public static class Program
 		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return System.Activator.CreateInstance(type);
 		if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 		{
-			if (depth <= 0 || type.IsAbstract || type.IsInterface) return null;
+			if (type.IsAbstract) type = concrete(type);
+			if (depth <= 0 || type == null) return null;
 			var child = new GameObject(name);
 			child.transform.SetParent(owner.transform, false);
 			if (type == typeof(GameObject)) return child;
 			if (type == typeof(Transform)) return child.transform;
 			Component component = child.AddComponent(type);
-			if (component is MonoBehaviour) wire(component, depth - 1);
+			if (component is MonoBehaviour) wire(component, component, depth - 1);
 			return component;
 		}
 		if (typeof(UnityEngine.Object).IsAssignableFrom(type))
 			return type.IsAbstract ? null : System.Activator.CreateInstance(type, true);
-		if (type.IsClass && type.IsSerializable && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null) return System.Activator.CreateInstance(type);
-		return null;
+		if (!type.IsClass || !type.IsSerializable || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null || !s_filling.Add(type)) return null;
+		object instance = System.Activator.CreateInstance(type);
+		wire(instance, owner, depth);
+		s_filling.Remove(type);
+		return instance;
 	}
 }

@@ -9,7 +9,6 @@ using Xunit;
 /// </summary>
 public class CoinAndCollectionTests : EngineTestBase
 {
-	static bool s_interfaces_registered;
 
 	static void set_field(object target, string name, object value)
 	{
@@ -33,17 +32,18 @@ public class CoinAndCollectionTests : EngineTestBase
 		ItemStorage storage = new GameObject("ItemStorage").AddComponent<ItemStorage>();
 		typeof(ItemStorage).GetProperty("CollectablesOnField").SetValue(storage, new List<ItemCollectable>());
 		new GameObject("CoinManager").AddComponent<CoinManager>();
-		if (!s_interfaces_registered)
-		{
-			ItemInterface coin_interface = new ItemInterface();
-			coin_interface.on_item_collected_event += item => MonoBehaviourSingleton<CoinManager>.Instance.collect_item(item);
-			Singleton<ItemCollector>.Instance.add_interface(ItemInterface.SystemType.Coin, coin_interface);
-			ItemInterface prize_interface = new ItemInterface();
-			prize_interface.on_item_collected_event += item => MonoBehaviourSingleton<CollectionsManager>.Instance.collect_item(item);
-			prize_interface.on_item_delist_event += item => MonoBehaviourSingleton<ItemStorage>.Instance.remove_item_collectable(item);
-			Singleton<ItemCollector>.Instance.add_interface(ItemInterface.SystemType.Prize, prize_interface);
-			s_interfaces_registered = true;
-		}
+		// The game registers its item systems once (Main); the in-game unit tests register mocks of their own, so
+		// each test registers the game's again.
+		var interfaces = (System.Collections.IDictionary)typeof(ItemCollector).GetField("m_item_interfaces", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Singleton<ItemCollector>.Instance);
+		interfaces.Remove(ItemInterface.SystemType.Coin);
+		interfaces.Remove(ItemInterface.SystemType.Prize);
+		ItemInterface coin_interface = new ItemInterface();
+		coin_interface.on_item_collected_event += item => MonoBehaviourSingleton<CoinManager>.Instance.collect_item(item);
+		Singleton<ItemCollector>.Instance.add_interface(ItemInterface.SystemType.Coin, coin_interface);
+		ItemInterface prize_interface = new ItemInterface();
+		prize_interface.on_item_collected_event += item => MonoBehaviourSingleton<CollectionsManager>.Instance.collect_item(item);
+		prize_interface.on_item_delist_event += item => MonoBehaviourSingleton<ItemStorage>.Instance.remove_item_collectable(item);
+		Singleton<ItemCollector>.Instance.add_interface(ItemInterface.SystemType.Prize, prize_interface);
 		Singleton<ItemHandler>.Instance.unsubscribe();
 		Singleton<ItemHandler>.Instance.init();
 	}

@@ -16,8 +16,24 @@ public abstract class EngineTestBase : IDisposable
 	{
 		Debug.WriteToConsole = false;
 		Engine.Reset();
+		forget_scene_singletons();
 		Debug.ResetCounts();
 		Application.persistentDataPath = m_data_path;
+	}
+
+	/// <summary>
+	/// The scene managers (MonoBehaviourSingleton) keep the instance they found, even once it is destroyed: as a new
+	/// start of the program would, each test begins with none.
+	/// </summary>
+	private static void forget_scene_singletons()
+	{
+		foreach (System.Type type in typeof(MonoBehaviourSingleton<>).Assembly.GetTypes())
+		{
+			System.Type base_type = type.BaseType;
+			if (type.IsAbstract || type.IsGenericType || base_type == null || !base_type.IsGenericType || base_type.GetGenericTypeDefinition() != typeof(MonoBehaviourSingleton<>)) continue;
+			object holder = base_type.GetField("s_singleton_object", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+			holder.GetType().GetProperty("Instance").SetValue(holder, null);
+		}
 	}
 
 	/// <summary>Runs the frame loop for the given number of frames.</summary>

@@ -13,6 +13,21 @@ public class StartupTests : EngineTestBase
 	}
 
 	[Fact]
+	public void main_init_first_jobs_load_their_settings_assets_and_count_game_time()
+	{
+		// Main.init: UIOverrideManager.Instance.init(), then GameTimeTracking.init(), from Resources assets.
+		UIOverrideManager.Instance.init();
+		UIOverrideManager.Instance.set_color("Main", "Title", Color.red);
+		Assert.NotNull(UIOverrideManager.Instance.get_named_value("Main", UIOverrideManager.UIOverrideType.Color, "Title"));
+
+		GameTimeTracking.init();
+		float before = GameTimeTracking.TotalSecondsInGame;
+		run_frames(60);
+		Assert.InRange(GameTimeTracking.TotalSecondsInGame - before, 0.9f, 1.1f);
+		Assert.Equal(0, Debug.ExceptionCount);
+	}
+
+	[Fact]
 	public void game_object_pool_hands_out_clones_and_reuses_recycled_ones()
 	{
 		var prefab = new GameObject("Coin");

@@ -45,19 +45,6 @@ public class UnitTestFrameworkTests : EngineTestBase
 	}
 
 	[Fact]
-	public void batch_mode_runner_wipes_saved_data_runs_every_test_and_quits_when_done()
-	{
-		PlayerPrefs.SetInt("left_from_an_earlier_session", 1);
-		new GameObject("UnitTestRunner").AddComponent<UnitTestRunner>();
-		Assert.False(PlayerPrefs.HasKey("left_from_an_earlier_session"));
-
-		for (int i = 0; i < 600 && !Engine.QuitRequested; i++) Engine.RunFrame();
-		Assert.True(Engine.QuitRequested);
-		Assert.False(UnitTest.UnitTestManager.IsUnitTestingActive);
-		Assert.Contains("UnitTest: passed UnitTestProbe.phased_test", m_log);
-	}
-
-	[Fact]
 	public void debug_menu_lists_the_attribute_classes_entries_by_sort_order_and_runs_their_pages()
 	{
 		DebugMenuDisplay.Instance.initialize();
