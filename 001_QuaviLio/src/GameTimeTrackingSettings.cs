@@ -27,7 +27,7 @@ public class GameTimeTrackingSettings : ScriptableObject
 			{
 				// Returns null if no asset with this name sits in a Resources folder.
 				// GameTimeTracking.load would then throw a NullReferenceException.
-				s_instance = Resources.Load<GameTimeTrackingSettings>(GAME_TIME_TRACKING_SETTINGS_FILENAME);
+				s_instance = Resources.Load(GAME_TIME_TRACKING_SETTINGS_FILENAME) as GameTimeTrackingSettings;
 			}
 			
 			return s_instance;

@@ -24,7 +24,7 @@ public class ResourceRecords : ScriptableObject
 			if (s_instance == null)
 			{
 				// runtime
-				s_instance = Resources.Load<ResourceRecords>(ASSET_FILE_NAME);				
+				s_instance = Resources.Load(ASSET_FILE_NAME) as ResourceRecords;				
 				
 				if (s_instance == null) 
 				{

@@ -115,7 +115,7 @@ public class UIOverrideManager : ScriptableObject
 		{
 			if (s_instance == null)
 			{
-				s_instance = Resources.Load<UIOverrideManager>(ASSET_FILE_NAME);
+				s_instance = Resources.Load(ASSET_FILE_NAME) as UIOverrideManager;
 			}
 			return s_instance;
 		}

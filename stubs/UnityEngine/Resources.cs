@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Resources, ScriptableObject and TextAsset (the engine is not here). A settings asset
-// (ScriptableObject) is made from the JSON file of its serialized fields, Resources/<path>.json, in the folders
+// (ScriptableObject) is made from the JSON file of its serialized fields, Resources/<path>.json, whose "m_Script"
+// names its class as a Unity asset file does (so an untyped Load finds it too), in the folders
 // given by the setting UNITY_RESOURCES_PATH (separated by the path separator) and in Resources/ beside the program;
 // a text asset from Resources/<path>.txt|.json|.bytes; a prefab, texture, sound or other art comes back as a blank
 // placeholder of the asked type (art is not in the repo).
@@ -72,15 +73,21 @@ namespace UnityEngine
         }
         private static Object Make(string path, Type type)
         {
-            if (typeof(ScriptableObject).IsAssignableFrom(type) && type != typeof(ScriptableObject))
+            if (type == typeof(Object) || typeof(ScriptableObject).IsAssignableFrom(type))
             {
                 string file = FindFile(path, ".json");
-                if (file == null) return null;
-                var so = (ScriptableObject)Activator.CreateInstance(type, true);
-                using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file))) Fill(so, doc.RootElement);
-                Engine.Call(so, "Awake");
-                Engine.Call(so, "OnEnable");
-                return so;
+                Type script = file == null ? null : ScriptOf(file);
+                if (script == null || !type.IsAssignableFrom(script))
+                    script = file != null && type != typeof(Object) && type != typeof(ScriptableObject) && !type.IsAbstract ? type : null;
+                if (script != null)
+                {
+                    var so = (ScriptableObject)Activator.CreateInstance(script, true);
+                    using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file))) Fill(so, doc.RootElement);
+                    Engine.Call(so, "Awake");
+                    Engine.Call(so, "OnEnable");
+                    return so;
+                }
+                if (type != typeof(Object)) return null;
             }
             if (type == typeof(TextAsset) || type == typeof(Object))
             {
@@ -110,11 +117,26 @@ namespace UnityEngine
         public static void UnloadAsset(Object assetToUnload) { foreach (var kv in s_loaded.Where(kv => kv.Value == (object)assetToUnload).ToList()) s_loaded.Remove(kv.Key); }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
 
+        /// The ScriptableObject class that a settings asset's "m_Script" names, or null.
+        private static Type ScriptOf(string file)
+        {
+            using JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file));
+            if (doc.RootElement.ValueKind != JsonValueKind.Object || !doc.RootElement.TryGetProperty("m_Script", out JsonElement name)) return null;
+            string type_name = name.GetString();
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type found = assembly.GetType(type_name);
+                if (found != null && typeof(ScriptableObject).IsAssignableFrom(found)) return found;
+            }
+            return null;
+        }
+
         /// Sets an object's fields from a JSON object of its serialized fields (Unity's names, m_… included).
         internal static void Fill(object target, JsonElement json)
         {
             foreach (JsonProperty p in json.EnumerateObject())
             {
+                if (p.Name == "m_Script") continue;
                 FieldInfo field = null;
                 for (Type t = target.GetType(); t != null && field == null; t = t.BaseType)
                     field = t.GetField(p.Name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
