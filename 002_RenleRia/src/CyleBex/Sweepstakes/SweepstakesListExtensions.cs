@@ -4,7 +4,7 @@ namespace CyleBex.Sweepstakes
 {
 	/// <summary>
 	/// List helpers of the sweepstakes code: reads of an entry list that give the default entry (IsValidObject false)
-	/// instead of throwing, a check for no prizes, and adding a sweepstake type to a list once.
+	/// instead of throwing (the general list helpers are in CollectionExtensions).
 	/// </summary>
 	public static class SweepstakesListExtensions
 	{
@@ -26,27 +26,6 @@ namespace CyleBex.Sweepstakes
 				return new EntryInfo();
 			}
 			return entries[index];
-		}
-
-		/// <summary>
-		/// True if there is no prize list or it is empty.
-		/// </summary>
-		public static bool is_null_or_empty(this List<RewardInfo> rewards)
-		{
-			return rewards == null || rewards.Count == 0;
-		}
-
-		/// <summary>
-		/// Adds the value unless the list already holds it; true if it was added.
-		/// </summary>
-		public static bool add_unique(this List<string> values, string value)
-		{
-			if (values.Contains(value))
-			{
-				return false;
-			}
-			values.Add(value);
-			return true;
 		}
 	}
 }
