@@ -22,7 +22,10 @@ public static class Program
 	{
 		{ "Loading", new[] { "Loading" } },
 		{ "Main", new[] { "Main", SINGLETONS } },
-		{ "UnitTests", new[] { "UnitTestRunner" } },
+		// The test scene also holds Progression: the game's tests init and destroy MonoBehaviourSingleton<Progression>.Instance
+		// without making one (BonusSystem, Collection*, CraftingEvent, ItemStorage, Offerwall, SeasonalEvent tests), and the
+		// prize lines' CollectionsManagerUI, which CollectionRefactorUnitTests activates, inits and destroys.
+		{ "UnitTests", new[] { "UnitTestRunner", "Progression", "CollectionsManagerUI" } },
 		// The automation options screen, which then loads Loading (AutomationStartGameButton).
 		{ "Automation", new[] { "AutomationSetup" } },
 	};
@@ -97,7 +100,8 @@ public static class Program
 	{
 		if (script != SINGLETONS) return new[] { script };
 		Assembly game = Assembly.Load("Game");
-		var elsewhere = new HashSet<string>(s_scenes.Values.SelectMany(s => s));
+		// The test scene is a start of its own, so the managers it holds stay in Main as well.
+		var elsewhere = new HashSet<string>(s_scenes.Where(s => s.Key != "UnitTests").SelectMany(s => s.Value));
 		return game.GetTypes().Where(t => !t.IsAbstract && !t.IsGenericType && is_scene_singleton(t) && FindAny(t) == null && !elsewhere.Contains(t.FullName))
 			.Select(t => t.FullName).OrderBy(n => n, StringComparer.Ordinal);
 	}

@@ -648,9 +648,9 @@ public static class ABVariables
 	public static readonly ABVariableInt PREMIUM_CURRENCY_COST_SPEED_COIN = new ABVariableInt("PremiumCurrency.Cost.SpeedCoin", 5);
 
 	/// <summary>
-	/// Dozer dollars a new player starts with.
+	/// Dozer dollars a new player starts with (5, as the game's PlayerResourceManagerUnitTests expect of a new save).
 	/// </summary>
-	public static readonly ABVariableInt PREMIUM_CURRENCY_STARTING_AMOUNT = new ABVariableInt("PremiumCurrency.StartingAmount", 10);
+	public static readonly ABVariableInt PREMIUM_CURRENCY_STARTING_AMOUNT = new ABVariableInt("PremiumCurrency.StartingAmount", 5);
 
 	/// <summary>
 	/// Player level that unlocks the dozer dollar offerwall.
@@ -658,9 +658,9 @@ public static class ABVariables
 	public static readonly ABVariableInt PREMIUM_OFFERWALL_UNLOCK_LEVEL = new ABVariableInt("Offerwall.PremiumUnlockLevel", 1);
 
 	/// <summary>
-	/// Coins a new player starts with.
+	/// Coins a new player starts with (40, as the game's PlayerResourceManagerUnitTests expect of a new save).
 	/// </summary>
-	public static readonly ABVariableInt PRIMARY_CURRENCY_STARTING_AMOUNT = new ABVariableInt("PrimaryCurrency.StartingAmount", 100);
+	public static readonly ABVariableInt PRIMARY_CURRENCY_STARTING_AMOUNT = new ABVariableInt("PrimaryCurrency.StartingAmount", 40);
 
 	/// <summary>
 	/// Player level that unlocks the coin offerwall.
@@ -671,6 +671,11 @@ public static class ABVariables
 	/// Whether the refactored prize lines are used (found by name by the unit tests).
 	/// </summary>
 	private static readonly ABVariableBool s_prizelines_refactor_enabled = new ABVariableBool("Prizes.Prizelines.Refactor.Enabled", false);
+
+	/// <summary>
+	/// Whether the refactored prize lines show their first-time tutorial (found by name by the unit tests).
+	/// </summary>
+	private static readonly ABVariableBool s_prizelines_ftue_enabled = new ABVariableBool("Prizes.Prizelines.FTUE.Enabled", false);
 
 	/// <summary>
 	/// Whether prize line bonuses are rubber-banded.

@@ -137,7 +137,18 @@ public class Collection : MonoBehaviour, ISortable
 
 	public int Tier { get { return SaveSystemHelper.get_int(build_current_unlocked_tier_save_key(), 0); } }
 
-	public int PlatinumTierCount { get { return SaveSystemHelper.get_int(build_key("PlatinumTierCount"), 0); } }
+	/// <summary>
+	/// Refactor: saved apart from the tier. Legacy: the tiers past the last legacy tier, as a legacy
+	/// line saves its platinum tiers as further tiers.
+	/// </summary>
+	public int PlatinumTierCount
+	{
+		get
+		{
+			if (RefactorEnabled) { return SaveSystemHelper.get_int(build_key("PlatinumTierCount"), 0); }
+			return Mathf.Max(0, Tier - LEGACY_MAX_TIER);
+		}
+	}
 
 	int MaxPlatinumTiers { get { return RefactorEnabled ? TierTable.Length : LEGACY_MAX_PLATINUM_TIERS; } }
 
@@ -151,7 +162,7 @@ public class Collection : MonoBehaviour, ISortable
 		get
 		{
 			if (RefactorEnabled) { return Tier + PlatinumTierCount; }
-			return LEGACY_PRIZES_PER_TIER * (Tier + 1) + PlatinumTierCount;
+			return LEGACY_PRIZES_PER_TIER * (Mathf.Min(Tier, LEGACY_MAX_TIER) + 1) + PlatinumTierCount;
 		}
 	}
 
@@ -184,6 +195,18 @@ public class Collection : MonoBehaviour, ISortable
 		{
 			if (m_item_prefabs[i] == null) { Debug.LogError(string.Format("Collection({0}): m_item_prefabs[{1}] is null!", m_prize_line_identifier, i), this); }
 		}
+		apply_bonus_level();
+	}
+
+	/// <summary>
+	/// Sets the level of the bonus this line drives (BonusIdentifier) to the line's bonus level; a
+	/// line whose bonus the bonus system does not know drives none.
+	/// </summary>
+	void apply_bonus_level()
+	{
+		BonusSystem bonus_system = BonusSystem.Instance;
+		if (bonus_system == null || bonus_system.get_bonus(m_bonus_identifier) == null) { return; }
+		bonus_system.set_bonus_level(m_bonus_identifier, BonusLevel);
 	}
 
 	#region Keys
@@ -351,7 +374,8 @@ public class Collection : MonoBehaviour, ISortable
 			return;
 		}
 		int bonus_level_before = BonusLevel;
-		SaveSystemHelper.set_int(build_key("PlatinumTierCount"), PlatinumTierCount + 1);
+		if (RefactorEnabled) { SaveSystemHelper.set_int(build_key("PlatinumTierCount"), PlatinumTierCount + 1); }
+		else { SaveSystemHelper.set_int(build_current_unlocked_tier_save_key(), Tier + 1); }
 		if (on_tier_limit_unlock_event != null) { on_tier_limit_unlock_event(TierLimit); }
 		if (on_update_tier_event != null) { on_update_tier_event(); }
 		raise_bonus_level_change(bonus_level_before);
@@ -408,7 +432,9 @@ public class Collection : MonoBehaviour, ISortable
 	void raise_bonus_level_change(int bonus_level_before)
 	{
 		int bonus_level_now = BonusLevel;
-		if (bonus_level_now != bonus_level_before && on_prize_bonus_level_changed_event != null)
+		if (bonus_level_now == bonus_level_before) { return; }
+		apply_bonus_level();
+		if (on_prize_bonus_level_changed_event != null)
 		{
 			on_prize_bonus_level_changed_event(m_prize_line_identifier, bonus_level_before, bonus_level_now);
 		}

@@ -174,11 +174,13 @@ public static class DeviceUtilities
 	}
 
 	/// <summary>
-	/// The id the device gives to all apps of this vendor (iOS identifierForVendor); empty on other devices.
+	/// The id the device gives to all apps of this vendor: on Android the maker's plug-in's, elsewhere the engine's
+	/// device id (on iOS that is identifierForVendor). The feedback report lists it, so it is never left empty
+	/// where the engine has an id.
 	/// </summary>
 	public static string get_vendor_id()
 	{
-		return Application.platform == RuntimePlatform.IPhonePlayer ? SystemInfo.deviceUniqueIdentifier : string.Empty;
+		return Application.platform == RuntimePlatform.Android ? RenleRia.Utility.SystemInfoUtils.get_vendor_id() : SystemInfo.deviceUniqueIdentifier;
 	}
 
 	/// <summary>

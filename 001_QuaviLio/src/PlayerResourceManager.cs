@@ -20,7 +20,7 @@ public class PlayerResourceManager : MonoBehaviourSingleton<PlayerResourceManage
         
         Collection.on_prize_sold_event += collection_on_prize_sold_listener;
         
-        var components = GetComponentsInChildren<PlayerResource>();
+        var components = GetComponentsInChildren<PlayerResource>(true);
 
         for (int i = 0; i < components.Length; i++) {
             PlayerResource player_resource = components[i];

@@ -15,25 +15,26 @@ public static class UnityUnitTestHelper
 	private const BindingFlags FIELD_FLAGS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
 	/// <summary>
-	/// Makes an inactive GameObject named after T holding a T, under the parent if one is given, with the given
-	/// fields set; returns the T.
+	/// Adds a T to the given game object (a test builds a script on the object of another, to find it again with
+	/// GetComponent), or to a new inactive GameObject named after T when none is given, with the given fields set;
+	/// returns the T.
 	/// </summary>
-	public static T create_unit_test_object<T>(GameObject parent, Dictionary<string, object> field_values = null) where T : Component
+	public static T create_unit_test_object<T>(GameObject game_object, Dictionary<string, object> field_values = null) where T : Component
 	{
-		return (T)create_unit_test_object(typeof(T), parent, field_values);
+		return (T)create_unit_test_object(typeof(T), game_object, field_values);
 	}
 
 	/// <summary>
 	/// The same for a script type known at run time (MonoBehaviourSingleton's create_unit_test_instance uses it).
 	/// A field name that the script lacks, or a value that does not fit the field, is logged as an error.
 	/// </summary>
-	public static Component create_unit_test_object(Type type, GameObject parent, Dictionary<string, object> field_values)
+	public static Component create_unit_test_object(Type type, GameObject holder, Dictionary<string, object> field_values)
 	{
-		GameObject game_object = new GameObject(type.Name);
-		game_object.SetActive(false);
-		if (parent != null)
+		GameObject game_object = holder;
+		if (game_object == null)
 		{
-			game_object.transform.parent = parent.transform;
+			game_object = new GameObject(type.Name);
+			game_object.SetActive(false);
 		}
 		Component component = game_object.AddComponent(type);
 
