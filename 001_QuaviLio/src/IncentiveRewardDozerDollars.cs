@@ -1,13 +1,8 @@
-using UnityEngine;
-
 /// <summary>
-/// Video reward that adds dozer dollars to the player. The reward string holds the amount; an empty or
-/// unreadable one gives the serialized default amount.
+/// Video reward that adds dozer dollars to the player (see IncentiveRewardPlayerResource).
 /// </summary>
-public class IncentiveRewardDozerDollars : IncentiveReward
+public class IncentiveRewardDozerDollars : IncentiveRewardPlayerResource
 {
-	[SerializeField] private int m_default_amount = 0;
-
 	/// <summary>
 	/// The component on the incentive manager object; set in Awake.
 	/// </summary>
@@ -19,34 +14,9 @@ public class IncentiveRewardDozerDollars : IncentiveReward
 	public override IncentiveRewardType Identifier { get { return IncentiveRewardType.PremiumCurrency; } }
 
 	/// <summary>
-	/// The serialized default amount, as text.
+	/// The dozer dollars.
 	/// </summary>
-	public override string DefaultReward { get { return m_default_amount.ToString(); } }
-
-	/// <summary>
-	/// Adds the amount named by the reward string; nothing is added for an amount of zero or less.
-	/// </summary>
-	public override void on_success(string reward)
-	{
-		int amount;
-		if (!int.TryParse(reward, out amount))
-		{
-			amount = m_default_amount;
-		}
-		Reward = reward;
-		if (amount <= 0)
-		{
-			return;
-		}
-		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PremiumCurrency, amount, PlayerResourceChangeType.IncentiveAd);
-	}
-
-	/// <summary>
-	/// Nothing was given, so nothing is undone.
-	/// </summary>
-	public override void on_failure()
-	{
-	}
+	protected override PlayerResourceType ResourceType { get { return PlayerResourceType.PremiumCurrency; } }
 
 	private void Awake()
 	{

@@ -8,10 +8,7 @@ using UnityEngine;
 public class UIGrid : UIWidgetContainer
 {
     public enum Arrangement { Horizontal, Vertical, CellSnap }
-    public enum Sorting { None, Alphabetic, Horizontal, Vertical, Custom }
-
     public Arrangement arrangement = Arrangement.Horizontal;
-    public Sorting sorting = Sorting.None;
     /// The point of the whole block of cells that sits on this object.
     public UIWidget.Pivot pivot = UIWidget.Pivot.TopLeft;
     /// Cells per row (Horizontal) or column (Vertical); 0 puts all in one line.
@@ -19,11 +16,7 @@ public class UIGrid : UIWidgetContainer
     public float cellWidth = 200f;
     public float cellHeight = 200f;
     public bool animateSmoothly;
-    /// Inactive children get no cell.
-    public bool hideInactive = true;
     public bool keepWithinPanel;
-    /// The order used with Sorting.Custom.
-    public Comparison<Transform> onCustomSort;
     /// Called after each Reposition.
     public Action onReposition;
     /// Set to lay the children out on the next Update.
@@ -31,19 +24,6 @@ public class UIGrid : UIWidgetContainer
 
     private void Start() { Reposition(); }
     private void Update() { if (repositionNow) Reposition(); }
-
-    /// The children that get a cell, in layout order.
-    public List<Transform> GetChildList()
-    {
-        var children = new List<Transform>();
-        foreach (Transform t in transform)
-            if (!hideInactive || t.gameObject.activeSelf) children.Add(t);
-        if (sorting == Sorting.Alphabetic) children.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
-        else if (sorting == Sorting.Horizontal) children.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
-        else if (sorting == Sorting.Vertical) children.Sort((a, b) => b.localPosition.y.CompareTo(a.localPosition.y));
-        else if (sorting == Sorting.Custom && onCustomSort != null) children.Sort(onCustomSort);
-        return children;
-    }
 
     /// Puts each child in its cell now: the first at (0,0), the next one cellWidth to the right (or
     /// cellHeight down), a new line after maxPerLine cells.

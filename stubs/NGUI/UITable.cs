@@ -8,19 +8,13 @@ using UnityEngine;
 public class UITable : UIWidgetContainer
 {
     public enum Direction { Down, Up }
-    public enum Sorting { None, Alphabetic, Horizontal, Vertical, Custom }
-
     /// Children per row; 0 puts all of them in one row.
     public int columns;
     public Direction direction = Direction.Down;
-    public Sorting sorting = Sorting.None;
     public UIWidget.Pivot pivot = UIWidget.Pivot.TopLeft;
     /// Space around each cell.
     public Vector2 padding = Vector2.zero;
-    public bool hideInactive = true;
     public bool keepWithinPanel;
-    /// The order used with Sorting.Custom.
-    public Comparison<Transform> onCustomSort;
     /// Called after each Reposition.
     public Action onReposition;
     /// Set to lay the children out on the next Update.
@@ -28,19 +22,6 @@ public class UITable : UIWidgetContainer
 
     private void Start() { Reposition(); }
     private void Update() { if (repositionNow) Reposition(); }
-
-    /// The children that get a cell, in layout order.
-    public List<Transform> GetChildList()
-    {
-        var children = new List<Transform>();
-        foreach (Transform t in transform)
-            if (!hideInactive || t.gameObject.activeSelf) children.Add(t);
-        if (sorting == Sorting.Alphabetic) children.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
-        else if (sorting == Sorting.Horizontal) children.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
-        else if (sorting == Sorting.Vertical) children.Sort((a, b) => b.localPosition.y.CompareTo(a.localPosition.y));
-        else if (sorting == Sorting.Custom && onCustomSort != null) children.Sort(onCustomSort);
-        return children;
-    }
 
     /// The rectangle (min and max corner, relative to the child) that the child's widgets cover.
     private static void Measure(Transform child, out Vector2 min, out Vector2 max)
