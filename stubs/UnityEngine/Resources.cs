@@ -82,7 +82,7 @@ namespace UnityEngine
                 if (script != null)
                 {
                     var so = (ScriptableObject)Activator.CreateInstance(script, true);
-                    using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file))) Fill(so, doc.RootElement);
+                    JsonUtility.FromJsonOverwrite(File.ReadAllText(file), so);
                     Engine.Call(so, "Awake");
                     Engine.Call(so, "OnEnable");
                     return so;
@@ -129,47 +129,6 @@ namespace UnityEngine
                 if (found != null && typeof(ScriptableObject).IsAssignableFrom(found)) return found;
             }
             return null;
-        }
-
-        /// Sets an object's fields from a JSON object of its serialized fields (Unity's names, m_… included).
-        internal static void Fill(object target, JsonElement json)
-        {
-            foreach (JsonProperty p in json.EnumerateObject())
-            {
-                if (p.Name == "m_Script") continue;
-                FieldInfo field = null;
-                for (Type t = target.GetType(); t != null && field == null; t = t.BaseType)
-                    field = t.GetField(p.Name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (field == null) { Debug.LogWarning("Resources: " + target.GetType().Name + " has no field " + p.Name); continue; }
-                field.SetValue(target, Convert(p.Value, field.FieldType));
-            }
-        }
-        private static object Convert(JsonElement v, Type type)
-        {
-            if (v.ValueKind == JsonValueKind.Null) return type.IsValueType ? Activator.CreateInstance(type) : null;
-            if (type == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
-            if (type == typeof(bool)) return v.ValueKind == JsonValueKind.Number ? v.GetInt32() != 0 : v.GetBoolean();
-            if (type.IsEnum) return v.ValueKind == JsonValueKind.String ? Enum.Parse(type, v.GetString()) : Enum.ToObject(type, v.GetInt64());
-            if (type.IsPrimitive || type == typeof(decimal)) return System.Convert.ChangeType(v.GetDouble(), type, System.Globalization.CultureInfo.InvariantCulture);
-            if (type.IsArray)
-            {
-                Type element = type.GetElementType();
-                var items = v.EnumerateArray().Select(e => Convert(e, element)).ToArray();
-                Array array = Array.CreateInstance(element, items.Length);
-                for (int i = 0; i < items.Length; i++) array.SetValue(items[i], i);
-                return array;
-            }
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-            {
-                var list = (IList)Activator.CreateInstance(type);
-                foreach (JsonElement e in v.EnumerateArray()) list.Add(Convert(e, type.GetGenericArguments()[0]));
-                return list;
-            }
-            if (typeof(Object).IsAssignableFrom(type))
-                return v.ValueKind == JsonValueKind.String ? Load(v.GetString(), type) : null;
-            object value = type.IsValueType ? Activator.CreateInstance(type) : (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type));
-            Fill(value, v);
-            return value;
         }
     }
 }
