@@ -55,15 +55,7 @@ public static class Program
 			}
 		}
 		if (frames == int.MaxValue && seconds == float.MaxValue && scene != "UnitTests") frames = 600;
-		Engine.SceneNames.AddRange(s_scenes.Keys);
-		Engine.SceneLoader = load_scene;
-		Engine.LoadSceneNow(scene);
-		if (accept_terms)
-		{
-			// The device's prompt reports the player's answer to the game.
-			Type terms = Type.GetType("CyleBex.NativeUtilities.TermsOfServiceManager, Game");
-			terms?.GetMethod("on_gdpr_prompt_result")?.Invoke(null, new object[] { true });
-		}
+		start(scene, accept_terms);
 		if (scene == "UnitTests" && UnityEngine.Object.FindObjectOfType(typeof(MonoBehaviour)) == null)
 		{
 			Debug.LogError("host: the in-game unit tests are not in the build yet");
@@ -74,24 +66,48 @@ public static class Program
 		return Debug.ExceptionCount > 0 ? 1 : 0;
 	}
 
+	/// <summary>
+	/// Loads the first scene, as the engine does when the program starts; the frame loop is the caller's.
+	/// </summary>
+	public static void start(string scene, bool accept_terms)
+	{
+		Engine.SceneNames.AddRange(s_scenes.Keys);
+		Engine.SceneLoader = load_scene;
+		SceneData.Blanks = (component, left_empty) => wire(component, component, 2, left_empty);
+		Engine.LoadSceneNow(scene);
+		if (accept_terms)
+		{
+			// The device's prompt reports the player's answer to the game.
+			Type terms = Type.GetType("CyleBex.NativeUtilities.TermsOfServiceManager, Game");
+			terms?.GetMethod("on_gdpr_prompt_result")?.Invoke(null, new object[] { true });
+		}
+	}
+
 	private static bool load_scene(string name)
 	{
 		if (!s_scenes.TryGetValue(name, out string[] scripts)) return false;
+		// The values that the scene's objects hold (Scenes/<name>.json beside the program): the scene's own data.
+		string file = System.IO.Path.Combine(AppContext.BaseDirectory, "Scenes", name + ".json");
+		using System.Text.Json.JsonDocument data = System.IO.File.Exists(file) ? System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(file)) : null;
+		var elsewhere = new HashSet<string>();
+		if (data != null && data.RootElement.TryGetProperty("held_elsewhere", out System.Text.Json.JsonElement held))
+			foreach (System.Text.Json.JsonElement script in held.EnumerateArray()) elsewhere.Add(script.GetString());
 		// The scene's scripts sit under one root object named after the scene, as a scene groups its managers.
 		// As Unity loads a scene, every object is in it and active before the first Awake: the root is activated
 		// once, when all are made and wired (Awake and OnEnable run object by object, and FindObjectOfType finds
 		// the objects not awoken yet).
 		var root = new GameObject(name);
 		root.SetActive(false);
-		foreach (string script in scripts.SelectMany(expand))
+		foreach (string script in scripts.SelectMany(expand).Where(s => !elsewhere.Contains(s)))
 		{
 			Type type = Type.GetType(script + ", Game");
 			if (type == null) { Debug.Log("host: " + script + " is not in the build yet"); continue; }
 			var holder = new GameObject(script);
 			holder.transform.SetParent(root.transform, false);
-			Component component = holder.AddComponent(type);
-			wire(component, component, 2);
+			holder.AddComponent(type);
 		}
+		if (data != null) SceneData.Apply(root, data.RootElement);
+		else SceneData.Fill(root);
 		root.SetActive(true);
 		return true;
 	}
@@ -112,8 +128,10 @@ public static class Program
 	/// </summary>
 	private static bool is_scene_singleton(Type type)
 	{
+		// A subclass of a scene manager (ShakeSystemCannon for ShakeSystem) stands in its place only where the scene's
+		// data names it.
 		for (Type t = type.BaseType; t != null; t = t.BaseType)
-			if (t.IsGenericType && t.GetGenericTypeDefinition().Name.StartsWith("MonoBehaviourSingleton")) return true;
+			if (t.IsGenericType && t.GetGenericTypeDefinition().Name.StartsWith("MonoBehaviourSingleton")) return t.GetGenericArguments()[0] == type;
 		return typeof(MonoBehaviour).IsAssignableFrom(type) && type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 			.Any(f => f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition().Name.StartsWith("SingletonObject") && f.FieldType.GetGenericArguments()[0] == type);
 	}
@@ -126,26 +144,40 @@ public static class Program
 	/// object holding that component, as missing art is blank), and arrays, lists, strings and serializable classes
 	/// (with their own fields, in turn) are empty, never null, as Unity's deserialization leaves them.
 	/// </summary>
-	private static void wire(object target, Component owner, int depth)
+	private static void wire(object target, Component owner, int depth, ISet<string> left_empty = null)
 	{
 		for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
 		{
 			foreach (FieldInfo field in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 			{
 				if (field.IsInitOnly || field.IsNotSerialized || !(field.IsPublic || field.IsDefined(typeof(SerializeField), true))) continue;
+				if (left_empty != null && left_empty.Contains(field.Name)) continue;
 				object value = field.GetValue(target);
 				if (value is Array sized && sized.Rank == 1)
 				{
 					// An array that the code sizes itself (a row of reels, say): the scene sets each of its slots.
 					for (int i = 0; i < sized.Length; i++)
 						if (sized.GetValue(i) == null) sized.SetValue(make_placeholder(sized.GetType().GetElementType(), field.Name + i, owner, depth), i);
+				}
+				// The values that the scene's data gives are filled in turn, as Unity leaves none of their fields null.
+				if (value is System.Collections.IList items)
+				{
+					foreach (object item in items) fill_serializable(item, owner, depth);
 					continue;
 				}
-				if (value != null && !(value is UnityEngine.Object o && o == null)) continue;
+				if (value != null && !(value is UnityEngine.Object o && o == null)) { fill_serializable(value, owner, depth); continue; }
 				object placeholder = make_placeholder(field.FieldType, field.Name, owner, depth);
 				if (placeholder != null) field.SetValue(target, placeholder);
 			}
 		}
+	}
+
+	private static void fill_serializable(object value, Component owner, int depth)
+	{
+		Type type = value?.GetType();
+		if (type == null || value is UnityEngine.Object || value is string || !type.IsClass || !type.IsSerializable || !s_filling.Add(type)) return;
+		wire(value, owner, depth);
+		s_filling.Remove(type);
 	}
 
 	/// <summary>The serializable classes being filled, so that a class that holds its own type ends.</summary>

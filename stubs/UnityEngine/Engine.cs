@@ -34,6 +34,9 @@ namespace UnityEngine
         private static int s_epoch;
         internal static float s_level_load_time;
 
+        /// The assemblies of the program that this engine runs: those of its own load context.
+        internal static IEnumerable<Assembly> Assemblies() { return System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Engine).Assembly).Assemblies; }
+
         internal static void AddToScene(GameObject go) { go.m_in_scene = true; s_scene.Add(go); }
         internal static GameObject[] SceneObjects() { return s_scene.ToArray(); }
         public static GameObject[] RootObjects() { return s_scene.Where(g => g.transform.m_parent == null).ToArray(); }

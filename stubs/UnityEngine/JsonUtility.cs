@@ -3,7 +3,8 @@
 // primitive, string, enum (as its number), [Serializable] class/struct, Unity struct (Vector2/3/4, Quaternion,
 // Color, Color32, Rect, Bounds, Matrix4x4), array or List<T> of those, and UnityEngine.Object ({"instanceID":n});
 // a null string is written "", a null array [], a null [Serializable] object as a new one, ten levels deep at most.
-// Read: the fields found in the JSON are set, the others keep their values; object references are not read.
+// Read: the fields found in the JSON are set, the others keep their values; object references are not read (but for
+// the start's scene and prefab data, SceneData).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -73,6 +74,18 @@ namespace UnityEngine
                 target = ReadInto(target, target.GetType(), doc.RootElement, 0);
             }
         }
+
+        /// The start's scene and prefab data (SceneData): the fields found in the JSON are set, object references too,
+        /// through resolve.
+        internal static void Overwrite(JsonElement json, object target, Func<JsonElement, Type, object> resolve)
+        {
+            Func<JsonElement, Type, object> before = s_resolve;
+            s_resolve = resolve;
+            try { ReadInto(target, target.GetType(), json, 0); }
+            finally { s_resolve = before; }
+        }
+        [ThreadStatic] private static Func<JsonElement, Type, object> s_resolve;
+        internal static Vector3 ReadVector3(JsonElement json) { return (Vector3)ReadUnityStruct(json, typeof(Vector3), Vector3.zero); }
 
         // ---- which fields ----
         private static readonly Type[] s_unity_structs = { typeof(Vector2), typeof(Vector3), typeof(Vector4), typeof(Quaternion), typeof(Color), typeof(Color32), typeof(Rect), typeof(Bounds), typeof(Matrix4x4) };
@@ -242,7 +255,12 @@ namespace UnityEngine
                 if (type == typeof(ulong)) { value = v.ValueKind == JsonValueKind.Number && v.TryGetUInt64(out ulong u) ? u : (ulong)Number(v); return true; }
                 if (type == typeof(long)) { value = v.ValueKind == JsonValueKind.Number && v.TryGetInt64(out long l) ? l : (long)Number(v); return true; }
                 if (type.IsPrimitive) { value = Convert.ChangeType((long)Number(v), type, CultureInfo.InvariantCulture); return true; }
-                if (typeof(Object).IsAssignableFrom(type)) return false;
+                if (typeof(Object).IsAssignableFrom(type))
+                {
+                    if (s_resolve == null) return false;
+                    value = s_resolve(v, type);
+                    return true;
+                }
                 if (s_unity_structs.Contains(type)) { value = ReadUnityStruct(v, type, current ?? Activator.CreateInstance(type)); return true; }
                 Type element = ElementType(type);
                 if (element != null)

@@ -2,7 +2,8 @@
 // (ScriptableObject) is made from the JSON file of its serialized fields, Resources/<path>.json, whose "m_Script"
 // names its class as a Unity asset file does (so an untyped Load finds it too), in the folders
 // given by the setting UNITY_RESOURCES_PATH (separated by the path separator) and in Resources/ beside the program;
-// a text asset from Resources/<path>.txt|.json|.bytes; a prefab, texture, sound or other art comes back as a blank
+// a prefab from the JSON of its object tree (SceneData); a text asset from Resources/<path>.txt|.json|.bytes; a prefab
+// that the repo lacks, a texture, sound or other art comes back as a blank
 // placeholder of the asked type (art is not in the repo).
 using System;
 using System.Collections;
@@ -73,6 +74,15 @@ namespace UnityEngine
         }
         private static Object Make(string path, Type type)
         {
+            if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                string tree = FindFile(path, ".json");
+                if (tree != null && SceneData.IsTree(File.ReadAllText(tree)))
+                {
+                    GameObject prefab = SceneData.Build(File.ReadAllText(tree), Path.GetFileName(path));
+                    return typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : prefab;
+                }
+            }
             if (type == typeof(Object) || typeof(ScriptableObject).IsAssignableFrom(type))
             {
                 string file = FindFile(path, ".json");
@@ -123,7 +133,7 @@ namespace UnityEngine
             using JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file));
             if (doc.RootElement.ValueKind != JsonValueKind.Object || !doc.RootElement.TryGetProperty("m_Script", out JsonElement name)) return null;
             string type_name = name.GetString();
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (Assembly assembly in Engine.Assemblies())
             {
                 Type found = assembly.GetType(type_name);
                 if (found != null && typeof(ScriptableObject).IsAssignableFrom(found)) return found;
