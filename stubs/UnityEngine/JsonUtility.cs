@@ -86,6 +86,14 @@ namespace UnityEngine
         }
         [ThreadStatic] private static Func<JsonElement, Type, object> s_resolve;
         internal static Vector3 ReadVector3(JsonElement json) { return (Vector3)ReadUnityStruct(json, typeof(Vector3), Vector3.zero); }
+        /// One value of the type, as a field of it is read; false when the JSON does not fit the type.
+        internal static bool TryReadValue(JsonElement json, Type type, object current, Func<JsonElement, Type, object> resolve, out object value)
+        {
+            Func<JsonElement, Type, object> before = s_resolve;
+            s_resolve = resolve;
+            try { return TryRead(json, type, current, 0, out value); }
+            finally { s_resolve = before; }
+        }
 
         // ---- which fields ----
         private static readonly Type[] s_unity_structs = { typeof(Vector2), typeof(Vector3), typeof(Vector4), typeof(Quaternion), typeof(Color), typeof(Color32), typeof(Rect), typeof(Bounds), typeof(Matrix4x4) };

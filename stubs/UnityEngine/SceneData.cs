@@ -1,9 +1,10 @@
 // Not a Unity type: builds GameObjects from the plain JSON that the repo ships in place of Unity's scene and prefab
 // files (a prefab is Resources/<path>.json, which Resources.Load builds; a scene's values are a file that the start
 // applies). A node is
-//   { "name": "Plow", "active": false, "position": {"x":0,"y":0,"z":1},
+//   { "name": "Plow", "active": false, "tag": "Untagged", "layer": 0, "position": {"x":0,"y":0,"z":1},
 //     "scripts": { "Plow": { "m_speed": 1.5, "m_target": "Arm/Tip" } }, "children": [ nodes ] }
-// Field values follow JsonUtility's rules. A reference to a GameObject or component is the path of an object of the
+// Field values follow JsonUtility's rules; an engine or toolkit component (collider, camera, label) takes its public
+// properties by name. A reference to a GameObject or component is the path of an object of the
 // same tree ("" for its root, "A/B" below it), whose component of the field's type is taken ("A/B#Script" names the
 // script where the object holds several of that type), or "Resources:<path>" for an asset; null leaves the field empty. Applied to a tree that exists (a scene), a node whose name matches an
 // object there adds to that object. What the data leaves empty is handed to Blanks: the start's placeholders.
@@ -73,6 +74,8 @@ namespace UnityEngine
         private static void Make(GameObject go, JsonElement node, HashSet<Transform> existing, List<KeyValuePair<Component, JsonElement>> values)
         {
             if (node.TryGetProperty("active", out JsonElement active)) go.m_active_self = active.GetBoolean();
+            if (node.TryGetProperty("tag", out JsonElement tag)) go.tag = tag.GetString();
+            if (node.TryGetProperty("layer", out JsonElement layer)) go.layer = layer.GetInt32();
             if (node.TryGetProperty("position", out JsonElement position))
                 go.transform.localPosition = JsonUtility.ReadVector3(position);
             if (node.TryGetProperty("scripts", out JsonElement scripts))
@@ -100,7 +103,16 @@ namespace UnityEngine
             HashSet<string> nulls = s_filled.GetValue(component, _ => new HashSet<string>());
             foreach (JsonProperty field in fields.EnumerateObject())
                 if (field.Value.ValueKind == JsonValueKind.Null) nulls.Add(field.Name);
-            JsonUtility.Overwrite(fields, component, (value, type) => Resolve(value, type, root));
+            Func<JsonElement, Type, object> resolve = (value, type) => Resolve(value, type, root);
+            if (component.GetType().Assembly != typeof(SceneData).Assembly) { JsonUtility.Overwrite(fields, component, resolve); return; }
+            // An engine or toolkit component holds its values in properties (a collider's size, a camera's depth).
+            foreach (JsonProperty field in fields.EnumerateObject())
+            {
+                PropertyInfo property = component.GetType().GetProperty(field.Name, BindingFlags.Public | BindingFlags.Instance);
+                if (property == null || !property.CanWrite) { Debug.LogError("SceneData: " + component.GetType().Name + " has no " + field.Name); continue; }
+                if (JsonUtility.TryReadValue(field.Value, property.PropertyType, property.CanRead ? property.GetValue(component) : null, resolve, out object value))
+                    property.SetValue(component, value);
+            }
         }
 
         private static object Resolve(JsonElement value, Type type, GameObject root)

@@ -39,6 +39,27 @@ public static class Play
 		until(() => MonoBehaviourSingleton<Main>.Instance != null && MonoBehaviourSingleton<Main>.Instance.IsDoneInitializing, 60f, "Main done initializing");
 	}
 
+	/// <summary>
+	/// The player's finger on an object of the scene, as the device reports it: a touch that begins (and, a frame
+	/// later, ends) at the object's place on the screen (moved sideways by x in the world); the input manager finds
+	/// what lies under it.
+	/// </summary>
+	public static void touch(GameObject target, float x = 0f)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(target.GetComponent<Collider>().bounds.center + new Vector3(x, 0f, 0f));
+		Input.SetTouches(new Touch { position = new Vector2(screen.x, screen.y), phase = TouchPhase.Began });
+		Engine.RunFrame();
+		Input.SetTouches(new Touch { position = new Vector2(screen.x, screen.y), phase = TouchPhase.Ended });
+		Engine.RunFrame();
+		Input.SetTouches();
+	}
+
+	/// <summary>What the physics engine reports when an item's collider enters a detector's trigger.</summary>
+	public static void enter_trigger(Component detector, ItemCollectable item)
+	{
+		detector.SendMessage("OnTriggerEnter", item.GetComponent<Collider>());
+	}
+
 	public static int amount(PlayerResourceType type)
 	{
 		return MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(type);
