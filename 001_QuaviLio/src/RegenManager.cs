@@ -123,8 +123,9 @@ public class RegenManager : MonoBehaviourSingleton<RegenManager>
 	}
 
 	/// <summary>
-	/// Restores the online countdown and starts tracking the time the game is away. The first
-	/// offline payment is made by handle_offline_item_regen when the first machine loads.
+	/// Restores the online countdown and starts tracking the time the game is away. The offline
+	/// payment for the time since the last session is made by handle_offline_item_regen when the
+	/// player comes back (the machine's welcome path, or a resume).
 	/// </summary>
 	public void init()
 	{
@@ -134,6 +135,9 @@ public class RegenManager : MonoBehaviourSingleton<RegenManager>
 		{
 			m_seconds_until_next_regen = OnlineRegenRate;
 		}
+
+		// A first start has no earlier session to pay for: its time is kept from now on.
+		m_offline_regen_handled = !SaveSystemHelper.has_key(SAVE_KEY_LAST_REGEN_TIME);
 
 		SessionManager.OnApplicationPauseEvent += on_application_pause_listener;
 		SessionManager.OnApplicationResumeEvent += on_application_resume_listener;

@@ -68,4 +68,93 @@ public class MachineTests
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
+
+	private static PlayerResourceManager resources { get { return MonoBehaviourSingleton<PlayerResourceManager>.Instance; } }
+
+	private static void set_coins(int amount)
+	{
+		resources.remove_amount(PlayerResourceType.PrimaryCurrency, resources.get_amount(PlayerResourceType.PrimaryCurrency), PlayerResourceChangeType.Debug);
+		resources.add_amount(PlayerResourceType.PrimaryCurrency, amount, PlayerResourceChangeType.Debug);
+	}
+
+	[Fact]
+	public void coins_regenerate_while_playing_up_to_the_limit() { FreshStart.run(typeof(MachineTests), nameof(online_regen), new_data()); }
+
+	public static object online_regen(string data)
+	{
+		Play.start_to_machine(data);
+		RegenManager regen = MonoBehaviourSingleton<RegenManager>.Instance;
+		set_coins(0);
+		Play.frames((int)((regen.SecondsUntilNextRegen + regen.OnlineRegenRate) * 60f) + 2);
+		Assert.Equal(2, Play.amount(PlayerResourceType.PrimaryCurrency));
+		// One below the limit: one more coin, then no more.
+		set_coins(regen.RegenLimit - 1);
+		Play.frames(regen.OnlineRegenRate * 3 * 60);
+		Assert.Equal(regen.RegenLimit, Play.amount(PlayerResourceType.PrimaryCurrency));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void coins_regenerate_while_away_and_are_paid_on_return() 
+	{
+		string data = new_data();
+		FreshStart.run(typeof(MachineTests), nameof(leave_with_five_coins), data);
+		// An hour later by the game's clock (its QA override file, read at the first look at the clock).
+		File.WriteAllText(Path.Combine(data, "GCDateTime.txt"), System.DateTime.UtcNow.AddHours(1).ToString("o"));
+		int coins = (int)FreshStart.run(typeof(MachineTests), nameof(come_back), data);
+		Assert.InRange(coins, 5 + 3600 / 600, 5 + 3600 / 600 + 1);
+	}
+
+	public static object leave_with_five_coins(string data)
+	{
+		Play.start_to_machine(data);
+		set_coins(5);
+		Engine.Quit();
+		return null;
+	}
+
+	public static object come_back(string data)
+	{
+		Play.start(data);
+		Play.until(() => DialogWelcomeBack.IsDisplayed, 30f, "welcome back shown");
+		Assert.Equal(0, Debug.ExceptionCount);
+		return Play.amount(PlayerResourceType.PrimaryCurrency);
+	}
+
+	[Fact]
+	public void currencies_are_spent_only_as_far_as_they_go() { FreshStart.run(typeof(MachineTests), nameof(spend), new_data()); }
+
+	public static object spend(string data)
+	{
+		Play.start_to_machine(data);
+		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+		Assert.True(resources.remove_amount(PlayerResourceType.PremiumCurrency, dollars, PlayerResourceChangeType.Debug));
+		Assert.False(resources.remove_amount(PlayerResourceType.PremiumCurrency, 1, PlayerResourceChangeType.Debug));
+		Assert.Equal(0, Play.amount(PlayerResourceType.PremiumCurrency));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void the_shake_meter_fills_while_playing_and_the_shake_button_spends_it() { FreshStart.run(typeof(MachineTests), nameof(shake), new_data()); }
+
+	public static object shake(string data)
+	{
+		Play.start_to_machine(data);
+		ShakeSystem shake = MonoBehaviourSingleton<ShakeSystem>.Instance;
+		GameObject button = MonoBehaviourSingleton<HUDManager>.Instance.CurrentHUDTop.transform.Find("ShakeButton").gameObject;
+		// Nothing charged: the button does nothing.
+		UICamera.Click(button);
+		Assert.False(shake.IsShaking);
+		// Minutes of play, in frames of a quarter second.
+		Engine.FrameStep = 0.25f;
+		Play.until(() => shake.CurrentShakeLevel == ShakeSystem.ShakeLevel.Small, ShakeSystem.POINTS_PER_SHAKE_LEVEL + 10, "one shake level charged");
+		Engine.FrameStep = 1f / 60f;
+		UICamera.Click(button);
+		Assert.True(shake.IsShaking);
+		Assert.Equal(ShakeSystem.ShakeLevel.None, shake.CurrentShakeLevel);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
 }
