@@ -7,8 +7,8 @@ using UnityEngine;
 
 /// <summary>
 /// A/B testing through Leanplum: sets it up for the player, downloads the variable values the
-/// dashboard serves (the SDK stand-in serves none, so the variables keep their defaults unless an
-/// override file forces them), raises OnDownloadsFinished when the download is done, passes user
+/// dashboard serves (an override file forces a value over them; a variable the dashboard does not
+/// serve keeps its default), raises OnDownloadsFinished when the download is done, passes user
 /// attributes on, and lists and exports the variables for the debug menu and feedback mails.
 /// </summary>
 public class ABTestManager : Singleton<ABTestManager>
@@ -278,17 +278,35 @@ public class ABTestManager : Singleton<ABTestManager>
 	}
 
 	/// <summary>
-	/// Reads the override files and fetches the values the dashboard serves for the user, then
-	/// raises OnDownloadsFinished. The SDK stand-in serves no values, so the served set is empty.
+	/// Reads the override files and fetches the values the dashboard serves for the user (nested
+	/// groups become dotted names, as the variables are named), then raises OnDownloadsFinished.
 	/// </summary>
 	private void download_variables()
 	{
 		Singleton<ABVariableFileOverrides>.Instance.load();
-		m_dashboard_values = new Dictionary<string, object>(StringComparer.Ordinal);
-		Action handler = OnDownloadsFinished;
-		if (handler != null)
+		Leanplum.ForceContentUpdate(() =>
 		{
-			handler();
+			m_dashboard_values = new Dictionary<string, object>(StringComparer.Ordinal);
+			add_dashboard_values(string.Empty, Leanplum.ObjectForKeyPath());
+			Action handler = OnDownloadsFinished;
+			if (handler != null)
+			{
+				handler();
+			}
+		});
+	}
+
+	private void add_dashboard_values(string prefix, object value)
+	{
+		Dictionary<string, object> group = value as Dictionary<string, object>;
+		if (group == null)
+		{
+			m_dashboard_values[prefix] = value;
+			return;
+		}
+		foreach (KeyValuePair<string, object> pair in group)
+		{
+			add_dashboard_values(prefix.Length == 0 ? pair.Key : prefix + "." + pair.Key, pair.Value);
 		}
 	}
 

@@ -60,6 +60,19 @@ public static class Play
 		detector.SendMessage("OnTriggerEnter", item.GetComponent<Collider>());
 	}
 
+	/// <summary>The player earns the XP of the levels up to the one given, as XP rewards give it.</summary>
+	public static void reach_level(int level)
+	{
+		Progression progression = MonoBehaviourSingleton<Progression>.Instance;
+		while (progression.CurrentLevel < level) progression.add_xp(progression.NextLevelXPRequirement - progression.CurrentXP);
+	}
+
+	/// <summary>The HUD's button of that name.</summary>
+	public static GameObject hud_button(string name)
+	{
+		return MonoBehaviourSingleton<HUDManager>.Instance.CurrentHUDTop.transform.Find(name).gameObject;
+	}
+
 	public static int amount(PlayerResourceType type)
 	{
 		return MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(type);
