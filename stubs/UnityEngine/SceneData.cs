@@ -7,7 +7,7 @@
 // properties by name. A reference to a GameObject or component is the path of an object of the
 // same tree ("" for its root, "A/B" below it), whose component of the field's type is taken ("A/B#Script" names the
 // script where the object holds several of that type), or "Resources:<path>" for an asset; null leaves the field empty. Applied to a tree that exists (a scene), a node whose name matches an
-// object there adds to that object. What the data leaves empty is handed to Blanks: the start's placeholders.
+// object there adds to that object; one that names an object of the tree's top below another node moves it there. What the data leaves empty is handed to Blanks: the start's placeholders.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -91,6 +91,13 @@ namespace UnityEngine
             {
                 string name = Name(child, "GameObject");
                 Transform found = go.transform.m_children.FirstOrDefault(t => t.name == name && existing.Contains(t));
+                // An object that the tree held at its top (a scene manager's), named again below a new object, moves
+                // there, as a scene nests it (a manager beside the objects it looks for under its parent).
+                if (found == null && go.transform.root != go.transform)
+                {
+                    found = go.transform.root.m_children.FirstOrDefault(t => t.name == name && existing.Contains(t));
+                    found?.SetParent(go.transform, false);
+                }
                 GameObject target = found != null ? found.gameObject : new GameObject(name, go.m_in_scene);
                 if (found == null) target.transform.SetParent(go.transform, false);
                 Make(target, child, existing, values);
