@@ -506,7 +506,7 @@ public class CollectionsManager : MonoBehaviourSingleton<CollectionsManager>
 		if (collection == null)
 		{
 			Debug.LogError("CollectionsManager: no prize line holds " + item.ItemCollectableID, item);
-			remove_prize_from_play(item, false);
+			destroy_delisted_prize(item);
 			return;
 		}
 
@@ -517,7 +517,7 @@ public class CollectionsManager : MonoBehaviourSingleton<CollectionsManager>
 
 		if (on_prize_collected_event != null) { on_prize_collected_event(item, xp_earned, false); }
 		if (on_trinket_received_event != null) { on_trinket_received_event(); }
-		remove_prize_from_play(item, false);
+		destroy_delisted_prize(item);
 	}
 
 	/// <summary>
@@ -528,7 +528,7 @@ public class CollectionsManager : MonoBehaviourSingleton<CollectionsManager>
 		if (item == null) { return; }
 		Activator.activate_all_activators(item, Activator.TriggerType.OnGutter);
 		if (on_prize_guttered_event != null) { on_prize_guttered_event(item); }
-		remove_prize_from_play(item, false);
+		destroy_delisted_prize(item);
 	}
 
 	/// <summary>
@@ -537,7 +537,17 @@ public class CollectionsManager : MonoBehaviourSingleton<CollectionsManager>
 	public void discard_item(ItemCollectable item)
 	{
 		if (item == null) { return; }
-		remove_prize_from_play(item, false);
+		destroy_delisted_prize(item);
+	}
+
+	/// <summary>
+	/// Destroys a prize that the item system has already taken off the field (ItemCollector delists
+	/// an item before its system's handler runs).
+	/// </summary>
+	void destroy_delisted_prize(ItemCollectable prize)
+	{
+		prize.prepare_for_deletion();
+		Object.Destroy(prize.gameObject);
 	}
 
 	/// <summary>

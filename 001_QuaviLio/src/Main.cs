@@ -182,6 +182,7 @@ public class Main : MonoBehaviourSingleton<Main>
 		// CollectionsManager comes before SpinWheelManager and FTUESpawnManager, which depend on
 		// it.
 		MonoBehaviourSingleton<CollectionsManager>.Instance.init();
+		PrizeBoxPremiumPower.init(MonoBehaviourSingleton<CollectionsManager>.Instance);
 
 		MonoBehaviourSingleton<CoinManager>.Instance.init();
 		MonoBehaviourSingleton<CoinManagerUI>.Instance.init();

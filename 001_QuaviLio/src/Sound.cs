@@ -585,6 +585,7 @@ public class Sound: MonoBehaviourSingleton<Sound>
     private void Awake()
     {
         MonoBehaviourSingleton<Sound>.Instance = this;
+        State.s_sound_script = this;
 
         // Set up the master audio source
         s_audio_source = GetComponent<AudioSource>();

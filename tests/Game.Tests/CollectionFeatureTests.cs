@@ -14,6 +14,18 @@ public class CollectionFeatureTests
 
 	private static Component pit() { return MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(); }
 
+	private static DialogManager dialogs() { return MonoBehaviourSingleton<DialogManager>.Instance; }
+
+	/// <summary>A HUD bonus button, then the button of the confirmation dialog that it opens.</summary>
+	private static void buy_from_hud(string item)
+	{
+		UICamera.Click(Play.hud_button(item + "Button"));
+		Play.frames(2);
+		GameObject confirmation = dialogs().get_dialog("BonusItemConfirmation").gameObject;
+		UICamera.Click(confirmation.GetComponentInChildren<BonusItemButton>().gameObject);
+		Play.frames(2);
+	}
+
 	[Fact]
 	public void puzzles_unlock_at_their_level_pieces_fill_the_board_and_a_full_board_pays() { FreshStart.run(typeof(CollectionFeatureTests), nameof(puzzles), new_data()); }
 
@@ -21,15 +33,144 @@ public class CollectionFeatureTests
 	{
 		Play.start_to_machine(data);
 		PuzzleManager puzzles = MonoBehaviourSingleton<PuzzleManager>.Instance;
-		Assert.True(puzzles.IsPuzzleSystemLocked);
-		Assert.Empty(on_field<ItemTypePuzzle>());
+		// Below their level the puzzles button of the prize screen shows the locked dialog.
+		UICamera.Click(Play.hud_button("PrizesButton"));
+		Play.frames(2);
+		UICamera.Click(GameObject.Find("PrizeScreen").transform.Find("PuzzlesButton").gameObject);
+		Play.frames(2);
+		Assert.True(dialogs().is_dialog_open("PuzzlesLocked"));
+		Assert.NotEqual(ScreenType.Puzzle, Menus.CurrentScreen);
+		Menus.set_screen(ScreenType.Main);
+		Play.frames(2);
+		// The unlock drops the first piece of the first board; the pit collects it into the board and the puzzle screen opens.
 		Play.reach_level(ABVariables.PUZZLE_UNLOCK_LEVEL.Value);
-		// The unlock drops the first piece of the first board.
 		ItemTypePuzzle first = Assert.Single(on_field<ItemTypePuzzle>());
 		Assert.Equal("coindozer", first.GroupId);
 		Play.enter_trigger(pit(), first);
 		Play.frames(2);
-		Assert.Equal(1, puzzles.get_board("coindozer").NumPiecesCollected);
+		PuzzleBoard board = puzzles.get_board("coindozer");
+		Assert.Equal(1, board.NumPiecesCollected);
+		Assert.Equal(ScreenType.Puzzle, Menus.CurrentScreen);
+		Transform screen = GameObject.Find("PuzzleScreenRedBrick").transform;
+		UICamera.Click(screen.Find("Piece1Button").gameObject);
+		Assert.True(dialogs().is_dialog_open("PuzzleInfo"));
+		UICamera.Click(dialogs().get_dialog("PuzzleInfo").transform.Find("CloseButton").gameObject);
+		Play.frames(30);
+		Assert.False(dialogs().is_dialog_open("PuzzleInfo"));
+		UICamera.Click(screen.Find("CloseButton").gameObject);
+		Play.frames(2);
+		Assert.Equal(ScreenType.Main, Menus.CurrentScreen);
+		// Pieces bought with dozer dollars from the HUD, each collected; the last fills the board, which pays.
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PremiumCurrency, 10, PlayerResourceChangeType.Debug);
+		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
+		int xp = MonoBehaviourSingleton<Progression>.Instance.CurrentXP;
+		for (int piece = 2; piece <= 3; piece++)
+		{
+			int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+			buy_from_hud("PuzzlePiece");
+			Assert.True(Play.amount(PlayerResourceType.PremiumCurrency) < dollars);
+			ItemTypePuzzle bought = Assert.Single(on_field<ItemTypePuzzle>());
+			Assert.Equal(piece.ToString(), bought.ItemId);
+			Play.enter_trigger(pit(), bought);
+			Play.frames(2);
+			Menus.set_screen(ScreenType.Main);
+			Play.frames(2);
+		}
+		Assert.True(board.IsComplete);
+		Assert.Equal(coins + 200, Play.amount(PlayerResourceType.PrimaryCurrency));
+		Assert.Equal(xp + 50, MonoBehaviourSingleton<Progression>.Instance.CurrentXP);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	private static Coin[] dropped_coins()
+	{
+		return on_field<Coin>().Where(c => c.SpawnType == Coin.CoinSpawnType.Normal && c.GroupId == "Basic").ToArray();
+	}
+
+	[Fact]
+	public void a_prize_from_play_is_collected_sold_once_and_a_full_set_raises_the_line_and_opens_its_tier_dialog() { FreshStart.run(typeof(CollectionFeatureTests), nameof(prizes), new_data()); }
+
+	public static object prizes(string data)
+	{
+		Play.start_to_machine(data);
+		Collection line = MonoBehaviourSingleton<CollectionsManager>.Instance.find_collection_by_identifier("Trinkets");
+		// A run of coins into the pit earns the special drop, whose first turn is a prize.
+		GameObject drop = MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject;
+		for (int i = 0; i < 6; i++) Play.touch(drop, 0.1f * i - 0.25f);
+		foreach (Coin coin in dropped_coins()) Play.enter_trigger(pit(), coin);
+		Play.until(() => on_field<ItemTypePrize>().Length == 1, 5f, "a prize from the special drop");
+		ItemTypePrize prize = on_field<ItemTypePrize>()[0];
+		int index = line.get_index_from_item_id(prize.ItemId);
+		int xp = MonoBehaviourSingleton<Progression>.Instance.CurrentXP;
+		Play.enter_trigger(pit(), prize);
+		Play.frames(2);
+		Assert.Equal(1, line.get_prize_count(index));
+		Assert.True(MonoBehaviourSingleton<Progression>.Instance.CurrentXP > xp);
+		// The prize screen from the HUD: the prize is selected and sold for its value; a second sale, with none held, is refused.
+		Play.frames(30);
+		UICamera.Click(Play.hud_button("PrizesButton"));
+		Play.until(() => GameObject.Find("PrizeScreen") != null, 2f, "the prize screen");
+		Transform screen = GameObject.Find("PrizeScreen").transform;
+		Transform row = screen.GetComponentsInChildren<WidgetCollectionsPrizeLine>().Single(w => w.PrizeLineIdentifier == "Trinkets").transform;
+		UICamera.Click(row.Find("Prize" + (index + 1) + "Button").gameObject);
+		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
+		UICamera.Click(screen.Find("InfoBox/SellButton").gameObject);
+		Assert.Equal(coins + prize.SellValue, Play.amount(PlayerResourceType.PrimaryCurrency));
+		Assert.Equal(0, line.get_prize_count(index));
+		UICamera.Click(screen.Find("InfoBox/SellButton").gameObject);
+		Assert.Equal(coins + prize.SellValue, Play.amount(PlayerResourceType.PrimaryCurrency));
+		Play.frames(30);
+		UICamera.Click(screen.Find("CloseButton").gameObject);
+		Play.frames(2);
+		Assert.Equal(ScreenType.Main, Menus.CurrentScreen);
+		// One of each prize in the pit: the set is complete, the line's bonus rises and the prize screen opens on it.
+		for (int i = 0; i < line.ItemPrefabs.Length; i++)
+		{
+			GameObject spawned = MonoBehaviourSingleton<CollectionsManager>.Instance.spawn_specific_prize("Trinkets", i, CollectionsManager.PrizeSpawnType.Debug, true);
+			Play.enter_trigger(pit(), spawned.GetComponent<ItemTypePrize>());
+		}
+		Play.frames(2);
+		Assert.Equal(1, MonoBehaviourSingleton<BonusSystem>.Instance.get_bonus_level("CoinShower"));
+		Play.until(() => Menus.CurrentScreen == ScreenType.Prize, 2f, "the prize screen opens on the new tier");
+		Play.frames(60);
+		Assert.Equal("Tier 1 of 3 unlocked!", CollectionsManagerUI.RewardUnlockedPopupText);
+		// Its upgrade button opens the line's tier dialog.
+		row = GameObject.Find("PrizeScreen").GetComponentsInChildren<WidgetCollectionsPrizeLine>().Single(w => w.PrizeLineIdentifier == "Trinkets").transform;
+		UICamera.Click(row.Find("UpgradeButton").gameObject);
+		Assert.True(MonoBehaviourSingleton<DialogManager>.Instance.is_dialog_open("PrizeTierUpgrade"));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void each_hud_bonus_button_buys_its_power_which_acts_on_the_machine_and_too_few_dollars_buy_nothing() { FreshStart.run(typeof(CollectionFeatureTests), nameof(premium_items), new_data()); }
+
+	public static object premium_items(string data)
+	{
+		Play.start_to_machine(data);
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PremiumCurrency, 10, PlayerResourceChangeType.Debug);
+		// A coin shower: its coins rain on the field.
+		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+		int coins_on_field = on_field<Coin>().Length;
+		buy_from_hud("CoinShower");
+		Assert.Equal(dollars - ABVariables.PREMIUM_CURRENCY_COST_COIN_SHOWER.Value, Play.amount(PlayerResourceType.PremiumCurrency));
+		Play.frames(300);
+		Assert.True(on_field<Coin>().Length > coins_on_field + 5);
+		// Coin walls: the machine's walls rise.
+		buy_from_hud("CoinWalls");
+		Play.frames(60);
+		Assert.All(MachineProxy.CurrentMachine.GetComponentsInChildren<CoinWall>(true), wall => Assert.NotEqual(CoinWall.WallState.FullyLowered, wall.CoinWallState));
+		// The prize box: a prize drops.
+		buy_from_hud("PrizeBox");
+		Play.until(() => on_field<ItemTypePrize>().Length == 1, 10f, "a prize from the box");
+		// Too few dollars left for a giant coin: nothing is spent and no giant coin drops.
+		dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+		Assert.True(dollars < ABVariables.PREMIUM_CURRENCY_COST_GIANT_COIN.Value);
+		buy_from_hud("GiantCoin");
+		Play.frames(120);
+		Assert.Equal(dollars, Play.amount(PlayerResourceType.PremiumCurrency));
+		Assert.DoesNotContain(on_field<Coin>(), coin => coin.GroupId == "Giant");
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
