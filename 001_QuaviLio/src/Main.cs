@@ -231,6 +231,7 @@ public class Main : MonoBehaviourSingleton<Main>
 		MonoBehaviourSingleton<TutorialManager>.Instance.init();
 
 		SeasonalContentManager.Instance.init();
+		CraftingEventManager.Instance.init();
 
 		// Relies on TutorialManager, StateScript, Progression being inited first
 		MonoBehaviourSingleton<ShopManager>.Instance.init();

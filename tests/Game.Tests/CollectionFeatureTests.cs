@@ -174,4 +174,49 @@ public class CollectionFeatureTests
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
+
+	[Fact]
+	public void boost_coins_in_the_pit_start_a_boost_a_second_stacks_and_it_ends_on_time_with_its_effect() { FreshStart.run(typeof(CollectionFeatureTests), nameof(boosts), new_data()); }
+
+	public static object boosts(string data)
+	{
+		Play.start_to_machine(data);
+		TimedBoostMultiplier shake_boost = (TimedBoostMultiplier)BoostManager.get_timed_boost(BoostType.TimedBoostMultiplierShakePoints);
+		GameObject drop = MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject;
+		for (int i = 0; i < 3; i++) Play.touch(drop, 0.2f * i - 0.2f);
+		GameObject prefab = MachineProxy.CurrentMachine.get_coin_prefab_from_type("TimedBoostMultiplierShakePoints");
+		Coin[] boost_coins = dropped_coins().Take(3).Select(c => CoinConverter.convert_coin_to_special(c, prefab, false, Coin.CoinSpawnType.Reward)).ToArray();
+		// A boost coin lost in the gutter starts nothing.
+		Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorGutter>(), boost_coins[0]);
+		Play.frames(2);
+		Assert.False(shake_boost.IsActive);
+		// One in the pit turns the boost on for its time, doubling the shake meter's fill; a second one stacks its time.
+		Play.enter_trigger(pit(), boost_coins[1]);
+		Play.frames(2);
+		Assert.True(shake_boost.IsActive);
+		Assert.Equal(shake_boost.Factor, shake_boost.ActiveFactor);
+		Play.enter_trigger(pit(), boost_coins[2]);
+		Play.frames(2);
+		Assert.True(shake_boost.SecondsRemaining > shake_boost.DefaultSecondsToAdd * 1.9f);
+		// The boosts dialog from the HUD, and from it the screen of the active boosts.
+		UICamera.Click(Play.hud_button("BonusItemsButton"));
+		Play.frames(2);
+		Assert.True(dialogs().is_dialog_open("BonusItems"));
+		UICamera.Click(dialogs().get_dialog("BonusItems").transform.Find("ActiveBoostsButton").gameObject);
+		Play.frames(2);
+		Assert.True(dialogs().is_dialog_open("ActiveBoosts"));
+		Assert.Contains(dialogs().get_dialog("ActiveBoosts").GetComponentsInChildren<WidgetActiveBoost>(), row => row.Data is SortableActiveBoost b && b.TimedBoost == shake_boost);
+		UICamera.Click(dialogs().get_dialog("ActiveBoosts").transform.Find("CloseButton").gameObject);
+		Play.frames(2);
+		// Time runs out: the boost ends and the meter fills at its own rate again.
+		float seconds = shake_boost.SecondsRemaining;
+		Time.fixedDeltaTime = Time.maximumDeltaTime = Engine.FrameStep = 5f;
+		Play.frames((int)(seconds / Engine.FrameStep) - 2);
+		Assert.True(shake_boost.IsActive);
+		Play.frames(4);
+		Assert.False(shake_boost.IsActive);
+		Assert.Equal(1f, shake_boost.ActiveFactor);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
 }
