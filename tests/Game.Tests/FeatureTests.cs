@@ -39,4 +39,56 @@ public class FeatureTests
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
+
+	[Fact]
+	public void a_new_player_sees_the_first_tutorial_once() 
+	{
+		string data = new_data();
+		FreshStart.run(typeof(FeatureTests), nameof(first_tutorial), data);
+		FreshStart.run(typeof(FeatureTests), nameof(no_first_tutorial), data);
+	}
+
+	public static object first_tutorial(string data)
+	{
+		Play.start(data);
+		Play.until(() => MonoBehaviourSingleton<TutorialManager>.Instance != null && MonoBehaviourSingleton<TutorialManager>.Instance.IsTutorialShowing, 30f, "the first tutorial shown");
+		TutorialManager tutorials = MonoBehaviourSingleton<TutorialManager>.Instance;
+		// The prompt pauses the game until the player closes it.
+		Assert.Equal(0f, Time.timeScale);
+		Play.close_tutorial();
+		Assert.False(tutorials.IsTutorialShowing);
+		Assert.Equal(1f, Time.timeScale);
+		Engine.Quit();
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	public static object no_first_tutorial(string data)
+	{
+		Play.start(data);
+		Play.until(() => MonoBehaviourSingleton<Main>.Instance != null && MonoBehaviourSingleton<Main>.Instance.IsDoneInitializing, 60f, "Main done initializing");
+		Play.frames(120);
+		Assert.False(MonoBehaviourSingleton<TutorialManager>.Instance.IsTutorialShowing);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void the_first_special_coins_are_the_scripted_ones() { FreshStart.run(typeof(FeatureTests), nameof(ftue_spawns), new_data()); }
+
+	public static object ftue_spawns(string data)
+	{
+		Play.start_to_machine(data);
+		ItemStorage storage = MonoBehaviourSingleton<ItemStorage>.Instance;
+		Component pit = MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>();
+		// The player pushes coins into the pit, six at once, then three: a multi-coin bonus that spawns a special coin.
+		foreach (int count in new[] { 6, 3 })
+		{
+			foreach (Coin coin in System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Take(System.Linq.Enumerable.OfType<Coin>(storage.CollectablesOnField), count))) Play.enter_trigger(pit, coin);
+			Play.frames(90);
+		}
+		Assert.Contains(storage.CollectablesOnField, item => item.GroupId == "Red" && ((Coin)item).SpawnType == Coin.CoinSpawnType.FTUE);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
 }

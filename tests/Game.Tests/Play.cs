@@ -32,11 +32,23 @@ public static class Play
 		for (int i = 0; i < count; i++) Engine.RunFrame();
 	}
 
-	/// <summary>The start up to a loaded machine with every deferred initialization done.</summary>
+	/// <summary>
+	/// The start up to a loaded machine with every deferred initialization done; a new player then closes the first
+	/// tutorial prompt, which pauses the game.
+	/// </summary>
 	public static void start_to_machine(string data_path)
 	{
 		start(data_path);
 		until(() => MonoBehaviourSingleton<Main>.Instance != null && MonoBehaviourSingleton<Main>.Instance.IsDoneInitializing, 60f, "Main done initializing");
+		frames(2);
+		if (MonoBehaviourSingleton<TutorialManager>.Instance.IsTutorialShowing) close_tutorial();
+	}
+
+	/// <summary>The player taps the showing tutorial prompt's button.</summary>
+	public static void close_tutorial()
+	{
+		UICamera.Click(MonoBehaviourSingleton<TutorialManager>.Instance.GetComponentInChildren<OnClickUseCallbackRegistry>().gameObject);
+		frames(1);
 	}
 
 	/// <summary>
