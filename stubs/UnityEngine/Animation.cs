@@ -233,6 +233,12 @@ namespace UnityEngine
             get { return m_clip; }
             set { m_clip = value; if (value != null && this[value.name] == null) AddClip(value, value.name); }
         }
+        /// The clips the component holds, as Unity serializes them (m_Animations): each is added under its name.
+        internal AnimationClip[] m_Animations
+        {
+            get { return m_states.Select(s => s.clip).ToArray(); }
+            set { foreach (AnimationClip c in value) if (c != null) AddClip(c, c.name); }
+        }
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
         public bool animatePhysics { get; set; }

@@ -105,10 +105,11 @@ namespace UnityEngine
                 if (field.Value.ValueKind == JsonValueKind.Null) nulls.Add(field.Name);
             Func<JsonElement, Type, object> resolve = (value, type) => Resolve(value, type, root);
             if (component.GetType().Assembly != typeof(SceneData).Assembly) { JsonUtility.Overwrite(fields, component, resolve); return; }
-            // An engine or toolkit component holds its values in properties (a collider's size, a camera's depth).
+            // An engine or toolkit component holds its values in properties (a collider's size, a camera's depth; those
+            // that Unity serializes under a name of its own, such as an animation's clips, m_Animations).
             foreach (JsonProperty field in fields.EnumerateObject())
             {
-                PropertyInfo property = component.GetType().GetProperty(field.Name, BindingFlags.Public | BindingFlags.Instance);
+                PropertyInfo property = component.GetType().GetProperty(field.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
                 if (property == null || !property.CanWrite) { Debug.LogError("SceneData: " + component.GetType().Name + " has no " + field.Name); continue; }
                 if (JsonUtility.TryReadValue(field.Value, property.PropertyType, property.CanRead ? property.GetValue(component) : null, resolve, out object value))
                     property.SetValue(component, value);

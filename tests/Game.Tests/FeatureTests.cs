@@ -91,4 +91,56 @@ public class FeatureTests
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
+
+	private static Transform dialog(string name) { return GameObject.Find(name).transform; }
+
+	/// <summary>What the quest screen shows of quest i.</summary>
+	private static string quest_sprite(int i) { return ((NamedValueString)NamedValueRegistry.Root.get_named_value("DailyQuests.Quest" + i + ".SpriteName")).get_value(); }
+	private static bool quest_complete(int i) { return ((NamedValueBool)NamedValueRegistry.Root.get_named_value("DailyQuests.Quest" + i + ".Complete")).get_value(); }
+
+	[Fact]
+	public void daily_quests_count_play_finish_for_dollars_and_pay_their_chest() { FreshStart.run(typeof(FeatureTests), nameof(daily_quests), new_data()); }
+
+	public static object daily_quests(string data)
+	{
+		Play.start_to_machine(data);
+		DailyQuestManager quests = MonoBehaviourSingleton<DailyQuestManager>.Instance;
+		UICamera.Click(Play.hud_button("DailyQuestButton"));
+		Play.frames(2);
+		// A new player's first quests: shake, collect coins, collect mystery boxes.
+		Assert.Equal(new[] { "quest_Shake", "quest_CoinCollect", "quest_MysteryBoxCollect" }, new[] { quest_sprite(0), quest_sprite(1), quest_sprite(2) });
+		UICamera.Click(dialog("DailyQuestScreen").Find("CloseButton").gameObject);
+		Play.frames(2);
+		// Twenty coins pushed into the pit.
+		Component pit = MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>();
+		for (int i = 0; i < 20; i++)
+		{
+			Play.enter_trigger(pit, System.Linq.Enumerable.First(System.Linq.Enumerable.OfType<Coin>(MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField)));
+			Play.frames(80);
+		}
+		Assert.True(quest_complete(1));
+		// Finishing the others now costs dozer dollars: too few opens the shop's offer, enough finishes them.
+		UICamera.Click(Play.hud_button("DailyQuestButton"));
+		Play.frames(2);
+		Transform screen = dialog("DailyQuestScreen");
+		UICamera.Click(screen.Find("FinishNowButton0").gameObject);
+		Assert.False(quest_complete(0));
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PremiumCurrency, 20, PlayerResourceChangeType.Debug);
+		UICamera.Click(screen.Find("FinishNowButton0").gameObject);
+		UICamera.Click(screen.Find("FinishNowButton2").gameObject);
+		Assert.True(quest_complete(0) && quest_complete(2));
+		// The tier's chest: opened and claimed, it spawns its coins on the machine.
+		int on_field = MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count;
+		UICamera.Click(screen.Find("ClaimButton").gameObject);
+		Play.frames(2);
+		Transform chest = dialog("RewardedChestScreen");
+		UICamera.Click(chest.Find("OpenButton").gameObject);
+		Play.frames(10);
+		UICamera.Click(chest.Find("ClaimButton").gameObject);
+		Play.frames(600);
+		Assert.Equal(1, quests.ActiveTier);
+		Assert.True(MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count > on_field);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
 }
