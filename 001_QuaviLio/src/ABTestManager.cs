@@ -7,8 +7,8 @@ using UnityEngine;
 
 /// <summary>
 /// A/B testing through Leanplum: sets it up for the player, downloads the variable values the
-/// dashboard serves (the SDK stand-in serves none, so the variables keep their defaults unless an
-/// override file forces them), raises OnDownloadsFinished when the download is done, passes user
+/// dashboard serves (a variable the dashboard does not serve keeps its default unless an override
+/// file forces it), raises OnDownloadsFinished when the download is done, passes user
 /// attributes on, and lists and exports the variables for the debug menu and feedback mails.
 /// </summary>
 public class ABTestManager : Singleton<ABTestManager>
@@ -279,17 +279,21 @@ public class ABTestManager : Singleton<ABTestManager>
 
 	/// <summary>
 	/// Reads the override files and fetches the values the dashboard serves for the user, then
-	/// raises OnDownloadsFinished. The SDK stand-in serves no values, so the served set is empty.
+	/// raises OnDownloadsFinished.
 	/// </summary>
 	private void download_variables()
 	{
 		Singleton<ABVariableFileOverrides>.Instance.load();
-		m_dashboard_values = new Dictionary<string, object>(StringComparer.Ordinal);
-		Action handler = OnDownloadsFinished;
-		if (handler != null)
+		Leanplum.ForceContentUpdate(() =>
 		{
-			handler();
-		}
+			IDictionary<string, object> served = Leanplum.ObjectForKeyPath() as IDictionary<string, object>;
+			m_dashboard_values = served != null ? new Dictionary<string, object>(served, StringComparer.Ordinal) : new Dictionary<string, object>(StringComparer.Ordinal);
+			Action handler = OnDownloadsFinished;
+			if (handler != null)
+			{
+				handler();
+			}
+		});
 	}
 
 	/// <summary>

@@ -2009,6 +2009,26 @@ public class AdSystem : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Network answer: it granted the reward of a completed incentivized ad, as JSON (GC_PROVIDER_NAME,
+	/// GC_PLACEMENT_ALIAS, REWARD_AMOUNT, ADDITIONAL_DATA); an offer wall placement's alias names the offer wall.
+	/// </summary>
+	private void incentivized_reward_granted_listener(string answer)
+	{
+		Hashtable data = MiniJsonExtensions.hash_table_from_json(answer) ?? new Hashtable();
+		string provider = data["GC_PROVIDER_NAME"] as string ?? string.Empty;
+		string placement = data["GC_PLACEMENT_ALIAS"] as string ?? string.Empty;
+		int amount;
+		int.TryParse(Convert.ToString(data["REWARD_AMOUNT"], System.Globalization.CultureInfo.InvariantCulture), out amount);
+		string placement_lower = placement.ToLowerInvariant();
+		bool is_offerwall = placement_lower.Contains("offerwall") || placement_lower.Contains("offer_wall");
+		RewardInfo info = new RewardInfo(provider, placement, placement, is_offerwall, amount, string.Empty, string.Empty);
+		if(OnRewardGrantedEvent != null)
+		{
+			OnRewardGrantedEvent(ref info);
+		}
+	}
+
+	/// <summary>
 	/// Network answer for the metrics: a placement had no interstitial.
 	/// </summary>
 	private void track_interstitial_failed_to_load_listener(string answer)

@@ -75,15 +75,17 @@ public class RegenManager : MonoBehaviourSingleton<RegenManager>
 	}
 
 	/// <summary>
-	/// The balance up to which coins regenerate: the base plus the regen-limit bonuses, the level
+	/// The balance up to which coins regenerate: the base plus the regen-limit bonuses (none before the
+	/// bonus system is set up: the scene's notifications read the limit as they wake), the level
 	/// rewards, the seasonal rewards and the offline regen boost.
 	/// </summary>
 	public int RegenLimit
 	{
 		get
 		{
+			CombinedBonusInt bonus_limit = MonoBehaviourSingleton<BonusSystem>.Instance.CoinRegenLimit;
 			int limit = m_base_regen_limit
-				+ MonoBehaviourSingleton<BonusSystem>.Instance.CoinRegenLimit.Value
+				+ (bonus_limit != null ? bonus_limit.Value : 0)
 				+ SeasonalContentManager.CoinRegenLimit;
 
 			LevelBonusManager level_bonus_manager = MonoBehaviourSingleton<LevelBonusManager>.Instance;

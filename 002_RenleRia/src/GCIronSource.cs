@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -6,6 +8,8 @@ using UnityEngine;
 /// object the way the plug-in reports "no fill" ("interstitial_failed_to_load_listener" /
 /// "incentivized_failed_to_load_listener" and their "track_" twins, with "IronSource_alias"), and the offer wall
 /// account holds no points.
+/// Stand-in call, only for a test's own use: stand_in_complete_video reports a rewarded video shown to its end, as the
+/// plug-in does once the network pays.
 /// </summary>
 public static class GCIronSource
 {
@@ -110,6 +114,32 @@ public static class GCIronSource
 	public static bool has_cached_interstitial()
 	{
 		return false;
+	}
+
+	/// <summary>
+	/// Stand-in call, only for a test's own use: the placement's rewarded video was shown and watched to its end. The
+	/// handler hears that it is displayed, that its reward is granted (JSON: GC_PROVIDER_NAME, GC_PLACEMENT_ALIAS,
+	/// REWARD_AMOUNT, ADDITIONAL_DATA) and that it is dismissed.
+	/// </summary>
+	public static void stand_in_complete_video(string placement_alias, int reward_amount)
+	{
+		GameObject handler = string.IsNullOrEmpty(s_callback_handler) ? null : GameObject.Find(s_callback_handler);
+		if (handler == null)
+		{
+			return;
+		}
+
+		string payload = IDENTITY + "_" + placement_alias;
+		Dictionary<string, string> reward = new Dictionary<string, string>
+		{
+			{ "GC_PROVIDER_NAME", IDENTITY },
+			{ "GC_PLACEMENT_ALIAS", placement_alias },
+			{ "REWARD_AMOUNT", reward_amount.ToString(CultureInfo.InvariantCulture) },
+			{ "ADDITIONAL_DATA", string.Empty },
+		};
+		handler.SendMessage("incentivized_displayed_listener", payload, SendMessageOptions.DontRequireReceiver);
+		handler.SendMessage("incentivized_reward_granted_listener", MiniJsonExtensions.to_json(reward), SendMessageOptions.DontRequireReceiver);
+		handler.SendMessage("incentivized_dismissed_listener", payload, SendMessageOptions.DontRequireReceiver);
 	}
 
 	/// <summary>

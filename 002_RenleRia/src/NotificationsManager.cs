@@ -1,14 +1,15 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using LocalNotifications;
 using UnityEngine;
 
 /// <summary>
-/// Local notifications. When the app goes to the background, every Notification in the scene that is schedulable
-/// and fires in the future is handed to the device (with the values it has at that moment); when the app comes
-/// back, they are all cancelled, so the player is only reminded while away. The player's opt-out
-/// (NotificationsEnabled) is saved; while it is off nothing is scheduled. The device's queue is not here: what is
-/// scheduled is kept in ScheduledNotifications.
+/// Local notifications. When the app goes to the background or quits, every Notification in the scene that is
+/// schedulable and fires in the future is handed to the device's scheduler (with the values it has at that moment);
+/// when the app comes back, they are all cancelled, so the player is only reminded while away. The player's opt-out
+/// (NotificationsEnabled) is saved; while it is off nothing is scheduled. What was handed over is kept in
+/// ScheduledNotifications.
 /// </summary>
 public class NotificationsManager : Singleton<NotificationsManager>
 {
@@ -37,6 +38,7 @@ public class NotificationsManager : Singleton<NotificationsManager>
 
 		SessionManager.OnApplicationPauseEvent += on_application_pause_listener;
 		SessionManager.OnApplicationResumeEvent += on_application_resume_listener;
+		SessionManager.OnApplicationQuitEvent += schedule_notifications;
 		Notification.on_notification_pressed_event += on_notification_pressed_listener;
 	}
 
@@ -91,6 +93,19 @@ public class NotificationsManager : Singleton<NotificationsManager>
 				continue;
 			}
 			m_scheduled_notifications.Add(scheduled);
+			LocalNotificationCenter.Schedule(new LocalNotification
+			{
+				Id = scheduled.Name,
+				Title = scheduled.AlertTitleText,
+				Body = scheduled.AlertBodyText,
+				ActionText = scheduled.AlertActionText,
+				TickerText = scheduled.TickerText,
+				IconName = scheduled.IconName,
+				ChannelId = scheduled.ChannelId,
+				ChannelTitle = scheduled.ChannelTitle,
+				FireTime = scheduled.FireTime,
+				Data = scheduled.CustomData,
+			});
 			DebugManager.log(LogLevel.LogDebug, "NotificationsManager: scheduled " + scheduled.Name + " for " + scheduled.FireTime.ToString("o"));
 		}
 	}
@@ -101,6 +116,7 @@ public class NotificationsManager : Singleton<NotificationsManager>
 	public void cancel_all_notifications()
 	{
 		m_scheduled_notifications.Clear();
+		LocalNotificationCenter.CancelAll();
 	}
 
 	/// <summary>

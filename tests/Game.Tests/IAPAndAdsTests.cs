@@ -7,8 +7,9 @@ using Xunit;
 
 /// <summary>
 /// Purchases through IAPManager as the shop makes them (offer.purchase with the metric snapshot), and an ad network
-/// request with nothing to show. The offer catalogue of these tests is a settings asset in a folder of its own,
-/// added to the resource folders when the test assembly loads (IAPManager reads its catalogue once per program).
+/// request with nothing to show. The offer catalogue of these tests is the game's with two offers of their own added, a
+/// settings asset in a folder of its own, added to the resource folders when the test assembly loads (IAPManager reads
+/// its catalogue once per program).
 /// </summary>
 public class IAPAndAdsTests : EngineTestBase
 {
@@ -20,10 +21,13 @@ public class IAPAndAdsTests : EngineTestBase
 	{
 		string folder = Path.Combine(Path.GetTempPath(), "game-tests-iapads-resources");
 		Directory.CreateDirectory(folder);
-		File.WriteAllText(Path.Combine(folder, "IAPOfferCatalog.json"),
-			"{\"m_offers\":[" +
-			"{\"m_name\":\"" + COINS_OFFER + "\",\"m_product_id\":\"com.test.coins\",\"m_price\":\"$0.99\",\"m_usd_price\":\"$0.99\",\"m_actions\":[\"TestGrant:500\"]}," +
-			"{\"m_name\":\"" + BROKEN_OFFER + "\",\"m_price\":\"$1.99\",\"m_usd_price\":\"$1.99\",\"m_actions\":[\"TestGrant:500\",\"NoSuchAction:1\"]}]}");
+		// The game's own offers stay in the catalogue, as the starts of other tests read it.
+		System.Text.Json.Nodes.JsonNode catalog = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "IAPOfferCatalog.json")));
+		catalog["m_offers"].AsArray().Add(System.Text.Json.Nodes.JsonNode.Parse(
+			"{\"m_name\":\"" + COINS_OFFER + "\",\"m_product_id\":\"com.test.coins\",\"m_price\":\"$0.99\",\"m_usd_price\":\"$0.99\",\"m_actions\":[\"TestGrant:500\"]}"));
+		catalog["m_offers"].AsArray().Add(System.Text.Json.Nodes.JsonNode.Parse(
+			"{\"m_name\":\"" + BROKEN_OFFER + "\",\"m_price\":\"$1.99\",\"m_usd_price\":\"$1.99\",\"m_actions\":[\"TestGrant:500\",\"NoSuchAction:1\"]}"));
+		File.WriteAllText(Path.Combine(folder, "IAPOfferCatalog.json"), catalog.ToJsonString());
 		string roots = Environment.GetEnvironmentVariable("UNITY_RESOURCES_PATH");
 		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", string.IsNullOrEmpty(roots) ? folder : roots + Path.PathSeparator + folder);
 	}

@@ -1,0 +1,256 @@
+using System;
+using System.IO;
+using System.Linq;
+using LocalNotifications;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// B10: the shop and its purchases, rewarded videos and the not-enough-currency dialog, local reminders, and the
+/// options, rate-us and welcome-back dialogs, each from the start with the player's input.
+/// </summary>
+public class ShopVideosAndRemindersTests
+{
+	private static string new_data()
+	{
+		return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+	}
+
+	private static string text(string named_value)
+	{
+		return NamedValueRegistry.Root.get_named_value_data_as_string(named_value);
+	}
+
+	/// <summary>The active object of that name (a dialog's button), wherever it sits in the scene.</summary>
+	private static GameObject find(string name)
+	{
+		GameObject found = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+			.FirstOrDefault(go => go.activeInHierarchy && (go.name == name || go.name == name + "(Clone)"));
+		Assert.True(found != null, name + " not shown");
+		return found;
+	}
+
+	private static GameObject child(GameObject root, string name)
+	{
+		return root.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).First(go => go.name == name);
+	}
+
+	private static int coins { get { return Play.amount(PlayerResourceType.PrimaryCurrency); } }
+
+	[Fact]
+	public void the_shop_sells_its_products_refusing_an_unpaid_answer_and_granting_a_paid_one()
+	{
+		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(shop), new_data());
+	}
+
+	public static object shop(string data)
+	{
+		Play.start_to_machine(data);
+		int opened = 0;
+		DialogShop.on_shop_opened_event += source => opened++;
+		// The player taps the HUD's coin shop button twice in a row: the second tap, within the button's cooldown,
+		// does nothing.
+		DefaultCallbackRegistry.Instance.call("Menus.coin_shop_button_pressed_receiver", 0, null);
+		DefaultCallbackRegistry.Instance.call("Menus.coin_shop_button_pressed_receiver", 0, null);
+		Play.frames(2);
+		Assert.True(DialogShop.IsVisible);
+		Assert.Equal(1, opened);
+		// The products with their prices and amounts.
+		Assert.Equal("$0.99", text("Shop.PrimaryCurrency.One.Price"));
+		Assert.Equal("500", text("Shop.PrimaryCurrency.One.Value"));
+		Assert.Equal("$4.99", text("Shop.PremiumCurrency.Three.Price"));
+		int coins_before = coins;
+		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+
+		// The store answers unpaid: nothing is granted, and the player is told.
+		UICamera.Click(find("BuyPrimaryCurrencyOne"));
+		Play.frames(2);
+		Assert.Equal(StatusMessage.PURCHASED_CANCELLED_TEXT, text("StatusText"));
+		Assert.Equal(coins_before, coins);
+
+		// The store answers paid (this test's own call on the store stand-in): the product's dollars are granted.
+		IAPPlatformEditor.StandInPurchaseSucceeds = true;
+		try
+		{
+			UICamera.Click(find("BuyPremiumCurrencyTwo"));
+		}
+		finally
+		{
+			IAPPlatformEditor.StandInPurchaseSucceeds = false;
+		}
+		Play.frames(2);
+		Assert.Equal(dollars + 120, Play.amount(PlayerResourceType.PremiumCurrency));
+		Assert.Equal(coins_before, coins);
+		Assert.Equal(1, IAPManager.Instance.LifetimeIAPsCompleted);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void out_of_coins_the_player_is_offered_a_video_that_pays_when_it_completes()
+	{
+		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(video), new_data());
+	}
+
+	public static object video(string data)
+	{
+		Play.start_to_machine(data);
+		// The player has spent every coin and drops one more (the machine's drop event).
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.remove_amount(PlayerResourceType.PrimaryCurrency, coins, PlayerResourceChangeType.Debug);
+		MonoBehaviourSingleton<CoinDropSystem>.Instance.drop_coin(Vector3.zero);
+		Play.frames(2);
+		NotEnoughCurrencyDialogManager not_enough = MonoBehaviourSingleton<NotEnoughCurrencyDialogManager>.Instance;
+		Assert.True(not_enough.IsDialogOpen);
+		// A new player is offered the free-coins video.
+		Assert.Equal(NotEnoughCurrencyDialogManager.ButtonType.FreePrimaryCurrencyVideo, not_enough.ActiveButton);
+		GameObject video_button = find("ButtonPrimaryVideo");
+
+		// Offline, the button asks for no video.
+		Application.internetReachability = NetworkReachability.NotReachable;
+		UICamera.Click(video_button);
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Assert.Equal(StatusMessage.NO_INTERNET_MESSAGE, text("StatusText"));
+		Play.frames(3 * 60);
+		Assert.Equal(0, coins);
+
+		// The video plays to its end and pays.
+		UICamera.Click(video_button);
+		Play.until(() => coins == 20, 5f, "the video's coins");
+		// No ad to show: nothing is paid.
+		AdSystem.DebugFailIncentivized = true;
+		try
+		{
+			UICamera.Click(video_button);
+			Play.frames(3 * 60);
+		}
+		finally
+		{
+			AdSystem.DebugFailIncentivized = false;
+		}
+		Assert.Equal(20, coins);
+		UICamera.Click(child(video_button.transform.parent.parent.gameObject, "CloseButton"));
+		Play.frames(2);
+		Assert.False(not_enough.IsDialogOpen);
+
+		// The free-coins button leaves its reward pending; the ad network (this test's call on its stand-in) reports
+		// the video completed, and the reward is paid.
+		DefaultCallbackRegistry.Instance.call("Menus.offer_wall_button_pressed_receiver", 0, null);
+		Play.frames(2);
+		GCIronSource.stand_in_complete_video(IncentVideoPlacement.FreePrimary.ToString(), 1);
+		Assert.Equal(20 + 50, coins);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void leaving_the_game_hands_its_reminders_to_the_device_and_coming_back_cancels_them()
+	{
+		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(reminders), new_data());
+	}
+
+	public static object reminders(string data)
+	{
+		Play.start_to_machine(data);
+		// The device pauses the game: the day reminders (coins at the regen limit) are scheduled with their texts.
+		Engine.Pause(true);
+		Assert.Equal(new[] { 1.0, 2.0, 3.0 }, LocalNotificationCenter.Scheduled.Select(n => Math.Round((n.FireTime - StateScript.StartupTime).TotalDays, 3)));
+		Assert.All(LocalNotificationCenter.Scheduled, n => Assert.Equal("Coin Pusher", n.Title));
+		Assert.All(LocalNotificationCenter.Scheduled, n => Assert.Contains(n.Body, new[] { "Your coins are waiting in Coin Pusher!", "Come back for a free Dozer Dollar!" }));
+		Engine.Pause(false);
+		Play.frames(2);
+		Assert.Empty(LocalNotificationCenter.Scheduled);
+
+		// Below the regen limit only the third day's reminder stays, and the full-coins one comes; a quit after the
+		// pause hands them over again in place of the first.
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.remove_amount(PlayerResourceType.PrimaryCurrency, 20, PlayerResourceChangeType.Debug);
+		Engine.Pause(true);
+		Engine.Quit();
+		Assert.Equal(new[] { "Day Notification", "Max Regen" }, LocalNotificationCenter.Scheduled.Select(n => n.Id).OrderBy(n => n));
+		Assert.True(LocalNotificationCenter.Scheduled.All(n => n.FireTime > DateTime.Now));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void options_and_a_rating_are_kept_and_a_returning_player_is_welcomed_back_with_a_reward()
+	{
+		string data = new_data();
+		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(options_and_rate_us), data);
+		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(welcome_back), data);
+	}
+
+	public static object options_and_rate_us(string data)
+	{
+		Play.start_to_machine(data);
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		// The settings button, tapped twice in a row, opens the options screen once.
+		DefaultCallbackRegistry.Instance.call("Menus.settings_button_pressed_receiver", 0, null);
+		DefaultCallbackRegistry.Instance.call("Menus.settings_button_pressed_receiver", 0, null);
+		Play.frames(3);
+		Assert.Equal(1, dialogs.NumDialogs);
+		// The player drags the volume down, turns notifications and vibration off, and closes the screen.
+		find("VolumeSlider").GetComponent<UISlider>().value = 0.3f;
+		UICamera.Click(find("NotificationsCheckbox"));
+		UICamera.Click(find("VibrationCheckbox"));
+		UICamera.Click(child(find("ScreenSettings"), "CloseButton"));
+		Play.frames(2);
+		Assert.Equal(0, dialogs.NumDialogs);
+		Assert.False(NotificationsManager.Instance.NotificationsEnabled);
+		Engine.Pause(true);
+		Assert.Empty(LocalNotificationCenter.Scheduled);
+		Engine.Pause(false);
+
+		// The game asks for a rating; "later" closes the dialog and it is asked again; "rate" opens the store page.
+		RateUsSystem rate_us = MonoBehaviourSingleton<RateUsSystem>.Instance;
+		rate_us.show_rate_us_dialog(false);
+		Play.frames(2);
+		UICamera.Click(find("LaterButton"));
+		Play.frames(2);
+		Assert.Equal(0, dialogs.NumDialogs);
+		rate_us.show_rate_us_dialog(false);
+		Play.frames(2);
+		UICamera.Click(find("RateButton"));
+		Play.frames(2);
+		Assert.Equal(0, dialogs.NumDialogs);
+		Engine.Pause(true);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	public static object welcome_back(string data)
+	{
+		Play.start(data);
+		Play.until(() => DialogWelcomeBack.IsDisplayed, 30f, "welcome back shown");
+		Assert.Equal(DialogWelcomeBack.ActiveItem.PrimaryCurrencyVideo, DialogWelcomeBack.ActiveContentItem);
+		Play.until(() => MonoBehaviourSingleton<Main>.Instance.IsDoneInitializing, 30f, "Main done initializing");
+		int coins_before = coins;
+		// A tap on the video before the dialog has loaded does nothing.
+		GameObject video_button = find("ButtonAddCoinsVideo");
+		UICamera.Click(video_button);
+		Play.until(() => !DialogWelcomeBack.DisableBackButton, 10f, "welcome back loaded");
+		Assert.Equal(coins_before, coins);
+		// Once loaded, the video plays to its end: its coins are paid and the dialog closes.
+		UICamera.Click(video_button);
+		Play.until(() => !DialogWelcomeBack.IsDisplayed, 5f, "welcome back closed");
+		Assert.Equal(coins_before + 50, coins);
+
+		// The options kept their settings, and the screen shows them.
+		Assert.Equal(0.3f, MonoBehaviourSingleton<Sound>.Instance.MasterVolume, 3);
+		Assert.False(NotificationsManager.Instance.NotificationsEnabled);
+		Assert.False(Utility.VibrationEnabled);
+		DefaultCallbackRegistry.Instance.call("Menus.settings_button_pressed_receiver", 0, null);
+		Play.frames(3);
+		Assert.Equal(0.3f, find("VolumeSlider").GetComponent<UISlider>().value, 3);
+		Assert.True(find("NotificationsCheckbox").GetComponent<UICheckbox>().isChecked);
+		Assert.True(find("VibrationCheckbox").GetComponent<UIToggle>().value);
+		UICamera.Click(child(find("ScreenSettings"), "CloseButton"));
+		Play.frames(2);
+
+		// The player rated the game: it is not asked again.
+		MonoBehaviourSingleton<RateUsSystem>.Instance.show_rate_us_dialog(false);
+		Play.frames(2);
+		Assert.Equal(0, MonoBehaviourSingleton<DialogManager>.Instance.NumDialogs);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+}
