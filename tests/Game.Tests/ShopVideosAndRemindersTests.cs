@@ -134,7 +134,7 @@ public class ShopVideosAndRemindersTests
 
 		// The free-coins button leaves its reward pending; the ad network (this test's call on its stand-in) reports
 		// the video completed, and the reward is paid.
-		DefaultCallbackRegistry.Instance.call("Menus.offer_wall_button_pressed_receiver", 0, null);
+		DefaultCallbackRegistry.Instance.call("Menus.offer_wall_button_pressed_receiver", (int)OfferWallPlacement.HudFreeCoins, null);
 		Play.frames(2);
 		GCIronSource.stand_in_complete_video(IncentVideoPlacement.FreePrimary.ToString(), 1);
 		Assert.Equal(20 + 50, coins);
