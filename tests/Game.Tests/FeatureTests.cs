@@ -125,6 +125,8 @@ public class FeatureTests
 		Transform screen = dialog("DailyQuestScreen");
 		UICamera.Click(screen.Find("FinishNowButton0").gameObject);
 		Assert.False(quest_complete(0));
+		UICamera.Click(dialog("DialogNotEnoughCurrency").Find("CloseButton").gameObject);
+		Play.frames(2);
 		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PremiumCurrency, 20, PlayerResourceChangeType.Debug);
 		UICamera.Click(screen.Find("FinishNowButton0").gameObject);
 		UICamera.Click(screen.Find("FinishNowButton2").gameObject);
