@@ -19,8 +19,9 @@ public class MachineSwitchTests
 	}
 
 	/// <summary>
-	/// A player who has played up to the level at which the other machines unlock: the XP of that level in the saved
-	/// state (the game works the level out from it when it loads), then the game is left.
+	/// A player who has played up to the level at which the other machines unlock: 2300 XP, level 25 by the game's
+	/// level table, in the saved state (the game works the level out from the XP when it loads), then the game is
+	/// left. (Levelling up in play reaches the puzzle unlock at level 2, which needs the puzzle boards, B13.)
 	/// </summary>
 	public static object played_to_unlock_level(string data)
 	{
