@@ -34,14 +34,28 @@ public static class Play
 
 	/// <summary>
 	/// The start up to a loaded machine with every deferred initialization done; a new player then closes the first
-	/// tutorial prompt, which pauses the game.
+	/// tutorial prompt, which pauses the game, a returning player the welcome-back dialog once it has loaded, and the
+	/// tutorial prompts and screens that come then.
 	/// </summary>
 	public static void start_to_machine(string data_path)
 	{
 		start(data_path);
 		until(() => MonoBehaviourSingleton<Main>.Instance != null && MonoBehaviourSingleton<Main>.Instance.IsDoneInitializing, 60f, "Main done initializing");
 		frames(2);
-		if (MonoBehaviourSingleton<TutorialManager>.Instance.IsTutorialShowing) close_tutorial();
+		if (DialogWelcomeBack.IsDisplayed)
+		{
+			until(() => !DialogWelcomeBack.DisableBackButton, 10f, "welcome back loaded");
+			UICamera.Click(GameObject.Find("DialogWelcomeBack").transform.Find("CloseButton").gameObject);
+			frames(30);
+		}
+		// The prompts that the player's level brings, one after the other, and the screens they open.
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		for (int i = 0; i < 10 && (MonoBehaviourSingleton<TutorialManager>.Instance.IsTutorialShowing || dialogs.NumDialogs > 0); i++)
+		{
+			if (MonoBehaviourSingleton<TutorialManager>.Instance.IsTutorialShowing) close_tutorial();
+			else UICamera.Click(dialogs.get_dialog(dialogs.NumDialogs - 1).transform.Find("CloseButton").gameObject);
+			frames(90);
+		}
 	}
 
 	/// <summary>The player taps the showing tutorial prompt's button.</summary>
