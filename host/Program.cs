@@ -4,7 +4,7 @@
 // --accept-terms: the player accepts the terms-of-service (GDPR) prompt that the device shows at loading; without it
 // the game waits at the Loading scene, as it does on a device until the player answers.
 // --unit-tests runs the batch-mode start instead (Unity's -batchmode -executeMethod): a UnitTestRunner object.
-// Exit code: 0, or 1 when the game logged an exception.
+// Exit code: 0, or 1 when the game logged an exception (or, with --unit-tests, an in-game unit test failed).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,8 +24,11 @@ public static class Program
 		{ "Main", new[] { "Main", SINGLETONS } },
 		// The test scene also holds Progression: the game's tests init and destroy MonoBehaviourSingleton<Progression>.Instance
 		// without making one (BonusSystem, Collection*, CraftingEvent, ItemStorage, Offerwall, SeasonalEvent tests), and the
-		// prize lines' CollectionsManagerUI, which CollectionRefactorUnitTests activates, inits and destroys.
-		{ "UnitTests", new[] { "UnitTestRunner", "Progression", "CollectionsManagerUI" } },
+		// prize lines' CollectionsManagerUI, which CollectionRefactorUnitTests activates, inits and destroys; the
+		// ResourceManager that loads the test machine (CraftingEvent, ItemStorage, SeasonalEvent tests), the seasonal prizes
+		// that SeasonalContentManager.init inits (SeasonalEventUnitTests) and the ad system that a shown tutorial turns the
+		// banner off with (TutorialManagerUnitTests).
+		{ "UnitTests", new[] { "UnitTestRunner", "Progression", "CollectionsManagerUI", "ResourceManager", "SeasonalPrizeManager", "AdSystemCoinDozer" } },
 		// The automation options screen, which then loads Loading (AutomationStartGameButton).
 		{ "Automation", new[] { "AutomationSetup" } },
 	};
@@ -63,7 +66,9 @@ public static class Program
 		}
 		Engine.Run(frames, seconds);
 		Debug.Log("host: ran " + Time.frameCount + " frames, " + Debug.ErrorCount + " errors, " + Debug.ExceptionCount + " exceptions");
-		return Debug.ExceptionCount > 0 ? 1 : 0;
+		// The in-game unit tests fail the run when one of them failed.
+		object failed_tests = scene == "UnitTests" ? Type.GetType("UnitTest.UnitTestManager, Game")?.GetProperty("FailedTestCount")?.GetValue(null) : null;
+		return Debug.ExceptionCount > 0 || (failed_tests is int failed && failed > 0) ? 1 : 0;
 	}
 
 	/// <summary>

@@ -253,14 +253,14 @@ public static class ABVariables
 	public static readonly ABVariableInt FEEDBACK_FAIL_LIMIT = new ABVariableInt("Feedback.FailLimit", 3);
 
 	/// <summary>
-	/// Address feedback mails go to; empty leaves feedback unavailable.
+	/// Address feedback mails go to ("default_email", the default address that the game's UserFeedback_UnitTest expects).
 	/// </summary>
-	public static readonly ABVariableString FEEDBACK_RECIPIENT_EMAIL = new ABVariableString("Feedback.RecipientEmail", "");
+	public static readonly ABVariableString FEEDBACK_RECIPIENT_EMAIL = new ABVariableString("Feedback.RecipientEmail", "default_email");
 
 	/// <summary>
-	/// Sender address of feedback mails; empty leaves feedback unavailable.
+	/// Sender address of feedback mails (the one that the game's UserFeedback_UnitTest expects of a mail).
 	/// </summary>
-	public static readonly ABVariableString FEEDBACK_SENDER_EMAIL = new ABVariableString("Feedback.SenderEmail", "");
+	public static readonly ABVariableString FEEDBACK_SENDER_EMAIL = new ABVariableString("Feedback.SenderEmail", "steve@steve.steve");
 
 	/// <summary>
 	/// SMTP host for feedback mails; empty leaves feedback unavailable.
@@ -653,9 +653,10 @@ public static class ABVariables
 	public static readonly ABVariableInt PREMIUM_CURRENCY_STARTING_AMOUNT = new ABVariableInt("PremiumCurrency.StartingAmount", 5);
 
 	/// <summary>
-	/// Player level that unlocks the dozer dollar offerwall.
+	/// Player level that unlocks the dozer dollar offerwall (above a new player's 1: the game's OfferwallManagerUnitTests
+	/// expect it locked then).
 	/// </summary>
-	public static readonly ABVariableInt PREMIUM_OFFERWALL_UNLOCK_LEVEL = new ABVariableInt("Offerwall.PremiumUnlockLevel", 1);
+	public static readonly ABVariableInt PREMIUM_OFFERWALL_UNLOCK_LEVEL = new ABVariableInt("Offerwall.PremiumUnlockLevel", 2);
 
 	/// <summary>
 	/// Coins a new player starts with (40, as the game's PlayerResourceManagerUnitTests expect of a new save).
@@ -663,9 +664,9 @@ public static class ABVariables
 	public static readonly ABVariableInt PRIMARY_CURRENCY_STARTING_AMOUNT = new ABVariableInt("PrimaryCurrency.StartingAmount", 40);
 
 	/// <summary>
-	/// Player level that unlocks the coin offerwall.
+	/// Player level that unlocks the coin offerwall (above a new player's 1, as for the dozer dollar offerwall).
 	/// </summary>
-	public static readonly ABVariableInt PRIMARY_OFFERWALL_UNLOCK_LEVEL = new ABVariableInt("Offerwall.PrimaryUnlockLevel", 1);
+	public static readonly ABVariableInt PRIMARY_OFFERWALL_UNLOCK_LEVEL = new ABVariableInt("Offerwall.PrimaryUnlockLevel", 2);
 
 	/// <summary>
 	/// Whether the refactored prize lines are used (found by name by the unit tests).

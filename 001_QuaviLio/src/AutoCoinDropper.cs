@@ -74,6 +74,9 @@ public class AutoCoinDropper : MonoBehaviour
 		// Taps are only simulated in debug builds.
 		if (!Debug.isDebugBuild) return;
 		
+		// Off (the default, until the debug menu turns it on) drops nothing, whatever the screen.
+		if (Mode == DropMode.Off) return;
+		
 		if (Menus.CurrentScreen != ScreenType.Main) return;
 		
 		if (Time.time < m_next_drop_time) return;

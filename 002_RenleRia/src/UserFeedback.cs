@@ -568,7 +568,7 @@ public class UserFeedback : Singleton<UserFeedback>
         }
 
         // check to see if the subject has a target email
-        if (!subject_lower.Contains(" ") && subject_lower.EndsWith("@dalratec.example"))
+        if (!subject_lower.Contains(" ") && subject_lower.EndsWith("@studio.example"))
         {
             recipient = subject_lower;
         }

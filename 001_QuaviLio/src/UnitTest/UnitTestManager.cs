@@ -4,13 +4,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace UnitTest
 {
 	/// <summary>
 	/// Finds the in-game unit tests (concrete TestCase subclasses in the loaded assemblies, as the maker's plug-in
 	/// layer compiles apart from the game; their [UnitTestMethod] methods) and runs them one after another in a coroutine, so that tests may wait for frames through their
-	/// TestCasePhase. Each test's failed asserts and exceptions are logged as they happen; a line per test and a
+	/// TestCasePhase. Each test class runs in the test scene as loaded anew (its runner wipes the saved data, and
+	/// the scene's Progression, which every class inits and destroys, is a new one), so nothing a class left over
+	/// reaches the next. Each test's failed asserts and exceptions are logged as they happen; a line per test and a
 	/// summary are logged at the end, when IsUnitTestingActive turns false.
 	/// </summary>
 	public static class UnitTestManager
@@ -35,14 +38,19 @@ namespace UnitTest
 		public static bool IsUnitTestingActive { get; private set; }
 
 		/// <summary>
+		/// Number of the tests of the last run that failed.
+		/// </summary>
+		public static int FailedTestCount { get; private set; }
+
+		/// <summary>
 		/// Starts running the tests: all of them when both names are null, else only the test class of that name
-		/// and / or the test methods of that name. Nothing starts while a run is still active.
+		/// and / or the test methods of that name. Nothing starts while a run is still active (the test scene,
+		/// loaded anew for each class, starts its runner again).
 		/// </summary>
 		public static void execute_unit_tests(string test_case_name, string test_method_name)
 		{
 			if (IsUnitTestingActive)
 			{
-				Debug.LogWarning(LOG_PREFIX + "tests are already running");
 				return;
 			}
 
@@ -74,6 +82,7 @@ namespace UnitTest
 		{
 			List<string> failed_tests = new List<string>();
 			int tests_run = 0;
+			bool scene_used = false;
 
 			foreach (Type type in test_cases)
 			{
@@ -86,6 +95,13 @@ namespace UnitTest
 				{
 					continue;
 				}
+
+				if (scene_used)
+				{
+					SceneManager.LoadScene(SceneManager.GetActiveScene().name);
+					yield return null;
+				}
+				scene_used = true;
 
 				Debug.Log(LOG_PREFIX + "class " + type.Name + " (" + tests.Count + " tests)");
 				TestCase test_case = (TestCase)System.Activator.CreateInstance(type);
@@ -172,6 +188,7 @@ namespace UnitTest
 			{
 				Debug.Log(summary);
 			}
+			FailedTestCount = failed_test_count;
 			IsUnitTestingActive = false;
 		}
 
