@@ -10,13 +10,21 @@ using UnityEngine;
 /// opens a sub page (open_sub_menu); the pages form a stack that "[Go Back]" walks back. Entries with requirements
 /// are shown only while the menu's current state (add_current_state, e.g. the loaded machine) meets one of them.
 /// The open page is rebuilt every AutoRefreshInterval seconds, after each selection and on refresh_menu.
+/// The menu's object shows it as WidgetDebug does: the debug button (on_debug_click) opens and closes a popup list of
+/// the page's lines, NUM_ITEMS at a time with up and down buttons to page through; a click on a line selects it
+/// (on_menu_item_selected).
 /// </summary>
-public class DebugMenuDisplay : Singleton<DebugMenuDisplay>
+public class DebugMenuDisplay : MonoBehaviourSingleton<DebugMenuDisplay>
 {
 	/// <summary>
 	/// The entry that every page but the main one ends with.
 	/// </summary>
 	public const string BACK_SELECTION = "[Go Back]";
+
+	/// <summary>
+	/// Lines that the list shows at once.
+	/// </summary>
+	private const int NUM_ITEMS = 20;
 
 	private const BindingFlags MAIN_FUNCTION_FLAGS = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
@@ -38,6 +46,15 @@ public class DebugMenuDisplay : Singleton<DebugMenuDisplay>
 
 	private bool m_initialized = false;
 	private float m_last_refresh_time = 0f;
+
+	[SerializeField] private GCPopupList m_popup_list = null;
+	[SerializeField] private GameObject m_button_up = null;
+	[SerializeField] private GameObject m_button_down = null;
+
+	/// <summary>
+	/// The first line of the page that the list shows.
+	/// </summary>
+	private int m_function_index = 0;
 
 	/// <summary>
 	/// Whether a page is shown.
@@ -74,8 +91,8 @@ public class DebugMenuDisplay : Singleton<DebugMenuDisplay>
 	}
 
 	/// <summary>
-	/// Collects the top-level entries and starts the auto refresh. Nothing happens outside debug builds, or the
-	/// second time.
+	/// Collects the top-level entries, shows the menu's object (the debug button) and starts the auto refresh.
+	/// Nothing happens outside debug builds, or the second time.
 	/// </summary>
 	public void initialize()
 	{
@@ -109,6 +126,64 @@ public class DebugMenuDisplay : Singleton<DebugMenuDisplay>
 		m_main_functions.Sort((a, b) => a.Key.SortOrder != b.Key.SortOrder ? a.Key.SortOrder.CompareTo(b.Key.SortOrder) : string.CompareOrdinal(a.Key.Name, b.Key.Name));
 
 		UnityEventManager.Instance.on_unity_update_event += on_update_listener;
+		NGUITools.SetActive(gameObject, true);
+		refresh_buttons();
+	}
+
+	/// <summary>
+	/// The debug button: closes the open menu, else opens the page last shown (rebuilt), or the main page.
+	/// </summary>
+	public void on_debug_click()
+	{
+		if (IsOpen)
+		{
+			close_menu();
+		}
+		else if (CurrentMenu == null)
+		{
+			open_main_menu();
+		}
+		else
+		{
+			CurrentMenu.Populate();
+		}
+	}
+
+	/// <summary>
+	/// The up button: the lines before those shown.
+	/// </summary>
+	public void on_up_click()
+	{
+		if (!m_button_up.activeSelf)
+		{
+			return;
+		}
+		m_function_index = Math.Max(0, m_function_index - NUM_ITEMS);
+		show_current_menu();
+	}
+
+	/// <summary>
+	/// The down button: the lines after those shown (the last page is a full one).
+	/// </summary>
+	public void on_down_click()
+	{
+		if (!m_button_down.activeSelf)
+		{
+			return;
+		}
+		m_function_index = Math.Min(Math.Max(0, MenuItems.Count - NUM_ITEMS), m_function_index + NUM_ITEMS);
+		show_current_menu();
+	}
+
+	/// <summary>
+	/// The popup list's onChange: the clicked line is selected; the value is cleared so that the same line can be
+	/// clicked again.
+	/// </summary>
+	public void on_menu_item_selected()
+	{
+		string item_name = m_popup_list.value;
+		m_popup_list.value = null;
+		select_item(item_name);
 	}
 
 	/// <summary>
@@ -137,10 +212,13 @@ public class DebugMenuDisplay : Singleton<DebugMenuDisplay>
 		}
 		else
 		{
+			// A new page starts at its first line.
 			m_menu_stack.Add(menu);
+			m_function_index = 0;
 		}
 		IsOpen = true;
 		m_last_refresh_time = Time.realtimeSinceStartup;
+		show_current_menu();
 	}
 
 	/// <summary>
@@ -149,6 +227,8 @@ public class DebugMenuDisplay : Singleton<DebugMenuDisplay>
 	public void close_menu()
 	{
 		IsOpen = false;
+		m_popup_list.Close();
+		refresh_buttons();
 	}
 
 	/// <summary>
@@ -240,12 +320,46 @@ public class DebugMenuDisplay : Singleton<DebugMenuDisplay>
 	private void go_back_a_menu()
 	{
 		m_menu_stack.RemoveAt(m_menu_stack.Count - 1);
+		m_function_index = 0;
 		refresh_menu();
+	}
+
+	/// <summary>
+	/// Shows the current page's lines from m_function_index in the popup list, which opens anew; a sub page's list
+	/// always offers "[Go Back]".
+	/// </summary>
+	private void show_current_menu()
+	{
+		List<string> items = MenuItems;
+		m_popup_list.items = items.GetRange(m_function_index, Math.Max(0, Math.Min(NUM_ITEMS, items.Count - m_function_index)));
+		if (m_menu_stack.Count > 1 && (m_popup_list.items.Count == 0 || m_popup_list.items[m_popup_list.items.Count - 1] != BACK_SELECTION))
+		{
+			m_popup_list.items.Add(BACK_SELECTION);
+		}
+		m_popup_list.Close();
+		m_popup_list.OnClick();
+		refresh_buttons();
+	}
+
+	/// <summary>
+	/// The up and down buttons are shown while the open list has lines before or after those shown.
+	/// </summary>
+	private void refresh_buttons()
+	{
+		NGUITools.SetActive(m_button_up, IsOpen && m_function_index > 0);
+		NGUITools.SetActive(m_button_down, IsOpen && MenuItems.Count > m_function_index + NUM_ITEMS);
 	}
 
 	/// <summary>
 	/// Rebuilds the open page when its interval has passed.
 	/// </summary>
+	private void Awake()
+	{
+		// The menu starts hidden; initialize shows it only in debug builds.
+		Instance = this;
+		NGUITools.SetActive(gameObject, false);
+	}
+
 	private void on_update_listener(float delta_time)
 	{
 		if (IsOpen && CurrentMenu != null && CurrentMenu.AutoRefreshInterval > 0f

@@ -93,7 +93,7 @@ namespace UnityEngine
         private static IEnumerable<FieldInfo> Fields(Type type)
         {
             var chain = new List<Type>();
-            for (Type t = type; t != null && t != typeof(object) && t != typeof(ValueType) && t.Assembly != typeof(Object).Assembly; t = t.BaseType) chain.Add(t);
+            for (Type t = type; t != null && t != typeof(object) && t != typeof(ValueType) && !EngineType(t); t = t.BaseType) chain.Add(t);
             chain.Reverse();
             foreach (Type t in chain)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
@@ -112,8 +112,14 @@ namespace UnityEngine
             Type element = ElementType(t);
             if (element != null) return allow_collection && Serializable(element, false);
             if (t.IsAbstract || t.IsInterface || typeof(Delegate).IsAssignableFrom(t) || t.IsPointer) return false;
-            if (t.Assembly == typeof(Object).Assembly) return false;
+            if (EngineType(t)) return false;
             return t.IsSerializable && !typeof(IEnumerable).IsAssignableFrom(t);
+        }
+        /// A type of the engine itself; the UI toolkit and other libraries of the stand-ins are scripts as the game's are,
+        /// whose fields a prefab holds.
+        private static bool EngineType(Type t)
+        {
+            return t.Assembly == typeof(Object).Assembly && t.Namespace != null && t.Namespace.StartsWith("UnityEngine", StringComparison.Ordinal);
         }
         private static Type ElementType(Type t)
         {

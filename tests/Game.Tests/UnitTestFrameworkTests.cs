@@ -44,9 +44,22 @@ public class UnitTestFrameworkTests : EngineTestBase
 		Assert.Contains(m_log, l => l.StartsWith("UnitTest: 2 tests run, 1 failed"));
 	}
 
+	/// <summary>
+	/// The debug menu's object as the Main scene holds it: the menu with its popup list and paging buttons.
+	/// </summary>
+	private static void make_debug_menu()
+	{
+		using System.Text.Json.JsonDocument data = System.Text.Json.JsonDocument.Parse("{\"children\": [{\"name\": \"DebugMenuDisplay\", "
+			+ "\"scripts\": {\"DebugMenuDisplay\": {\"m_popup_list\": \"DebugMenuDisplay/PopupList\", \"m_button_up\": \"DebugMenuDisplay/ButtonUp\", "
+			+ "\"m_button_down\": \"DebugMenuDisplay/ButtonDown\"}}, \"children\": [{\"name\": \"PopupList\", \"scripts\": {\"GCPopupList\": {}}}, "
+			+ "{\"name\": \"ButtonUp\"}, {\"name\": \"ButtonDown\"}]}]}");
+		SceneData.Apply(new GameObject("Main"), data.RootElement);
+	}
+
 	[Fact]
 	public void debug_menu_lists_the_attribute_classes_entries_by_sort_order_and_runs_their_pages()
 	{
+		make_debug_menu();
 		DebugMenuDisplay.Instance.initialize();
 		DebugMenuDisplay.Instance.open_main_menu();
 		List<string> main = DebugMenuDisplay.Instance.MenuItems;
@@ -70,6 +83,7 @@ public class UnitTestFrameworkTests : EngineTestBase
 	[Fact]
 	public void debug_menu_entry_with_a_requirement_is_shown_only_while_the_state_meets_it()
 	{
+		make_debug_menu();
 		DebugMenuDisplay.Instance.add_current_state("Machine", "Casino");
 		DebugMenuFunction page = new DebugMenuFunction(() => { }, -1f, "requirement_page");
 		page.insert("always");

@@ -1,0 +1,68 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// B12: the debug menu from the start: its button opens the main page, a page's entries run, "[Go Back]" and the
+/// button again close it.
+/// </summary>
+public class DebugMenuTests
+{
+	[Fact]
+	public void the_debug_button_opens_the_menu_whose_resources_page_gives_coins_and_dozer_dollars_then_goes_back_and_closes()
+	{
+		string data = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
+		FreshStart.run(typeof(DebugMenuTests), nameof(open_run_and_close), data);
+	}
+
+	public static object open_run_and_close(string data)
+	{
+		Play.start_to_machine(data);
+		DebugMenuDisplay menu = MonoBehaviourSingleton<DebugMenuDisplay>.Instance;
+		GCPopupList list = menu.GetComponentInChildren<GCPopupList>();
+		GameObject button = menu.transform.Find("DebugButton").gameObject;
+
+		UICamera.Click(button);
+		Assert.Contains("[Resources]", lines(list));
+		Assert.DoesNotContain(DebugMenuDisplay.BACK_SELECTION, lines(list));
+
+		click_line(list, "[Resources]");
+		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
+		int dozer_dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+		click_line(list, "+100 Coin");
+		// The open page is rebuilt every second meanwhile.
+		Play.frames(90);
+		click_line(list, "+100 Coin");
+		click_line(list, "+50 Dozer $");
+		// An entry whose body is empty does nothing.
+		click_line(list, "+1 Level");
+		Assert.Equal(coins + 200, Play.amount(PlayerResourceType.PrimaryCurrency));
+		Assert.Equal(dozer_dollars + 50, Play.amount(PlayerResourceType.PremiumCurrency));
+		Assert.Equal(1, MonoBehaviourSingleton<Progression>.Instance.CurrentLevel);
+
+		click_line(list, DebugMenuDisplay.BACK_SELECTION);
+		Assert.Contains("[Resources]", lines(list));
+		Assert.DoesNotContain("+100 Coin", lines(list));
+
+		UICamera.Click(button);
+		Assert.False(menu.IsOpen);
+		Assert.False(list.isOpen);
+		Play.frames(10);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	/// <summary>The lines of the open list, as its rows show them.</summary>
+	private static string[] lines(GCPopupList list)
+	{
+		Assert.True(list.isOpen);
+		return list.DropDownList.GetComponentsInChildren<UILabel>().Select(l => l.text).ToArray();
+	}
+
+	private static void click_line(GCPopupList list, string line)
+	{
+		Assert.Contains(line, lines(list));
+		UICamera.Click(list.DropDownList.transform.Cast<Transform>().First(t => t.GetComponent<UILabel>().text == line).gameObject);
+	}
+}
