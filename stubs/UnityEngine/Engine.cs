@@ -1,6 +1,6 @@
 // Stand-in for the Unity player loop (the engine is not here). Not a Unity type: the start (host/) and the tests
 // drive it. It holds the scene's objects, calls the lifecycle messages by reflection as Unity does (Awake, OnEnable,
-// Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationPause/Focus/Quit), runs coroutines and
+// Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationPause/Focus/Quit, OnLevelWasLoaded), runs coroutines and
 // Invoke, destroys objects at the end of the frame and loads scenes through SceneLoader.
 using System;
 using System.Collections;
@@ -321,6 +321,8 @@ namespace UnityEngine
             if (SceneLoader == null || !SceneLoader(name))
                 Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
             SceneManagement.SceneManager.RaiseLoaded(previous);
+            // The message of Unity 5 that every script gets once a scene is loaded, with the scene's build index.
+            Broadcast("OnLevelWasLoaded", SceneManagement.SceneManager.GetActiveScene().buildIndex);
         }
 
         /// Empties the scene and the loop (tests start each case from here): no quit, time at zero.

@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// B12: the in-game unit tests from their start (the test scene and its UnitTestRunner): each test class runs in the
+/// test scene loaded anew, with the scene's machine and test resource, and the run quits at the end.
+/// </summary>
+public class InGameUnitTestRunTests
+{
+	[Fact]
+	public void the_test_scene_runs_the_game_tests_that_need_its_machine_progression_and_test_resource_and_quits()
+	{
+		string data = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
+		FreshStart.run(typeof(InGameUnitTestRunTests), nameof(run_the_tests), data);
+	}
+
+	public static object run_the_tests(string data)
+	{
+		var log = new List<string>();
+		Application.logMessageReceived += (message, stack, type) => log.Add(message);
+		Debug.WriteToConsole = false;
+		Application.persistentDataPath = data;
+		Program.start("UnitTests", false);
+		Play.until(() => Engine.QuitRequested, 120f, "the test run quits");
+
+		// The machine (ItemStorage), a Progression of its own per class (prize lines, offerwalls), the test resource
+		// (tutorial prompt), the feedback defaults.
+		foreach (string test in new[] { "ItemStorageUnitTests.test_adding_and_removing_items", "CollectionRefactorUnitTests.prize_unlock",
+			"OfferwallManagerUnitTests.test_initialize_and_call_show_offerwall", "TutorialManagerUnitTests.test_show_and_dismiss_tutorial",
+			"TutorialManagerUnitTests.test_show_and_back_out_of_tutorial", "UserFeedback_UnitTest.test_get_target_email_address" })
+			Assert.Contains("UnitTest: passed " + test, log);
+		Assert.DoesNotContain(log, line => line.Contains("already exists"));
+		Assert.Equal(log.FindAll(line => line.StartsWith("UnitTest: FAILED ")).Count, UnitTest.UnitTestManager.FailedTestCount);
+		return null;
+	}
+}
