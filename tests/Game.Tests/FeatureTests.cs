@@ -81,11 +81,15 @@ public class FeatureTests
 		Play.start_to_machine(data);
 		ItemStorage storage = MonoBehaviourSingleton<ItemStorage>.Instance;
 		Component pit = MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>();
-		// The player pushes coins into the pit, six at once, then three: a multi-coin bonus that spawns a special coin.
-		foreach (int count in new[] { 6, 3 })
+		// The player pushes coins into the pit, six at once, then three: a multi-coin bonus that spawns a special
+		// item (every third one a prize); the first special coins are the scripted ones.
+		for (int round = 0; round < 3 && !storage.CollectablesOnField.Exists(item => item.GroupId == "Red"); round++)
 		{
-			foreach (Coin coin in System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Take(System.Linq.Enumerable.OfType<Coin>(storage.CollectablesOnField), count))) Play.enter_trigger(pit, coin);
-			Play.frames(90);
+			foreach (int count in new[] { 6, 3 })
+			{
+				foreach (Coin coin in System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Take(System.Linq.Enumerable.OfType<Coin>(storage.CollectablesOnField), count))) Play.enter_trigger(pit, coin);
+				Play.frames(90);
+			}
 		}
 		Assert.Contains(storage.CollectablesOnField, item => item.GroupId == "Red" && ((Coin)item).SpawnType == Coin.CoinSpawnType.FTUE);
 		Assert.Equal(0, Debug.ExceptionCount);
