@@ -21,9 +21,12 @@ public class FeatureTests
 		UICamera.Click(Play.hud_button("SpinWheelButton"));
 		Assert.False(MonoBehaviourSingleton<DialogManager>.Instance.is_dialog_open("SpinWheel"));
 		Play.reach_level(ABVariables.SPIN_WHEEL_UNLOCK_LEVEL.Value);
+		Play.close_tutorials();
 		UICamera.Click(Play.hud_button("SpinWheelButton"));
 		Play.frames(2);
 		Transform screen = GameObject.Find("SpinWheelScreen").transform;
+		// The screen's first prompt, tapped away.
+		Play.close_tutorials();
 		// No spin yet: the wheel says so and nothing is paid.
 		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
 		UICamera.Click(screen.Find("SpinButton").gameObject);

@@ -58,6 +58,17 @@ public static class Play
 		}
 	}
 
+	/// <summary>The player taps away the tutorial prompts that show, one after the other.</summary>
+	public static void close_tutorials()
+	{
+		frames(90);
+		for (int i = 0; i < 10 && MonoBehaviourSingleton<TutorialManager>.Instance.IsTutorialShowing; i++)
+		{
+			close_tutorial();
+			frames(90);
+		}
+	}
+
 	/// <summary>The player taps the showing tutorial prompt's button.</summary>
 	public static void close_tutorial()
 	{
