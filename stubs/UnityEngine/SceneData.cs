@@ -3,11 +3,12 @@
 // applies). A node is
 //   { "name": "Plow", "active": false, "tag": "Untagged", "layer": 0, "position": {"x":0,"y":0,"z":1},
 //     "scripts": { "Plow": { "m_speed": 1.5, "m_target": "Arm/Tip" } }, "children": [ nodes ] }
-// Field values follow JsonUtility's rules; an engine or toolkit component (collider, camera, label) takes its public
-// properties by name. A reference to a GameObject or component is the path of an object of the
-// same tree ("" for its root, "A/B" below it), whose component of the field's type is taken ("A/B#Script" names the
-// script where the object holds several of that type), or "Resources:<path>" for an asset; null leaves the field empty. Applied to a tree that exists (a scene), a node whose name matches an
-// object there adds to that object; one that names an object of the tree's top below another node moves it there. What the data leaves empty is handed to Blanks: the start's placeholders.
+// Field values follow JsonUtility's rules; an engine component (collider, camera) takes its properties by name. A
+// reference to a GameObject or component is the path of an object of the same tree ("" for its root, "A/B" below it),
+// whose component of the field's type is taken ("A/B#Script" names the script where the object holds several of that
+// type), or "Resources:<path>" for an asset; null leaves the field empty. Applied to a tree that exists (a scene), a
+// node whose name matches an object there adds to that object; one that names an object of the tree's top below
+// another node moves it there. What the data leaves empty is handed to Blanks: the start's placeholders.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -111,11 +112,12 @@ namespace UnityEngine
             foreach (JsonProperty field in fields.EnumerateObject())
                 if (field.Value.ValueKind == JsonValueKind.Null) nulls.Add(field.Name);
             Func<JsonElement, Type, object> resolve = (value, type) => Resolve(value, type, root);
-            if (component.GetType().Assembly != typeof(SceneData).Assembly) { JsonUtility.Overwrite(fields, component, resolve); return; }
-            // An engine or toolkit component holds its values in properties (a collider's size, a camera's depth).
+            if (!JsonUtility.EngineType(component.GetType())) { JsonUtility.Overwrite(fields, component, resolve); return; }
+            // An engine or toolkit component holds its values in properties (a collider's size, a camera's depth; those
+            // that Unity serializes under a name of its own, such as an animation's clips, m_Animations).
             foreach (JsonProperty field in fields.EnumerateObject())
             {
-                PropertyInfo property = component.GetType().GetProperty(field.Name, BindingFlags.Public | BindingFlags.Instance);
+                PropertyInfo property = component.GetType().GetProperty(field.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
                 if (property == null || !property.CanWrite) { Debug.LogError("SceneData: " + component.GetType().Name + " has no " + field.Name); continue; }
                 if (JsonUtility.TryReadValue(field.Value, property.PropertyType, property.CanRead ? property.GetValue(component) : null, resolve, out object value))
                     property.SetValue(component, value);

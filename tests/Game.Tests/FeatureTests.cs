@@ -21,9 +21,12 @@ public class FeatureTests
 		UICamera.Click(Play.hud_button("SpinWheelButton"));
 		Assert.False(MonoBehaviourSingleton<DialogManager>.Instance.is_dialog_open("SpinWheel"));
 		Play.reach_level(ABVariables.SPIN_WHEEL_UNLOCK_LEVEL.Value);
+		Play.close_tutorials();
 		UICamera.Click(Play.hud_button("SpinWheelButton"));
 		Play.frames(2);
 		Transform screen = GameObject.Find("SpinWheelScreen").transform;
+		// The screen's first prompt, tapped away.
+		Play.close_tutorials();
 		// No spin yet: the wheel says so and nothing is paid.
 		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
 		UICamera.Click(screen.Find("SpinButton").gameObject);
@@ -36,6 +39,116 @@ public class FeatureTests
 		Play.until(() => !screen.GetComponent<SpinWheel>().IsBusy, 30f, "the spin ends");
 		// The first spins pay the scripted rewards: 100 coins.
 		Assert.Equal(coins + 100, Play.amount(PlayerResourceType.PrimaryCurrency));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void a_new_player_sees_the_first_tutorial_once() 
+	{
+		string data = new_data();
+		FreshStart.run(typeof(FeatureTests), nameof(first_tutorial), data);
+		FreshStart.run(typeof(FeatureTests), nameof(no_first_tutorial), data);
+	}
+
+	public static object first_tutorial(string data)
+	{
+		Play.start(data);
+		Play.until(() => MonoBehaviourSingleton<TutorialManager>.Instance != null && MonoBehaviourSingleton<TutorialManager>.Instance.IsTutorialShowing, 30f, "the first tutorial shown");
+		TutorialManager tutorials = MonoBehaviourSingleton<TutorialManager>.Instance;
+		// The prompt pauses the game until the player closes it.
+		Assert.Equal(0f, Time.timeScale);
+		Play.close_tutorial();
+		Assert.False(tutorials.IsTutorialShowing);
+		Assert.Equal(1f, Time.timeScale);
+		Engine.Quit();
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	public static object no_first_tutorial(string data)
+	{
+		Play.start(data);
+		Play.until(() => MonoBehaviourSingleton<Main>.Instance != null && MonoBehaviourSingleton<Main>.Instance.IsDoneInitializing, 60f, "Main done initializing");
+		Play.frames(120);
+		Assert.False(MonoBehaviourSingleton<TutorialManager>.Instance.IsTutorialShowing);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void the_first_special_coins_are_the_scripted_ones() { FreshStart.run(typeof(FeatureTests), nameof(ftue_spawns), new_data()); }
+
+	public static object ftue_spawns(string data)
+	{
+		Play.start_to_machine(data);
+		ItemStorage storage = MonoBehaviourSingleton<ItemStorage>.Instance;
+		Component pit = MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>();
+		// The player pushes coins into the pit, six at once, then three: a multi-coin bonus that spawns a special
+		// item (every third one a prize); the first special coins are the scripted ones.
+		for (int round = 0; round < 3 && !storage.CollectablesOnField.Exists(item => item.GroupId == "Red"); round++)
+		{
+			foreach (int count in new[] { 6, 3 })
+			{
+				foreach (Coin coin in System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Take(System.Linq.Enumerable.OfType<Coin>(storage.CollectablesOnField), count))) Play.enter_trigger(pit, coin);
+				Play.frames(90);
+			}
+		}
+		Assert.Contains(storage.CollectablesOnField, item => item.GroupId == "Red" && ((Coin)item).SpawnType == Coin.CoinSpawnType.FTUE);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	private static Transform dialog(string name) { return GameObject.Find(name).transform; }
+
+	/// <summary>What the quest screen shows of quest i.</summary>
+	private static string quest_sprite(int i) { return ((NamedValueString)NamedValueRegistry.Root.get_named_value("DailyQuests.Quest" + i + ".SpriteName")).get_value(); }
+	private static bool quest_complete(int i) { return ((NamedValueBool)NamedValueRegistry.Root.get_named_value("DailyQuests.Quest" + i + ".Complete")).get_value(); }
+
+	[Fact]
+	public void daily_quests_count_play_finish_for_dollars_and_pay_their_chest() { FreshStart.run(typeof(FeatureTests), nameof(daily_quests), new_data()); }
+
+	public static object daily_quests(string data)
+	{
+		Play.start_to_machine(data);
+		DailyQuestManager quests = MonoBehaviourSingleton<DailyQuestManager>.Instance;
+		UICamera.Click(Play.hud_button("DailyQuestButton"));
+		Play.frames(2);
+		// A new player's first quests: shake, collect coins, collect mystery boxes.
+		Assert.Equal(new[] { "quest_Shake", "quest_CoinCollect", "quest_MysteryBoxCollect" }, new[] { quest_sprite(0), quest_sprite(1), quest_sprite(2) });
+		UICamera.Click(dialog("DailyQuestScreen").Find("CloseButton").gameObject);
+		Play.frames(2);
+		// Twenty coins pushed into the pit.
+		Component pit = MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>();
+		for (int i = 0; i < 20; i++)
+		{
+			Play.enter_trigger(pit, System.Linq.Enumerable.First(System.Linq.Enumerable.OfType<Coin>(MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField)));
+			Play.frames(80);
+		}
+		Assert.True(quest_complete(1));
+		// Finishing the others now costs dozer dollars: too few opens the shop's offer, enough finishes them.
+		UICamera.Click(Play.hud_button("DailyQuestButton"));
+		Play.frames(2);
+		Transform screen = dialog("DailyQuestScreen");
+		UICamera.Click(screen.Find("FinishNowButton0").gameObject);
+		Assert.False(quest_complete(0));
+		UICamera.Click(dialog("DialogNotEnoughCurrency").Find("CloseButton").gameObject);
+		Play.frames(2);
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PremiumCurrency, 20, PlayerResourceChangeType.Debug);
+		UICamera.Click(screen.Find("FinishNowButton0").gameObject);
+		UICamera.Click(screen.Find("FinishNowButton2").gameObject);
+		Assert.True(quest_complete(0) && quest_complete(2));
+		// The tier's chest: opened and claimed, it spawns its coins on the machine.
+		int on_field = MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count;
+		UICamera.Click(screen.Find("ClaimButton").gameObject);
+		Play.frames(2);
+		Transform chest = dialog("RewardedChestScreen");
+		UICamera.Click(chest.Find("OpenButton").gameObject);
+		Play.frames(10);
+		UICamera.Click(chest.Find("ClaimButton").gameObject);
+		Play.frames(600);
+		Assert.Equal(1, quests.ActiveTier);
+		Assert.True(MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count > on_field);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}

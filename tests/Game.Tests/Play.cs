@@ -32,11 +32,48 @@ public static class Play
 		for (int i = 0; i < count; i++) Engine.RunFrame();
 	}
 
-	/// <summary>The start up to a loaded machine with every deferred initialization done.</summary>
+	/// <summary>
+	/// The start up to a loaded machine with every deferred initialization done; a new player then closes the first
+	/// tutorial prompt, which pauses the game, a returning player the welcome-back dialog once it has loaded, and the
+	/// tutorial prompts and screens that come then.
+	/// </summary>
 	public static void start_to_machine(string data_path)
 	{
 		start(data_path);
 		until(() => MonoBehaviourSingleton<Main>.Instance != null && MonoBehaviourSingleton<Main>.Instance.IsDoneInitializing, 60f, "Main done initializing");
+		frames(2);
+		if (DialogWelcomeBack.IsDisplayed)
+		{
+			until(() => !DialogWelcomeBack.DisableBackButton, 10f, "welcome back loaded");
+			UICamera.Click(GameObject.Find("DialogWelcomeBack").transform.Find("CloseButton").gameObject);
+			frames(30);
+		}
+		// The prompts that the player's level brings, one after the other, and the screens they open.
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		for (int i = 0; i < 10 && (MonoBehaviourSingleton<TutorialManager>.Instance.IsTutorialShowing || dialogs.NumDialogs > 0); i++)
+		{
+			if (MonoBehaviourSingleton<TutorialManager>.Instance.IsTutorialShowing) close_tutorial();
+			else UICamera.Click(dialogs.get_dialog(dialogs.NumDialogs - 1).transform.Find("CloseButton").gameObject);
+			frames(90);
+		}
+	}
+
+	/// <summary>The player taps away the tutorial prompts that show, one after the other.</summary>
+	public static void close_tutorials()
+	{
+		frames(90);
+		for (int i = 0; i < 10 && MonoBehaviourSingleton<TutorialManager>.Instance.IsTutorialShowing; i++)
+		{
+			close_tutorial();
+			frames(90);
+		}
+	}
+
+	/// <summary>The player taps the showing tutorial prompt's button.</summary>
+	public static void close_tutorial()
+	{
+		UICamera.Click(MonoBehaviourSingleton<TutorialManager>.Instance.GetComponentInChildren<OnClickUseCallbackRegistry>().gameObject);
+		frames(1);
 	}
 
 	/// <summary>
