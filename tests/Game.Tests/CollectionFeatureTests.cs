@@ -219,4 +219,67 @@ public class CollectionFeatureTests
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
+
+	private static int keys(PlayerResourceType type) { return Play.amount(type); }
+
+	[Fact]
+	public void crafting_opens_at_its_level_goblets_trade_for_keys_and_keys_buy_a_chest_and_the_boost_of_the_day() { FreshStart.run(typeof(CollectionFeatureTests), nameof(crafting), new_data()); }
+
+	public static object crafting(string data)
+	{
+		Play.start_to_machine(data);
+		CraftingManager crafting = MonoBehaviourSingleton<CraftingManager>.Instance;
+		// Below its level the crafting button opens nothing.
+		UICamera.Click(Play.hud_button("CraftingButton"));
+		Play.frames(2);
+		Assert.False(crafting.CraftingScreenShowing);
+		Play.reach_level(ABVariables.CRAFTING_SYSTEM_UNLOCK_LEVEL.Value);
+		Play.close_tutorials();
+		UICamera.Click(Play.hud_button("CraftingButton"));
+		Play.frames(2);
+		Assert.True(crafting.CraftingScreenShowing);
+		Transform screen = dialogs().get_dialog("CraftingScreen").transform;
+		// No crafting event is on: its chest buys nothing.
+		UICamera.Click(screen.Find("SpecialEventChestButton").gameObject);
+		Assert.Null(GameObject.Find("RewardedChestScreen"));
+		// Goblets (the offer wall's treasures) trade for keys of their rarity; a rare goblet that is not held trades for nothing.
+		KompuGacha gacha = MonoBehaviourSingleton<KompuGacha>.Instance;
+		gacha.add_treasure_debug(KompuGacha.Treasure.Common, 2, true);
+		gacha.add_treasure_debug(KompuGacha.Treasure.Uncommon, 1, true);
+		UICamera.Click(screen.Find("TradeCommonGobletButton").gameObject);
+		UICamera.Click(screen.Find("TradeCommonGobletButton").gameObject);
+		UICamera.Click(screen.Find("TradeUncommonGobletButton").gameObject);
+		UICamera.Click(screen.Find("TradeRareGobletButton").gameObject);
+		Assert.Equal(new[] { 2, 1, 0 }, new[] { keys(PlayerResourceType.CraftingItemCommon), keys(PlayerResourceType.CraftingItemUncommon), keys(PlayerResourceType.CraftingItemRare) });
+		Assert.Equal(0, gacha.CommonCount + gacha.UncommonCount);
+		// The keys buy a boost chest, which opens to show its reward; a second chest with no keys left is refused.
+		UICamera.Click(screen.Find("BoostChestButton").gameObject);
+		Assert.Equal(0, keys(PlayerResourceType.CraftingItemCommon) + keys(PlayerResourceType.CraftingItemUncommon));
+		UICamera.Click(screen.Find("BoostChestButton").gameObject);
+		Play.until(() => GameObject.Find("RewardedChestScreen") != null, 5f, "the chest");
+		Transform chest = GameObject.Find("RewardedChestScreen").transform;
+		UICamera.Click(chest.Find("OpenButton").gameObject);
+		Play.frames(10);
+		Assert.True(MonoBehaviourSingleton<RewardedChestManager>.Instance.TotalPendingRewards > 0);
+		UICamera.Click(chest.Find("ClaimButton").gameObject);
+		Play.frames(120);
+		// More coins than the field takes at once: the dozer-full dialog, which the player closes to take them anyway.
+		if (dialogs().is_dialog_open("DozerFull")) UICamera.Click(dialogs().get_dialog("DozerFull").transform.Find("CloseButton").gameObject);
+		Play.frames(2);
+		Assert.Equal(0, MonoBehaviourSingleton<RewardedChestManager>.Instance.TotalPendingRewards);
+		// The boost of the day, bought with keys, is given as the crafting screen closes.
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemCommon, 20, PlayerResourceChangeType.Debug);
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemUncommon, 10, PlayerResourceChangeType.Debug);
+		crafting.show_crafting_screen();
+		Play.frames(2);
+		int common = keys(PlayerResourceType.CraftingItemCommon);
+		UICamera.Click(dialogs().get_dialog("CraftingScreen").transform.Find("BoostOfTheDayButton").gameObject);
+		Assert.True(keys(PlayerResourceType.CraftingItemCommon) < common);
+		UICamera.Click(dialogs().get_dialog("CraftingScreen").transform.Find("CloseButton").gameObject);
+		Play.frames(30);
+		BoostBase boost = CraftingManager.BoostOfTheDay.CurrentBoost;
+		if (boost is TimedBoostBase) Assert.True(((TimedBoostBase)boost).IsActive);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
 }
