@@ -282,4 +282,58 @@ public class CollectionFeatureTests
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
+
+	[Fact]
+	public void the_built_in_event_starts_at_its_level_with_the_daily_prize_its_screen_sells_another_and_a_prize_pays_its_points() { FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal), new_data()); }
+
+	private static ItemCollectable[] seasonal_prizes() { return MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Where(i => i.SystemId == SeasonalPrizeManager.ITEM_SYSTEM_IDENTIFIER).ToArray(); }
+
+	public static object seasonal(string data)
+	{
+		Play.start_to_machine(data);
+		SeasonalContentManager seasonal = SeasonalContentManager.Instance;
+		Assert.Null(seasonal.CurrentSeasonalContent);
+		// The built-in event comes with its level, and with it the day's prize.
+		Play.reach_level(ABVariables.LIFE_CYCLE_EVENT_UNLOCK.Value);
+		Play.close_tutorials();
+		Play.until(() => seasonal.CurrentPhase == EventContentManager.EventContentPhase.Active, 5f, "the event is on");
+		if (dialogs().is_dialog_open("SpinWheel")) UICamera.Click(dialogs().get_dialog("SpinWheel").transform.Find("CloseButton").gameObject);
+		Assert.Equal(AssetBundleType.LifeCycleEvent, seasonal.CurrentSeasonalContent.ThemeType);
+		Assert.Single(seasonal_prizes());
+		Assert.False(seasonal.CanSpawnDailySeasonalPrize);
+		// Its button opens its screen, which sells another prize for dozer dollars.
+		Play.close_tutorials();
+		UICamera.Click(Play.hud_button("SeasonalButton"));
+		Play.frames(2);
+		Assert.True(dialogs().is_dialog_open("SeasonalObjectives"));
+		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+		UICamera.Click(dialogs().get_dialog("SeasonalObjectives").transform.Find("SpawnPrizeButton").gameObject);
+		Play.frames(2);
+		Assert.Equal(dollars - ABVariables.SEASONAL_CONTENT_PURCHASE_PREMIUM_COST_BASE.Value, Play.amount(PlayerResourceType.PremiumCurrency));
+		Assert.Equal(2, seasonal_prizes().Length);
+		// With the dollars spent, another is not sold: the not-enough-currency dialog opens instead.
+		UICamera.Click(Play.hud_button("SeasonalButton"));
+		Play.frames(2);
+		UICamera.Click(dialogs().get_dialog("SeasonalObjectives").transform.Find("SpawnPrizeButton").gameObject);
+		Play.frames(2);
+		Assert.Equal(2, seasonal_prizes().Length);
+		UICamera.Click(dialogs().get_dialog("NotEnoughCurrency").transform.Find("CloseButton").gameObject);
+		Play.frames(30);
+		UICamera.Click(dialogs().get_dialog("SeasonalObjectives").transform.Find("CloseButton").gameObject);
+		Play.frames(30);
+		// A prize in the pit opens the event's reward hunt: one reward revealed, then claimed, is paid.
+		Play.enter_trigger(pit(), seasonal_prizes()[0]);
+		Play.until(() => seasonal.IsRewardMiniGameActive, 10f, "the reward hunt");
+		Transform hunt = dialogs().get_dialog("SeasonalRewardHunt").transform;
+		UICamera.Click(hunt.Find("Reveal1Button").gameObject);
+		RewardBase revealed = ((SeasonalContentRewardHunt)seasonal.CurrentSeasonalContent).get_revealed_reward(0);
+		Assert.NotNull(revealed);
+		int coins = Play.amount(PlayerResourceType.PrimaryCurrency), points = Play.amount(PlayerResourceType.SeasonalPoints);
+		dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+		UICamera.Click(hunt.Find("ClaimButton").gameObject);
+		Play.until(() => !seasonal.IsRewardMiniGameActive, 10f, "the hunt closes");
+		Assert.Equal(revealed.get_reward_amount(0), Play.amount(PlayerResourceType.PrimaryCurrency) - coins + Play.amount(PlayerResourceType.SeasonalPoints) - points + Play.amount(PlayerResourceType.PremiumCurrency) - dollars);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
 }
