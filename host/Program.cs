@@ -4,6 +4,8 @@
 // --accept-terms: the player accepts the terms-of-service (GDPR) prompt that the device shows at loading; without it
 // the game waits at the Loading scene, as it does on a device until the player answers.
 // --unit-tests runs the batch-mode start instead (Unity's -batchmode -executeMethod): a UnitTestRunner object.
+// The game's servers: the start runs their loopback stand-in (stubs/server/GameServer) for the run, its data in the
+// folder GAME_SERVER_DATA (default: a folder under the system temp dir), unless the setting GAME_SERVER names one.
 // Exit code: 0, or 1 when the game logged an exception.
 using System;
 using System.Collections.Generic;
@@ -20,7 +22,7 @@ public static class Program
 	/// </summary>
 	private static readonly Dictionary<string, string[]> s_scenes = new Dictionary<string, string[]>
 	{
-		{ "Loading", new[] { "Loading" } },
+		{ "Loading", new[] { "Loading", "RenleRiaStarter" } },
 		{ "Main", new[] { "Main", SINGLETONS } },
 		// The test scene also holds Progression: the game's tests init and destroy MonoBehaviourSingleton<Progression>.Instance
 		// without making one (BonusSystem, Collection*, CraftingEvent, ItemStorage, Offerwall, SeasonalEvent tests), and the
@@ -55,6 +57,13 @@ public static class Program
 			}
 		}
 		if (frames == int.MaxValue && seconds == float.MaxValue && scene != "UnitTests") frames = 600;
+		GameServer server = null;
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER")))
+		{
+			server = new GameServer(Environment.GetEnvironmentVariable("GAME_SERVER_DATA") ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unity-standin", "server"));
+			server.Start(0);
+			Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
+		}
 		start(scene, accept_terms);
 		if (scene == "UnitTests" && UnityEngine.Object.FindObjectOfType(typeof(MonoBehaviour)) == null)
 		{
@@ -62,6 +71,7 @@ public static class Program
 			return 1;
 		}
 		Engine.Run(frames, seconds);
+		server?.Stop();
 		Debug.Log("host: ran " + Time.frameCount + " frames, " + Debug.ErrorCount + " errors, " + Debug.ExceptionCount + " exceptions");
 		return Debug.ExceptionCount > 0 ? 1 : 0;
 	}

@@ -242,10 +242,15 @@ public static class SaveSystem
 
 	/// <summary>
 	/// Replaces the values in memory with the game container's file; with no file, the values are
-	/// empty. Changes not yet saved are lost. An unreadable file is logged and read as empty.
+	/// empty. An unreadable file is logged and read as empty. Values read from this folder and changed
+	/// since, not saved yet, are newer than the file: then nothing is read.
 	/// </summary>
 	public static void load_game_state()
 	{
+		if (s_is_dirty && s_loaded_directory == SaveStateExporter.get_save_file_directory())
+		{
+			return;
+		}
 		s_values = new Dictionary<string, object>();
 		s_loaded_directory = SaveStateExporter.get_save_file_directory();
 		s_is_dirty = false;

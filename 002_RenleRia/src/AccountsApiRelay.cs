@@ -2,13 +2,14 @@ using System;
 using System.Collections;
 
 /// <summary>
-/// Carries the account requests of AccountsManager to the maker's account server and hands back its
-/// answer. The server is reached through the maker's native plug-in, which is not part of this build,
-/// so every request is answered at once with NETWORK_ERROR and no data, as when the server cannot be
-/// reached.
+/// Carries the account requests of AccountsManager to the maker's account server (ACCOUNTS_PATH on the api
+/// server, through ApiRelayAction) and hands back its answer. The server names its errors as ErrorCode does.
 /// </summary>
 public static class AccountsApiRelay
 {
+	private const string ACCOUNTS_PATH = "/accounts";
+	private const string CODE_KEY = "code";
+
 	/// <summary>
 	/// The outcome of an account request. SUCCESS is the only one that is no error, and every error is
 	/// greater than it. ACCOUNT_NOT_EXISTS and ACCOUNT_DOESNT_EXIST are other names of ACCOUNT_NOT_FOUND.
@@ -39,15 +40,41 @@ public static class AccountsApiRelay
 
 	/// <summary>
 	/// Sends the request named by action with its parameters and calls back with the outcome and the
-	/// answer's data (null unless SUCCESS). Without the native plug-in nothing is sent, and the callback
-	/// gets NETWORK_ERROR before this returns.
+	/// answer's data: on an error the server's other fields (e.g. suggested_username), and null when no
+	/// answer came (NETWORK_ERROR). Offline nothing is sent, and the callback gets NETWORK_ERROR before this
+	/// returns.
 	/// </summary>
 	public static void send(string action, Hashtable parameters, Action<ErrorCode, Hashtable> callback)
 	{
-		DebugManager.log(LogLevel.LogDebug, "AccountsApiRelay: no server connection in this build, " + action + " not sent");
+		if (!NetworkStateManager.isConnected)
+		{
+			answer(callback, ErrorCode.NETWORK_ERROR, null);
+			return;
+		}
+
+		ApiRelayAction request = new ApiRelayAction(ApiRelayAction.api_url(ACCOUNTS_PATH), action, parameters);
+		request.add_success_listener((RenleRia.ApiActions.Internal.GCBaseAction sender, object data) =>
+		{
+			answer(callback, ErrorCode.SUCCESS, data as Hashtable);
+		});
+		request.add_failure_listener((RenleRia.ApiActions.Internal.GCBaseAction sender, object error) =>
+		{
+			Hashtable server_error = error as Hashtable;
+			ErrorCode code = ErrorCode.NETWORK_ERROR;
+			if (server_error != null && (!Enum.TryParse(server_error[CODE_KEY] as string, out code) || code == ErrorCode.SUCCESS))
+			{
+				code = ErrorCode.INVALID_DATA_ERROR;
+			}
+			answer(callback, code, server_error);
+		});
+		request.run_action();
+	}
+
+	private static void answer(Action<ErrorCode, Hashtable> callback, ErrorCode error, Hashtable data)
+	{
 		if (callback != null)
 		{
-			callback(ErrorCode.NETWORK_ERROR, null);
+			callback(error, data);
 		}
 	}
 }

@@ -25,6 +25,7 @@ public class AccountsManager : Singleton<AccountsManager>
 	private const string SUGGESTED_USERNAME_KEY = "suggested_username";
 	private const string USERNAME_KEY = "username";
 	private const string PASSWORD_KEY = "password";
+	private const string USER_GUID_KEY = "user_guid";
 	private const string SERVICE_KEY = "service";
 	private const string SERVICE_ID_KEY = "service_id";
 	private const string SERVICES_KEY = "services";
@@ -423,13 +424,15 @@ public class AccountsManager : Singleton<AccountsManager>
 	}
 
 	/// <summary>
-	/// The parameters of a login or creation with a user name and password.
+	/// The parameters of a login or creation with a user name and password, and this device's user guid, which
+	/// names the device's account when they are empty.
 	/// </summary>
 	private static Hashtable credentials(string username, string password)
 	{
 		Hashtable parameters = new Hashtable();
 		parameters[USERNAME_KEY] = username ?? string.Empty;
 		parameters[PASSWORD_KEY] = password ?? string.Empty;
+		parameters[USER_GUID_KEY] = UserIDs.UserGUID;
 		return parameters;
 	}
 

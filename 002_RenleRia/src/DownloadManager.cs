@@ -1,15 +1,20 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using RenleRia;
+using RenleRia.ApiActions;
+using RenleRia.ApiActions.Internal;
+using RenleRia.Utility;
 using UnityEngine;
 
 /// <summary>
-/// Downloads the game's asset bundles from the maker's content server into a cache folder, and loads
-/// and unloads the bundles found there. The server's manifest tells which bundles exist; the system is
-/// ready once a manifest has been downloaded. The content server is reached through the maker's
-/// native plug-in, which is not part of this build: no manifest arrives, so initialization fails,
-/// every download fails with DEFAULT_ERROR, and only bundles already in the cache folder can be loaded.
-/// The manager makes its own object on first use, like the maker's other plug-in components.
+/// Downloads the game's asset bundles from the maker's content server (CONTENT_PATH on the api server) into a cache
+/// folder, and loads and unloads the bundles found there. The server's manifest (manifest.json: its version and each
+/// bundle's version) tells which bundles exist; it is fetched again when the server's copy is newer than the cached
+/// one (GCRemoteFileCheck, then GCDownloadFile), and the system is ready once a manifest is had. A bundle is fetched
+/// with GCDownloadFile; only bundles that the manifest lists are asked for. The manager makes its own object on first
+/// use, like the maker's other plug-in components.
 /// </summary>
 public class DownloadManager : MonoBehaviour
 {
@@ -33,6 +38,10 @@ public class DownloadManager : MonoBehaviour
 	private const string OBJECT_NAME = "DownloadManager";
 	private const string CACHE_FOLDER_NAME = "bundles";
 	private const string BUNDLE_EXTENSION = ".bundle";
+	private const string CONTENT_PATH = "/content/";
+	private const string MANIFEST_FILE_NAME = "manifest.json";
+	private const string MANIFEST_VERSION_KEY = "version";
+	private const string MANIFEST_BUNDLES_KEY = "bundles";
 
 	private static DownloadManager s_instance = null;
 
@@ -68,6 +77,10 @@ public class DownloadManager : MonoBehaviour
 	public List<string> cached_bundle_ids = new List<string>();
 
 	private Dictionary<string, AssetBundle> m_loaded_bundles = new Dictionary<string, AssetBundle>();
+
+	private Dictionary<string, long> m_bundle_versions = new Dictionary<string, long>();
+
+	private List<string> m_active_downloads = new List<string>();
 
 	/// <summary>
 	/// The one DownloadManager, made with its own object (kept across scene loads) on first use.
@@ -105,9 +118,9 @@ public class DownloadManager : MonoBehaviour
 	public bool IsSystemReady { get; private set; }
 
 	/// <summary>
-	/// Finds the bundles in the cache folder (emptied first when purge_cache is true) and asks the
-	/// server for the manifest. Without a server connection no manifest arrives, and
-	/// on_system_init_failed_event is raised.
+	/// Finds the bundles in the cache folder (emptied first when purge_cache is true) and fetches the server's
+	/// manifest when it is newer than the cached one. With a manifest, on_system_ready_event is raised (after
+	/// on_new_manifest_downloaded_event when a newer one came); without one, on_system_init_failed_event.
 	/// </summary>
 	public void initialize(bool purge_cache)
 	{
@@ -123,34 +136,82 @@ public class DownloadManager : MonoBehaviour
 			cached_bundle_ids.Add(Path.GetFileNameWithoutExtension(path));
 		}
 
-		DebugManager.log(LogLevel.LogDebug, "DownloadManager: no content server connection in this build, no manifest");
 		IsSystemReady = false;
-		if (on_system_init_failed_event != null)
+		GCRemoteFileCheck check = new GCRemoteFileCheck();
+		check.RemoteUrl = content_url(MANIFEST_FILE_NAME);
+		check.LocalPath = ManifestPath;
+		check.add_success_listener((GCBaseAction sender, object modified) =>
 		{
-			on_system_init_failed_event();
-		}
+			if ((modified as string) != GCRemoteFileCheck.MODIFIED)
+			{
+				finish_initialize(false);
+				return;
+			}
+			GCDownloadFile download = new GCDownloadFile();
+			download.RemoteUrl = check.RemoteUrl;
+			download.LocalPath = ManifestPath;
+			download.add_success_listener((GCBaseAction file, object data) => finish_initialize(true));
+			download.add_failure_listener((GCBaseAction file, object error) => finish_initialize(false));
+			download.run_action();
+		});
+		check.add_failure_listener((GCBaseAction sender, object error) => finish_initialize(false));
+		check.run_action();
 	}
 
 	/// <summary>
-	/// Downloads a bundle (only over wifi when wifi_only is set, trying up to retry_count times), then
-	/// loads it when load_when_downloaded is set; replace_existing downloads it even when it is already
-	/// in the cache. Without a server connection the download fails at once with DEFAULT_ERROR.
+	/// Downloads a bundle that the manifest lists (only over wifi when wifi_only is set, trying up to retry_count
+	/// times), then loads it when load_when_downloaded is set; replace_existing downloads it even when it is already
+	/// in the cache. A bundle the manifest does not list, or wifi_only off wifi, fails at once with DEFAULT_ERROR.
 	/// </summary>
 	public void download_bundle(string bundle_id, bool wifi_only, bool load_when_downloaded, bool replace_existing, int retry_count)
 	{
-		DebugManager.log(LogLevel.LogDebug, "DownloadManager: no content server connection in this build, " + bundle_id + " not downloaded");
-		if (on_bundle_download_failed_event != null)
+		if (is_bundle_download_active_or_queued(bundle_id))
 		{
-			on_bundle_download_failed_event(bundle_id, ErrorStatus.DEFAULT_ERROR);
+			return;
 		}
+		if (!replace_existing && is_bundle_downloaded(bundle_id))
+		{
+			finish_download(bundle_id, true, load_when_downloaded);
+			return;
+		}
+		if (string.IsNullOrEmpty(bundle_id) || !available_bundle_ids.Contains(bundle_id) ||
+			(wifi_only && Application.internetReachability != NetworkReachability.ReachableViaLocalAreaNetwork))
+		{
+			DebugManager.log(LogLevel.LogDebug, "DownloadManager: " + bundle_id + " is not in the manifest or cannot be downloaded now");
+			finish_download(bundle_id, false, false);
+			return;
+		}
+
+		m_active_downloads.Add(bundle_id);
+		GCDownloadFile download = new GCDownloadFile();
+		download.RemoteUrl = content_url(bundle_id + BUNDLE_EXTENSION);
+		download.LocalPath = bundle_path(bundle_id);
+		download.add_success_listener((GCBaseAction sender, object data) =>
+		{
+			m_active_downloads.Remove(bundle_id);
+			cached_bundle_ids.Remove(bundle_id);
+			cached_bundle_ids.Add(bundle_id);
+			finish_download(bundle_id, true, load_when_downloaded);
+		});
+		download.add_failure_listener((GCBaseAction sender, object error) =>
+		{
+			m_active_downloads.Remove(bundle_id);
+			if (retry_count > 1)
+			{
+				download_bundle(bundle_id, wifi_only, load_when_downloaded, replace_existing, retry_count - 1);
+				return;
+			}
+			finish_download(bundle_id, false, false);
+		});
+		download.run_action();
 	}
 
 	/// <summary>
-	/// Whether a download of the bundle is running or waiting; downloads fail at once here, so never.
+	/// Whether a download of the bundle is running.
 	/// </summary>
 	public bool is_bundle_download_active_or_queued(string bundle_id)
 	{
-		return false;
+		return bundle_id != null && m_active_downloads.Contains(bundle_id);
 	}
 
 	/// <summary>
@@ -162,12 +223,17 @@ public class DownloadManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Whether the manifest lists a newer version of the bundle than the one in the cache. The versions
-	/// come with the manifest, and none is downloaded in this build, so no newer version is ever known.
+	/// Whether the manifest lists a newer version of the bundle than the one in the cache (the cached file is older
+	/// than the version's time).
 	/// </summary>
 	public bool has_new_version(string bundle_id)
 	{
-		return false;
+		long version;
+		if (!is_bundle_downloaded(bundle_id) || !m_bundle_versions.TryGetValue(bundle_id, out version))
+		{
+			return false;
+		}
+		return DateTimeUtils.get_timestamp_from_epoch_double(File.GetLastWriteTimeUtc(bundle_path(bundle_id))) < version;
 	}
 
 	/// <summary>
@@ -280,6 +346,86 @@ public class DownloadManager : MonoBehaviour
 			Directory.Delete(CacheDirectory, true);
 		}
 		cached_bundle_ids.Clear();
+	}
+
+	/// <summary>
+	/// Where the manifest is kept in the cache folder.
+	/// </summary>
+	private string ManifestPath
+	{
+		get { return Path.Combine(CacheDirectory, MANIFEST_FILE_NAME); }
+	}
+
+	/// <summary>
+	/// The address of a file on the content server.
+	/// </summary>
+	private static string content_url(string file_name)
+	{
+		return ApiRelayAction.api_url(CONTENT_PATH + file_name);
+	}
+
+	/// <summary>
+	/// Ends initialize: reads the cached manifest (downloaded says it is new) and tells whether the system is ready.
+	/// </summary>
+	private void finish_initialize(bool downloaded)
+	{
+		Hashtable manifest = File.Exists(ManifestPath) ? JSONUtility.decode_json(File.ReadAllText(ManifestPath)) as Hashtable : null;
+		Hashtable bundles = manifest == null ? null : manifest[MANIFEST_BUNDLES_KEY] as Hashtable;
+		if (bundles == null)
+		{
+			IsSystemReady = false;
+			if (on_system_init_failed_event != null)
+			{
+				on_system_init_failed_event();
+			}
+			return;
+		}
+
+		long number;
+		available_bundle_ids.Clear();
+		m_bundle_versions.Clear();
+		foreach (DictionaryEntry bundle in bundles)
+		{
+			Hashtable info = bundle.Value as Hashtable;
+			long.TryParse(Convert.ToString(info == null ? null : info[MANIFEST_VERSION_KEY], System.Globalization.CultureInfo.InvariantCulture), out number);
+			available_bundle_ids.Add(bundle.Key.ToString());
+			m_bundle_versions[bundle.Key.ToString()] = number;
+		}
+		long.TryParse(Convert.ToString(manifest[MANIFEST_VERSION_KEY], System.Globalization.CultureInfo.InvariantCulture), out number);
+		CurrentManifestVersion = (int)number;
+		IsSystemReady = true;
+
+		if (downloaded && on_new_manifest_downloaded_event != null)
+		{
+			on_new_manifest_downloaded_event();
+		}
+		if (on_system_ready_event != null)
+		{
+			on_system_ready_event();
+		}
+	}
+
+	/// <summary>
+	/// Tells how a download ended, and loads the bundle when asked.
+	/// </summary>
+	private void finish_download(string bundle_id, bool succeeded, bool load)
+	{
+		if (!succeeded)
+		{
+			if (on_bundle_download_failed_event != null)
+			{
+				on_bundle_download_failed_event(bundle_id, ErrorStatus.DEFAULT_ERROR);
+			}
+			return;
+		}
+		if (on_bundle_download_succeeded_event != null)
+		{
+			on_bundle_download_succeeded_event(bundle_id);
+		}
+		if (load)
+		{
+			load_bundle(bundle_id);
+		}
 	}
 
 	/// <summary>

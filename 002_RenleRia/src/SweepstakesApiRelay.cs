@@ -3,15 +3,18 @@ using System.Collections.Generic;
 using CyleBex.Sweepstakes;
 
 /// <summary>
-/// Carries SweepstakesManager's requests to the sweepstakes server and hands back the "data" of the answers. The
-/// answer comes on a later frame, as a server's would. While UnitTestResponseData holds a canned answer (one of
-/// SweepstakesUnitTestTables, set by the debug menu or a test), the next request takes it as its answer instead of
-/// asking the server, and clears it, so that each canned answer answers one request. This build has no transport to
-/// the sweepstakes server: any other request fails, with NO_CONNECTION when the device is offline and
-/// SERVER_UNAVAILABLE otherwise.
+/// Carries SweepstakesManager's requests to the sweepstakes server (SWEEPSTAKES_PATH on the api server, through
+/// ApiRelayAction, with the account's session token) and hands back the "data" of the answers, on a later frame.
+/// While UnitTestResponseData holds a canned answer (one of SweepstakesUnitTestTables, set by the debug menu or a
+/// test), the next request takes it as its answer instead of asking the server, and clears it, so that each canned
+/// answer answers one request. Offline a request fails with NO_CONNECTION, and with SERVER_UNAVAILABLE when no
+/// answer came.
 /// </summary>
 public static class SweepstakesApiRelay
 {
+	private const string SWEEPSTAKES_PATH = "/sweepstakes";
+	private const string SESSION_TOKEN_KEY = "session_token";
+
 	/// <summary>
 	/// How a request ended.
 	/// </summary>
@@ -63,7 +66,25 @@ public static class SweepstakesApiRelay
 		}
 		else
 		{
-			transport_error = ErrorCode.SERVER_UNAVAILABLE;
+			Dictionary<string, object> fields = new Dictionary<string, object>(message.Body);
+			fields[SESSION_TOKEN_KEY] = AccountsManager.Instance.SessionToken;
+			ApiRelayAction request = new ApiRelayAction(ApiRelayAction.api_url(SWEEPSTAKES_PATH), action, fields);
+			request.add_success_listener((RenleRia.ApiActions.Internal.GCBaseAction sender, object data) =>
+			{
+				message.ResponseData = new Dictionary<string, object> { { "data", data } };
+				deliver(message, ErrorCode.None, on_response);
+			});
+			request.add_failure_listener((RenleRia.ApiActions.Internal.GCBaseAction sender, object error) =>
+			{
+				if (error is System.Collections.Hashtable)
+				{
+					message.ResponseData = new Dictionary<string, object> { { "err", error } };
+				}
+				bool malformed = error is RenleRia.Errors.GCErrorCodes && ((RenleRia.Errors.GCErrorCodes)error == RenleRia.Errors.GCErrorCodes.MalformedJSON || (RenleRia.Errors.GCErrorCodes)error == RenleRia.Errors.GCErrorCodes.PossibleForgedResponse);
+				deliver(message, malformed ? ErrorCode.MALFORMED_RESPONSE : ErrorCode.SERVER_UNAVAILABLE, on_response);
+			});
+			request.run_action();
+			return;
 		}
 
 		GameHelper.wait_to_call(CoroutineManager.Instance, () => deliver(message, transport_error, on_response));

@@ -1,6 +1,9 @@
 // Stand-in for Unity's Android bridge (the engine is not here): this is the editor, not an Android device, so no
 // Java class is reached; Call/CallStatic/Get/GetStatic do nothing and give default values (null), logging nothing.
+// The exception: the static methods of the Java classes of the maker's renleria plug-in are answered by its stand-in
+// (stubs/renleria/RenleRiaAndroidPlugin.cs), by class name.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -20,8 +23,21 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args) { }
         public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
-        public void CallStatic(string methodName, params object[] args) { }
-        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
+        /// The Java classes that have a stand-in here, by name: their static methods, called with the method's name and
+        /// arguments.
+        private static readonly Dictionary<string, Func<string, object[], object>> s_java_stand_ins = new Dictionary<string, Func<string, object[], object>>
+        {
+            { RenleRiaAndroidPlugin.MANAGER_BINDINGS_CLASS, RenleRiaAndroidPlugin.call_manager_bindings },
+            { RenleRiaAndroidPlugin.HTTP_CALL_CLASS, RenleRiaAndroidPlugin.call_http_call },
+        };
+
+        private object call_static(string methodName, object[] args)
+        {
+            return m_class_name != null && s_java_stand_ins.TryGetValue(m_class_name, out var stand_in) ? stand_in(methodName, args ?? new object[0]) : null;
+        }
+
+        public void CallStatic(string methodName, params object[] args) { call_static(methodName, args); }
+        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return call_static(methodName, args) is ReturnType value ? value : default(ReturnType); }
         public FieldType Get<FieldType>(string fieldName) { return default(FieldType); }
         public void Set<FieldType>(string fieldName, FieldType val) { }
         public FieldType GetStatic<FieldType>(string fieldName) { return default(FieldType); }

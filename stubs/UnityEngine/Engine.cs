@@ -1,7 +1,8 @@
 // Stand-in for the Unity player loop (the engine is not here). Not a Unity type: the start (host/) and the tests
 // drive it. It holds the scene's objects, calls the lifecycle messages by reflection as Unity does (Awake, OnEnable,
 // Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationPause/Focus/Quit), runs coroutines and
-// Invoke, destroys objects at the end of the frame and loads scenes through SceneLoader.
+// Invoke, destroys objects at the end of the frame and loads scenes through SceneLoader. Work that another thread hands
+// to the main thread (Post: a plug-in's UnitySendMessage) runs at the next frame, before Update.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -29,6 +30,7 @@ namespace UnityEngine
         private static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
         private static readonly List<KeyValuePair<Object, float>> s_destroy_queue = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly System.Collections.Concurrent.ConcurrentQueue<Action> s_posted = new System.Collections.Concurrent.ConcurrentQueue<Action>();
         private static string s_pending_scene;
         private static AsyncOperation s_pending_scene_op;
         private static int s_epoch;
@@ -236,6 +238,19 @@ namespace UnityEngine
             }
         }
 
+        // ---- work from other threads ----
+        /// Hands work to the main thread, from any thread (as a plug-in's UnitySendMessage does): it runs at the next
+        /// frame, before Update, in the order posted; an exception is logged.
+        public static void Post(Action work) { s_posted.Enqueue(work); }
+        private static void RunPosted()
+        {
+            while (s_posted.TryDequeue(out Action work))
+            {
+                try { work(); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+        }
+
         // ---- the frame ----
         private static IEnumerable<MonoBehaviour> Behaviours()
         {
@@ -269,6 +284,7 @@ namespace UnityEngine
                 Resume(Phase.Fixed);
                 Time.inFixedTimeStep = false;
             }
+            RunPosted();
             Each("Update");
             Resume(Phase.Update);
             RunInvokes();
@@ -331,6 +347,7 @@ namespace UnityEngine
             s_coroutines.Clear();
             s_invokes.Clear();
             s_destroy_queue.Clear();
+            s_posted.Clear();
             s_pending_scene = null;
             s_pending_scene_op = null;
             QuitRequested = false;

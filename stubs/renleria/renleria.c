@@ -9,15 +9,19 @@
  *     that form). Decrypt accepts either case and returns NULL for hex that is odd in length or not hex.
  *   - _renleria_arc4_byte_encrypt/_decrypt: ARC4 in place on the buffer that *data points to; returns the number of
  *     bytes done, 0 on bad arguments (the C# treats 0 as failure).
- *   - _renleria_crypt: a keyed hash of the items in crypt(3) form: the salt is the first two characters of the key
- *     and the result is that salt followed by the MD5 (lowercase hex) of the salt and the items, sorted bytewise and
- *     joined with nothing between them. The items are sorted because the callers collect them from a Hashtable,
- *     whose order is not fixed. Passing an earlier result as the key gives the same salt back, so the reply check
- *     in GCBaseApiRequestAction (computed == received) holds exactly when the items match. NULL if the key has
- *     fewer than two characters.
- *   - HTTP calls: the requests themselves go through an Android Java plug-in that is not here, so no call ever
- *     runs; these functions keep no state and report every call id as unknown: no data, no headers, status -1,
- *     and an error JSON with the C# unknown-server-error code. Nothing here opens a socket.
+ *   - _renleria_crypt: a keyed hash of the items in crypt(3) form, 13 characters: the salt is the first two
+ *     characters of the key and the result is that salt followed by the first 11 lowercase hex digits of the MD5 of
+ *     the salt and the items, sorted bytewise and joined with nothing between them. The items are sorted because the
+ *     callers collect them from a Hashtable, whose order is not fixed. Passing an earlier result as the key gives the
+ *     same salt back, so the reply check in GCBaseApiRequestAction (computed == received) holds exactly when the
+ *     items match; its extract_key cuts a 13-character key out of the reply text. NULL if the key has fewer than two
+ *     characters.
+ *   - HTTP calls: the requests themselves are made by the Android plug-in (its stand-in is stubs/renleria/
+ *     RenleRiaAndroidPlugin.cs), which hands each answer to this library with _renleria_set_http_call_result (a
+ *     stand-in extra, the plug-in's side of the library) before it tells the game; the game reads it back with
+ *     _renleria_get_http_call_data/status/headers/error and frees it with _renleria_remove_http_call. A call id the
+ *     library does not hold gives no data, no headers, status -1 and an error JSON with the C# unknown-server-error
+ *     code. Nothing here opens a socket.
  *   - Logging: keeps the level (GCLogging.Levels: 0 off, 1 general/critical, 2 error/warning, 3 debug, 4 trace)
  *     and writes each message whose level is at or below it (higher levels are more verbose) to stderr with a tag.
  * Every returned string is allocated with malloc, as .NET frees a returned string with free().
@@ -26,6 +30,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <pthread.h>
 
 #define EXPORT __attribute__((visibility("default")))
 
@@ -271,6 +276,9 @@ EXPORT char *_renleria_md5_string(const char *str_to_hash)
 	return dup_string(hex);
 }
 
+/* The digits of the hash after the two salt characters: crypt(3) gives 13 characters in all. */
+#define CRYPT_HASH_DIGITS 11
+
 static int compare_items(const void *a, const void *b)
 {
 	return strcmp(*(const char *const *)a, *(const char *const *)b);
@@ -301,45 +309,140 @@ EXPORT char *_renleria_crypt(const char *key, const char **data, int num_items)
 	}
 	free(items);
 
-	char out[2 + 33];
+	char hex[33];
+	md5_final_hex(&ctx, hex);
+	char out[2 + CRYPT_HASH_DIGITS + 1];
 	out[0] = key[0];
 	out[1] = key[1];
-	md5_final_hex(&ctx, out + 2);
+	memcpy(out + 2, hex, CRYPT_HASH_DIGITS);
+	out[2 + CRYPT_HASH_DIGITS] = '\0';
 	return dup_string(out);
 }
 
-/* ---------------------------------------------------------------- HTTP calls (none ever runs) */
+/* ---------------------------------------------------------------- HTTP calls */
 
 /* The error a call id that the library does not hold gives: code as a string, as GCHttpCall reads it. */
 static const char *UNKNOWN_CALL_ERROR = "{\"code\":\"300\",\"domain\":\"renleria native: no such http call\"}";
 
+/* One answered call, kept until the game removes it. */
+typedef struct http_call {
+	int call_id;
+	int status;
+	char *data;
+	char *headers;
+	char *error;
+	struct http_call *next;
+} http_call;
+
+static http_call *s_calls = NULL;
+static pthread_mutex_t s_calls_lock = PTHREAD_MUTEX_INITIALIZER;
+
+static char *dup_or_null(const char *src)
+{
+	return src == NULL ? NULL : dup_string(src);
+}
+
+static void free_call(http_call *call)
+{
+	free(call->data);
+	free(call->headers);
+	free(call->error);
+	free(call);
+}
+
+/* Unlinks the call of that id; the caller frees it. Holds the lock. */
+static http_call *unlink_call(int call_id)
+{
+	for (http_call **link = &s_calls; *link != NULL; link = &(*link)->next) {
+		if ((*link)->call_id == call_id) {
+			http_call *found = *link;
+			*link = found->next;
+			return found;
+		}
+	}
+	return NULL;
+}
+
+/* The plug-in's side: keeps the answer of a call (a later answer of the same id replaces it). Any string may be NULL. */
+EXPORT void _renleria_set_http_call_result(int call_id, int status, const char *data, const char *headers, const char *error)
+{
+	http_call *call = (http_call *)calloc(1, sizeof(http_call));
+	if (call == NULL) {
+		return;
+	}
+	call->call_id = call_id;
+	call->status = status;
+	call->data = dup_or_null(data);
+	call->headers = dup_or_null(headers);
+	call->error = dup_or_null(error);
+	pthread_mutex_lock(&s_calls_lock);
+	http_call *old = unlink_call(call_id);
+	call->next = s_calls;
+	s_calls = call;
+	pthread_mutex_unlock(&s_calls_lock);
+	if (old != NULL) {
+		free_call(old);
+	}
+}
+
+/* A copy of one field of the call (which: 0 data, 1 headers, 2 error); the unknown-call values when it is not held. */
+static char *get_field(int call_id, int which)
+{
+	char *out = NULL;
+	int found = 0;
+	pthread_mutex_lock(&s_calls_lock);
+	for (http_call *call = s_calls; call != NULL; call = call->next) {
+		if (call->call_id == call_id) {
+			const char *field = which == 0 ? call->data : which == 1 ? call->headers : call->error;
+			out = dup_or_null(field);
+			found = 1;
+			break;
+		}
+	}
+	pthread_mutex_unlock(&s_calls_lock);
+	if (!found && which == 2) {
+		out = dup_string(UNKNOWN_CALL_ERROR);
+	}
+	return out;
+}
+
 EXPORT char *_renleria_get_http_call_data(int call_id)
 {
-	(void)call_id;
-	return NULL;
+	return get_field(call_id, 0);
 }
 
 EXPORT void _renleria_remove_http_call(int call_id)
 {
-	(void)call_id;
+	pthread_mutex_lock(&s_calls_lock);
+	http_call *call = unlink_call(call_id);
+	pthread_mutex_unlock(&s_calls_lock);
+	if (call != NULL) {
+		free_call(call);
+	}
 }
 
 EXPORT char *_renleria_get_http_call_error(int call_id)
 {
-	(void)call_id;
-	return dup_string(UNKNOWN_CALL_ERROR);
+	return get_field(call_id, 2);
 }
 
 EXPORT char *_renleria_get_http_call_headers(int call_id)
 {
-	(void)call_id;
-	return NULL;
+	return get_field(call_id, 1);
 }
 
 EXPORT int _renleria_get_http_call_status(int call_id)
 {
-	(void)call_id;
-	return -1;
+	int status = -1;
+	pthread_mutex_lock(&s_calls_lock);
+	for (http_call *call = s_calls; call != NULL; call = call->next) {
+		if (call->call_id == call_id) {
+			status = call->status;
+			break;
+		}
+	}
+	pthread_mutex_unlock(&s_calls_lock);
+	return status;
 }
 
 /* ---------------------------------------------------------------- logging */
