@@ -279,13 +279,13 @@ public sealed partial class GameServer : IDisposable
         return value.GetValueKind() == JsonValueKind.String ? value.GetValue<string>() : value.ToJsonString();
     }
 
+    /// A whole number given as a number or as text; 0 for anything else.
     private static long number(JsonNode value)
     {
         if (value == null) return 0;
-        long parsed;
-        if (value.GetValueKind() == JsonValueKind.String) return long.TryParse(value.GetValue<string>(), NumberStyles.Integer, CultureInfo.InvariantCulture, out parsed) ? parsed : 0;
-        if (value.GetValueKind() == JsonValueKind.Number) return (long)value.GetValue<double>();
-        return 0;
+        string raw = value.GetValueKind() == JsonValueKind.String ? value.GetValue<string>() : value.ToJsonString();
+        double parsed;
+        return double.TryParse(raw, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed) ? (long)parsed : 0;
     }
 
     private static string iso(DateTime time)

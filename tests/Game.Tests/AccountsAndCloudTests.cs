@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Achievements as the game reports them, and the account and cloud save path of a build without the
-/// maker's servers: signed out, no cloud data, no errors.
+/// Achievements as the game reports them, and the account and cloud save path of a device that is
+/// offline: signed out, no cloud data, no errors.
 /// </summary>
 public class AccountsAndCloudTests : EngineTestBase
 {
@@ -22,6 +22,7 @@ public class AccountsAndCloudTests : EngineTestBase
 
 	public override void Dispose()
 	{
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		Achievement.on_achievement_updated_event -= on_achievement_updated;
 		AccountsManager.Instance.shut_down_unit_testing_environment();
 		base.Dispose();
@@ -62,6 +63,7 @@ public class AccountsAndCloudTests : EngineTestBase
 		AccountsManager.on_account_renew_token_finished_event += on_renew;
 		AccountsManager.on_account_login_event += on_login;
 		GCCloudSaveManager.OnHeaderInfoLoadFailedEvent += on_header_failed;
+		Application.internetReachability = NetworkReachability.NotReachable;
 		try
 		{
 			// AccountsManagerCoinDozer.login in the editor: renew, then the GC account, then the platform service.

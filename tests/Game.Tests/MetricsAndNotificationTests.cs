@@ -98,7 +98,7 @@ public class MetricsAndNotificationTests : EngineTestBase
 	}
 
 	[Fact]
-	public void a_model_report_without_the_prediction_server_fails_and_keeps_no_result()
+	public void a_model_report_while_offline_fails_and_keeps_no_result()
 	{
 		List<RealTimePredictionApiRelay.ErrorCode> failures = new List<RealTimePredictionApiRelay.ErrorCode>();
 		Action<string, RealTimePredictionApiRelay.ErrorCode> listener = (model_id, error) => failures.Add(error);
@@ -110,15 +110,14 @@ public class MetricsAndNotificationTests : EngineTestBase
 
 			// What ChurnModel does once it is enabled.
 			Singleton<RealTimePredictionManager>.Instance.start_model_tracking("Churn");
-			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-			RealTimePredictionManager.Instance.report_model("Churn");
 		}
 		finally
 		{
+			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			RealTimePredictionManager.on_model_result_failed_event -= listener;
 		}
 
-		Assert.Equal(new[] { RealTimePredictionApiRelay.ErrorCode.NO_CONNECTION, RealTimePredictionApiRelay.ErrorCode.SERVER_UNAVAILABLE }, failures);
+		Assert.Equal(new[] { RealTimePredictionApiRelay.ErrorCode.NO_CONNECTION }, failures);
 		Assert.Empty(Singleton<RealTimePredictionManager>.Instance.get_model_results("Churn"));
 	}
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using UnityEngine;
+using CyleBex.Sweepstakes;
 using Xunit;
 
 /// <summary>
@@ -50,6 +51,20 @@ public class ServerJobTests : IDisposable
 			Engine.RunFrame();
 			Thread.Sleep(1);
 		}
+	}
+
+	/// <summary>The player taps the button of that name on the dialog showing.</summary>
+	private static void click(string button)
+	{
+		GameObject found = GameObject.Find(button);
+		Assert.True(found != null, button + " is not showing");
+		UICamera.Click(found);
+	}
+
+	/// <summary>A button of the settings screen (which calls the registered callback of that name).</summary>
+	private static void press(string callback)
+	{
+		Assert.True(DefaultCallbackRegistry.Instance.call(callback, 0, null), callback + " is not registered");
 	}
 
 	/// <summary>The answers to logins and account creations, as AccountsManager tells them.</summary>
@@ -110,5 +125,250 @@ public class ServerJobTests : IDisposable
 		wait(() => AccountsManagerCoinDozer.AccountSessionHasStarted, 30f, "the device's account session");
 		Assert.Equal(0, Debug.ExceptionCount);
 		return AccountsManager.Instance.GCID;
+	}
+
+	// ---- leaderboards ----
+
+	[Fact]
+	public void scores_put_to_the_leaderboards_are_read_back_from_the_server()
+	{
+		Assert.Equal("75 75 -1", (string)FreshStart.run(typeof(ServerJobTests), nameof(put_and_read_scores), device("phone")));
+	}
+
+	public static object put_and_read_scores(string data)
+	{
+		Play.start_to_machine(data);
+		wait(() => AccountsManagerCoinDozer.AccountSessionHasStarted, 30f, "the device's account session");
+		RenleRia.Leaderboards.Leaderboards boards = RenleRia.Leaderboards.Leaderboards.Instance;
+		boards.set_active_user(AccountsManager.Instance.GCID, "gc");
+		Assert.True(boards.post_score(50, 1));
+		Assert.True(boards.post_score(25, 1));
+		// Board 0 stands for all boards: no score goes to it.
+		Assert.False(boards.post_score(10, 0));
+
+		// The scores go out at the next post (every 5 s, ServerDefaults); the board is then asked of the server
+		// until its lifetime score (which only the server keeps) is there.
+		RenleRia.Leaderboards.UserScore[] read = null;
+		DateTime next_ask = DateTime.UtcNow;
+		wait(() =>
+		{
+			if (read != null && read[0].lifetime_score > 0) return true;
+			if (DateTime.UtcNow < next_ask) return false;
+			next_ask = DateTime.UtcNow.AddSeconds(1);
+			RenleRia.Leaderboards.UserScore[] users = new RenleRia.Leaderboards.UserScore[2];
+			users[0].user_id = AccountsManager.Instance.GCID;
+			users[0].user_type = "gc";
+			users[1].user_id = "someone_else";
+			users[1].user_type = "gc";
+			boards.get_score((scores, error) => { if (error == RenleRia.Errors.GCErrorCodes.NoErr) read = scores; }, 1, users, true);
+			return false;
+		}, 30f, "the scores on the server");
+		Assert.Equal(0, Debug.ExceptionCount);
+		return read[0].score + " " + read[0].lifetime_score + " " + read[1].score;
+	}
+
+	// ---- cloud save ----
+
+	[Fact]
+	public void the_game_saved_to_the_cloud_on_one_device_is_loaded_on_another_with_the_same_account()
+	{
+		int saved = (int)FreshStart.run(typeof(ServerJobTests), nameof(save_to_the_cloud), device("phone"));
+		Assert.Equal(40, (int)FreshStart.run(typeof(ServerJobTests), nameof(load_from_the_cloud), device("tablet")));
+		Assert.Equal(saved, (int)FreshStart.run(typeof(ServerJobTests), nameof(coins_at_the_start), device("tablet")));
+	}
+
+	public static object save_to_the_cloud(string data)
+	{
+		Play.start_to_machine(data);
+		wait(() => AccountsManagerCoinDozer.AccountSessionHasStarted, 30f, "the device's account session");
+		List<AccountResponseInfo> answers = login_answers();
+		AccountsManager.Instance.create_account("dozer_fan", "secret");
+		wait(() => answers.Count == 1, 30f, "the player's account");
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PrimaryCurrency, 123, PlayerResourceChangeType.Debug);
+
+		bool posted = false;
+		GCCloudSaveManager.OnSaveStatePostSuccessEvent += () => posted = true;
+		press("SocialGamesManager.settings_cloud_save_button_pressed_receiver");
+		click("SaveToCloudButton");
+		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
+		click("YesButton");
+		wait(() => posted && GameObject.Find("OkButton") != null, 30f, "the save posted");
+		click("OkButton");
+		Play.frames(2);
+		Assert.Null(GameObject.Find("OkButton"));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return coins;
+	}
+
+	public static object load_from_the_cloud(string data)
+	{
+		Play.start_to_machine(data);
+		wait(() => AccountsManagerCoinDozer.AccountSessionHasStarted, 30f, "the device's account session");
+		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
+
+		// A wrong password first: no cloud data comes.
+		List<AccountResponseInfo> answers = login_answers();
+		AccountsManager.Instance.login("dozer_fan", "wrong");
+		wait(() => answers.Exists(a => a.ErrorCode == AccountsApiRelay.ErrorCode.ACCOUNT_NOT_FOUND), 30f, "the wrong password");
+		Play.frames(30);
+		Assert.False(CloudSaveHandler.HasCloudData);
+		AccountsManager.Instance.login("dozer_fan", "secret");
+		wait(() => CloudSaveHandler.HasCloudData, 30f, "the account's cloud data");
+
+		press("SocialGamesManager.settings_cloud_load_button_pressed_receiver");
+		click("LoadFromCloudButton");
+		click("YesButton");
+		wait(() => GameObject.Find("OkButton") != null, 30f, "the load done");
+		// A cloud load ends the game once its result is seen; the next start plays the loaded game.
+		click("OkButton");
+		Play.frames(2);
+		Assert.True(Engine.QuitRequested);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return coins;
+	}
+
+	public static object coins_at_the_start(string data)
+	{
+		Play.start_to_machine(data);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return Play.amount(PlayerResourceType.PrimaryCurrency);
+	}
+
+	// ---- sweepstakes ----
+
+	[Fact]
+	public void the_daily_entry_is_claimed_once_named_and_the_next_day_the_drawing_gives_its_result()
+	{
+		Assert.Equal("daily 1, weekly 0", (string)FreshStart.run(typeof(ServerJobTests), nameof(claim_the_daily_entry), device("phone")));
+		// A day later, on the server's clock and the time server's.
+		m_server.ClockOffset = TimeSpan.FromDays(1);
+		m_time.ClockOffset = TimeSpan.FromDays(1);
+		Assert.Equal("daily 1 Grand Prize, won 1", (string)FreshStart.run(typeof(ServerJobTests), nameof(see_the_result), device("phone")));
+	}
+
+	/// <summary>The sweepstakes, as the tester's debug menu unlocks them once the account and the date are there.</summary>
+	private static SweepstakesClientManager unlock_sweepstakes()
+	{
+		wait(() => AccountsManagerCoinDozer.AccountSessionHasStarted && NetworkTime.IsLoginDateSet, 30f, "the account session and the network date");
+		SweepstakesClientManager.Instance.DebugLocked = false;
+		return SweepstakesClientManager.Instance;
+	}
+
+	public static object claim_the_daily_entry(string data)
+	{
+		Play.start_to_machine(data);
+		SweepstakesClientManager sweepstakes = unlock_sweepstakes();
+		wait(() => sweepstakes.ActiveSweepstakes != null && sweepstakes.HasUnclaimedEntries, 30f, "the sweepstakes and an entry to claim");
+		Sweepstake daily = sweepstakes.ActiveSweepstakes.Find(s => s.Type == "daily");
+		Sweepstake weekly = sweepstakes.ActiveSweepstakes.Find(s => s.Type == "weekly");
+		Assert.Equal(2, sweepstakes.ActiveSweepstakes.Count);
+
+		// Claiming while still "Anonymous" asks for a name first; nothing is claimed.
+		press("Sweepstakes.OnReceiveEntriesClick");
+		Play.frames(60);
+		Assert.Equal(0, daily.CurrentEntryCount);
+		List<string> names = new List<string>();
+		AccountsManager.on_display_name_change_event += (error, name) => names.Add(error + " " + name);
+		AccountsManager.Instance.display_name = "Dozer Fan";
+		wait(() => names.Count == 1, 30f, "the name taken");
+		Assert.Equal("SUCCESS Dozer Fan", names[0]);
+
+		press("Sweepstakes.OnReceiveEntriesClick");
+		wait(() => daily.CurrentEntryCount == 1 && !sweepstakes.HasUnclaimedEntries, 30f, "the entry claimed");
+		Assert.Equal(0, Debug.ExceptionCount);
+		return "daily " + daily.CurrentEntryCount + ", weekly " + weekly.CurrentEntryCount;
+	}
+
+	public static object see_the_result(string data)
+	{
+		Play.start_to_machine(data);
+		SweepstakesClientManager sweepstakes = unlock_sweepstakes();
+		wait(() => sweepstakes.HasPendingResults && sweepstakes.UserHistory.IsValidObject, 30f, "the drawing's result and the prize history");
+		CyleBex.Sweepstakes.SweepstakesResultInfo result = sweepstakes.ActiveResults[0];
+		Assert.Equal(0, Debug.ExceptionCount);
+		return result.Type + " " + result.UserEntryCount + " " + result.UserReward.TierIdentifier + ", won " + sweepstakes.UserHistory.Sweepstakes.Count;
+	}
+
+	// ---- downloads ----
+
+	[Fact]
+	public void the_manifest_lists_the_published_bundles_and_a_listed_one_downloads_and_loads()
+	{
+		File.WriteAllText(Path.Combine(m_server.ContentFolder, "seasonal_christmas.bundle"), "christmas bundle");
+		File.WriteAllText(Path.Combine(m_server.ContentFolder, "seasonal_halloween.bundle"), "halloween bundle");
+		Assert.Equal("seasonal_christmas seasonal_halloween; loaded seasonal_christmas; failed seasonal_easter",
+			(string)FreshStart.run(typeof(ServerJobTests), nameof(download_a_bundle), device("phone")));
+	}
+
+	public static object download_a_bundle(string data)
+	{
+		Play.start_to_machine(data);
+		wait(() => DownloadManager.Instance.IsSystemReady, 30f, "the manifest");
+		List<string> available = new List<string>(DownloadManager.Instance.available_bundle_ids);
+		available.Sort(StringComparer.Ordinal);
+		List<string> failed = new List<string>();
+		DownloadManager.on_bundle_download_failed_event += (bundle, error) => failed.Add(bundle);
+
+		// As the seasonal content's download button does; Easter is not published.
+		AssetBundleManager.download_asset_bundle(AssetBundleType.SeasonalChristmas);
+		AssetBundleManager.download_asset_bundle(AssetBundleType.SeasonalEaster);
+		wait(() => DownloadManager.Instance.is_bundle_loaded("seasonal_christmas"), 30f, "the bundle loaded");
+		Assert.Equal("christmas bundle", File.ReadAllText(Path.Combine(DownloadManager.Instance.CacheDirectory, "seasonal_christmas.bundle")));
+		Assert.False(DownloadManager.Instance.is_bundle_downloaded("seasonal_easter"));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return string.Join(" ", available) + "; loaded seasonal_christmas; failed " + string.Join(" ", failed);
+	}
+
+	// ---- feedback ----
+
+	[Fact]
+	public void the_feedback_screen_opens_from_the_settings_and_its_send_reaches_the_feedback_mailer()
+	{
+		Assert.Equal("InvalidSenderEmail SendFailed", (string)FreshStart.run(typeof(ServerJobTests), nameof(send_feedback), device("phone")));
+	}
+
+	public static object send_feedback(string data)
+	{
+		Play.start_to_machine(data);
+		List<UserFeedback.ErrorCodes> results = new List<UserFeedback.ErrorCodes>();
+		UserFeedback.on_send_complete_event += results.Add;
+		press("Menus.send_feedback_button_pressed_receiver");
+		Play.frames(2);
+		Assert.True(ScreenFeedback.IsShowing);
+
+		// The player types a subject, a wrong email and the message, and sends; then mends the email and sends again.
+		GameObject.Find("Subject").GetComponent<UIInput>().value = "Coins";
+		GameObject.Find("Email").GetComponent<UIInput>().value = "player at home";
+		GameObject.Find("Body").GetComponent<UIInput>().value = "The pusher stopped.";
+		click("SendButton");
+		wait(() => results.Count == 1, 30f, "the wrong email told");
+		click("ErrorButton");
+		GameObject.Find("Email").GetComponent<UIInput>().value = "player@example.com";
+		click("SendButton");
+		// No mail server is set up (the Feedback.Sender* A/B values are empty): the mail cannot go out.
+		wait(() => results.Count == 2, 30f, "the send ended");
+		Assert.Equal(0, Debug.ExceptionCount);
+		return string.Join(" ", results);
+	}
+
+	// ---- real-time prediction ----
+
+	[Fact]
+	public void a_tracked_model_gets_its_result_from_the_prediction_server()
+	{
+		double result = (double)FreshStart.run(typeof(ServerJobTests), nameof(track_the_churn_model), device("phone"));
+		Assert.InRange(result, 0.0, 1.0);
+	}
+
+	public static object track_the_churn_model(string data)
+	{
+		Play.start_to_machine(data);
+		// What ChurnModel does once it is enabled: the model's input values go to the server.
+		Singleton<RealTimePredictionManager>.Instance.start_model_tracking("Churn");
+		wait(() => Singleton<RealTimePredictionManager>.Instance.get_model_results("Churn").Length == 1, 30f, "the model's result");
+		Dictionary<string, object> result = Singleton<RealTimePredictionManager>.Instance.get_model_results("Churn")[0];
+		Assert.Equal(new[] { "Churn" }, new List<string>(result.Keys).ToArray());
+		Assert.Equal(0, Debug.ExceptionCount);
+		return Convert.ToDouble(result["Churn"], System.Globalization.CultureInfo.InvariantCulture);
 	}
 }
