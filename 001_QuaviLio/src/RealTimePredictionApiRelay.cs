@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using RenleRia.ApiActions.Internal;
 
 /// <summary>
 /// The link to the real-time prediction server (PREDICTION_PATH on the maker's api server, through ApiRelayAction),
@@ -51,7 +52,7 @@ public class RealTimePredictionApiRelay
 		fields[INPUT_VALUES_KEY] = inputs;
 
 		ApiRelayAction request = new ApiRelayAction(ApiRelayAction.api_url(PREDICTION_PATH), ACTION_MODEL_RESULT, fields);
-		request.add_success_listener((RenleRia.ApiActions.Internal.GCBaseAction sender, object data) =>
+		request.add_success_listener((GCBaseAction sender, object data) =>
 		{
 			Hashtable result = data is Hashtable ? ((Hashtable)data)[RESULT_KEY] as Hashtable : null;
 			if (result == null)
@@ -69,7 +70,7 @@ public class RealTimePredictionApiRelay
 				on_success(model_id, values);
 			}
 		});
-		request.add_failure_listener((RenleRia.ApiActions.Internal.GCBaseAction sender, object error) =>
+		request.add_failure_listener((GCBaseAction sender, object error) =>
 		{
 			fail(on_failure, model_id, ErrorCode.SERVER_UNAVAILABLE);
 		});

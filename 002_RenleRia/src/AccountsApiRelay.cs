@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using RenleRia.ApiActions.Internal;
 
 /// <summary>
 /// Carries the account requests of AccountsManager to the maker's account server (ACCOUNTS_PATH on the api
@@ -53,11 +54,11 @@ public static class AccountsApiRelay
 		}
 
 		ApiRelayAction request = new ApiRelayAction(ApiRelayAction.api_url(ACCOUNTS_PATH), action, parameters);
-		request.add_success_listener((RenleRia.ApiActions.Internal.GCBaseAction sender, object data) =>
+		request.add_success_listener((GCBaseAction sender, object data) =>
 		{
 			answer(callback, ErrorCode.SUCCESS, data as Hashtable);
 		});
-		request.add_failure_listener((RenleRia.ApiActions.Internal.GCBaseAction sender, object error) =>
+		request.add_failure_listener((GCBaseAction sender, object error) =>
 		{
 			Hashtable server_error = error as Hashtable;
 			ErrorCode code = ErrorCode.NETWORK_ERROR;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using RenleRia.ApiActions.Internal;
 
 /// <summary>
 /// Carries the requests of GCCloudSaveManager to the cloud save server at Url (through ApiRelayAction)
@@ -45,11 +46,11 @@ public static class CloudSaveApiRelay
 		}
 
 		ApiRelayAction request = new ApiRelayAction(Url, action, parameters);
-		request.add_success_listener((RenleRia.ApiActions.Internal.GCBaseAction sender, object data) =>
+		request.add_success_listener((GCBaseAction sender, object data) =>
 		{
 			answer(callback, null, data as Hashtable);
 		});
-		request.add_failure_listener((RenleRia.ApiActions.Internal.GCBaseAction sender, object error) =>
+		request.add_failure_listener((GCBaseAction sender, object error) =>
 		{
 			Hashtable server_error = error as Hashtable;
 			string code = server_error == null ? null : server_error[CODE_KEY] as string;

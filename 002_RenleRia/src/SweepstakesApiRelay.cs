@@ -1,6 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using CyleBex.Sweepstakes;
+using RenleRia.ApiActions.Internal;
+using RenleRia.Errors;
 
 /// <summary>
 /// Carries SweepstakesManager's requests to the sweepstakes server (SWEEPSTAKES_PATH on the api server, through
@@ -69,18 +72,18 @@ public static class SweepstakesApiRelay
 			Dictionary<string, object> fields = new Dictionary<string, object>(message.Body);
 			fields[SESSION_TOKEN_KEY] = AccountsManager.Instance.SessionToken;
 			ApiRelayAction request = new ApiRelayAction(ApiRelayAction.api_url(SWEEPSTAKES_PATH), action, fields);
-			request.add_success_listener((RenleRia.ApiActions.Internal.GCBaseAction sender, object data) =>
+			request.add_success_listener((GCBaseAction sender, object data) =>
 			{
 				message.ResponseData = new Dictionary<string, object> { { "data", data } };
 				deliver(message, ErrorCode.None, on_response);
 			});
-			request.add_failure_listener((RenleRia.ApiActions.Internal.GCBaseAction sender, object error) =>
+			request.add_failure_listener((GCBaseAction sender, object error) =>
 			{
-				if (error is System.Collections.Hashtable)
+				if (error is Hashtable)
 				{
 					message.ResponseData = new Dictionary<string, object> { { "err", error } };
 				}
-				bool malformed = error is RenleRia.Errors.GCErrorCodes && ((RenleRia.Errors.GCErrorCodes)error == RenleRia.Errors.GCErrorCodes.MalformedJSON || (RenleRia.Errors.GCErrorCodes)error == RenleRia.Errors.GCErrorCodes.PossibleForgedResponse);
+				bool malformed = error is GCErrorCodes && ((GCErrorCodes)error == GCErrorCodes.MalformedJSON || (GCErrorCodes)error == GCErrorCodes.PossibleForgedResponse);
 				deliver(message, malformed ? ErrorCode.MALFORMED_RESPONSE : ErrorCode.SERVER_UNAVAILABLE, on_response);
 			});
 			request.run_action();
