@@ -152,4 +152,59 @@ public class FeatureTests
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
+
+	[Fact]
+	public void a_level_up_gives_the_machine_s_level_bonus_and_its_toast_announces_it() { FreshStart.run(typeof(FeatureTests), nameof(level_bonus), new_data()); }
+
+	public static object level_bonus(string data)
+	{
+		Play.start_to_machine(data);
+		Progression progression = MonoBehaviourSingleton<Progression>.Instance;
+		ItemStorage storage = MonoBehaviourSingleton<ItemStorage>.Instance;
+		// XP short of the level adds up without a level-up.
+		progression.add_xp(progression.NextLevelXPRequirement - progression.CurrentXP - 1);
+		Assert.Equal(1, progression.CurrentLevel);
+		progression.add_xp(1);
+		Assert.Equal(2, progression.CurrentLevel);
+		// The first bonus of the machine's cycle, gift coins, lands on the machine; the level-up toast shows it.
+		Assert.Contains(storage.CollectablesOnField, item => item is Coin coin && coin.SpawnType == Coin.CoinSpawnType.GiftEffect);
+		Assert.NotNull(MonoBehaviourSingleton<LevelBonusManager>.Instance.CurrentPendingBonus);
+		Play.until(() => MonoBehaviourSingleton<ToastManager>.Instance.is_active<ToastLevelUp>(), 30f, "the level-up toast");
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void after_a_hundred_coins_dropped_a_mystery_box_appears_and_pays_when_collected() { FreshStart.run(typeof(FeatureTests), nameof(mystery_box), new_data()); }
+
+	public static object mystery_box(string data)
+	{
+		Play.start_to_machine(data);
+		ItemStorage storage = MonoBehaviourSingleton<ItemStorage>.Instance;
+		Component pit = MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>();
+		GameObject drop_button = MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject;
+		Play.reach_level(ABVariables.MYSTERY_BOX_UNLOCK_LEVEL.Value);
+		Play.close_tutorials();
+		System.Func<ItemCollectable> box = () => storage.CollectablesOnField.Find(item => item.SystemId == MysteryBoxManager.ITEM_SYSTEM_IDENTIFIER);
+		// The player drops coin after coin; each falls into the pit in time.
+		for (int drops = 0; drops < ABVariables.MYSTERY_BOX_COIN_DROP_COOLDOWN.Value && box() == null; drops++)
+		{
+			Play.until(() => CoinDropSystem.AvailableCoinDrops > 0, 30f, "a drop slot");
+			int before = storage.CollectablesOnField.Count;
+			Play.touch(drop_button);
+			Assert.Equal(before + 1, storage.CollectablesOnField.Count);
+			Play.enter_trigger(pit, storage.CollectablesOnField[storage.CollectablesOnField.Count - 1]);
+			Play.frames(2);
+		}
+		Assert.NotNull(box());
+		// In the pit, the box opens its reward (the first one is scripted: a wheel spin), which the player collects.
+		int spins = Play.amount(PlayerResourceType.SpinWheelSpins);
+		Play.enter_trigger(pit, box());
+		Play.until(() => GameObject.Find("DialogMysteryBoxRewardNoDouble") != null || GameObject.Find("DialogMysteryBoxReward") != null, 30f, "the reward dialog");
+		UICamera.Click(System.Linq.Enumerable.First(new[] { GameObject.Find("DialogMysteryBoxRewardNoDouble"), GameObject.Find("DialogMysteryBoxReward") }, go => go != null).transform.Find("CollectButton").gameObject);
+		Assert.Equal(spins + 1, Play.amount(PlayerResourceType.SpinWheelSpins));
+		Assert.Null(box());
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
 }
