@@ -366,11 +366,12 @@ public sealed partial class GameServer
     /// The drawn drawings the player won a prize in.
     private IEnumerable<Drawing> won_drawings(JsonObject player, string gc_id)
     {
-        JsonObject drawings = table("drawings");
-        foreach (var entered in table_in(player, "entries"))
+        DateTime now = Now;
+        foreach (var entered in table_in(player, "entries").ToList())
         {
+            // A drawing that has ended is drawn at the first ask, whichever ask comes first.
             Drawing drawing = Drawing.Parse(entered.Key);
-            if (drawing != null && drawings[drawing.Guid] is JsonObject done && tier_won((JsonArray)done["tiers"], gc_id) >= 0) yield return drawing;
+            if (drawing != null && drawing.End <= now && tier_won(draw(drawing), gc_id) >= 0) yield return drawing;
         }
     }
 

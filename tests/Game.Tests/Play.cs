@@ -16,13 +16,17 @@ public static class Play
 		Program.start("Loading", true);
 	}
 
-	/// <summary>Runs frames until the condition holds; fails after the given seconds of game time.</summary>
+	/// <summary>
+	/// Runs frames until the condition holds; fails once the given seconds have passed both in game time and in real
+	/// time (a server's answers come in real time).
+	/// </summary>
 	public static void until(Func<bool> condition, float seconds, string what)
 	{
 		float end = Time.unscaledTime + seconds;
+		DateTime real_end = DateTime.UtcNow.AddSeconds(seconds);
 		while (!condition())
 		{
-			Assert.True(Time.unscaledTime < end, "not reached in " + seconds + " s: " + what);
+			Assert.True(Time.unscaledTime < end || DateTime.UtcNow < real_end, "not reached in " + seconds + " s: " + what);
 			Engine.RunFrame();
 		}
 	}
