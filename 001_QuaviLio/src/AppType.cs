@@ -4,13 +4,13 @@
 /// </summary>
 public enum AppType
 {
-	/// <summary>The vanilla Coin Dozer.</summary>
+	/// <summary>The vanilla edition of the game.</summary>
 	CoinDozer = 0,
-	/// <summary>Coin Dozer: Pirates.</summary>
+	/// <summary>The Pirates edition.</summary>
 	CoinDozerPirates = 1,
-	/// <summary>Coin Dozer: Haunted.</summary>
+	/// <summary>The Haunted edition.</summary>
 	CoinDozerHaunted = 2,
-	/// <summary>Coin Dozer: Jackpot (casino).</summary>
+	/// <summary>The Jackpot (casino) edition.</summary>
 	CoinDozerJackpot = 3,
 	/// <summary>Prize Claw 2, promoted from the game.</summary>
 	PrizeClaw2 = 4,

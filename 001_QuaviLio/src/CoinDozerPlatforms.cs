@@ -1,5 +1,5 @@
 /// <summary>
-/// What kind of Coin Dozer build this is, beyond the device: Pro (paid, no ads) or Free.
+/// What kind of build this is, beyond the device: Pro (paid, no ads) or Free.
 /// </summary>
 public static class CoinDozerPlatforms
 {

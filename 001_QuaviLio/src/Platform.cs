@@ -56,6 +56,6 @@ public enum Platform
 	/// <summary>The MiPlay arcade cabinet.</summary>
 	MiPlay = 5,
 
-	/// <summary>The original Coin Dozer build; the default of a CoinDozerPlatform setting.</summary>
+	/// <summary>The original build; the default of a CoinDozerPlatform setting.</summary>
 	CoinDozerOriginal = 6,
 }

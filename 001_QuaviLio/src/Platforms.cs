@@ -78,15 +78,15 @@ public static class Platforms
 		}
 	}
 
-	/// <summary>The vanilla Coin Dozer.</summary>
+	/// <summary>The vanilla edition of the game.</summary>
 	public static bool IsVanilla { get { return AppType == AppType.CoinDozer; } }
 
-	/// <summary>Coin Dozer: Pirates.</summary>
+	/// <summary>The Pirates edition.</summary>
 	public static bool IsPirates { get { return AppType == AppType.CoinDozerPirates; } }
 
-	/// <summary>Coin Dozer: Haunted.</summary>
+	/// <summary>The Haunted edition.</summary>
 	public static bool IsHaunted { get { return AppType == AppType.CoinDozerHaunted; } }
 
-	/// <summary>Coin Dozer: Jackpot.</summary>
+	/// <summary>The Jackpot edition.</summary>
 	public static bool IsJackpot { get { return AppType == AppType.CoinDozerJackpot; } }
 }

@@ -22,7 +22,7 @@ public class MetricsAndNotificationTests : EngineTestBase
 		public override DateTime FireTime => GCDateTime.Now.AddHours(1);
 		public override string AlertActionText => "Play!";
 		public override string AlertBodyText => "Your coins are waiting";
-		public override string AlertTitleText => "Coin Dozer";
+		public override string AlertTitleText => "Coin Pusher";
 		public override string TickerText => AlertBodyText;
 		public override string IconName => "default_notification_icon";
 		public override bool Schedulable => m_schedulable;
