@@ -101,12 +101,19 @@ public static class Program
 	private static bool load_scene(string name)
 	{
 		if (!s_scenes.TryGetValue(name, out string[] scripts)) return false;
-		// The values that the scene's objects hold (Scenes/<name>.json beside the program): the scene's own data.
-		string file = System.IO.Path.Combine(AppContext.BaseDirectory, "Scenes", name + ".json");
-		using System.Text.Json.JsonDocument data = System.IO.File.Exists(file) ? System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(file)) : null;
+		// The values that the scene's objects hold (Scenes/<name>.json beside the program): the scene's own data, then
+		// what the game's edition (AppInfo's app type) holds in its scene beside it (Scenes/<name>.<app type>.json).
+		string edition = Type.GetType("Platforms, Game")?.GetProperty("AppType")?.GetValue(null)?.ToString();
+		var data = new List<System.Text.Json.JsonDocument>();
+		foreach (string file_name in new[] { name + ".json", name + "." + edition + ".json" })
+		{
+			string file = System.IO.Path.Combine(AppContext.BaseDirectory, "Scenes", file_name);
+			if (System.IO.File.Exists(file)) data.Add(System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(file)));
+		}
 		var elsewhere = new HashSet<string>();
-		if (data != null && data.RootElement.TryGetProperty("held_elsewhere", out System.Text.Json.JsonElement held))
-			foreach (System.Text.Json.JsonElement script in held.EnumerateArray()) elsewhere.Add(script.GetString());
+		foreach (System.Text.Json.JsonDocument values in data)
+			if (values.RootElement.TryGetProperty("held_elsewhere", out System.Text.Json.JsonElement held))
+				foreach (System.Text.Json.JsonElement script in held.EnumerateArray()) elsewhere.Add(script.GetString());
 		// The scene's scripts sit under one root object named after the scene, as a scene groups its managers.
 		// As Unity loads a scene, every object is in it and active before the first Awake: the root is activated
 		// once, when all are made and wired (Awake and OnEnable run object by object, and FindObjectOfType finds
@@ -121,9 +128,10 @@ public static class Program
 			holder.transform.SetParent(root.transform, false);
 			holder.AddComponent(type);
 		}
-		if (data != null) SceneData.Apply(root, data.RootElement);
-		else SceneData.Fill(root);
+		foreach (System.Text.Json.JsonDocument values in data) SceneData.Apply(root, values.RootElement);
+		SceneData.Fill(root);
 		root.SetActive(true);
+		foreach (System.Text.Json.JsonDocument values in data) values.Dispose();
 		return true;
 	}
 

@@ -157,4 +157,63 @@ public class MachineTests
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
+
+	/// <summary>
+	/// Runs the body as the game's edition of that app type: its app info (a settings asset found first in the folder that
+	/// the setting UNITY_RESOURCES_PATH names) says so, and the start places what that edition's scene holds.
+	/// </summary>
+	private static void as_edition(string app_type, string body)
+	{
+		string resources = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(resources);
+		string app_info = File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Resources", "AppInfo.json"));
+		File.WriteAllText(Path.Combine(resources, "AppInfo.json"), System.Text.RegularExpressions.Regex.Replace(app_info, "\"m_app_type\": \"\\w+\"", "\"m_app_type\": \"" + app_type + "\""));
+		System.Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", resources);
+		try { FreshStart.run(typeof(MachineTests), body, new_data()); }
+		finally { System.Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null); }
+	}
+
+	/// <summary>One shake level charged over minutes of play, then the shake button.</summary>
+	private static void charge_and_shake()
+	{
+		ShakeSystem shake = MonoBehaviourSingleton<ShakeSystem>.Instance;
+		Engine.FrameStep = 0.25f;
+		Play.until(() => shake.CurrentShakeLevel == ShakeSystem.ShakeLevel.Small, ShakeSystem.POINTS_PER_SHAKE_LEVEL + 10, "one shake level charged");
+		Engine.FrameStep = 1f / 60f;
+		UICamera.Click(Play.hud_button("ShakeButton"));
+	}
+
+	[Fact]
+	public void on_the_pirates_machine_the_shake_fires_the_cannon() { as_edition("CoinDozerPirates", nameof(cannon)); }
+
+	public static object cannon(string data)
+	{
+		Play.start_to_machine(data);
+		Assert.Equal("Pirates", MachineProxy.CurrentMachineIdentifier);
+		Assert.IsType<ShakeSystemCannon>(MonoBehaviourSingleton<ShakeSystem>.Instance);
+		charge_and_shake();
+		Play.frames(30);
+		// A level-one shake fires one cannonball coin from the cannon.
+		Assert.Single(MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField, item => item is Coin coin && coin.SpawnType == Coin.CoinSpawnType.ShakeCannon);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void on_the_jackpot_machine_the_shake_launches_the_dice() { as_edition("CoinDozerJackpot", nameof(dice)); }
+
+	public static object dice(string data)
+	{
+		Play.start_to_machine(data);
+		Assert.Equal("Jackpot", MachineProxy.CurrentMachineIdentifier);
+		Transform left = MachineProxy.CurrentMachine.get_named_transform("MachineJackpotDice01");
+		charge_and_shake();
+		// The launch animation calls back when the dice leave: two dice, from the machine's die spawn points.
+		Assert.True(DefaultCallbackRegistry.Instance.call("ShakeSystem.OnLaunchDice", 0, null));
+		Rigidbody[] dice = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(Object.FindObjectsOfType<Rigidbody>(), body => body.name.StartsWith("Die")));
+		Assert.Equal(2, dice.Length);
+		Assert.Contains(dice, die => die.transform.position == left.position);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
 }
