@@ -3,6 +3,7 @@
 // applies). A node is
 //   { "name": "Plow", "active": false, "tag": "Untagged", "layer": 0, "position": {"x":0,"y":0,"z":1},
 //     "scripts": { "Plow": { "m_speed": 1.5, "m_target": "Arm/Tip" } }, "children": [ nodes ] }
+// ("Plow#Tag" as a script's name adds one more script of that class to the object.)
 // Field values follow JsonUtility's rules; an engine component (collider, camera) takes its properties by name. A
 // reference to a GameObject or component is the path of an object of the same tree ("" for its root, "A/B" below it),
 // whose component of the field's type is taken ("A/B#Script" names the script where the object holds several of that
@@ -82,9 +83,11 @@ namespace UnityEngine
             if (node.TryGetProperty("scripts", out JsonElement scripts))
                 foreach (JsonProperty script in scripts.EnumerateObject())
                 {
-                    Type type = FindType(script.Name);
+                    // "Script#Tag": one more script of that class on the object, as Unity lets an object hold several.
+                    int mark = script.Name.IndexOf('#');
+                    Type type = FindType(mark < 0 ? script.Name : script.Name.Substring(0, mark));
                     if (type == null) { Debug.LogError("SceneData: no script " + script.Name + " for " + go.name); continue; }
-                    Component component = go.m_components.FirstOrDefault(c => c.GetType() == type && !c.m_destroyed) ?? go.AddComponent(type);
+                    Component component = (mark < 0 ? go.m_components.FirstOrDefault(c => c.GetType() == type && !c.m_destroyed) : null) ?? go.AddComponent(type);
                     values.Add(new KeyValuePair<Component, JsonElement>(component, script.Value));
                 }
             if (!node.TryGetProperty("children", out JsonElement children)) return;

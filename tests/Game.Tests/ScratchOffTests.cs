@@ -1,0 +1,122 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// B9: the scratch-off from the start: a token from the scratch-off coin at the unlock level, the game it launches, the
+/// tickets played by tapping fields, their points counted towards the chest tiers and the tier's chest paid.
+/// </summary>
+public class ScratchOffTests
+{
+	private static string new_data() { return Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N")); }
+
+	private static bool named_bool(string name) { return ((NamedValueBool)NamedValueRegistry.Root.get_named_value(name)).get_value(); }
+
+	private static ScratchOffField[] fields() { return GameObject.Find("Fields").GetComponentsInChildren<ScratchOffField>(); }
+
+	/// <summary>
+	/// The player taps away the prompts and closes the dialogs that show, until none shows or waits to show: the
+	/// spin wheel's first prompts, which open the wheel and spin it, and those that the levels bring.
+	/// </summary>
+	private static void close_prompts_and_dialogs()
+	{
+		TutorialManager tutorials = MonoBehaviourSingleton<TutorialManager>.Instance;
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		for (int i = 0; i < 30 && (tutorials.IsTutorialShowing || tutorials.CurrentTutorial != null || dialogs.NumDialogs > 0); i++)
+		{
+			Play.frames(90);
+			SpinWheel wheel = Object.FindObjectOfType<SpinWheel>();
+			if (tutorials.IsTutorialShowing) Play.close_tutorial();
+			else if (dialogs.NumDialogs > 0 && (wheel == null || !wheel.IsBusy)) UICamera.Click(dialogs.get_dialog(dialogs.NumDialogs - 1).transform.Find("CloseButton").gameObject);
+		}
+		Assert.False(tutorials.IsTutorialShowing || tutorials.CurrentTutorial != null || dialogs.NumDialogs > 0);
+	}
+
+	/// <summary>
+	/// Runs the game until its ticket is over and the replay options show; where the chest's level-up clip plays, the
+	/// clip's animation event reaches the chest, as the engine sends it.
+	/// </summary>
+	private static void until_replay_options(ScratchOffChest chest)
+	{
+		Animation clips = chest.GetComponent<Animation>();
+		Play.until(() =>
+		{
+			if (clips.IsPlaying("ScratchOffChestIncreaseLevel")) chest.SendMessage("on_anim_needs_updated_values");
+			return named_bool("ScratchOff.ShowInfoWidgetButtons");
+		}, 60f, "the replay options");
+	}
+
+	[Fact]
+	public void a_scratch_off_coin_launches_the_game_and_its_tickets_fill_the_tiers_and_pay_the_chest() { FreshStart.run(typeof(ScratchOffTests), nameof(scratch_off), new_data()); }
+
+	public static object scratch_off(string data)
+	{
+		Play.start_to_machine(data);
+		ScratchOffManager game = MonoBehaviourSingleton<ScratchOffManager>.Instance;
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		// The player has a spin for the spin wheel's first prompts, which the levels on the way bring.
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.SpinWheelSpins, 1, PlayerResourceChangeType.Debug);
+		Play.reach_level(ABVariables.SCRATCH_OFF_UNLOCK_LEVEL.Value);
+		close_prompts_and_dialogs();
+		// The unlock turns a coin on the field into a scratch-off coin; pushed into the pit, it pays a token.
+		Coin coin = MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.OfType<Coin>().First(c => c.GroupId == "ScratchOff");
+		Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(), coin);
+		Play.until(() => Play.amount(PlayerResourceType.ScratchOffTokens) == 1, 10f, "a token");
+		Play.until(() => dialogs.is_dialog_open("ScratchOffStart"), 20f, "the start dialog");
+		Assert.True(ScratchOffManager.IsGameShowing);
+		UICamera.Click(GameObject.Find("DialogScratchOffStart").transform.Find("PlayButton").gameObject);
+		Assert.Equal(0, Play.amount(PlayerResourceType.ScratchOffTokens));
+		Play.frames(2);
+		Assert.False(dialogs.is_dialog_open("ScratchOffStart"));
+		ScratchOffChest chest = GameObject.Find("Chest").GetComponent<ScratchOffChest>();
+		int points = 0;
+		for (int round = 0; round < 6 && game.CurrentRewardTier < 1; round++)
+		{
+			if (round > 0)
+			{
+				// Keep playing: a new ticket for dozer dollars, no token.
+				int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+				if (dollars < game.KeepPlayingCost) MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PremiumCurrency, game.KeepPlayingCost, PlayerResourceChangeType.Debug);
+				dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+				UICamera.Click(chest.transform.Find("KeepPlayingButton").gameObject);
+				Assert.Equal(dollars - game.KeepPlayingCost, Play.amount(PlayerResourceType.PremiumCurrency));
+			}
+			Play.until(() => named_bool("ScratchOff.ScratchFieldActive"), 20f, "the fields to tap");
+			// Three fields tapped show their values, which are the ticket's points; a fourth tap shows nothing.
+			ScratchOffField[] tapped = fields().Skip(round % 3).Take(4).ToArray();
+			foreach (ScratchOffField field in tapped) Play.touch(field.gameObject);
+			Assert.False(tapped[3].IsRevealed);
+			points += tapped.Take(3).Sum(field => field.FieldValue);
+			Assert.Equal(points, game.CurrentPointsEarned);
+			until_replay_options(chest);
+			// The points fill the tiers: past the first tier's 100 the chest goes up a tier and the bar counts on.
+			int tier0 = ABVariables.SCRATCH_OFF_CHEST_POINT_REQUIREMENTS[0].Value;
+			Assert.Equal(points >= tier0 ? 1 : 0, game.CurrentRewardTier);
+			Assert.Equal(points >= tier0 ? points - tier0 : points, game.CurrentPointsTowardsNextTier);
+			if (round == 0)
+			{
+				// After the first ticket the keep-playing prompt shows.
+				Play.until(() => MonoBehaviourSingleton<TutorialManager>.Instance.IsTutorialShowing, 5f, "the keep-playing prompt");
+				Assert.Equal(414, MonoBehaviourSingleton<TutorialManager>.Instance.CurrentTutorial.ResourceId.ID);
+				Play.close_tutorial();
+			}
+		}
+		Assert.Equal(1, game.CurrentRewardTier);
+		// The tier reached: its chest, opened and claimed, spawns its coins on the machine.
+		int on_field = MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count;
+		UICamera.Click(chest.transform.Find("ClaimButton").gameObject);
+		Play.until(() => dialogs.is_dialog_open("RewardedChest"), 10f, "the chest screen");
+		Transform screen = GameObject.Find("RewardedChestScreen").transform;
+		UICamera.Click(screen.Find("OpenButton").gameObject);
+		Play.frames(10);
+		UICamera.Click(screen.Find("ClaimButton").gameObject);
+		Play.until(() => !Menus.IsScreenLocked, 30f, "the rewards spawned");
+		Assert.Equal(1, MonoBehaviourSingleton<RewardedChestManager>.Instance.get_chest(RewardedChestSource.ScratchOff, "Tier1").TimesCollected);
+		Assert.True(MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count > on_field);
+		Assert.False(ScratchOffManager.IsGameShowing);
+		Assert.Equal(0, game.CurrentPointsEarned);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+}
