@@ -13,7 +13,7 @@ public class ScratchOffTests
 
 	private static bool named_bool(string name) { return ((NamedValueBool)NamedValueRegistry.Root.get_named_value(name)).get_value(); }
 
-	private static ScratchOffField[] fields() { return GameObject.Find("Fields").GetComponentsInChildren<ScratchOffField>(); }
+	private static ScratchOffField[] fields() { return MonoBehaviourSingleton<ScratchOffManager>.Instance.GetComponentsInChildren<ScratchOffField>(); }
 
 	/// <summary>
 	/// The player taps away the prompts and closes the dialogs that show, until none shows or waits to show: the
@@ -69,7 +69,7 @@ public class ScratchOffTests
 		Assert.Equal(0, Play.amount(PlayerResourceType.ScratchOffTokens));
 		Play.frames(2);
 		Assert.False(dialogs.is_dialog_open("ScratchOffStart"));
-		ScratchOffChest chest = GameObject.Find("Chest").GetComponent<ScratchOffChest>();
+		ScratchOffChest chest = game.GetComponentInChildren<ScratchOffChest>();
 		int points = 0;
 		for (int round = 0; round < 6 && game.CurrentRewardTier < 1; round++)
 		{
@@ -79,7 +79,7 @@ public class ScratchOffTests
 				int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
 				if (dollars < game.KeepPlayingCost) MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PremiumCurrency, game.KeepPlayingCost, PlayerResourceChangeType.Debug);
 				dollars = Play.amount(PlayerResourceType.PremiumCurrency);
-				UICamera.Click(chest.transform.Find("KeepPlayingButton").gameObject);
+				UICamera.Click(GameObject.Find("KeepPlayingButton"));
 				Assert.Equal(dollars - game.KeepPlayingCost, Play.amount(PlayerResourceType.PremiumCurrency));
 			}
 			Play.until(() => named_bool("ScratchOff.ScratchFieldActive"), 20f, "the fields to tap");
@@ -105,7 +105,7 @@ public class ScratchOffTests
 		Assert.Equal(1, game.CurrentRewardTier);
 		// The tier reached: its chest, opened and claimed, spawns its coins on the machine.
 		int on_field = MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count;
-		UICamera.Click(chest.transform.Find("ClaimButton").gameObject);
+		UICamera.Click(GameObject.Find("ReplayOptions").transform.Find("ClaimButton").gameObject);
 		Play.until(() => dialogs.is_dialog_open("RewardedChest"), 10f, "the chest screen");
 		Transform screen = GameObject.Find("RewardedChestScreen").transform;
 		UICamera.Click(screen.Find("OpenButton").gameObject);
@@ -116,6 +116,15 @@ public class ScratchOffTests
 		Assert.True(MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count > on_field);
 		Assert.False(ScratchOffManager.IsGameShowing);
 		Assert.Equal(0, game.CurrentPointsEarned);
+		// The next token launches the game again, and a new ticket counts from nothing.
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.ScratchOffTokens, 1, PlayerResourceChangeType.Debug);
+		Play.until(() => dialogs.is_dialog_open("ScratchOffStart"), 20f, "the start dialog again");
+		UICamera.Click(GameObject.Find("DialogScratchOffStart").transform.Find("PlayButton").gameObject);
+		Play.until(() => named_bool("ScratchOff.ScratchFieldActive"), 20f, "the fields to tap again");
+		foreach (ScratchOffField field in fields().Take(3)) Play.touch(field.gameObject);
+		Assert.Equal(fields().Take(3).Sum(field => field.FieldValue), game.CurrentPointsEarned);
+		until_replay_options(chest);
+		Assert.True(GameObject.Find("KeepPlayingButton") != null);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
