@@ -29,8 +29,10 @@ public static class Program
 		// prize lines' CollectionsManagerUI, which CollectionRefactorUnitTests activates, inits and destroys; the
 		// ResourceManager that loads the test machine (CraftingEvent, ItemStorage, SeasonalEvent tests), the seasonal prizes
 		// that SeasonalContentManager.init inits (SeasonalEventUnitTests) and the ad system that a shown tutorial turns the
-		// banner off with (TutorialManagerUnitTests).
-		{ "UnitTests", new[] { "UnitTestRunner", "Progression", "CollectionsManagerUI", "ResourceManager", "SeasonalPrizeManager", "AdSystemCoinDozer" } },
+		// banner off with (TutorialManagerUnitTests); the managers that the event managers reach as their phases change
+		// (CraftingEvent, SeasonalEvent tests): the tutorials (not set up, so no tutorial shows), the field's items, the
+		// player's resources, the offer packs and the rewarded chests.
+		{ "UnitTests", new[] { "UnitTestRunner", "Progression", "CollectionsManagerUI", "ResourceManager", "SeasonalPrizeManager", "AdSystemCoinDozer", "TutorialManager", "ItemStorage", "PlayerResourceManager", "OfferPackManager", "RewardedChestManager" } },
 		// The automation options screen, which then loads Loading (AutomationStartGameButton).
 		{ "Automation", new[] { "AutomationSetup" } },
 	};
@@ -89,6 +91,9 @@ public static class Program
 		Engine.SceneNames.AddRange(s_scenes.Keys);
 		Engine.SceneLoader = load_scene;
 		SceneData.Blanks = (component, left_empty) => wire(component, component, 2, left_empty);
+		// The batch-mode player runs the tests' frames in real time, so that their realtime waits and the event dates
+		// they set on the system clock keep pace.
+		Engine.RealTime = scene == "UnitTests";
 		Engine.LoadSceneNow(scene);
 		if (accept_terms)
 		{

@@ -193,6 +193,19 @@ public static class ABVariables
 	public static readonly ABVariableArrayInt CRAFTING_CHEST_COST_RARE_PRIZE = new ABVariableArrayInt("Crafting.ChestCost.RarePrize", new int[] { 0, 2, 1, 1 });
 
 	/// <summary>
+	/// Theme of the crafting event (an AssetBundleType): the frost coin event, the only crafting event
+	/// theme. The crafting event manager reads it by the name its scene gives it, as the game's
+	/// CraftingEventUnitTests does; that run fetches no dashboard values (it wipes the device and logs
+	/// no one in), so the event's values there are these defaults.
+	/// </summary>
+	public static readonly ABVariableInt CRAFTING_EVENT_DETAILS_THEME = new ABVariableInt("CraftingEvent.Details.Theme", (int)AssetBundleType.CraftingEventFrostCoin);
+
+	/// <summary>
+	/// Whether the crafting event runs (it still needs its dates); read by name as the theme is.
+	/// </summary>
+	public static readonly ABVariableBool CRAFTING_EVENT_ENABLED = new ABVariableBool("CraftingEvent.Enabled", true);
+
+	/// <summary>
 	/// Promo tag shown on the common key purchase; none by default.
 	/// </summary>
 	public static readonly ABVariableString CRAFTING_KEYPURCHASE_COMMON_PROMOTAG = new ABVariableString("Crafting.KeyPurchase.Common.PromoTag", "");
@@ -754,14 +767,16 @@ public static class ABVariables
 	public static readonly ABVariableString SEASONAL_CONTENT_DETAILS_START_DATE = new ABVariableString("SeasonalContent.Details.StartDate", "");
 
 	/// <summary>
-	/// Index of the seasonal content theme.
+	/// Index of the seasonal content theme (an AssetBundleType): the life cycle event, the theme whose
+	/// content the game has built in, as the game's SeasonalEventUnitTests expects with no dashboard
+	/// values (see CRAFTING_EVENT_DETAILS_THEME).
 	/// </summary>
-	public static readonly ABVariableInt SEASONAL_CONTENT_DETAILS_THEME = new ABVariableInt("SeasonalContent.Details.Theme", 0);
+	public static readonly ABVariableInt SEASONAL_CONTENT_DETAILS_THEME = new ABVariableInt("SeasonalContent.Details.Theme", (int)AssetBundleType.LifeCycleEvent);
 
 	/// <summary>
-	/// Whether seasonal content runs; off unless dates are configured.
+	/// Whether seasonal content runs (it still needs its dates), as the game's SeasonalEventUnitTests expects.
 	/// </summary>
-	public static readonly ABVariableBool SEASONAL_CONTENT_ENABLED = new ABVariableBool("SeasonalContent.Enabled", false);
+	public static readonly ABVariableBool SEASONAL_CONTENT_ENABLED = new ABVariableBool("SeasonalContent.Enabled", true);
 
 	/// <summary>
 	/// Dozer dollars added for each further seasonal prize bought.

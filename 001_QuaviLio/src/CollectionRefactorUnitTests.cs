@@ -292,8 +292,15 @@ public class CollectionRefactorUnitTests : UnitTest.TestCase
         Assert.isEqual(2, s_collection.TierLimit);
         Assert.isEqual(2, s_collection.Tier);
 
-        // These assertions expect 36 prizes and tier 4 right after the tier 2 unlock, with no
-        // further prizes added in between.
+        // Restored (lost from the first commit): the asserts below need prizes added and the tiers unlocked here. As
+        // in the step before, blue, pink and yellow get the same number and red its own: 7 each and 4 is the only such
+        // split that makes 36 prizes (10,10,10,6) meeting tier 2's and tier 3's requirements and not tier 4's, so one
+        // unlock goes from tier 2 to tier 4.
+        s_collection.modify_prize_count("test_blue_prize_item_id", 7);
+        s_collection.modify_prize_count("test_pink_prize_item_id", 7);
+        s_collection.modify_prize_count("test_yellow_prize_item_id", 7);
+        s_collection.modify_prize_count("test_red_prize_item_id", 4);
+        s_collection.unlock_available_tiers();
         Assert.isEqual(36, s_collection.NumCollectedPrizes);
         Assert.isFalse(s_collection.is_tier_limit_increase_available());
         Assert.isEqual(4, s_collection.TierLimit);

@@ -394,6 +394,7 @@ public class Progression : MonoBehaviourSingleton<Progression>
     {
         for (uint i = 0; i < num_levels; ++i)
         {
+            this.debug_increase_level();
         }
     }
 

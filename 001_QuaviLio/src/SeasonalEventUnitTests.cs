@@ -117,8 +117,10 @@ public class SeasonalEventUnitTests : TestCase
 		// Asserts the phase stays inactive while the feature is still locked.
 		Assert.isEqual(EventContentManager.EventContentPhase.Inactive, s_seasonal_content_manager.CurrentPhase);
 
-		// Nothing between these lines changes the level, so this assert expects the unlock to have
-		// taken effect since the check above.
+		// Restored (lost from the first commit): the player becomes a returning player at the unlock level, the
+		// change this assert expects since the check above.
+		StateScript.debug_turn_off_new_player();
+		MonoBehaviourSingleton<Progression>.Instance.debug_increase_level(UNLOCK_LEVEL - 1);
 		Assert.isTrue(s_seasonal_content_manager.IsUnlocked);
 
 		// Verify values match what we've set
@@ -158,10 +160,11 @@ public class SeasonalEventUnitTests : TestCase
 		// Set the thematic reskin we're testing - needed because preview functionality requires this to not be invalid
 		s_seasonal_content_manager.AssetBundle = AssetBundleType.CraftingEventFrostCoin;
 		
-		// These subscriptions are on CraftingEventManager events and are never removed.
-		CraftingEventManager.on_phase_changed_event += on_phase_changed_listener;
-		CraftingEventManager.on_event_started_event += on_event_started_listener;
-		CraftingEventManager.on_event_over_event += on_event_over_listener;
+		// Mended slip of the first commit, which subscribed to CraftingEventManager's events (copied from its test):
+		// the seasonal manager raises SeasonalContentManager's, which the asserts below wait for. Never removed.
+		SeasonalContentManager.on_phase_changed_event += on_phase_changed_listener;
+		SeasonalContentManager.on_event_started_event += on_event_started_listener;
+		SeasonalContentManager.on_event_over_event += on_event_over_listener;
 
 		// Verify feature unlocked but event hasn't changed
 		Assert.isFalse(m_phase_changed_fired);

@@ -46,13 +46,20 @@ public class UserFeedback_UnitTest : TestCase
         // Each read of IsAvailable is expected to give exactly this sequence, so adding, removing
         // or reordering a read shifts every expectation after it.
         Assert.isFalse(Singleton<UserFeedback>.Instance.IsAvailable);
+        // Restored (lost from the first commit): the reads need the mail server the A/B defaults leave unset given
+        // here (placeholders), then no failed send allowed, then one.
+        PresetABVarsForUnitTests.set_ab_var_override("Feedback.SenderHost", "smtp.studio.example");
+        PresetABVarsForUnitTests.set_ab_var_override("Feedback.SenderUserName", "feedback");
+        PresetABVarsForUnitTests.set_ab_var_override("Feedback.SenderPassword", "password");
         Assert.isTrue(Singleton<UserFeedback>.Instance.IsAvailable);
+        PresetABVarsForUnitTests.set_ab_var_override("Feedback.FailLimit", 0);
         Assert.isFalse(Singleton<UserFeedback>.Instance.IsAvailable);
         Assert.isFalse(Singleton<UserFeedback>.Instance.IsAvailable);
         Assert.isFalse(Singleton<UserFeedback>.Instance.IsAvailable);
         Assert.isFalse(Singleton<UserFeedback>.Instance.IsAvailable);
         Assert.isFalse(Singleton<UserFeedback>.Instance.IsAvailable);
         Assert.isFalse(Singleton<UserFeedback>.Instance.IsAvailable);
+        PresetABVarsForUnitTests.set_ab_var_override("Feedback.FailLimit", 1);
         Assert.isTrue(Singleton<UserFeedback>.Instance.IsAvailable);
 
         // A cancelled send, with the second constructor argument true, leaves IsAvailable false. A
@@ -61,6 +68,7 @@ public class UserFeedback_UnitTest : TestCase
         Assert.isFalse(Singleton<UserFeedback>.Instance.IsAvailable);
         Singleton<UserFeedback>.Instance.send_completed_callback(new object(), new AsyncCompletedEventArgs(null, false, null));
         Assert.isTrue(Singleton<UserFeedback>.Instance.IsAvailable);
+        PresetABVarsForUnitTests.clear_ab_var_overrides();
     }
 
     [UnitTestMethod]
@@ -148,6 +156,9 @@ public class UserFeedback_UnitTest : TestCase
         string subject_content = "Unit Test Subject";
         string email_body_content = "This is the stuff being sent in the Unit Test message";
         string expected_mail_address = "steve@steve.steve";
+        // Restored (lost from the first commit): a mail needs a recipient address, and the A/B default is the
+        // placeholder that test_get_target_email_address expects; cleared at the end.
+        PresetABVarsForUnitTests.set_ab_var_override("Feedback.RecipientEmail", "feedback@studio.example");
 
         MailMessage mail_message = Singleton<UserFeedback>.Instance.create_mail_message(email_address, subject_content, email_body_content);
         Assert.isTrue(mail_message.Subject.Contains(subject_content));
@@ -194,6 +205,7 @@ public class UserFeedback_UnitTest : TestCase
         mail_message.Attachments.Dispose(); // clean up file locks
         mail_message.Dispose();
         File.Delete(new_file_path);
+        PresetABVarsForUnitTests.clear_ab_var_overrides();
     }
 
     [UnitTestMethod]

@@ -21,6 +21,13 @@ namespace UnityEngine
         /// The scenes of the build, in build order (Scene.buildIndex, LoadScene(int)).
         public static List<string> SceneNames { get; } = new List<string>();
         public static bool QuitRequested { get; private set; }
+        /// Whether frames run in real time, as in the player: a frame starts once its time has passed on the system
+        /// clock (the clock of the dates the game reads), instead of as soon as the one before it ended. Off by default.
+        public static bool RealTime
+        {
+            get { return s_real_clock != null; }
+            set { s_real_clock = value ? System.Diagnostics.Stopwatch.StartNew() : null; s_real_clock_origin = Time.unscaledTime; }
+        }
 
         private enum Phase { Fixed, Update, EndOfFrame }
         private sealed class InvokeEntry { public MonoBehaviour owner; public string method; public float time; public float repeat; }
@@ -34,6 +41,8 @@ namespace UnityEngine
         private static string s_pending_scene;
         private static AsyncOperation s_pending_scene_op;
         private static int s_epoch;
+        private static System.Diagnostics.Stopwatch s_real_clock;
+        private static float s_real_clock_origin;
         internal static float s_level_load_time;
 
         /// The assemblies of the program that this engine runs: those of its own load context.
@@ -269,6 +278,11 @@ namespace UnityEngine
             Time.unscaledTime += FrameStep;
             Time.deltaTime = Math.Min(FrameStep, Time.maximumDeltaTime) * Time.timeScale;
             Time.time += Time.deltaTime;
+            if (s_real_clock != null)
+            {
+                double ahead = Time.unscaledTime - s_real_clock_origin - s_real_clock.Elapsed.TotalSeconds;
+                if (ahead > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+            }
 
             foreach (MonoBehaviour mb in Behaviours())
             {
@@ -341,7 +355,7 @@ namespace UnityEngine
             Broadcast("OnLevelWasLoaded", SceneManagement.SceneManager.GetActiveScene().buildIndex);
         }
 
-        /// Empties the scene and the loop (tests start each case from here): no quit, time at zero.
+        /// Empties the scene and the loop (tests start each case from here): no quit, time at zero, frames as fast as they run.
         public static void Reset()
         {
             foreach (GameObject root in RootObjects()) DestroyNow(root);
@@ -353,6 +367,7 @@ namespace UnityEngine
             s_pending_scene = null;
             s_pending_scene_op = null;
             QuitRequested = false;
+            s_real_clock = null;
             Time.time = Time.unscaledTime = Time.fixedTime = Time.deltaTime = Time.unscaledDeltaTime = 0f;
             Time.frameCount = 0;
             Time.timeScale = 1f;

@@ -26,10 +26,13 @@ public class InGameUnitTestRunTests
 		Play.until(() => Engine.QuitRequested, 120f, "the test run quits");
 
 		// The machine (ItemStorage), a Progression of its own per class (prize lines, offerwalls), the test resource
-		// (tutorial prompt), the feedback defaults.
+		// (tutorial prompt), the feedback defaults; the crafting event's unlock and phases over the real seconds its dates
+		// move by (the event's A/B defaults, its bundle definition, the managers its phases reach), feedback's availability.
 		foreach (string test in new[] { "ItemStorageUnitTests.test_adding_and_removing_items", "CollectionRefactorUnitTests.prize_unlock",
 			"OfferwallManagerUnitTests.test_initialize_and_call_show_offerwall", "TutorialManagerUnitTests.test_show_and_dismiss_tutorial",
-			"TutorialManagerUnitTests.test_show_and_back_out_of_tutorial", "UserFeedback_UnitTest.test_get_target_email_address" })
+			"TutorialManagerUnitTests.test_show_and_back_out_of_tutorial", "UserFeedback_UnitTest.test_get_target_email_address",
+			"CraftingEventUnitTests.initialize", "CraftingEventUnitTests.test_phase_change", "CollectionRefactorUnitTests.alter_prize_counts",
+			"UserFeedback_UnitTest.test_is_available" })
 			Assert.Contains("UnitTest: passed " + test, log);
 		Assert.DoesNotContain(log, line => line.Contains("already exists"));
 		Assert.Equal(log.FindAll(line => line.StartsWith("UnitTest: FAILED ")).Count, UnitTest.UnitTestManager.FailedTestCount);
