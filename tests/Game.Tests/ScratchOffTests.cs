@@ -34,15 +34,17 @@ public class ScratchOffTests
 	}
 
 	/// <summary>
-	/// Runs the game until its ticket is over and the replay options show; where the chest's level-up clip plays, the
-	/// clip's animation event reaches the chest, as the engine sends it.
+	/// Runs the game until its ticket is over and the replay options show; where the bar is full and the chest's
+	/// level-up clip plays, the clip's animation event reaches the chest, as the engine sends it (the chest may be
+	/// switched off here, where its intro clip would switch it on).
 	/// </summary>
 	private static void until_replay_options(ScratchOffChest chest)
 	{
-		Animation clips = chest.GetComponent<Animation>();
+		ScratchOffManager game = MonoBehaviourSingleton<ScratchOffManager>.Instance;
 		Play.until(() =>
 		{
-			if (clips.IsPlaying("ScratchOffChestIncreaseLevel")) chest.SendMessage("on_anim_needs_updated_values");
+			if (game.CurrentRewardTier != ScratchOffManager.MAX_REWARD_TIER && game.CurrentPointsTowardsNextTier >= game.CurrentRewardTierRequirement)
+				chest.on_anim_needs_updated_values();
 			return named_bool("ScratchOff.ShowInfoWidgetButtons");
 		}, 60f, "the replay options");
 	}
