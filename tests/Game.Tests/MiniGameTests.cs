@@ -1,0 +1,191 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// B9: the Casino machine's mini-games (the slots and the chance chip) and the Jackpot machine's slot machine, from
+/// the start. The clips that
+/// end with an event (the camera moves, the reels' spin) have no art here, so the test sends each event as the
+/// engine would when its clip ends.
+/// </summary>
+public class MiniGameTests
+{
+	private static string new_data() { return Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N")); }
+
+	/// <summary>The player's finger on the object, dragged down by that share of the screen, then lifted.</summary>
+	private static void drag(GameObject target, float down)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(target.GetComponent<Collider>().bounds.center);
+		float pixels = down * Mathf.Max(Screen.width, Screen.height);
+		Input.SetTouches(new Touch { position = new Vector2(screen.x, screen.y), phase = TouchPhase.Began });
+		Engine.RunFrame();
+		Input.SetTouches(new Touch { position = new Vector2(screen.x, screen.y - pixels), phase = TouchPhase.Moved });
+		Engine.RunFrame();
+		Input.SetTouches(new Touch { position = new Vector2(screen.x, screen.y - pixels), phase = TouchPhase.Ended });
+		Engine.RunFrame();
+		Input.SetTouches();
+	}
+
+	[Fact]
+	public void a_slot_chip_collected_on_the_casino_starts_the_slots_and_a_win_is_paid()
+	{
+		string data = new_data();
+		FreshStart.run(typeof(MachineSwitchTests), nameof(MachineSwitchTests.played_to_unlock_level), data);
+		FreshStart.run(typeof(MiniGameTests), nameof(casino_slots), data);
+	}
+
+	public static object casino_slots(string data)
+	{
+		Play.start_to_machine(data);
+		DefaultCallbackRegistry.Instance.call("Menus.change_machine", 0, null);
+		Play.close_tutorials();
+		Assert.Equal("Casino", MachineProxy.CurrentMachineIdentifier);
+		MiniGameSlots slots = (MiniGameSlots)MonoBehaviourSingleton<MiniGameManager>.Instance.get_mini_game_by_name("SlotMachine");
+		ItemStorage storage = MonoBehaviourSingleton<ItemStorage>.Instance;
+		string won = null;
+		int won_amount = 0;
+		MiniGameSlots.on_slots_payout_event += (type, reward, unused, amount) => { won = reward; won_amount = amount; };
+		int on_field = 0;
+		// The player plays each slot chip that reaches the pit, until a spin wins coins or XP coins (a won slot
+		// chip is one more spin).
+		for (int spins = 0; spins < 60 && (won == null || won == "SlotChips"); spins++)
+		{
+			if (!slots.IsGameShowing)
+			{
+				Coin chip = Coin.spawn(MachineProxy.CurrentMachine.get_coin_prefab_from_type("Slots"), new Vector3(0f, 0.3f, 0.5f), Quaternion.identity, Coin.CoinSpawnType.Normal);
+				Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(), chip);
+				Play.frames(90);
+				Assert.True(slots.IsGameShowing);
+			}
+			GameObject lever = GameObject.Find("SlotsHUD").GetComponentInChildren<Lever>().m_lever_button;
+			int spins_left = slots.ConsumableCount;
+			if (spins == 0)
+			{
+				// Too short a pull leaves the lever: no spin is spent.
+				drag(lever, 0.05f);
+				Assert.Equal(spins_left, slots.ConsumableCount);
+			}
+			won = null;
+			drag(lever, 0.2f);
+			Assert.Equal(spins_left - 1, slots.ConsumableCount);
+			DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+			Play.until(() => won != null || dialogs.is_dialog_open("PurchaseSpins"), 30f, "the reels stop");
+			if (slots.ConsumableCount == 0)
+			{
+				// No spins left: the spin offer, which the player declines; the slots close and the camera moves back
+				// (the transition clip ends with its event).
+				Play.until(() => dialogs.is_dialog_open("PurchaseSpins"), 5f, "the spin offer");
+				on_field = storage.CollectablesOnField.Count(item => item.GroupId == (won == "XP" ? "XP" : "Basic"));
+				UICamera.Click(GameObject.Find("DialogPurchaseSpins").transform.Find("CloseButton").gameObject);
+				Play.frames(10);
+				slots.SendMessage("camera_movement_complete");
+				Assert.False(slots.IsGameShowing);
+			}
+		}
+		Assert.True(won == "Coins" || won == "XP", "no win in 60 spins");
+		// The win is paid once the slots have closed: its coins drop onto the machine.
+		string group = won == "Coins" ? "Basic" : "XP";
+		Play.until(() => storage.CollectablesOnField.Count(item => item.GroupId == group) == on_field + won_amount, 30f, "the win's coins");
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void a_gambler_chip_collected_on_the_casino_plays_the_chance_chip_box_and_pays_its_reward()
+	{
+		string data = new_data();
+		FreshStart.run(typeof(MachineSwitchTests), nameof(MachineSwitchTests.played_to_unlock_level), data);
+		FreshStart.run(typeof(MiniGameTests), nameof(casino_chance_chip), data);
+	}
+
+	public static object casino_chance_chip(string data)
+	{
+		Play.start_to_machine(data);
+		DefaultCallbackRegistry.Instance.call("Menus.change_machine", 0, null);
+		Play.close_tutorials();
+		MiniGameGamblers chance_chip = (MiniGameGamblers)MonoBehaviourSingleton<MiniGameManager>.Instance.get_mini_game_by_name("ChanceChip");
+		MiniGameSlots slots = (MiniGameSlots)MonoBehaviourSingleton<MiniGameManager>.Instance.get_mini_game_by_name("SlotMachine");
+		ItemStorage storage = MonoBehaviourSingleton<ItemStorage>.Instance;
+		int coins = storage.CollectablesOnField.Count(item => item.GroupId == "Basic");
+		// A gambler chip reaches the pit: the chance-chip box opens.
+		Coin chip = Coin.spawn(MachineProxy.CurrentMachine.get_coin_prefab_from_type("Gambler"), new Vector3(0f, 0.3f, 0.5f), Quaternion.identity, Coin.CoinSpawnType.Normal);
+		Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(), chip);
+		Play.frames(10);
+		Assert.True(chance_chip.IsGameShowing);
+		// The box's intro clip ends (its event): the chip is spent on a reward, which the reel cycles to.
+		GamblersBox box = Object.FindObjectOfType<GamblersBox>();
+		box.SendMessage("box_tween_complete_receiver");
+		Assert.Equal(0, chance_chip.ConsumableCount);
+		Assert.True(chance_chip.HasPendingReward);
+		GameObject flyoff = box.transform.Find("FlyoffSlot").gameObject;
+		Play.until(() => flyoff.activeSelf, 30f, "the reel stops on the reward");
+		// The reward's fly-off clip ends (its event): the box closes and the reward is paid, a coin shower of the
+		// amount shown, or a spin of the slots.
+		string amount = flyoff.transform.Find("Label").GetComponent<UILabel>().text;
+		box.SendMessage("coin_flyoff_complete_receiver");
+		Assert.False(chance_chip.IsGameShowing);
+		Assert.False(chance_chip.HasPendingReward);
+		if (string.IsNullOrEmpty(amount)) Play.until(() => slots.IsGameShowing && slots.ConsumableCount == 1, 10f, "the slots with a spin");
+		else Play.until(() => storage.CollectablesOnField.Count(item => item.GroupId == "Basic") == coins + int.Parse(amount), 30f, "the coin shower");
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void a_spin_bought_on_the_jackpot_machine_spins_the_slot_machine_and_its_win_drops_onto_the_machine() { FreshStart.run(typeof(MiniGameTests), nameof(jackpot_slot_machine), new_data()); }
+
+	public static object jackpot_slot_machine(string data)
+	{
+		Play.start_to_machine(data);
+		MonoBehaviourSingleton<MachineProxy>.Instance.load_machine("Jackpot", "MSS");
+		Play.frames(30);
+		JackpotSlotMachine slot_machine = MonoBehaviourSingleton<JackpotSlotMachine>.Instance;
+		JackpotCameraAnimation camera = MonoBehaviourSingleton<JackpotCameraAnimation>.Instance;
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		ItemStorage storage = MonoBehaviourSingleton<ItemStorage>.Instance;
+		Assert.Equal(0, slot_machine.Spins);
+		int premium = Play.amount(PlayerResourceType.PremiumCurrency);
+		// The HUD's spin button, with no spin, offers one; the player buys it and the camera moves to the slot machine.
+		UICamera.Click(MachineProxy.CurrentMachine.GetComponentInChildren<HUDJackpot>().transform.Find("Layout/HUDJackpotLayout/SpinButton").gameObject);
+		Play.frames(5);
+		UICamera.Click(GameObject.Find("DialogBuySpin").transform.Find("BuyButton").gameObject);
+		Assert.Equal(premium - 1, Play.amount(PlayerResourceType.PremiumCurrency));
+		Assert.Equal(1, slot_machine.Spins);
+		Assert.False(dialogs.is_dialog_open("BuySpin"));
+		Assert.True(camera.IsAnimating);
+		camera.SendMessage("on_moved_to_slot_machine_finished_receiver");
+		Play.frames(5);
+		// The lever: the spin is spent and the reels spin to a new player's first result, three bells.
+		drag(Object.FindObjectOfType<Lever>().m_lever_button, 0.2f);
+		Assert.Equal(0, slot_machine.Spins);
+		Assert.Equal(new[] { JackpotSlotMachineIconType.Bell, JackpotSlotMachineIconType.Bell, JackpotSlotMachineIconType.Bell }, slot_machine.FinalIcons);
+		camera.SendMessage("on_slot_machine_zoom_in_receiver");
+		MonoBehaviourSingleton<JackpotMachineAnimation>.Instance.transform.Find("Reels").SendMessage("on_animation_event_receiver", "on_spin_finished_receiver");
+		// The win: double or nothing, or collect; the player collects, and the win's coins and stacks drop onto the
+		// machine, 20 coins in all.
+		Play.until(() => dialogs.is_dialog_open("DoubleOrNothing"), 10f, "the win's dialog");
+		UICamera.Click(GameObject.Find("DialogDoubleOrNothing").transform.Find("CollectButton").gameObject);
+		Play.until(() => slot_machine_coins(storage) == 20, 10f, "the win's coins");
+		// The camera zooms out; with no spin left the slot machine offers more, and the player goes back to the machine.
+		Play.until(() => camera.IsAnimating, 10f, "the zoom out");
+		camera.SendMessage("on_slot_machine_zoom_out_receiver");
+		Play.until(() => dialogs.is_dialog_open("KeepSpinning"), 10f, "the offer of more spins");
+		UICamera.Click(GameObject.Find("DialogKeepSpinning").transform.Find("CloseButton").gameObject);
+		Assert.False(dialogs.is_dialog_open("KeepSpinning"));
+		camera.SendMessage("on_moved_to_main_screen_finished_receiver");
+		Assert.False(camera.IsViewingSlotMachine);
+		// The spin button's prompt, tapped away.
+		UICamera.Click(GameObject.Find("JackpotSpinButton").transform.Find("OkButton").gameObject);
+		Assert.Equal(1f, Time.timeScale);
+		Play.frames(30);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	/// <summary>The coins that the items on the machine are worth: a coin one, a chip stack its height.</summary>
+	private static int slot_machine_coins(ItemStorage storage)
+	{
+		return storage.CollectablesOnField.Sum(item => item.GroupId == "Basic" ? 1 : item.GroupId == "ChipStack" ? int.Parse(item.ItemId) : 0);
+	}
+}
