@@ -165,8 +165,9 @@ public class MiniGameTests
 		// The win: double or nothing, or collect; the player collects, and the win's coins and stacks drop onto the
 		// machine, 20 coins in all.
 		Play.until(() => dialogs.is_dialog_open("DoubleOrNothing"), 10f, "the win's dialog");
+		int coins = slot_machine_coins(storage);
 		UICamera.Click(GameObject.Find("DialogDoubleOrNothing").transform.Find("CollectButton").gameObject);
-		Play.until(() => slot_machine_coins(storage) == 20, 10f, "the win's coins");
+		Play.until(() => slot_machine_coins(storage) == coins + 20, 10f, "the win's coins");
 		// The camera zooms out; with no spin left the slot machine offers more, and the player goes back to the machine.
 		Play.until(() => camera.IsAnimating, 10f, "the zoom out");
 		camera.SendMessage("on_slot_machine_zoom_out_receiver");
