@@ -216,4 +216,38 @@ public class MachineTests
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
+
+	[Fact]
+	public void on_the_haunted_machine_full_moon_starts_counts_down_and_ends() { as_edition("CoinDozerHaunted", nameof(full_moon)); }
+
+	/// <summary>A line of the debug menu's open page, clicked.</summary>
+	private static void click_menu_line(GCPopupList list, string line)
+	{
+		UICamera.Click(list.DropDownList.transform.Cast<Transform>().First(t => t.GetComponent<UILabel>().text == line).gameObject);
+	}
+
+	public static object full_moon(string data)
+	{
+		Play.start_to_machine(data);
+		Assert.Equal("Haunted", MachineProxy.CurrentMachineIdentifier);
+		FullMoonMode moon = MonoBehaviourSingleton<FullMoonMode>.Instance;
+		System.Func<bool> active = () => ((NamedValueBool)NamedValueRegistry.Root.get_named_value("FullMoonMode.IsModeActive")).get_value();
+		System.Func<float> remaining = () => moon.FullMoonModeTimeRemaining;
+		Assert.False(active());
+		// The full moon time comes from the debug menu's machine page (the only giver of full moon time in the game).
+		DebugMenuDisplay menu = MonoBehaviourSingleton<DebugMenuDisplay>.Instance;
+		GCPopupList list = menu.GetComponentInChildren<GCPopupList>();
+		UICamera.Click(menu.transform.Find("DebugButton").gameObject);
+		click_menu_line(list, "[Machine]");
+		click_menu_line(list, "[Full Moon]");
+		click_menu_line(list, "+30 Seconds Full Moon");
+		UICamera.Click(menu.transform.Find("DebugButton").gameObject);
+		Play.until(active, 10f, "full moon on");
+		float start = remaining();
+		Play.frames(5 * 60);
+		Assert.InRange(remaining(), start - 6f, start - 4f);
+		Play.until(() => !active(), 60f, "full moon over");
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
 }
