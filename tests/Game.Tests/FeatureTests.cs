@@ -11,7 +11,7 @@ public class FeatureTests
 	private static string new_data() { return Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N")); }
 
 	[Fact]
-	public void the_spin_wheel_opens_at_its_level_and_a_spin_earned_by_video_pays_its_reward() { FreshStart.run(typeof(FeatureTests), nameof(spin_wheel), new_data()); }
+	public void the_spin_wheel_opens_at_its_level_a_spin_earned_by_video_pays_its_reward_and_spins_are_bought() { FreshStart.run(typeof(FeatureTests), nameof(spin_wheel), new_data()); }
 
 	public static object spin_wheel(string data)
 	{
@@ -39,6 +39,16 @@ public class FeatureTests
 		Play.until(() => !screen.GetComponent<SpinWheel>().IsBusy, 30f, "the spin ends");
 		// The first spins pay the scripted rewards: 100 coins.
 		Assert.Equal(coins + 100, Play.amount(PlayerResourceType.PrimaryCurrency));
+		// Spins bought: the store's unpaid answer grants none, a paid one (this test's own call on the store stand-in)
+		// grants the offer's spins.
+		UICamera.Click(screen.Find("BuySpinsButton").gameObject);
+		Play.frames(2);
+		Assert.Equal(0, Play.amount(PlayerResourceType.SpinWheelSpins));
+		IAPPlatformEditor.StandInPurchaseSucceeds = true;
+		try { UICamera.Click(screen.Find("BuySpinsButton").gameObject); }
+		finally { IAPPlatformEditor.StandInPurchaseSucceeds = false; }
+		Play.frames(2);
+		Assert.True(Play.amount(PlayerResourceType.SpinWheelSpins) > 0);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
