@@ -12,7 +12,7 @@ public class AutomationSceneTests
 	[Fact]
 	public void the_automation_scene_saves_the_chosen_case_and_its_start_button_starts_the_game_with_it()
 	{
-		string data = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
+		string data = Play.new_data();
 		FreshStart.run(typeof(AutomationSceneTests), nameof(choose_a_case_and_start), data);
 	}
 

@@ -8,8 +8,6 @@ using Xunit;
 /// </summary>
 public class CollectionFeatureTests
 {
-	private static string new_data() { return Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N")); }
-
 	private static T[] on_field<T>() where T : ItemCollectable { return MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.OfType<T>().ToArray(); }
 
 	private static Component pit() { return MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(); }
@@ -27,7 +25,7 @@ public class CollectionFeatureTests
 	}
 
 	[Fact]
-	public void puzzles_unlock_at_their_level_pieces_fill_the_board_and_a_full_board_pays() { FreshStart.run(typeof(CollectionFeatureTests), nameof(puzzles), new_data()); }
+	public void puzzles_unlock_at_their_level_pieces_fill_the_board_and_a_full_board_pays() { FreshStart.run(typeof(CollectionFeatureTests), nameof(puzzles), Play.new_data()); }
 
 	public static object puzzles(string data)
 	{
@@ -89,7 +87,7 @@ public class CollectionFeatureTests
 	}
 
 	[Fact]
-	public void a_prize_from_play_is_collected_sold_once_and_a_full_set_raises_the_line_and_opens_its_tier_dialog() { FreshStart.run(typeof(CollectionFeatureTests), nameof(prizes), new_data()); }
+	public void a_prize_from_play_is_collected_sold_once_and_a_full_set_raises_the_line_and_opens_its_tier_dialog() { FreshStart.run(typeof(CollectionFeatureTests), nameof(prizes), Play.new_data()); }
 
 	public static object prizes(string data)
 	{
@@ -144,7 +142,7 @@ public class CollectionFeatureTests
 	}
 
 	[Fact]
-	public void each_hud_bonus_button_buys_its_power_which_acts_on_the_machine_and_too_few_dollars_buy_nothing() { FreshStart.run(typeof(CollectionFeatureTests), nameof(premium_items), new_data()); }
+	public void each_hud_bonus_button_buys_its_power_which_acts_on_the_machine_and_too_few_dollars_buy_nothing() { FreshStart.run(typeof(CollectionFeatureTests), nameof(premium_items), Play.new_data()); }
 
 	public static object premium_items(string data)
 	{
@@ -176,7 +174,7 @@ public class CollectionFeatureTests
 	}
 
 	[Fact]
-	public void boost_coins_in_the_pit_start_a_boost_a_second_stacks_and_it_ends_on_time_with_its_effect() { FreshStart.run(typeof(CollectionFeatureTests), nameof(boosts), new_data()); }
+	public void boost_coins_in_the_pit_start_a_boost_a_second_stacks_and_it_ends_on_time_with_its_effect() { FreshStart.run(typeof(CollectionFeatureTests), nameof(boosts), Play.new_data()); }
 
 	public static object boosts(string data)
 	{
@@ -223,7 +221,7 @@ public class CollectionFeatureTests
 	private static int keys(PlayerResourceType type) { return Play.amount(type); }
 
 	[Fact]
-	public void crafting_opens_at_its_level_goblets_trade_for_keys_and_keys_buy_a_chest_and_the_boost_of_the_day() { FreshStart.run(typeof(CollectionFeatureTests), nameof(crafting), new_data()); }
+	public void crafting_opens_at_its_level_goblets_trade_for_keys_and_keys_buy_a_chest_and_the_boost_of_the_day() { FreshStart.run(typeof(CollectionFeatureTests), nameof(crafting), Play.new_data()); }
 
 	public static object crafting(string data)
 	{
@@ -284,7 +282,7 @@ public class CollectionFeatureTests
 	}
 
 	[Fact]
-	public void the_built_in_event_starts_at_its_level_with_the_daily_prize_its_screen_sells_another_and_a_prize_pays_its_points() { FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal), new_data()); }
+	public void the_built_in_event_starts_at_its_level_with_the_daily_prize_its_screen_sells_another_and_a_prize_pays_its_points() { FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal), Play.new_data()); }
 
 	private static ItemCollectable[] seasonal_prizes() { return MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Where(i => i.SystemId == SeasonalPrizeManager.ITEM_SYSTEM_IDENTIFIER).ToArray(); }
 

@@ -12,7 +12,7 @@ public class DebugMenuTests
 	[Fact]
 	public void the_debug_button_opens_the_menu_whose_resources_page_gives_coins_and_dozer_dollars_then_goes_back_and_closes()
 	{
-		string data = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
+		string data = Play.new_data();
 		FreshStart.run(typeof(DebugMenuTests), nameof(open_run_and_close), data);
 	}
 

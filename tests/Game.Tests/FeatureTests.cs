@@ -8,10 +8,8 @@ using Xunit;
 /// </summary>
 public class FeatureTests
 {
-	private static string new_data() { return Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N")); }
-
 	[Fact]
-	public void the_spin_wheel_opens_at_its_level_a_spin_earned_by_video_pays_its_reward_and_spins_are_bought() { FreshStart.run(typeof(FeatureTests), nameof(spin_wheel), new_data()); }
+	public void the_spin_wheel_opens_at_its_level_a_spin_earned_by_video_pays_its_reward_and_spins_are_bought() { FreshStart.run(typeof(FeatureTests), nameof(spin_wheel), Play.new_data()); }
 
 	public static object spin_wheel(string data)
 	{
@@ -56,7 +54,7 @@ public class FeatureTests
 	[Fact]
 	public void a_new_player_sees_the_first_tutorial_once() 
 	{
-		string data = new_data();
+		string data = Play.new_data();
 		FreshStart.run(typeof(FeatureTests), nameof(first_tutorial), data);
 		FreshStart.run(typeof(FeatureTests), nameof(no_first_tutorial), data);
 	}
@@ -87,7 +85,7 @@ public class FeatureTests
 	}
 
 	[Fact]
-	public void the_first_special_coins_are_the_scripted_ones() { FreshStart.run(typeof(FeatureTests), nameof(ftue_spawns), new_data()); }
+	public void the_first_special_coins_are_the_scripted_ones() { FreshStart.run(typeof(FeatureTests), nameof(ftue_spawns), Play.new_data()); }
 
 	public static object ftue_spawns(string data)
 	{
@@ -116,7 +114,7 @@ public class FeatureTests
 	private static bool quest_complete(int i) { return ((NamedValueBool)NamedValueRegistry.Root.get_named_value("DailyQuests.Quest" + i + ".Complete")).get_value(); }
 
 	[Fact]
-	public void daily_quests_count_play_finish_for_dollars_and_pay_their_chest() { FreshStart.run(typeof(FeatureTests), nameof(daily_quests), new_data()); }
+	public void daily_quests_count_play_finish_for_dollars_and_pay_their_chest() { FreshStart.run(typeof(FeatureTests), nameof(daily_quests), Play.new_data()); }
 
 	public static object daily_quests(string data)
 	{
@@ -164,7 +162,7 @@ public class FeatureTests
 	}
 
 	[Fact]
-	public void a_level_up_gives_the_machine_s_level_bonus_and_its_toast_announces_it() { FreshStart.run(typeof(FeatureTests), nameof(level_bonus), new_data()); }
+	public void a_level_up_gives_the_machine_s_level_bonus_and_its_toast_announces_it() { FreshStart.run(typeof(FeatureTests), nameof(level_bonus), Play.new_data()); }
 
 	public static object level_bonus(string data)
 	{
@@ -185,7 +183,7 @@ public class FeatureTests
 	}
 
 	[Fact]
-	public void after_a_hundred_coins_dropped_a_mystery_box_appears_and_pays_when_collected() { FreshStart.run(typeof(FeatureTests), nameof(mystery_box), new_data()); }
+	public void after_a_hundred_coins_dropped_a_mystery_box_appears_and_pays_when_collected() { FreshStart.run(typeof(FeatureTests), nameof(mystery_box), Play.new_data()); }
 
 	public static object mystery_box(string data)
 	{

@@ -12,7 +12,7 @@ public class InGameUnitTestRunTests
 	[Fact]
 	public void the_test_scene_runs_the_game_tests_that_need_its_machine_progression_and_test_resource_and_quits()
 	{
-		string data = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
+		string data = Play.new_data();
 		FreshStart.run(typeof(InGameUnitTestRunTests), nameof(run_the_tests), data);
 	}
 

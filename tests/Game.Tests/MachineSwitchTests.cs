@@ -8,8 +8,6 @@ using Xunit;
 /// </summary>
 public class MachineSwitchTests
 {
-	private static string new_data() { return Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N")); }
-
 	/// <summary>The HUD's machine button: the callback it calls.</summary>
 	private static void press_change_machine()
 	{
@@ -35,7 +33,7 @@ public class MachineSwitchTests
 	[Fact]
 	public void at_the_unlock_level_each_machine_loads_and_the_last_one_is_where_the_player_comes_back()
 	{
-		string data = new_data();
+		string data = Play.new_data();
 		FreshStart.run(typeof(MachineSwitchTests), nameof(played_to_unlock_level), data);
 		FreshStart.run(typeof(MachineSwitchTests), nameof(each_machine), data);
 		Assert.Equal("Haunted", (string)FreshStart.run(typeof(MachineSwitchTests), nameof(coming_back), data));
@@ -72,7 +70,7 @@ public class MachineSwitchTests
 	}
 
 	[Fact]
-	public void below_the_unlock_level_the_machine_button_keeps_the_machine() { FreshStart.run(typeof(MachineSwitchTests), nameof(below_unlock_level), new_data()); }
+	public void below_the_unlock_level_the_machine_button_keeps_the_machine() { FreshStart.run(typeof(MachineSwitchTests), nameof(below_unlock_level), Play.new_data()); }
 
 	public static object below_unlock_level(string data)
 	{

@@ -8,8 +8,6 @@ using Xunit;
 /// </summary>
 public class MachineTests
 {
-	private static string new_data() { return Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N")); }
-
 	private static GameObject drop_button() { return MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject; }
 
 	private static Coin[] coins_on_field()
@@ -18,7 +16,7 @@ public class MachineTests
 	}
 
 	[Fact]
-	public void each_tap_on_the_drop_button_spends_a_coin_and_drops_one() { FreshStart.run(typeof(MachineTests), nameof(drop_coins), new_data()); }
+	public void each_tap_on_the_drop_button_spends_a_coin_and_drops_one() { FreshStart.run(typeof(MachineTests), nameof(drop_coins), Play.new_data()); }
 
 	public static object drop_coins(string data)
 	{
@@ -34,7 +32,7 @@ public class MachineTests
 	}
 
 	[Fact]
-	public void with_no_coins_left_a_tap_drops_nothing_and_shows_out_of_coins() { FreshStart.run(typeof(MachineTests), nameof(out_of_coins), new_data()); }
+	public void with_no_coins_left_a_tap_drops_nothing_and_shows_out_of_coins() { FreshStart.run(typeof(MachineTests), nameof(out_of_coins), Play.new_data()); }
 
 	public static object out_of_coins(string data)
 	{
@@ -50,7 +48,7 @@ public class MachineTests
 	}
 
 	[Fact]
-	public void a_coin_in_the_pit_is_credited_and_one_in_the_gutter_is_lost() { FreshStart.run(typeof(MachineTests), nameof(collect_and_gutter), new_data()); }
+	public void a_coin_in_the_pit_is_credited_and_one_in_the_gutter_is_lost() { FreshStart.run(typeof(MachineTests), nameof(collect_and_gutter), Play.new_data()); }
 
 	public static object collect_and_gutter(string data)
 	{
@@ -78,7 +76,7 @@ public class MachineTests
 	}
 
 	[Fact]
-	public void coins_regenerate_while_playing_up_to_the_limit() { FreshStart.run(typeof(MachineTests), nameof(online_regen), new_data()); }
+	public void coins_regenerate_while_playing_up_to_the_limit() { FreshStart.run(typeof(MachineTests), nameof(online_regen), Play.new_data()); }
 
 	public static object online_regen(string data)
 	{
@@ -98,7 +96,7 @@ public class MachineTests
 	[Fact]
 	public void coins_regenerate_while_away_and_are_paid_on_return() 
 	{
-		string data = new_data();
+		string data = Play.new_data();
 		FreshStart.run(typeof(MachineTests), nameof(leave_with_five_coins), data);
 		// An hour later by the game's clock (its QA override file, read at the first look at the clock).
 		File.WriteAllText(Path.Combine(data, "GCDateTime.txt"), System.DateTime.UtcNow.AddHours(1).ToString("o"));
@@ -123,7 +121,7 @@ public class MachineTests
 	}
 
 	[Fact]
-	public void currencies_are_spent_only_as_far_as_they_go() { FreshStart.run(typeof(MachineTests), nameof(spend), new_data()); }
+	public void currencies_are_spent_only_as_far_as_they_go() { FreshStart.run(typeof(MachineTests), nameof(spend), Play.new_data()); }
 
 	public static object spend(string data)
 	{
@@ -137,7 +135,7 @@ public class MachineTests
 	}
 
 	[Fact]
-	public void the_shake_meter_fills_while_playing_and_the_shake_button_spends_it() { FreshStart.run(typeof(MachineTests), nameof(shake), new_data()); }
+	public void the_shake_meter_fills_while_playing_and_the_shake_button_spends_it() { FreshStart.run(typeof(MachineTests), nameof(shake), Play.new_data()); }
 
 	public static object shake(string data)
 	{
@@ -164,12 +162,12 @@ public class MachineTests
 	/// </summary>
 	private static void as_edition(string app_type, string body)
 	{
-		string resources = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
+		string resources = Play.new_data();
 		Directory.CreateDirectory(resources);
 		string app_info = File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Resources", "AppInfo.json"));
 		File.WriteAllText(Path.Combine(resources, "AppInfo.json"), System.Text.RegularExpressions.Regex.Replace(app_info, "\"m_app_type\": \"\\w+\"", "\"m_app_type\": \"" + app_type + "\""));
 		System.Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", resources);
-		try { FreshStart.run(typeof(MachineTests), body, new_data()); }
+		try { FreshStart.run(typeof(MachineTests), body, Play.new_data()); }
 		finally { System.Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null); }
 	}
 

@@ -11,8 +11,6 @@ using Xunit;
 /// </summary>
 public class MiniGameTests
 {
-	private static string new_data() { return Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N")); }
-
 	/// <summary>The player's finger on the object, dragged down by that share of the screen, then lifted.</summary>
 	private static void drag(GameObject target, float down)
 	{
@@ -30,7 +28,7 @@ public class MiniGameTests
 	[Fact]
 	public void a_slot_chip_collected_on_the_casino_starts_the_slots_and_a_win_is_paid()
 	{
-		string data = new_data();
+		string data = Play.new_data();
 		FreshStart.run(typeof(MachineSwitchTests), nameof(MachineSwitchTests.played_to_unlock_level), data);
 		FreshStart.run(typeof(MiniGameTests), nameof(casino_slots), data);
 	}
@@ -94,7 +92,7 @@ public class MiniGameTests
 	[Fact]
 	public void a_gambler_chip_collected_on_the_casino_plays_the_chance_chip_box_and_pays_its_reward()
 	{
-		string data = new_data();
+		string data = Play.new_data();
 		FreshStart.run(typeof(MachineSwitchTests), nameof(MachineSwitchTests.played_to_unlock_level), data);
 		FreshStart.run(typeof(MiniGameTests), nameof(casino_chance_chip), data);
 	}
@@ -133,7 +131,7 @@ public class MiniGameTests
 	}
 
 	[Fact]
-	public void a_spin_bought_on_the_jackpot_machine_spins_the_slot_machine_and_its_win_drops_onto_the_machine() { FreshStart.run(typeof(MiniGameTests), nameof(jackpot_slot_machine), new_data()); }
+	public void a_spin_bought_on_the_jackpot_machine_spins_the_slot_machine_and_its_win_drops_onto_the_machine() { FreshStart.run(typeof(MiniGameTests), nameof(jackpot_slot_machine), Play.new_data()); }
 
 	public static object jackpot_slot_machine(string data)
 	{

@@ -8,6 +8,12 @@ using Xunit;
 /// </summary>
 public static class Play
 {
+	/// <summary>A new player's data folder.</summary>
+	public static string new_data()
+	{
+		return System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+	}
+
 	/// <summary>The start, with the player's data in the folder given.</summary>
 	public static void start(string data_path)
 	{

@@ -9,8 +9,6 @@ using Xunit;
 /// </summary>
 public class ScratchOffTests
 {
-	private static string new_data() { return Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N")); }
-
 	private static bool named_bool(string name) { return ((NamedValueBool)NamedValueRegistry.Root.get_named_value(name)).get_value(); }
 
 	private static ScratchOffField[] fields() { return MonoBehaviourSingleton<ScratchOffManager>.Instance.GetComponentsInChildren<ScratchOffField>(); }
@@ -50,7 +48,7 @@ public class ScratchOffTests
 	}
 
 	[Fact]
-	public void a_scratch_off_coin_launches_the_game_and_its_tickets_fill_the_tiers_and_pay_the_chest() { FreshStart.run(typeof(ScratchOffTests), nameof(scratch_off), new_data()); }
+	public void a_scratch_off_coin_launches_the_game_and_its_tickets_fill_the_tiers_and_pay_the_chest() { FreshStart.run(typeof(ScratchOffTests), nameof(scratch_off), Play.new_data()); }
 
 	public static object scratch_off(string data)
 	{

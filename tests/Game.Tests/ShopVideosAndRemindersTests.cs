@@ -11,11 +11,6 @@ using Xunit;
 /// </summary>
 public class ShopVideosAndRemindersTests
 {
-	private static string new_data()
-	{
-		return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-	}
-
 	private static string text(string named_value)
 	{
 		return NamedValueRegistry.Root.get_named_value_data_as_string(named_value);
@@ -40,7 +35,7 @@ public class ShopVideosAndRemindersTests
 	[Fact]
 	public void the_shop_sells_its_products_refusing_an_unpaid_answer_and_granting_a_paid_one()
 	{
-		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(shop), new_data());
+		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(shop), Play.new_data());
 	}
 
 	public static object shop(string data)
@@ -89,7 +84,7 @@ public class ShopVideosAndRemindersTests
 	[Fact]
 	public void out_of_coins_the_player_is_offered_a_video_that_pays_when_it_completes()
 	{
-		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(video), new_data());
+		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(video), Play.new_data());
 	}
 
 	public static object video(string data)
@@ -145,7 +140,7 @@ public class ShopVideosAndRemindersTests
 	[Fact]
 	public void leaving_the_game_hands_its_reminders_to_the_device_and_coming_back_cancels_them()
 	{
-		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(reminders), new_data());
+		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(reminders), Play.new_data());
 	}
 
 	public static object reminders(string data)
@@ -174,7 +169,7 @@ public class ShopVideosAndRemindersTests
 	[Fact]
 	public void options_and_a_rating_are_kept_and_a_returning_player_is_welcomed_back_with_a_reward()
 	{
-		string data = new_data();
+		string data = Play.new_data();
 		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(options_and_rate_us), data);
 		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(welcome_back), data);
 	}

@@ -10,7 +10,7 @@ public class StartTests
 	[Fact]
 	public void a_new_player_reaches_the_machine_and_a_returning_player_reads_back_what_the_pause_saved()
 	{
-		string data = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
+		string data = Play.new_data();
 		Assert.Equal(40 + 7, (int)FreshStart.run(typeof(StartTests), nameof(new_player), data));
 		Assert.Equal(40 + 7, (int)FreshStart.run(typeof(StartTests), nameof(returning_player), data));
 	}
