@@ -37,7 +37,7 @@ public class AutomationSceneTests
 		setup.apply_player_pref_changes();
 
 		UICamera.Click(Object.FindObjectOfType<AutomationStartGameButton>().gameObject);
-		Play.until(() => MonoBehaviourSingleton<Main>.Instance != null && MonoBehaviourSingleton<Main>.Instance.IsDoneInitializing, 60f, "Main done initializing");
+		Play.until_initialized();
 		Assert.Equal("RedBrick", MachineProxy.CurrentMachineIdentifier);
 		Assert.Same(setup, MonoBehaviourSingleton<AutomationSetup>.Instance);
 		Assert.True((bool)typeof(AutomationSetup).GetField("m_in_main_scene", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(setup));

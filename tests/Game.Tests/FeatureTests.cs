@@ -77,7 +77,7 @@ public class FeatureTests
 	public static object no_first_tutorial(string data)
 	{
 		Play.start(data);
-		Play.until(() => MonoBehaviourSingleton<Main>.Instance != null && MonoBehaviourSingleton<Main>.Instance.IsDoneInitializing, 60f, "Main done initializing");
+		Play.until_initialized();
 		Play.frames(120);
 		Assert.False(MonoBehaviourSingleton<TutorialManager>.Instance.IsTutorialShowing);
 		Assert.Equal(0, Debug.ExceptionCount);

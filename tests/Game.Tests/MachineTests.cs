@@ -141,15 +141,10 @@ public class MachineTests
 	{
 		Play.start_to_machine(data);
 		ShakeSystem shake = MonoBehaviourSingleton<ShakeSystem>.Instance;
-		GameObject button = MonoBehaviourSingleton<HUDManager>.Instance.CurrentHUDTop.transform.Find("ShakeButton").gameObject;
 		// Nothing charged: the button does nothing.
-		UICamera.Click(button);
+		UICamera.Click(Play.hud_button("ShakeButton"));
 		Assert.False(shake.IsShaking);
-		// Minutes of play, in frames of a quarter second.
-		Engine.FrameStep = 0.25f;
-		Play.until(() => shake.CurrentShakeLevel == ShakeSystem.ShakeLevel.Small, ShakeSystem.POINTS_PER_SHAKE_LEVEL + 10, "one shake level charged");
-		Engine.FrameStep = 1f / 60f;
-		UICamera.Click(button);
+		charge_and_shake();
 		Assert.True(shake.IsShaking);
 		Assert.Equal(ShakeSystem.ShakeLevel.None, shake.CurrentShakeLevel);
 		Assert.Equal(0, Debug.ExceptionCount);
@@ -171,7 +166,7 @@ public class MachineTests
 		finally { System.Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null); }
 	}
 
-	/// <summary>One shake level charged over minutes of play, then the shake button.</summary>
+	/// <summary>One shake level charged over minutes of play (in frames of a quarter second), then the shake button.</summary>
 	private static void charge_and_shake()
 	{
 		ShakeSystem shake = MonoBehaviourSingleton<ShakeSystem>.Instance;

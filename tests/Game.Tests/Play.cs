@@ -50,7 +50,7 @@ public static class Play
 	public static void start_to_machine(string data_path)
 	{
 		start(data_path);
-		until(() => MonoBehaviourSingleton<Main>.Instance != null && MonoBehaviourSingleton<Main>.Instance.IsDoneInitializing, 60f, "Main done initializing");
+		until_initialized();
 		frames(2);
 		if (DialogWelcomeBack.IsDisplayed)
 		{
@@ -66,6 +66,12 @@ public static class Play
 			else UICamera.Click(dialogs.get_dialog(dialogs.NumDialogs - 1).transform.Find("CloseButton").gameObject);
 			frames(90);
 		}
+	}
+
+	/// <summary>Runs the start until Main has done every initialization, the deferred ones too.</summary>
+	public static void until_initialized(float seconds = 60f)
+	{
+		until(() => MonoBehaviourSingleton<Main>.Instance != null && MonoBehaviourSingleton<Main>.Instance.IsDoneInitializing, seconds, "Main done initializing");
 	}
 
 	/// <summary>The player taps away the tutorial prompts that show, one after the other.</summary>

@@ -217,7 +217,7 @@ public class ShopVideosAndRemindersTests
 		Play.start(data);
 		Play.until(() => DialogWelcomeBack.IsDisplayed, 30f, "welcome back shown");
 		Assert.Equal(DialogWelcomeBack.ActiveItem.PrimaryCurrencyVideo, DialogWelcomeBack.ActiveContentItem);
-		Play.until(() => MonoBehaviourSingleton<Main>.Instance.IsDoneInitializing, 30f, "Main done initializing");
+		Play.until_initialized(30f);
 		int coins_before = coins;
 		// A tap on the video before the dialog has loaded does nothing.
 		GameObject video_button = find("ButtonAddCoinsVideo");

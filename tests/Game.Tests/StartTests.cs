@@ -38,7 +38,7 @@ public class StartTests
 		Play.start(data);
 		// A returning player sees the welcome-back dialog, whose display starts the deferred initializations.
 		Play.until(() => DialogWelcomeBack.IsDisplayed, 30f, "welcome back shown");
-		Play.until(() => MonoBehaviourSingleton<Main>.Instance.IsDoneInitializing, 30f, "Main done initializing");
+		Play.until_initialized(30f);
 		Assert.False(StateScript.IsNewPlayer);
 		Assert.Equal("RedBrick", MachineProxy.CurrentMachineIdentifier);
 		Assert.NotNull(MonoBehaviourSingleton<HUDManager>.Instance.CurrentHUDTop);
