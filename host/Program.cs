@@ -5,7 +5,8 @@
 // the game waits at the Loading scene, as it does on a device until the player answers.
 // --unit-tests runs the batch-mode start instead (Unity's -batchmode -executeMethod): a UnitTestRunner object.
 // The game's servers: the start runs their loopback stand-in (stubs/server/GameServer) for the run, its data in the
-// folder GAME_SERVER_DATA (default: a folder under the system temp dir), unless the setting GAME_SERVER names one.
+// folder GAME_SERVER_DATA (default: a folder under the system temp dir), unless the setting GAME_SERVER names one; and
+// the time server's (stubs/server/NtpResponder) on a free port, unless NTP_SERVER or NTP_PORT is set.
 // Exit code: 0, or 1 when the game logged an exception (or, with --unit-tests, an in-game unit test failed).
 using System;
 using System.Collections.Generic;
@@ -69,6 +70,15 @@ public static class Program
 			server.Start(0);
 			Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
 		}
+		// The time servers: the start answers the game's network date itself (the loopback NtpResponder) unless the
+		// settings NTP_SERVER / NTP_PORT name one.
+		NtpResponder time_server = null;
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("NTP_SERVER")) && string.IsNullOrEmpty(Environment.GetEnvironmentVariable("NTP_PORT")))
+		{
+			time_server = new NtpResponder();
+			Environment.SetEnvironmentVariable("NTP_SERVER", "127.0.0.1");
+			Environment.SetEnvironmentVariable("NTP_PORT", time_server.Start(0).ToString());
+		}
 		start(scene, accept_terms);
 		if (scene == "UnitTests" && UnityEngine.Object.FindObjectOfType(typeof(MonoBehaviour)) == null)
 		{
@@ -77,6 +87,7 @@ public static class Program
 		}
 		Engine.Run(frames, seconds);
 		server?.Stop();
+		time_server?.Stop();
 		Debug.Log("host: ran " + Time.frameCount + " frames, " + Debug.ErrorCount + " errors, " + Debug.ExceptionCount + " exceptions");
 		// The in-game unit tests fail the run when one of them failed.
 		object failed_tests = scene == "UnitTests" ? Type.GetType("UnitTest.UnitTestManager, Game")?.GetProperty("FailedTestCount")?.GetValue(null) : null;
