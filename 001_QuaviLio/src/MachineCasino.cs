@@ -90,6 +90,8 @@ public class MachineCasino : Machine {
     base.init(barrier_duration);
 
     MonoBehaviourSingleton<MiniGameManager>.Instance.set_mini_games(this, m_mini_games);
+    // The spin purchase dialog that the slots open buys spins through these managers.
+    DialogPurchaseSpins.set_handlers(MonoBehaviourSingleton<MiniGameManager>.Instance, MonoBehaviourSingleton<DialogManager>.Instance, MonoBehaviourSingleton<DozerDollarManager>.Instance);
 
     // Every prefab has to be registered here, since both the group lookups and the XP and silver
     // filters scan only this list; a prefab left off it can never be spawned by id.

@@ -87,6 +87,51 @@ public class MiniGameTests
 	}
 
 	[Fact]
+	public void with_no_spin_left_the_slots_offer_one_for_dollars_and_without_them_nothing_is_spent()
+	{
+		string data = Play.new_data();
+		FreshStart.run(typeof(MachineSwitchTests), nameof(MachineSwitchTests.played_to_unlock_level), data);
+		FreshStart.run(typeof(MiniGameTests), nameof(casino_spin_purchase), data);
+	}
+
+	public static object casino_spin_purchase(string data)
+	{
+		Play.start_to_machine(data);
+		DefaultCallbackRegistry.Instance.call("Menus.change_machine", 0, null);
+		Play.close_tutorials();
+		MiniGameSlots slots = (MiniGameSlots)MonoBehaviourSingleton<MiniGameManager>.Instance.get_mini_game_by_name("SlotMachine");
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		PlayerResourceManager resources = MonoBehaviourSingleton<PlayerResourceManager>.Instance;
+		// A slot chip's one spin, spent: the spin offer.
+		Coin chip = Coin.spawn(MachineProxy.CurrentMachine.get_coin_prefab_from_type("Slots"), new Vector3(0f, 0.3f, 0.5f), Quaternion.identity, Coin.CoinSpawnType.Normal);
+		Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(), chip);
+		Play.frames(90);
+		drag(GameObject.Find("SlotsHUD").GetComponentInChildren<Lever>().m_lever_button, 0.2f);
+		Play.until(() => dialogs.is_dialog_open("PurchaseSpins") || slots.ConsumableCount > 0, 30f, "the spin offer");
+		Assert.Equal(0, slots.ConsumableCount);
+		GameObject buy = GameObject.Find("DialogPurchaseSpins").transform.Find("BuyButton").gameObject;
+		// Without the dollars, the offer opens the not-enough-dollars dialog and nothing is spent or given.
+		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+		resources.remove_amount(PlayerResourceType.PremiumCurrency, dollars, PlayerResourceChangeType.Debug);
+		UICamera.Click(buy);
+		Assert.True(dialogs.is_dialog_open("CasinoPurchaseNoDozerDollars"));
+		Assert.Equal(0, slots.ConsumableCount);
+		DialogBase no_dollars = Object.FindObjectsOfType<DialogBase>().Single(dialog => dialog.Name == "CasinoPurchaseNoDozerDollars");
+		UICamera.Click(no_dollars.transform.Find("CloseButton").gameObject);
+		Assert.False(dialogs.is_dialog_open("CasinoPurchaseNoDozerDollars"));
+		// With them, the spin costs its price, the offer closes and the slots stay for the spin.
+		resources.add_amount(PlayerResourceType.PremiumCurrency, dollars, PlayerResourceChangeType.Debug);
+		UICamera.Click(buy);
+		Assert.Equal(dollars - 5, Play.amount(PlayerResourceType.PremiumCurrency));
+		Assert.Equal(1, slots.ConsumableCount);
+		Assert.False(dialogs.is_dialog_open("PurchaseSpins"));
+		Play.frames(30);
+		Assert.True(slots.IsGameShowing);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
 	public void a_gambler_chip_collected_on_the_casino_plays_the_chance_chip_box_and_pays_its_reward()
 	{
 		string data = Play.new_data();
