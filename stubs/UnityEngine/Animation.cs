@@ -246,7 +246,8 @@ namespace UnityEngine
         }
         public float weight { get; set; }
         public WrapMode wrapMode { get; set; }
-        public float time { get { Settle(); return Live; } set { Settle(); m_time = value; m_stamp = Time.time; } }
+        /// Setting the time sends no events of the part skipped.
+        public float time { get { Settle(); return Live; } set { Settle(); m_time = value; m_stamp = Time.time; if (m_enabled) StartEvents(); } }
         public float normalizedTime { get { float l = length; return l > 0f ? time / l : 0f; } set { time = value * length; } }
         public float speed { get { return m_speed; } set { Settle(); Rebase(); m_speed = value; } }
         public float normalizedSpeed { get { float l = length; return l > 0f ? m_speed / l : 0f; } set { speed = value * length; } }
