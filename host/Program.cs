@@ -75,8 +75,8 @@ public static class Program
 		NtpResponder time_server = null;
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("NTP_SERVER")) && string.IsNullOrEmpty(Environment.GetEnvironmentVariable("NTP_PORT")))
 		{
+			// The game asks 127.0.0.1 when NTP_SERVER is unset; only the port is the responder's own.
 			time_server = new NtpResponder();
-			Environment.SetEnvironmentVariable("NTP_SERVER", "127.0.0.1");
 			Environment.SetEnvironmentVariable("NTP_PORT", time_server.Start(0).ToString());
 		}
 		start(scene, accept_terms);

@@ -25,6 +25,22 @@ public class MiniGameTests
 		Input.SetTouches();
 	}
 
+	/// <summary>From the start to the Casino machine (the HUD's machine button), its tutorials closed.</summary>
+	private static void to_casino(string data)
+	{
+		Play.start_to_machine(data);
+		DefaultCallbackRegistry.Instance.call("Menus.change_machine", 0, null);
+		Play.close_tutorials();
+	}
+
+	/// <summary>A slot chip falls into the pit: one more spin of the slots, which open.</summary>
+	private static void collect_slot_chip()
+	{
+		Coin chip = Coin.spawn(MachineProxy.CurrentMachine.get_coin_prefab_from_type("Slots"), new Vector3(0f, 0.3f, 0.5f), Quaternion.identity, Coin.CoinSpawnType.Normal);
+		Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(), chip);
+		Play.frames(90);
+	}
+
 	[Fact]
 	public void a_slot_chip_collected_on_the_casino_starts_the_slots_and_a_win_is_paid()
 	{
@@ -35,9 +51,7 @@ public class MiniGameTests
 
 	public static object casino_slots(string data)
 	{
-		Play.start_to_machine(data);
-		DefaultCallbackRegistry.Instance.call("Menus.change_machine", 0, null);
-		Play.close_tutorials();
+		to_casino(data);
 		Assert.Equal("Casino", MachineProxy.CurrentMachineIdentifier);
 		MiniGameSlots slots = (MiniGameSlots)MonoBehaviourSingleton<MiniGameManager>.Instance.get_mini_game_by_name("SlotMachine");
 		ItemStorage storage = MonoBehaviourSingleton<ItemStorage>.Instance;
@@ -51,9 +65,7 @@ public class MiniGameTests
 		{
 			if (!slots.IsGameShowing)
 			{
-				Coin chip = Coin.spawn(MachineProxy.CurrentMachine.get_coin_prefab_from_type("Slots"), new Vector3(0f, 0.3f, 0.5f), Quaternion.identity, Coin.CoinSpawnType.Normal);
-				Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(), chip);
-				Play.frames(90);
+				collect_slot_chip();
 				Assert.True(slots.IsGameShowing);
 			}
 			GameObject lever = GameObject.Find("SlotsHUD").GetComponentInChildren<Lever>().m_lever_button;
@@ -99,16 +111,12 @@ public class MiniGameTests
 
 	public static object casino_spin_purchase(string data)
 	{
-		Play.start_to_machine(data);
-		DefaultCallbackRegistry.Instance.call("Menus.change_machine", 0, null);
-		Play.close_tutorials();
+		to_casino(data);
 		MiniGameSlots slots = (MiniGameSlots)MonoBehaviourSingleton<MiniGameManager>.Instance.get_mini_game_by_name("SlotMachine");
 		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
 		PlayerResourceManager resources = MonoBehaviourSingleton<PlayerResourceManager>.Instance;
 		// A slot chip's one spin, spent: the spin offer.
-		Coin chip = Coin.spawn(MachineProxy.CurrentMachine.get_coin_prefab_from_type("Slots"), new Vector3(0f, 0.3f, 0.5f), Quaternion.identity, Coin.CoinSpawnType.Normal);
-		Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(), chip);
-		Play.frames(90);
+		collect_slot_chip();
 		drag(GameObject.Find("SlotsHUD").GetComponentInChildren<Lever>().m_lever_button, 0.2f);
 		Play.until(() => dialogs.is_dialog_open("PurchaseSpins") || slots.ConsumableCount > 0, 30f, "the spin offer");
 		Assert.Equal(0, slots.ConsumableCount);
@@ -144,9 +152,7 @@ public class MiniGameTests
 
 	public static object casino_chance_chip(string data)
 	{
-		Play.start_to_machine(data);
-		DefaultCallbackRegistry.Instance.call("Menus.change_machine", 0, null);
-		Play.close_tutorials();
+		to_casino(data);
 		MiniGameGamblers chance_chip = (MiniGameGamblers)MonoBehaviourSingleton<MiniGameManager>.Instance.get_mini_game_by_name("ChanceChip");
 		MiniGameSlots slots = (MiniGameSlots)MonoBehaviourSingleton<MiniGameManager>.Instance.get_mini_game_by_name("SlotMachine");
 		ItemStorage storage = MonoBehaviourSingleton<ItemStorage>.Instance;
