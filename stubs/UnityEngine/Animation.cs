@@ -1,7 +1,9 @@
 // Stand-in for Unity's animation types (the engine is not here): Animation plays its clips' states in game time
 // (Time.time): a playing state stays playing for its clip's length (divided by its speed), or for ever when it
-// loops; nothing is sampled onto the objects but by AnimationClip.SampleAnimation (Transform curves) and no
-// animation event is sent. Animator keeps its parameters and the state last played.
+// loops; nothing is sampled onto the objects but by AnimationClip.SampleAnimation (Transform curves). The engine sends
+// a playing clip's animation events to the animated object's scripts in the frame its time passes them (forward, in
+// reverse, and in each turn of a loop), and a clip's last ones when it ends. Animator keeps its parameters and the
+// state last played.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -141,6 +143,10 @@ namespace UnityEngine
         private float m_stamp;
         private int m_start_frame;
         private float m_speed = 1f;
+        // The clip time up to which its events are sent in this play (NaN: not playing), and where a play that ended
+        // before the engine sent its last events stopped (NaN: none pending).
+        private float m_sent = float.NaN;
+        private float m_ended_at = float.NaN;
 
         public AnimationState() { }
 
@@ -164,12 +170,15 @@ namespace UnityEngine
             bool over = m_speed >= 0f ? t >= length : t <= 0f;
             if (over && (length > 0f || Time.frameCount > m_start_frame || Time.time > m_stamp))
             {
+                if (!float.IsNaN(m_sent)) m_ended_at = m_speed >= 0f ? length : 0f;
                 m_enabled = false;
                 m_time = 0f;
                 m_stamp = Time.time;
             }
         }
         private void Rebase() { m_time = Live; m_stamp = Time.time; }
+        /// The events from the start of a play on include those at its first time.
+        private void StartEvents() { m_sent = m_time + (m_speed >= 0f ? -1e-4f : 1e-4f); m_ended_at = float.NaN; }
         internal void Begin(float delay)
         {
             Settle();
@@ -178,10 +187,39 @@ namespace UnityEngine
                 m_enabled = true;
                 m_stamp = Time.time + delay;
                 m_start_frame = Time.frameCount;
+                StartEvents();
             }
             weight = 1f;
         }
-        internal void Halt() { m_enabled = false; m_time = 0f; m_stamp = Time.time; }
+        internal void Halt() { m_enabled = false; m_time = 0f; m_stamp = Time.time; m_sent = m_ended_at = float.NaN; }
+        /// Sends the events that the clip's time passed since the last call (the engine calls it once a frame).
+        internal void SendEvents(GameObject go)
+        {
+            Settle();
+            bool ended = !m_enabled && !float.IsNaN(m_ended_at);
+            if (m_clip == null || float.IsNaN(m_sent) || !(m_enabled || ended) || (m_enabled && Time.time < m_stamp)) return;
+            float from = m_sent, to = ended ? m_ended_at : Live, len = length;
+            m_sent = ended ? float.NaN : to;
+            m_ended_at = float.NaN;
+            WrapMode w = EffectiveWrap;
+            bool loops = (w == WrapMode.Loop || w == WrapMode.PingPong) && len > 0f;
+            if (!loops) to = Math.Max(0f, Math.Min(to, len));
+            var due = new List<KeyValuePair<float, AnimationEvent>>();
+            foreach (AnimationEvent e in m_clip.events)
+            {
+                if (!loops) { if (to >= from ? e.time > from && e.time <= to : e.time < from && e.time >= to) due.Add(new KeyValuePair<float, AnimationEvent>(e.time, e)); continue; }
+                for (float turn = (float)Math.Floor(Math.Min(from, to) / len), last = Math.Min(turn + 100f, (float)Math.Floor(Math.Max(from, to) / len)); turn <= last; turn++)
+                {
+                    float t = turn * len + e.time;
+                    if (to >= from ? t > from && t <= to : t < from && t >= to) due.Add(new KeyValuePair<float, AnimationEvent>(t, e));
+                }
+            }
+            foreach (KeyValuePair<float, AnimationEvent> e in to >= from ? due.OrderBy(d => d.Key) : due.OrderByDescending(d => d.Key))
+            {
+                e.Value.animationState = this;
+                Engine.SendAnimationEvent(go, e.Value);
+            }
+        }
         internal float Remaining
         {
             get
@@ -202,13 +240,14 @@ namespace UnityEngine
             {
                 Settle();
                 if (value == m_enabled) return;
-                if (value) { m_enabled = true; m_stamp = Time.time; m_start_frame = Time.frameCount; }
+                if (value) { m_enabled = true; m_stamp = Time.time; m_start_frame = Time.frameCount; StartEvents(); }
                 else { m_time = Live; m_enabled = false; m_stamp = Time.time; }
             }
         }
         public float weight { get; set; }
         public WrapMode wrapMode { get; set; }
-        public float time { get { Settle(); return Live; } set { Settle(); m_time = value; m_stamp = Time.time; } }
+        /// Setting the time sends no events of the part skipped.
+        public float time { get { Settle(); return Live; } set { Settle(); m_time = value; m_stamp = Time.time; if (m_enabled) StartEvents(); } }
         public float normalizedTime { get { float l = length; return l > 0f ? time / l : 0f; } set { time = value * length; } }
         public float speed { get { return m_speed; } set { Settle(); Rebase(); m_speed = value; } }
         public float normalizedSpeed { get { float l = length; return l > 0f ? m_speed / l : 0f; } set { speed = value * length; } }
@@ -336,6 +375,7 @@ namespace UnityEngine
                 if (s.enabled && s.clip != null && gameObject != null) s.clip.SampleAnimation(gameObject, s.time);
         }
         public void SyncLayer(int layer) { }
+        internal void SendEvents() { foreach (AnimationState s in m_states.ToArray()) s.SendEvents(gameObject); }
     }
 
     public sealed class RuntimeAnimatorController : Object

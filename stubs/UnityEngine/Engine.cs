@@ -1,8 +1,9 @@
 // Stand-in for the Unity player loop (the engine is not here). Not a Unity type: the start (host/) and the tests
 // drive it. It holds the scene's objects, calls the lifecycle messages by reflection as Unity does (Awake, OnEnable,
 // Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationPause/Focus/Quit, OnLevelWasLoaded), runs
-// coroutines and Invoke, destroys objects at the end of the frame and loads scenes through SceneLoader. Work that another
-// thread hands to the main thread (Post: a plug-in's UnitySendMessage) runs at the next frame, before Update.
+// coroutines and Invoke, sends the playing animations' events, destroys objects at the end of the frame and loads
+// scenes through SceneLoader. Work that another thread hands to the main thread (Post: a plug-in's UnitySendMessage)
+// runs at the next frame, before Update.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -86,6 +87,24 @@ namespace UnityEngine
             foreach (Component c in go.m_components.ToArray())
                 if (c is MonoBehaviour && !c.m_destroyed && HasMethod(c, name)) { received = true; Invoke(c, name, value); }
             return received;
+        }
+        /// An animation event: its function on every script of the animated object that has it, with the event's
+        /// parameter of the function's type; with no receiver it logs the error that Unity logs.
+        internal static void SendAnimationEvent(GameObject go, AnimationEvent e)
+        {
+            bool received = false;
+            foreach (Component c in go.m_components.ToArray())
+            {
+                MethodInfo m = c is MonoBehaviour && !c.m_destroyed ? FindMethod(c.GetType(), e.functionName) : null;
+                if (m == null) continue;
+                received = true;
+                Type p = m.GetParameters().Length == 1 ? m.GetParameters()[0].ParameterType : null;
+                object arg = p == typeof(string) ? e.stringParameter : p == typeof(float) ? e.floatParameter : p == typeof(int) ? e.intParameter : p == typeof(AnimationEvent) ? e : (object)e.objectReferenceParameter;
+                if (p != null && arg != null && !p.IsInstanceOfType(arg)) arg = p.IsValueType ? Activator.CreateInstance(p) : null;
+                Invoke(c, e.functionName, arg);
+            }
+            if (!received && e.messageOptions == SendMessageOptions.RequireReceiver)
+                Debug.LogError("AnimationEvent '" + e.functionName + "' on animation '" + e.animationState?.name + "' has no receiver! Are you missing a component?");
         }
         /// Sends a message to every script of the scene (OnApplicationPause, OnApplicationFocus, OnApplicationQuit).
         public static void Broadcast(string name, object value = null)
@@ -270,7 +289,8 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Behaviours())
                 if (!mb.m_destroyed && mb.isActiveAndEnabled && (mb.m_started || !started_only)) Call(mb, message);
         }
-        /// Runs one frame: Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate, end of frame, destroys, scene load.
+        /// Runs one frame: Start, FixedUpdate, Update, coroutines, Invoke, animation events, LateUpdate, end of frame,
+        /// destroys, scene load.
         public static void RunFrame()
         {
             Time.frameCount++;
@@ -302,6 +322,11 @@ namespace UnityEngine
             Each("Update");
             Resume(Phase.Update);
             RunInvokes();
+            // The animations run after Update and send their clips' events.
+            foreach (GameObject go in SceneObjects())
+                if (go.activeInHierarchy)
+                    foreach (Animation a in go.m_components.OfType<Animation>().ToArray())
+                        if (a.enabled && !a.m_destroyed) a.SendEvents();
             Each("LateUpdate");
             Resume(Phase.EndOfFrame);
             foreach (var d in s_destroy_queue.ToArray())

@@ -2,7 +2,8 @@
 // (ScriptableObject) is made from the JSON file of its serialized fields, Resources/<path>.json, whose "m_Script"
 // names its class as a Unity asset file does (so an untyped Load finds it too), in the folders
 // given by the setting UNITY_RESOURCES_PATH (separated by the path separator) and in Resources/ beside the program;
-// a prefab from the JSON of its object tree (SceneData); a text asset from Resources/<path>.txt|.json|.bytes; a prefab
+// a prefab from the JSON of its object tree (SceneData); an animation clip's length and events from its JSON (MakeClip);
+// a text asset from Resources/<path>.txt|.json|.bytes; a prefab
 // that the repo lacks, a texture, sound or other art comes back as a blank
 // placeholder of the asked type (art is not in the repo).
 using System;
@@ -106,6 +107,7 @@ namespace UnityEngine
                 if (type == typeof(TextAsset)) return null;
                 return new GameObject(Path.GetFileName(path), false);
             }
+            if (type == typeof(AnimationClip) && FindFile(path, ".json") is string clip) return MakeClip(clip);
             if (type == typeof(GameObject)) return new GameObject(Path.GetFileName(path), false);
             if (typeof(Component).IsAssignableFrom(type)) return new GameObject(Path.GetFileName(path), false).AddComponent(type);
             if (type.IsAbstract) return null;
@@ -126,6 +128,27 @@ namespace UnityEngine
         }
         public static void UnloadAsset(Object assetToUnload) { foreach (var kv in s_loaded.Where(kv => kv.Value == (object)assetToUnload).ToList()) s_loaded.Remove(kv.Key); }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
+
+        /// An animation clip from Resources/<path>.json: {"length": seconds, "wrapMode": "Loop", "events": [{"time",
+        /// "functionName", "stringParameter", "floatParameter", "intParameter"}]} (its curves are art, not here).
+        private static AnimationClip MakeClip(string file)
+        {
+            using JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file));
+            JsonElement root = doc.RootElement, value;
+            var clip = new AnimationClip();
+            if (root.TryGetProperty("length", out value)) clip.length = value.GetSingle();
+            if (root.TryGetProperty("wrapMode", out value)) clip.wrapMode = Enum.Parse<WrapMode>(value.GetString());
+            if (root.TryGetProperty("events", out value))
+                clip.events = value.EnumerateArray().Select(e => new AnimationEvent
+                {
+                    time = e.TryGetProperty("time", out JsonElement v) ? v.GetSingle() : 0f,
+                    functionName = e.GetProperty("functionName").GetString(),
+                    stringParameter = e.TryGetProperty("stringParameter", out v) ? v.GetString() : "",
+                    floatParameter = e.TryGetProperty("floatParameter", out v) ? v.GetSingle() : 0f,
+                    intParameter = e.TryGetProperty("intParameter", out v) ? v.GetInt32() : 0,
+                }).ToArray();
+            return clip;
+        }
 
         /// The ScriptableObject class that a settings asset's "m_Script" names, or null.
         private static Type ScriptOf(string file)

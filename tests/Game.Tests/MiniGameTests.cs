@@ -5,9 +5,8 @@ using Xunit;
 
 /// <summary>
 /// B9: the Casino machine's mini-games (the slots and the chance chip) and the Jackpot machine's slot machine, from
-/// the start. The clips that
-/// end with an event (the camera moves, the reels' spin) have no art here, so the test sends each event as the
-/// engine would when its clip ends.
+/// the start. The clips that end with an event (the camera moves, the reels' spin, the box's) send it from their data
+/// (Resources/Animations) when they end, as the engine plays them.
 /// </summary>
 public class MiniGameTests
 {
@@ -83,14 +82,12 @@ public class MiniGameTests
 			Play.until(() => won != null || dialogs.is_dialog_open("PurchaseSpins"), 30f, "the reels stop");
 			if (slots.ConsumableCount == 0)
 			{
-				// No spins left: the spin offer, which the player declines; the slots close and the camera moves back
-				// (the transition clip ends with its event).
+				// No spins left: the spin offer, which the player declines; the slots close once the camera has moved
+				// back (the transition clip, played in reverse, ends with its event).
 				Play.until(() => dialogs.is_dialog_open("PurchaseSpins"), 5f, "the spin offer");
 				on_field = storage.CollectablesOnField.Count(item => item.GroupId == (won == "XP" ? "XP" : "Basic"));
 				UICamera.Click(GameObject.Find("DialogPurchaseSpins").transform.Find("CloseButton").gameObject);
-				Play.frames(10);
-				slots.SendMessage("camera_movement_complete");
-				Assert.False(slots.IsGameShowing);
+				Play.until(() => !slots.IsGameShowing, 10f, "the camera back on the machine");
 			}
 		}
 		Assert.True(won == "Coins" || won == "XP", "no win in 60 spins");
@@ -164,16 +161,14 @@ public class MiniGameTests
 		Assert.True(chance_chip.IsGameShowing);
 		// The box's intro clip ends (its event): the chip is spent on a reward, which the reel cycles to.
 		GamblersBox box = Object.FindObjectOfType<GamblersBox>();
-		box.SendMessage("box_tween_complete_receiver");
-		Assert.Equal(0, chance_chip.ConsumableCount);
+		Play.until(() => chance_chip.ConsumableCount == 0, 5f, "the box's intro");
 		Assert.True(chance_chip.HasPendingReward);
 		GameObject flyoff = box.transform.Find("FlyoffSlot").gameObject;
 		Play.until(() => flyoff.activeSelf, 30f, "the reel stops on the reward");
 		// The reward's fly-off clip ends (its event): the box closes and the reward is paid, a coin shower of the
 		// amount shown, or a spin of the slots.
 		string amount = flyoff.transform.Find("Label").GetComponent<UILabel>().text;
-		box.SendMessage("coin_flyoff_complete_receiver");
-		Assert.False(chance_chip.IsGameShowing);
+		Play.until(() => !chance_chip.IsGameShowing, 5f, "the reward's fly-off");
 		Assert.False(chance_chip.HasPendingReward);
 		if (string.IsNullOrEmpty(amount)) Play.until(() => slots.IsGameShowing && slots.ConsumableCount == 1, 10f, "the slots with a spin");
 		else Play.until(() => storage.CollectablesOnField.Count(item => item.GroupId == "Basic") == coins + int.Parse(amount), 30f, "the coin shower");
@@ -203,14 +198,11 @@ public class MiniGameTests
 		Assert.Equal(1, slot_machine.Spins);
 		Assert.False(dialogs.is_dialog_open("BuySpin"));
 		Assert.True(camera.IsAnimating);
-		camera.SendMessage("on_moved_to_slot_machine_finished_receiver");
-		Play.frames(5);
+		Play.until(() => camera.IsViewingSlotMachine && !camera.IsAnimating, 5f, "the camera at the slot machine");
 		// The lever: the spin is spent and the reels spin to a new player's first result, three bells.
 		drag(Object.FindObjectOfType<Lever>().m_lever_button, 0.2f);
 		Assert.Equal(0, slot_machine.Spins);
 		Assert.Equal(new[] { JackpotSlotMachineIconType.Bell, JackpotSlotMachineIconType.Bell, JackpotSlotMachineIconType.Bell }, slot_machine.FinalIcons);
-		camera.SendMessage("on_slot_machine_zoom_in_receiver");
-		MonoBehaviourSingleton<JackpotMachineAnimation>.Instance.transform.Find("Reels").SendMessage("on_animation_event_receiver", "on_spin_finished_receiver");
 		// The win: double or nothing, or collect; the player collects, and the win's coins and stacks drop onto the
 		// machine, 20 coins in all.
 		Play.until(() => dialogs.is_dialog_open("DoubleOrNothing"), 10f, "the win's dialog");
@@ -218,13 +210,10 @@ public class MiniGameTests
 		UICamera.Click(GameObject.Find("DialogDoubleOrNothing").transform.Find("CollectButton").gameObject);
 		Play.until(() => slot_machine_coins(storage) == coins + 20, 10f, "the win's coins");
 		// The camera zooms out; with no spin left the slot machine offers more, and the player goes back to the machine.
-		Play.until(() => camera.IsAnimating, 10f, "the zoom out");
-		camera.SendMessage("on_slot_machine_zoom_out_receiver");
 		Play.until(() => dialogs.is_dialog_open("KeepSpinning"), 10f, "the offer of more spins");
 		UICamera.Click(GameObject.Find("DialogKeepSpinning").transform.Find("CloseButton").gameObject);
 		Assert.False(dialogs.is_dialog_open("KeepSpinning"));
-		camera.SendMessage("on_moved_to_main_screen_finished_receiver");
-		Assert.False(camera.IsViewingSlotMachine);
+		Play.until(() => !camera.IsViewingSlotMachine && !camera.IsAnimating, 5f, "the camera back on the machine");
 		// The spin button's prompt, tapped away.
 		UICamera.Click(GameObject.Find("JackpotSpinButton").transform.Find("OkButton").gameObject);
 		Assert.Equal(1f, Time.timeScale);
