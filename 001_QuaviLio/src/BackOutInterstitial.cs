@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class BackOutInterstitial : Interstitial 
 {
-	public override void init () // set up by InterstitialInfo like the other placements (was Awake)
+	public override void init () // set up by InterstitialInfo like the other placements
 	{
 		base.init ();
 		

@@ -12,7 +12,7 @@ public class BonusTestSlotomaniaPromo : BonusTest
     /// Priority always comes from the server. Values assigned by the base class or the inspector
     /// are discarded.
     /// </summary>
-    public override int LegacyPriority // named Weight before BonusTest split it from Priority
+    public override int LegacyPriority
     {
         get {
             return ABVariables.get_toast_priority_value("Slotomania");

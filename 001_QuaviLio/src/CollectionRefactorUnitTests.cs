@@ -292,7 +292,7 @@ public class CollectionRefactorUnitTests : UnitTest.TestCase
         Assert.isEqual(2, s_collection.TierLimit);
         Assert.isEqual(2, s_collection.Tier);
 
-        // Restored (lost from the first commit): the asserts below need prizes added and the tiers unlocked here. As
+        // Prizes are added and the tiers unlocked for the asserts below. As
         // in the step before, blue, pink and yellow get the same number and red its own: 7 each and 4 is the only such
         // split that makes 36 prizes (10,10,10,6) meeting tier 2's and tier 3's requirements and not tier 4's, so one
         // unlock goes from tier 2 to tier 4.

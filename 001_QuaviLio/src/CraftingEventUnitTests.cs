@@ -85,8 +85,7 @@ public class CraftingEventUnitTests : TestCase
 		Assert.isEqual(EventContentManager.EventContentPhase.Inactive, s_crafting_event_manager.CurrentPhase);		
 		
 		// Unlock status
-		// Restored (lost from the first commit): the asserts around need the player to become a returning player at
-		// the unlock level here.
+		// The player becomes a returning player at the unlock level.
 		StateScript.debug_turn_off_new_player();
 		MonoBehaviourSingleton<Progression>.Instance.debug_increase_level(UNLOCK_LEVEL - 1);
 		Assert.isTrue(s_crafting_event_manager.IsUnlocked);

@@ -59,7 +59,7 @@ public class DebugMenuDisplay : MonoBehaviourSingleton<DebugMenuDisplay>
 	/// <summary>
 	/// Whether a page is shown.
 	/// </summary>
-	public bool IsOpen { get; private set; }
+	private bool IsOpen { get; set; }
 
 	/// <summary>
 	/// The page shown (or last shown); null before the menu was first opened.
@@ -72,7 +72,7 @@ public class DebugMenuDisplay : MonoBehaviourSingleton<DebugMenuDisplay>
 	/// <summary>
 	/// The lines of the current page as shown: the entries whose requirements hold, then "[Go Back]" on a sub page.
 	/// </summary>
-	public List<string> MenuItems
+	private List<string> MenuItems
 	{
 		get
 		{
@@ -176,20 +176,9 @@ public class DebugMenuDisplay : MonoBehaviourSingleton<DebugMenuDisplay>
 	}
 
 	/// <summary>
-	/// The popup list's onChange: the clicked line is selected; the value is cleared so that the same line can be
-	/// clicked again.
-	/// </summary>
-	public void on_menu_item_selected()
-	{
-		string item_name = m_popup_list.value;
-		m_popup_list.value = null;
-		select_item(item_name);
-	}
-
-	/// <summary>
 	/// Shows the main page, as the only page on the stack.
 	/// </summary>
-	public void open_main_menu()
+	private void open_main_menu()
 	{
 		m_menu_stack.Clear();
 		DebugMenuFunction main_menu = new DebugMenuFunction(open_main_menu, -1f);
@@ -244,11 +233,14 @@ public class DebugMenuDisplay : MonoBehaviourSingleton<DebugMenuDisplay>
 	}
 
 	/// <summary>
-	/// Selects a line of the current page: "[Go Back]" returns to the page below, an entry runs its action (what it
-	/// throws is logged) and then, if its page is still shown, the page is rebuilt. Lines not shown do nothing.
+	/// The popup list's onChange: the clicked line of the current page is selected, and the value cleared so that the
+	/// same line can be clicked again. "[Go Back]" returns to the page below, an entry runs its action (what it throws
+	/// is logged) and then, if its page is still shown, the page is rebuilt. Lines not shown do nothing.
 	/// </summary>
-	public void select_item(string item_name)
+	public void on_menu_item_selected()
 	{
+		string item_name = m_popup_list.value;
+		m_popup_list.value = null;
 		if (!IsOpen || !MenuItems.Contains(item_name))
 		{
 			return;

@@ -86,7 +86,7 @@ public class GachaTreasureBoxUI : MonoBehaviour, IDialogCallbacks, ICallbackRegi
 
             // Opens one box per pending reward until there are none left. collect_treasure must
             // advance CurrentReward, or the loop never ends.
-            while (MonoBehaviourSingleton<KompuGacha>.Instance.CurrentReward != KompuGacha.Treasure.None) // CurrentReward is a Treasure
+            while (MonoBehaviourSingleton<KompuGacha>.Instance.CurrentReward != KompuGacha.Treasure.None)
             {
                 m_treasure_type_value.set_value((int)MonoBehaviourSingleton<KompuGacha>.Instance.CurrentReward);
                 MonoBehaviourSingleton<Sound>.Instance.play_sfx(Sound.SoundFX.PrizeBox);

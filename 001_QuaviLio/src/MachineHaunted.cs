@@ -477,7 +477,7 @@ public class MachineHaunted : Machine
       if (ftue != null && ftue.Coin != null) //non-silver dollar coin spawning with tutorial
       {
         GameObject coin_to_spawn;
-        Vector3 target_spawn_point; // FTUECoinSpawn.SpawnPoint is a position
+        Vector3 target_spawn_point;
         Coin.CoinSpawnType spawn_type = Coin.CoinSpawnType.FTUE;
         target_spawn_point = ftue.SpawnPoint;
         coin_to_spawn = ftue.Coin;

@@ -8,8 +8,7 @@ using UnityEngine;
 public static class NetworkHelper
 {
     /// <summary>
-    /// The public time servers of the shipped game. Kept for reference but not used: no run or test of this build
-    /// may send to an outside address, so the servers come from the setting NTP_SERVER instead (see NtpServers).
+    /// The public time servers that the game names; the date is asked of NtpServers.
     /// </summary>
     private static string[] s_ntp_servers = new string[]
 	{

@@ -117,8 +117,7 @@ public class SeasonalEventUnitTests : TestCase
 		// Asserts the phase stays inactive while the feature is still locked.
 		Assert.isEqual(EventContentManager.EventContentPhase.Inactive, s_seasonal_content_manager.CurrentPhase);
 
-		// Restored (lost from the first commit): the player becomes a returning player at the unlock level, the
-		// change this assert expects since the check above.
+		// The player becomes a returning player at the unlock level, which unlocks the feature for the assert below.
 		StateScript.debug_turn_off_new_player();
 		MonoBehaviourSingleton<Progression>.Instance.debug_increase_level(UNLOCK_LEVEL - 1);
 		Assert.isTrue(s_seasonal_content_manager.IsUnlocked);
@@ -160,8 +159,7 @@ public class SeasonalEventUnitTests : TestCase
 		// Set the thematic reskin we're testing - needed because preview functionality requires this to not be invalid
 		s_seasonal_content_manager.AssetBundle = AssetBundleType.CraftingEventFrostCoin;
 		
-		// Mended slip of the first commit, which subscribed to CraftingEventManager's events (copied from its test):
-		// the seasonal manager raises SeasonalContentManager's, which the asserts below wait for. Never removed.
+		// The seasonal manager's events, which the asserts below wait for (never removed).
 		SeasonalContentManager.on_phase_changed_event += on_phase_changed_listener;
 		SeasonalContentManager.on_event_started_event += on_event_started_listener;
 		SeasonalContentManager.on_event_over_event += on_event_over_listener;

@@ -98,14 +98,6 @@ public class IAPManager : Singleton<IAPManager>
 	}
 
 	/// <summary>
-	/// The active sale, null when none.
-	/// </summary>
-	public IIAPSale ActiveSale
-	{
-		get { return m_active_sale; }
-	}
-
-	/// <summary>
 	/// Loads the offers, connects the store and runs the sales; with restore_transactions, also asks the store for
 	/// the entitlements bought before. Only the first call does this (later calls return at once).
 	/// </summary>

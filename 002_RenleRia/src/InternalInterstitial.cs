@@ -22,17 +22,6 @@ public abstract class InternalInterstitial
 	public static event Action<InternalInterstitial> on_dismiss_event;
 
 	/// <summary>
-	/// Raised with the interstitial, the placement alias and the placement id when it could not show for the
-	/// placement (the ad system then moves on in its waterfall).
-	/// </summary>
-	public static event Action<InternalInterstitial, string, string> on_fail_event;
-
-	/// <summary>
-	/// Raised with the interstitial and the id of the button pressed on it.
-	/// </summary>
-	public static event Action<InternalInterstitial, string> on_click_event;
-
-	/// <summary>
 	/// The name the interstitial goes by in the placements' waterfall lists.
 	/// </summary>
 	public abstract string Identifier { get; }
@@ -87,25 +76,17 @@ public abstract class InternalInterstitial
 	}
 
 	/// <summary>
-	/// Reports that the interstitial could not show for the placement.
+	/// Reports that the interstitial could not show for the placement (nothing in the game listens for it).
 	/// </summary>
 	public void on_fail(string placement_alias, string placement_id)
 	{
-		if (on_fail_event != null)
-		{
-			on_fail_event(this, placement_alias, placement_id);
-		}
 	}
 
 	/// <summary>
-	/// Reports a button pressed on the interstitial.
+	/// Reports a button pressed on the interstitial (nothing in the game listens for it).
 	/// </summary>
 	public void on_click(string button_id)
 	{
-		if (on_click_event != null)
-		{
-			on_click_event(this, button_id);
-		}
 	}
 
 	/// <summary>

@@ -4,17 +4,12 @@ using UnityEngine;
 
 /// <summary>
 /// The game's analytics front. It starts once the player's id is known (initialize); from then on each tracked
-/// event is kept in a local record with a copy of its data and written to the log. The analytics services behind
-/// it are not part of this build, so nothing is sent anywhere. Events tracked before initialize are dropped,
-/// which is why callers that start early wait for OnInitializedEvent.
+/// event is written to the log. The analytics services behind it are not part of this build, so nothing is sent
+/// anywhere. Events tracked before initialize are dropped, which is why callers that start early wait for
+/// OnInitializedEvent.
 /// </summary>
 public class Metrics : Singleton<Metrics>
 {
-	/// <summary>
-	/// How many of the latest events the local record keeps.
-	/// </summary>
-	private const int MAX_RECORDED_EVENTS = 500;
-
 	/// <summary>
 	/// Global data keys set by initialize.
 	/// </summary>
@@ -27,17 +22,12 @@ public class Metrics : Singleton<Metrics>
 	private readonly SortedDictionary<string, string> m_global_event_data = new SortedDictionary<string, string>();
 
 	/// <summary>
-	/// The tracked events, oldest first, each with its own copy of the data.
-	/// </summary>
-	private readonly List<MetricEventData> m_recorded_events = new List<MetricEventData>();
-
-	/// <summary>
 	/// Raised once, when initialize has run.
 	/// </summary>
 	public static event Action OnInitializedEvent;
 
 	/// <summary>
-	/// True once initialize has run; events are recorded only from then on.
+	/// True once initialize has run; events are logged only from then on.
 	/// </summary>
 	public bool Initialized { get; private set; }
 
@@ -47,14 +37,6 @@ public class Metrics : Singleton<Metrics>
 	public string GlobalEventDataJsonString
 	{
 		get { return m_global_event_data.to_json(); }
-	}
-
-	/// <summary>
-	/// The tracked events, oldest first (at most the latest MAX_RECORDED_EVENTS).
-	/// </summary>
-	public IList<MetricEventData> RecordedEvents
-	{
-		get { return m_recorded_events.AsReadOnly(); }
 	}
 
 	/// <summary>
@@ -99,7 +81,7 @@ public class Metrics : Singleton<Metrics>
 	}
 
 	/// <summary>
-	/// Tracks an event: a copy of it is recorded and logged. Before initialize it is dropped with a warning.
+	/// Tracks an event: it is logged. Before initialize it is dropped with a warning.
 	/// </summary>
 	public static void track_event(MetricEventData event_data)
 	{
@@ -118,7 +100,7 @@ public class Metrics : Singleton<Metrics>
 	}
 
 	/// <summary>
-	/// Records a copy of the event, so a caller that reuses its dictionary for the next event does not change this one.
+	/// Logs the event with its data.
 	/// </summary>
 	private void record(MetricEventData event_data)
 	{
@@ -132,15 +114,6 @@ public class Metrics : Singleton<Metrics>
 			return;
 		}
 
-		Dictionary<string, string> data = event_data.Data != null ? new Dictionary<string, string>(event_data.Data) : new Dictionary<string, string>();
-		MetricEventData recorded = new MetricEventData(event_data.EventName, event_data.Subtype1, event_data.Subtype2, data);
-
-		m_recorded_events.Add(recorded);
-		if (m_recorded_events.Count > MAX_RECORDED_EVENTS)
-		{
-			m_recorded_events.RemoveAt(0);
-		}
-
-		DebugManager.log(LogLevel.LogMessage, "Metrics: " + recorded.EventName + "/" + recorded.Subtype1 + "/" + recorded.Subtype2 + " " + data.to_json());
+		DebugManager.log(LogLevel.LogMessage, "Metrics: " + event_data.EventName + "/" + event_data.Subtype1 + "/" + event_data.Subtype2 + " " + (event_data.Data ?? new Dictionary<string, string>()).to_json());
 	}
 }

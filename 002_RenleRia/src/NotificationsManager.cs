@@ -8,8 +8,7 @@ using UnityEngine;
 /// Local notifications. When the app goes to the background or quits, every Notification in the scene that is
 /// schedulable and fires in the future is handed to the device's scheduler (with the values it has at that moment);
 /// when the app comes back, they are all cancelled, so the player is only reminded while away. The player's opt-out
-/// (NotificationsEnabled) is saved; while it is off nothing is scheduled. What was handed over is kept in
-/// ScheduledNotifications.
+/// (NotificationsEnabled) is saved; while it is off nothing is scheduled.
 /// </summary>
 public class NotificationsManager : Singleton<NotificationsManager>
 {
@@ -24,8 +23,6 @@ public class NotificationsManager : Singleton<NotificationsManager>
 	private const string NOTIFICATION_OPENED_EVENT_NAME = "NotificationOpened";
 
 	private bool m_notifications_enabled;
-
-	private readonly List<ScheduledNotification> m_scheduled_notifications = new List<ScheduledNotification>();
 
 	/// <summary>
 	/// Reads the player's setting (from the old app's setting when this one was never saved; on by default) and
@@ -61,14 +58,6 @@ public class NotificationsManager : Singleton<NotificationsManager>
 	}
 
 	/// <summary>
-	/// The notifications handed to the device and not cancelled, in scheduling order.
-	/// </summary>
-	public IList<ScheduledNotification> ScheduledNotifications
-	{
-		get { return m_scheduled_notifications.AsReadOnly(); }
-	}
-
-	/// <summary>
 	/// Schedules every notification of the scene that is schedulable and fires after now (replacing what was
 	/// scheduled before). Nothing is scheduled while the player has notifications turned off.
 	/// </summary>
@@ -87,26 +76,26 @@ public class NotificationsManager : Singleton<NotificationsManager>
 			{
 				continue;
 			}
-			ScheduledNotification scheduled = new ScheduledNotification(notification);
-			if (scheduled.FireTime <= now)
+			// Fire time and texts are computed on every read: the device keeps the values of this moment.
+			DateTime fire_time = notification.FireTime;
+			if (fire_time <= now)
 			{
 				continue;
 			}
-			m_scheduled_notifications.Add(scheduled);
 			LocalNotificationCenter.Schedule(new LocalNotification
 			{
-				Id = scheduled.Name,
-				Title = scheduled.AlertTitleText,
-				Body = scheduled.AlertBodyText,
-				ActionText = scheduled.AlertActionText,
-				TickerText = scheduled.TickerText,
-				IconName = scheduled.IconName,
-				ChannelId = scheduled.ChannelId,
-				ChannelTitle = scheduled.ChannelTitle,
-				FireTime = scheduled.FireTime,
-				Data = scheduled.CustomData,
+				Id = notification.Name,
+				Title = notification.AlertTitleText,
+				Body = notification.AlertBodyText,
+				ActionText = notification.AlertActionText,
+				TickerText = notification.TickerText,
+				IconName = notification.IconName,
+				ChannelId = notification.ChannelId,
+				ChannelTitle = notification.ChannelTitle,
+				FireTime = fire_time,
+				Data = notification.CustomData,
 			});
-			DebugManager.log(LogLevel.LogDebug, "NotificationsManager: scheduled " + scheduled.Name + " for " + scheduled.FireTime.ToString("o"));
+			DebugManager.log(LogLevel.LogDebug, "NotificationsManager: scheduled " + notification.Name + " for " + fire_time.ToString("o"));
 		}
 	}
 
@@ -115,7 +104,6 @@ public class NotificationsManager : Singleton<NotificationsManager>
 	/// </summary>
 	public void cancel_all_notifications()
 	{
-		m_scheduled_notifications.Clear();
 		LocalNotificationCenter.CancelAll();
 	}
 

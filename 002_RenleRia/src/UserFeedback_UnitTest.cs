@@ -46,8 +46,8 @@ public class UserFeedback_UnitTest : TestCase
         // Each read of IsAvailable is expected to give exactly this sequence, so adding, removing
         // or reordering a read shifts every expectation after it.
         Assert.isFalse(Singleton<UserFeedback>.Instance.IsAvailable);
-        // Restored (lost from the first commit): the reads need the mail server the A/B defaults leave unset given
-        // here (placeholders), then no failed send allowed, then one.
+        // The reads need the mail server that the A/B defaults leave unset (placeholders), then no failed send
+        // allowed, then one.
         PresetABVarsForUnitTests.set_ab_var_override("Feedback.SenderHost", "smtp.studio.example");
         PresetABVarsForUnitTests.set_ab_var_override("Feedback.SenderUserName", "feedback");
         PresetABVarsForUnitTests.set_ab_var_override("Feedback.SenderPassword", "password");
@@ -156,8 +156,8 @@ public class UserFeedback_UnitTest : TestCase
         string subject_content = "Unit Test Subject";
         string email_body_content = "This is the stuff being sent in the Unit Test message";
         string expected_mail_address = "steve@steve.steve";
-        // Restored (lost from the first commit): a mail needs a recipient address, and the A/B default is the
-        // placeholder that test_get_target_email_address expects; cleared at the end.
+        // A mail needs a recipient address: the A/B default's placeholder, which test_get_target_email_address
+        // expects; cleared at the end.
         PresetABVarsForUnitTests.set_ab_var_override("Feedback.RecipientEmail", "feedback@studio.example");
 
         MailMessage mail_message = Singleton<UserFeedback>.Instance.create_mail_message(email_address, subject_content, email_body_content);

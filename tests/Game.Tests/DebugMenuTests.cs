@@ -25,6 +25,8 @@ public class DebugMenuTests
 
 		UICamera.Click(button);
 		Assert.Contains("[Resources]", lines(list));
+		// The main page's entries by their sort order: DebugSortOrder.LP_Attributes (11) before [Automation] (12).
+		Assert.InRange(System.Array.IndexOf(lines(list), "[LP Attributes]"), 0, System.Array.IndexOf(lines(list), "[Automation]") - 1);
 		Assert.DoesNotContain(DebugMenuDisplay.BACK_SELECTION, lines(list));
 
 		click_line(list, "[Resources]");
@@ -46,7 +48,6 @@ public class DebugMenuTests
 		Assert.DoesNotContain("+100 Coin", lines(list));
 
 		UICamera.Click(button);
-		Assert.False(menu.IsOpen);
 		Assert.False(list.isOpen);
 		Play.frames(10);
 		Assert.Equal(0, Debug.ExceptionCount);

@@ -7,20 +7,10 @@ using Xunit;
 public class ExistingClassMemberTests : EngineTestBase
 {
 	[Fact]
-	public void email_check_accepts_an_address()
+	public void email_check_accepts_an_address_and_rejects_the_placeholder_and_malformed_text()
 	{
 		Assert.True(UserFeedback.is_email_format_valid("winner.name@example.org"));
-	}
-
-	[Fact]
-	public void email_check_rejects_the_placeholder_in_any_case()
-	{
 		Assert.False(UserFeedback.is_email_format_valid("User@Mail.com"));
-	}
-
-	[Fact]
-	public void email_check_rejects_malformed_text()
-	{
 		Assert.False(UserFeedback.is_email_format_valid("winner@example org"));
 		Assert.False(UserFeedback.is_email_format_valid("winner.example.org"));
 		Assert.False(UserFeedback.is_email_format_valid(null));

@@ -57,30 +57,6 @@ public class UnitTestFrameworkTests : EngineTestBase
 	}
 
 	[Fact]
-	public void debug_menu_lists_the_attribute_classes_entries_by_sort_order_and_runs_their_pages()
-	{
-		make_debug_menu();
-		DebugMenuDisplay.Instance.initialize();
-		DebugMenuDisplay.Instance.open_main_menu();
-		List<string> main = DebugMenuDisplay.Instance.MenuItems;
-		// DebugSortOrder.LP_Attributes (11) comes before [Automation] (12); the main page has no way back.
-		Assert.True(main.IndexOf("[LP Attributes]") >= 0 && main.IndexOf("[LP Attributes]") < main.IndexOf("[Automation]"));
-		Assert.DoesNotContain(DebugMenuDisplay.BACK_SELECTION, main);
-
-		DebugMenuDisplay.Instance.select_item("[LP Attributes]");
-		Assert.Contains("SegmentChurned: 0.000", DebugMenuDisplay.Instance.MenuItems);
-		Assert.Equal(DebugMenuDisplay.BACK_SELECTION, DebugMenuDisplay.Instance.MenuItems[DebugMenuDisplay.Instance.MenuItems.Count - 1]);
-
-		// Running an entry rebuilds its page, which then shows the new value.
-		DebugMenuDisplay.Instance.select_item("+ 1.0");
-		Assert.Contains("SegmentChurned: 1.000", DebugMenuDisplay.Instance.MenuItems);
-
-		DebugMenuDisplay.Instance.select_item(DebugMenuDisplay.BACK_SELECTION);
-		Assert.Contains("[Automation]", DebugMenuDisplay.Instance.MenuItems);
-		Assert.DoesNotContain(DebugMenuDisplay.BACK_SELECTION, DebugMenuDisplay.Instance.MenuItems);
-	}
-
-	[Fact]
 	public void debug_menu_entry_with_a_requirement_is_shown_only_while_the_state_meets_it()
 	{
 		make_debug_menu();
@@ -89,12 +65,15 @@ public class UnitTestFrameworkTests : EngineTestBase
 		page.insert("always");
 		page.insert("[Jackpot Plaque]", () => { }, -1, new List<string> { "Machine,Jackpot" });
 		page.insert("first", () => { }, 0);
+		GCPopupList list = DebugMenuDisplay.Instance.GetComponentInChildren<GCPopupList>(true);
 		DebugMenuDisplay.Instance.open_sub_menu(page);
-		Assert.Equal(new[] { "first", "always" }, DebugMenuDisplay.Instance.MenuItems.GetRange(0, 2));
-		Assert.DoesNotContain("[Jackpot Plaque]", DebugMenuDisplay.Instance.MenuItems);
+		Assert.Equal(new[] { "first", "always" }, list.items.GetRange(0, 2));
+		Assert.DoesNotContain("[Jackpot Plaque]", list.items);
 
+		// The page's rebuild (its builder opens it anew) shows what the new state allows.
 		DebugMenuDisplay.Instance.add_current_state("Machine", "Jackpot");
-		Assert.Contains("[Jackpot Plaque]", DebugMenuDisplay.Instance.MenuItems);
+		DebugMenuDisplay.Instance.open_sub_menu(page);
+		Assert.Contains("[Jackpot Plaque]", list.items);
 	}
 }
 

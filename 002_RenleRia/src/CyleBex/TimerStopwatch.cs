@@ -61,15 +61,6 @@ namespace CyleBex
 		}
 
 		/// <summary>
-		/// Whether the timer counts as finished whenever the application starts, instead of going on with its saved
-		/// time.
-		/// </summary>
-		internal bool SuccessOnApplicationStart
-		{
-			get { return m_success_on_application_start; }
-		}
-
-		/// <summary>
 		/// Starts the countdown again from the full duration (unpaused); its alert and finish will be raised again.
 		/// A timer that was cancelled is put back into TimerManager.
 		/// </summary>

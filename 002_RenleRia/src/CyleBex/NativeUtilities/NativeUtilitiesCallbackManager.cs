@@ -4,7 +4,7 @@ namespace CyleBex.NativeUtilities
 {
 	/// <summary>
 	/// Where the native utilities plug-in's answers arrive: the player's answer to a run-time permission request.
-	/// The plug-in is not part of this build, so no answer arrives unless something reports one.
+	/// The plug-in is not part of this build, so no answer arrives.
 	/// </summary>
 	public static class NativeUtilitiesCallbackManager
 	{
@@ -17,17 +17,5 @@ namespace CyleBex.NativeUtilities
 		/// Raised with the permission the player refused.
 		/// </summary>
 		public static event Action<AndroidDangerousPermissions> OnRequestPermissionsResultDenied;
-
-		/// <summary>
-		/// The plug-in's report of the player's answer to a permission request.
-		/// </summary>
-		public static void on_request_permissions_result(AndroidDangerousPermissions permission, bool granted)
-		{
-			Action<AndroidDangerousPermissions> handler = granted ? OnRequestPermissionsResultGranted : OnRequestPermissionsResultDenied;
-			if (handler != null)
-			{
-				handler(permission);
-			}
-		}
 	}
 }
