@@ -34,6 +34,9 @@ public class FeatureTests
 		Play.until(() => Play.amount(PlayerResourceType.SpinWheelSpins) == 1, 10f, "a spin from the video");
 		UICamera.Click(screen.Find("SpinButton").gameObject);
 		Assert.Equal(0, Play.amount(PlayerResourceType.SpinWheelSpins));
+		// The reward comes when the wheel's spin clip has run.
+		Play.frames(60);
+		Assert.Equal(coins, Play.amount(PlayerResourceType.PrimaryCurrency));
 		Play.until(() => !screen.GetComponent<SpinWheel>().IsBusy, 30f, "the spin ends");
 		// The first spins pay the scripted rewards: 100 coins.
 		Assert.Equal(coins + 100, Play.amount(PlayerResourceType.PrimaryCurrency));
@@ -177,7 +180,14 @@ public class FeatureTests
 		// The first bonus of the machine's cycle, gift coins, lands on the machine; the level-up toast shows it.
 		Assert.Contains(storage.CollectablesOnField, item => item is Coin coin && coin.SpawnType == Coin.CoinSpawnType.GiftEffect);
 		Assert.NotNull(MonoBehaviourSingleton<LevelBonusManager>.Instance.CurrentPendingBonus);
-		Play.until(() => MonoBehaviourSingleton<ToastManager>.Instance.is_active<ToastLevelUp>(), 30f, "the level-up toast");
+		ToastManager toasts = MonoBehaviourSingleton<ToastManager>.Instance;
+		Play.until(() => toasts.is_active<ToastLevelUp>(), 30f, "the level-up toast");
+		// The toast's tweens run out, its wait ends and it is dismissed: the reward event clears the pending bonus.
+		Play.until(() => MonoBehaviourSingleton<LevelBonusManager>.Instance.CurrentPendingBonus == null && !toasts.get<ToastLevelUp>().gameObject.activeSelf, 30f, "the toast dismissed");
+		// The next level-up shows its toast again.
+		progression.add_xp(progression.NextLevelXPRequirement - progression.CurrentXP);
+		Assert.Equal(3, progression.CurrentLevel);
+		Play.until(() => toasts.is_active<ToastLevelUp>(), 30f, "the next level-up toast");
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}

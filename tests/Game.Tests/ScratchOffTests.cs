@@ -31,22 +31,6 @@ public class ScratchOffTests
 		Assert.False(tutorials.IsTutorialShowing || tutorials.CurrentTutorial != null || dialogs.NumDialogs > 0);
 	}
 
-	/// <summary>
-	/// Runs the game until its ticket is over and the replay options show; where the bar is full and the chest's
-	/// level-up clip plays, the clip's animation event reaches the chest, as the engine sends it (the chest may be
-	/// switched off here, where its intro clip would switch it on).
-	/// </summary>
-	private static void until_replay_options(ScratchOffChest chest)
-	{
-		ScratchOffManager game = MonoBehaviourSingleton<ScratchOffManager>.Instance;
-		Play.until(() =>
-		{
-			if (game.CurrentRewardTier != ScratchOffManager.MAX_REWARD_TIER && game.CurrentPointsTowardsNextTier >= game.CurrentRewardTierRequirement)
-				chest.on_anim_needs_updated_values();
-			return named_bool("ScratchOff.ShowInfoWidgetButtons");
-		}, 60f, "the replay options");
-	}
-
 	[Fact]
 	public void a_scratch_off_coin_launches_the_game_and_its_tickets_fill_the_tiers_and_pay_the_chest() { FreshStart.run(typeof(ScratchOffTests), nameof(scratch_off), Play.new_data()); }
 
@@ -69,7 +53,6 @@ public class ScratchOffTests
 		Assert.Equal(0, Play.amount(PlayerResourceType.ScratchOffTokens));
 		Play.frames(2);
 		Assert.False(dialogs.is_dialog_open("ScratchOffStart"));
-		ScratchOffChest chest = game.GetComponentInChildren<ScratchOffChest>();
 		int points = 0;
 		for (int round = 0; round < 6 && game.CurrentRewardTier < 1; round++)
 		{
@@ -89,7 +72,7 @@ public class ScratchOffTests
 			Assert.False(tapped[3].IsRevealed);
 			points += tapped.Take(3).Sum(field => field.FieldValue);
 			Assert.Equal(points, game.CurrentPointsEarned);
-			until_replay_options(chest);
+			Play.until(() => named_bool("ScratchOff.ShowInfoWidgetButtons"), 60f, "the replay options");
 			// The points fill the tiers: past the first tier's 100 the chest goes up a tier and the bar counts on.
 			int tier0 = ABVariables.SCRATCH_OFF_CHEST_POINT_REQUIREMENTS[0].Value;
 			Assert.Equal(points >= tier0 ? 1 : 0, game.CurrentRewardTier);
@@ -123,7 +106,7 @@ public class ScratchOffTests
 		Play.until(() => named_bool("ScratchOff.ScratchFieldActive"), 20f, "the fields to tap again");
 		foreach (ScratchOffField field in fields().Take(3)) Play.touch(field.gameObject);
 		Assert.Equal(fields().Take(3).Sum(field => field.FieldValue), game.CurrentPointsEarned);
-		until_replay_options(chest);
+		Play.until(() => named_bool("ScratchOff.ShowInfoWidgetButtons"), 60f, "the replay options");
 		Assert.True(GameObject.Find("KeepPlayingButton") != null);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
