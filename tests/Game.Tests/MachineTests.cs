@@ -201,11 +201,11 @@ public class MachineTests
 		Assert.Equal("Jackpot", MachineProxy.CurrentMachineIdentifier);
 		Transform left = MachineProxy.CurrentMachine.get_named_transform("MachineJackpotDice01");
 		charge_and_shake();
-		// The launch animation calls back when the dice leave: two dice, from the machine's die spawn points.
-		Assert.True(DefaultCallbackRegistry.Instance.call("ShakeSystem.OnLaunchDice", 0, null));
-		Rigidbody[] dice = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(Object.FindObjectsOfType<Rigidbody>(), body => body.name.StartsWith("Die")));
-		Assert.Equal(2, dice.Length);
-		Assert.Contains(dice, die => die.transform.position == left.position);
+		// The launch clip's event throws the dice: two, from the machine's die spawn points.
+		System.Func<Rigidbody[]> dice = () => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(Object.FindObjectsOfType<Rigidbody>(), body => body.name.StartsWith("Die")));
+		Assert.Empty(dice());
+		Play.until(() => dice().Length == 2, 5f, "the dice launched");
+		Assert.Contains(dice(), die => die.transform.position == left.position);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}

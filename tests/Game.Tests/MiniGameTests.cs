@@ -177,7 +177,7 @@ public class MiniGameTests
 	}
 
 	[Fact]
-	public void a_spin_bought_on_the_jackpot_machine_spins_the_slot_machine_and_its_win_drops_onto_the_machine() { FreshStart.run(typeof(MiniGameTests), nameof(jackpot_slot_machine), Play.new_data()); }
+	public void a_spin_bought_on_the_jackpot_machine_spins_the_slot_machine_and_its_doubled_win_drops_onto_the_machine() { FreshStart.run(typeof(MiniGameTests), nameof(jackpot_slot_machine), Play.new_data()); }
 
 	public static object jackpot_slot_machine(string data)
 	{
@@ -203,12 +203,16 @@ public class MiniGameTests
 		drag(Object.FindObjectOfType<Lever>().m_lever_button, 0.2f);
 		Assert.Equal(0, slot_machine.Spins);
 		Assert.Equal(new[] { JackpotSlotMachineIconType.Bell, JackpotSlotMachineIconType.Bell, JackpotSlotMachineIconType.Bell }, slot_machine.FinalIcons);
-		// The win: double or nothing, or collect; the player collects, and the win's coins and stacks drop onto the
-		// machine, 20 coins in all.
+		// The win: double or nothing, or collect. The reels show the result as they stop.
 		Play.until(() => dialogs.is_dialog_open("DoubleOrNothing"), 10f, "the win's dialog");
+		Transform reels = MonoBehaviourSingleton<JackpotMachineAnimation>.Instance.transform.Find("Reels");
+		Sprite bell = Object.FindObjectsOfType<JackpotSlotMachineIcon>().First(icon => icon.IconType == JackpotSlotMachineIconType.Bell).Sprite;
+		Assert.All(new[] { 0, 1, 2 }, reel => Assert.Same(bell, reels.Find("Secondary" + reel).GetComponent<SpriteRenderer>().sprite));
+		// The player doubles; the first double or nothing wins, and the win's coins and stacks drop onto the machine,
+		// 20 coins in all.
 		int coins = slot_machine_coins(storage);
-		UICamera.Click(GameObject.Find("DialogDoubleOrNothing").transform.Find("CollectButton").gameObject);
-		Play.until(() => slot_machine_coins(storage) == coins + 20, 10f, "the win's coins");
+		UICamera.Click(GameObject.Find("DialogDoubleOrNothing").transform.Find("DoubleButton").gameObject);
+		Play.until(() => slot_machine_coins(storage) == coins + 20, 20f, "the doubled win's coins");
 		// The camera zooms out; with no spin left the slot machine offers more, and the player goes back to the machine.
 		Play.until(() => dialogs.is_dialog_open("KeepSpinning"), 10f, "the offer of more spins");
 		UICamera.Click(GameObject.Find("DialogKeepSpinning").transform.Find("CloseButton").gameObject);
