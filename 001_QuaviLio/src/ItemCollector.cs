@@ -14,8 +14,8 @@ public class ItemCollector : Singleton<ItemCollector>
 	private Dictionary<ItemInterface.SystemType, ItemInterface> m_item_interfaces = new Dictionary<ItemInterface.SystemType, ItemInterface>();
 	public void add_interface(ItemInterface.SystemType type, ItemInterface item_interface)
 	{
-		// Dictionary.Add throws if a type is registered twice.
-		m_item_interfaces.Add(type, item_interface);
+		// A type registered again (a machine's manager at each visit) takes the new interface.
+		m_item_interfaces[type] = item_interface;
 	}
 
 	public void collect_item(ItemCollectable item_collectable)

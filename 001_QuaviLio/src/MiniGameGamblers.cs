@@ -183,7 +183,7 @@ public class MiniGameGamblers : MiniGame
 		}
 
 		ResourceLoader miniGameBox = ResourceLoader.find_loader(m_hud_loader_name); // this is the gamblers box loader object.
-		if (miniGameBox != null)
+		if (miniGameBox != null && miniGameBox.CachedResource != null)
 		{
 			miniGameBox.unload();
 		}

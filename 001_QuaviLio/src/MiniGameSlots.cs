@@ -158,7 +158,7 @@ public class MiniGameSlots : MiniGame
     {
         ResourceLoader hud_loader = ResourceLoader.find_loader(m_hud_loader_name);
 
-        if (hud_loader != null)
+        if (hud_loader != null && hud_loader.CachedResource != null)
         {
             hud_loader.unload();
         }

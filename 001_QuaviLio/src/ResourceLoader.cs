@@ -123,8 +123,8 @@ public class ResourceLoader : MonoBehaviour
 
         if (m_unload_on_machine_switch)
         {
-            // This subscribes on every load call, even when the resource is already cached, so the
-            // listener can be added more than once.
+            // Listens once however many times the loader is asked to load.
+            MachineProxy.on_machine_close_event -= on_machine_close_listener;
             MachineProxy.on_machine_close_event += on_machine_close_listener;
         }
 

@@ -1,7 +1,8 @@
 // Stand-in for Unity's input (the engine is not here): there is no touch screen, keyboard or mouse, so no touches,
-// no keys, no buttons, axes at 0 and no acceleration, unless a test gives touches (Input.SetTouches) or an
-// acceleration (Input.SetAcceleration) - both stand-in extras. The on-screen keyboard keeps the text it was opened
-// with; a test sets `text` and then `done` (or `active` = false) to finish it.
+// no keys, no buttons, axes at 0 and no acceleration, unless a test gives touches (Input.SetTouches), released keys
+// (Input.SetKeysUp: a device's back and menu buttons) or an acceleration (Input.SetAcceleration) - stand-in extras.
+// The on-screen keyboard keeps the text it was opened with; a test sets `text` and then `done` (or `active` = false)
+// to finish it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -97,6 +98,10 @@ namespace UnityEngine
         public static void SetTouches(params Touch[] touches) { s_touches = touches != null ? (Touch[])touches.Clone() : new Touch[0]; }
         /// Stand-in extra: the acceleration that Input reports from now on; zero by default.
         public static void SetAcceleration(Vector3 acceleration) { s_acceleration = acceleration; }
+        /// Stand-in extra: the keys that Input reports released from now on (until set again), as a device's back or
+        /// menu button is; none by default.
+        public static void SetKeysUp(params KeyCode[] keys) { s_keys_up = keys != null ? (KeyCode[])keys.Clone() : new KeyCode[0]; }
+        private static KeyCode[] s_keys_up = new KeyCode[0];
 
         public static Touch[] touches { get { return (Touch[])s_touches.Clone(); } }
         public static int touchCount { get { return s_touches.Length; } }
@@ -126,7 +131,7 @@ namespace UnityEngine
         public static bool GetKey(string name) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
         public static bool GetKeyDown(string name) { return false; }
-        public static bool GetKeyUp(KeyCode key) { return false; }
+        public static bool GetKeyUp(KeyCode key) { return Array.IndexOf(s_keys_up, key) >= 0; }
         public static bool GetKeyUp(string name) { return false; }
         public static bool GetButton(string buttonName) { return false; }
         public static bool GetButtonDown(string buttonName) { return false; }

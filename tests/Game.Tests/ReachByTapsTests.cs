@@ -1,0 +1,225 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// B14: from the start, a player reaches each screen and each machine by taps alone: the HUD's machine select screen
+/// and its machines, the Jackpot machine again, the shop, the options with the feedback screen and the cloud
+/// buttons, and the quit prompt of the device's back button.
+/// </summary>
+public class ReachByTapsTests
+{
+	/// <summary>The player taps the object; the game runs on past the HUD buttons' cooldown.</summary>
+	private static void tap(GameObject target)
+	{
+		UICamera.Click(target);
+		Play.frames(30);
+	}
+
+	/// <summary>The button of that path on the screen or dialog showing.</summary>
+	private static GameObject button(string screen, string path)
+	{
+		return GameObject.Find(screen).transform.Find(path).gameObject;
+	}
+
+	/// <summary>The HUD's machine select button, then the machine's button on the screen that it opens.</summary>
+	private static void select_machine(string machine)
+	{
+		tap(Play.hud_button("MachineSelectButton"));
+		Assert.Equal(ScreenType.MachineSelect, Menus.CurrentScreen);
+		tap(button("ScreenMachineSelect", "Machines/" + machine + "/Machine"));
+		Play.close_tutorials();
+	}
+
+	/// <summary>
+	/// The player earns the XP of the levels up to the one that unlocks the machines, as XP rewards give it, and taps
+	/// away the prompts and the screens that the new levels bring.
+	/// </summary>
+	private static void reach_unlock_level()
+	{
+		Play.reach_level(MachineProxy.LOWEST_DOZER_UNLOCK_LEVEL);
+		Play.close_tutorials();
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		for (int i = 0; i < 10 && dialogs.NumDialogs > 0; i++) tap(dialogs.get_dialog(dialogs.NumDialogs - 1).transform.Find("CloseButton").gameObject);
+	}
+
+	private static int coins_on_field()
+	{
+		return MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count(item => item.GroupId == "Basic");
+	}
+
+	[Fact]
+	public void from_the_hud_the_machine_select_screen_opens_and_a_machine_above_the_players_level_does_nothing() { FreshStart.run(typeof(ReachByTapsTests), nameof(locked_machine), Play.new_data()); }
+
+	public static object locked_machine(string data)
+	{
+		Play.start_to_machine(data);
+		tap(Play.hud_button("MachineSelectButton"));
+		Assert.Equal(ScreenType.MachineSelect, Menus.CurrentScreen);
+		// The Casino unlocks at level 10: a new player's tap on it leaves the screen and the machine as they are.
+		tap(button("ScreenMachineSelect", "Machines/Casino/Machine"));
+		Assert.Equal(ScreenType.MachineSelect, Menus.CurrentScreen);
+		Assert.Equal("RedBrick", MachineProxy.CurrentMachineIdentifier);
+		// The screen's back button goes back to the machine.
+		tap(button("ScreenMachineSelect", "BackButton"));
+		Assert.Equal(ScreenType.Main, Menus.CurrentScreen);
+		Assert.Null(GameObject.Find("ScreenMachineSelect"));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void at_level_25_each_machine_loads_from_the_select_screen_on_its_coins_and_the_player_comes_back_to_the_last()
+	{
+		string data = Play.new_data();
+		FreshStart.run(typeof(ReachByTapsTests), nameof(each_machine), data);
+		Assert.Equal("Pirates", (string)FreshStart.run(typeof(MachineSwitchTests), nameof(MachineSwitchTests.coming_back), data));
+	}
+
+	public static object each_machine(string data)
+	{
+		List<string> unloads = new List<string>();
+		Application.logMessageReceived += (message, stack, type) => { if (message.StartsWith("Cannot unload")) unloads.Add(message); };
+		Play.start_to_machine(data);
+		reach_unlock_level();
+		foreach (string id in new[] { "Casino", "Jackpot", "Haunted", "RedBrick", "Pirates" })
+		{
+			select_machine(id);
+			Assert.Equal(id, MachineProxy.CurrentMachineIdentifier);
+			Assert.Equal(ScreenType.Main, Menus.CurrentScreen);
+			// A machine's first visit starts on its layout of coins.
+			if (id != "RedBrick")
+			{
+				Assert.NotEmpty(MachineProxy.CurrentMachine.StartingBasicCoinLayoutData);
+				Assert.Equal(MachineProxy.CurrentMachine.StartingBasicCoinLayoutData.Length, coins_on_field());
+			}
+			if (id == "Casino")
+			{
+				// The HUD's machine button leaves the Casino for the other machine of the list, unloading only what
+				// the Casino loaded.
+				tap(Play.hud_button("MachineButton"));
+				Assert.Equal("RedBrick", MachineProxy.CurrentMachineIdentifier);
+				Assert.Empty(unloads);
+			}
+		}
+		Assert.Empty(unloads);
+		Engine.Pause(true);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void the_jackpot_machine_entered_twice_in_a_session_keeps_its_field() { FreshStart.run(typeof(ReachByTapsTests), nameof(jackpot_twice), Play.new_data()); }
+
+	public static object jackpot_twice(string data)
+	{
+		Play.start_to_machine(data);
+		reach_unlock_level();
+		select_machine("Jackpot");
+		// The player drops a coin: the field is no longer the machine's first layout.
+		Play.touch(MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject);
+		Play.frames(30);
+		int on_field = coins_on_field();
+		Assert.Equal(MachineProxy.CurrentMachine.StartingBasicCoinLayoutData.Length + 1, on_field);
+		select_machine("RedBrick");
+		select_machine("Jackpot");
+		Assert.Equal("Jackpot", MachineProxy.CurrentMachineIdentifier);
+		Assert.True(MachineProxy.IsMachineLoaded);
+		Assert.Equal(on_field, coins_on_field());
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void the_shop_opens_from_the_huds_shop_button_and_coin_and_dollar_counters_and_closes() { FreshStart.run(typeof(ReachByTapsTests), nameof(shop), Play.new_data()); }
+
+	public static object shop(string data)
+	{
+		Play.start_to_machine(data);
+		foreach (var (name, source) in new[] { ("CoinShopButton", ShopDisplaySource.HUDCoinShopButton), ("CoinCounter", ShopDisplaySource.CoinCounterButton), ("PremiumCurrencyCounter", ShopDisplaySource.PremiumCounterButton) })
+		{
+			tap(Play.hud_button(name));
+			Assert.True(DialogShop.IsVisible);
+			Assert.Equal(source, DialogShop.Source);
+			tap(button("DialogShop", "CloseButton"));
+			Assert.False(DialogShop.IsVisible);
+			Assert.Equal(0, MonoBehaviourSingleton<DialogManager>.Instance.NumDialogs);
+		}
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void the_options_open_from_the_hud_and_from_them_the_feedback_screen_and_the_cloud_save_and_load()
+	{
+		// The cloud buttons ask the game's servers (the loopback stand-in) with the device's account.
+		string data = Play.new_data();
+		GameServer server = new GameServer(Path.Combine(data, "server"));
+		server.Start(0);
+		Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
+		try
+		{
+			FreshStart.run(typeof(ReachByTapsTests), nameof(options), data);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_SERVER", null);
+			server.Dispose();
+		}
+	}
+
+	public static object options(string data)
+	{
+		Play.start_to_machine(data);
+		Play.until(() => AccountsManagerCoinDozer.AccountSessionHasStarted, 30f, "the device's account session");
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		tap(Play.hud_button("SettingsButton"));
+		Assert.True(dialogs.is_dialog_open("Settings"));
+		tap(button("ScreenSettings", "FeedbackButton"));
+		Assert.True(dialogs.is_dialog_open("Feedback"));
+		tap(button("ScreenFeedback", "CloseButton"));
+		Assert.False(dialogs.is_dialog_open("Feedback"));
+		// The cloud buttons open the cloud dialog, to save to the cloud and to load from it.
+		foreach (string cloud in new[] { "Save", "Load" })
+		{
+			tap(button("ScreenSettings", "Cloud" + cloud + "Button"));
+			Assert.True(dialogs.is_dialog_open("CloudSaveLoad"));
+			Assert.Equal((cloud == "Save").ToString(), NamedValueRegistry.Root.get_named_value_data_as_string("SocialGamesManager.save_to_cloud_mode"), StringComparer.OrdinalIgnoreCase);
+			tap(button("DialogCloudSaveLoad", "CloseButton"));
+		}
+		Assert.True(dialogs.is_dialog_open("Settings"));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void the_back_button_opens_the_quit_prompt_which_closes_or_quits_the_game() { FreshStart.run(typeof(ReachByTapsTests), nameof(quit_prompt), Play.new_data()); }
+
+	/// <summary>The player presses and lets go of the device's back button.</summary>
+	private static void back_button()
+	{
+		Input.SetKeysUp(KeyCode.Escape);
+		Engine.RunFrame();
+		Input.SetKeysUp();
+		Play.frames(30);
+	}
+
+	public static object quit_prompt(string data)
+	{
+		Play.start_to_machine(data);
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		back_button();
+		Assert.True(dialogs.is_dialog_open(Menus.EXIT_PROMPT_DIALOG_NAME));
+		tap(button("ScreenExit", "CloseButton"));
+		Assert.False(dialogs.is_dialog_open(Menus.EXIT_PROMPT_DIALOG_NAME));
+		Assert.False(Engine.QuitRequested);
+		back_button();
+		tap(button("ScreenExit", "YesButton"));
+		Assert.True(Engine.QuitRequested);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+}
