@@ -6,7 +6,8 @@ using UnityEngine;
 /// <summary>
 /// Keeps the errors of this run: from initialize on (the loading scene's first frame), every logged error, failed
 /// assertion and exception is written, time stamped and with its stack trace, to the file at SaveFilePath, which
-/// feedback reports attach. The file is started anew on each run and holds at most MAX_ENTRIES errors.
+/// feedback reports attach. Each run removes the file of the run before and writes one only when an error comes; it
+/// holds at most MAX_ENTRIES errors.
 /// </summary>
 public class ErrorDisplay : Singleton<ErrorDisplay>
 {
@@ -33,7 +34,7 @@ public class ErrorDisplay : Singleton<ErrorDisplay>
 	}
 
 	/// <summary>
-	/// Starts a new file and begins recording errors; only the first call counts.
+	/// Removes the file of the run before and begins recording errors; only the first call counts.
 	/// </summary>
 	public void initialize()
 	{
@@ -46,12 +47,14 @@ public class ErrorDisplay : Singleton<ErrorDisplay>
 
 		try
 		{
-			Directory.CreateDirectory(Path.GetDirectoryName(SaveFilePath));
-			File.WriteAllText(SaveFilePath, string.Empty);
+			if (File.Exists(SaveFilePath))
+			{
+				File.Delete(SaveFilePath);
+			}
 		}
 		catch (IOException e)
 		{
-			Debug.LogWarning("ErrorDisplay: cannot start " + SaveFilePath + ": " + e.Message);
+			Debug.LogWarning("ErrorDisplay: cannot remove " + SaveFilePath + ": " + e.Message);
 		}
 
 		Application.logMessageReceived += on_log_message_received_listener;

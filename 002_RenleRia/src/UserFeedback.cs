@@ -191,20 +191,23 @@ public class UserFeedback : Singleton<UserFeedback>
     private string m_file_path_abv_cached;
 
     /// <summary>
+    /// The feedback screen's form: the screen's own report follows the player's text, after the separator; a blank or
+    /// untouched text goes to the checks alone, so that it is refused.
+    /// </summary>
+    public void send_feedback(string sender_email, string subject_text, string body_text, string report_text, string[] additional_file_paths)
+    {
+        string text = body_text.Trim();
+        bool is_blank = string.IsNullOrEmpty(text) || text.ToLower() == GENERIC_BODY.ToLower();
+        send_feedback(sender_email, subject_text, is_blank ? text : body_text + SEPARATOR + report_text, new List<string>(additional_file_paths));
+    }
+
+    /// <summary>
     /// Starts the email sending process.
     /// </summary>
     /// <param name="sender_email">Email of the user.</param>
     /// <param name="subject_text">The email subject to be sent.</param>
     /// <param name="body_text">The email body to be sent.</param>
     /// <param name="additional_file_paths">Additional files to accompany the feedback email.</param>
-    /// <summary>
-    /// The feedback screen's form: the screen's own report follows the player's text, after the separator.
-    /// </summary>
-    public void send_feedback(string sender_email, string subject_text, string body_text, string report_text, string[] additional_file_paths)
-    {
-        send_feedback(sender_email, subject_text, body_text + SEPARATOR + report_text, new List<string>(additional_file_paths));
-    }
-
     public void send_feedback(string sender_email, string subject_text, string body_text, List<string> additional_file_paths = null)
     {
         // bail if we are already sending

@@ -1,9 +1,10 @@
-// Stand-in for UnityEngine.Ping (the engine is not here): it never sends anything to the address it is given (kept
-// in `ip` only). Rule: without the setting (environment variable) UNITY_PING_ADDRESS, the ping is done at once with
-// time 0; with it, the address of the setting is pinged (System.Net.NetworkInformation.Ping, asynchronously):
-// isDone stays false until it answers, then time is the round trip in ms; if it does not answer, isDone stays
-// false, as a Unity ping to an unreachable host does.
+// Stand-in for UnityEngine.Ping (the engine is not here): the address the game gives is kept in `ip` only and never
+// contacted; the ping really goes to this machine: an ICMP echo (System.Net.NetworkInformation.Ping, asynchronously)
+// to 127.0.0.1, or to the loopback address that the setting (environment variable) UNITY_PING_ADDRESS names (one
+// that is not a loopback address is not used). isDone stays false until it answers, then time is the round trip in
+// ms; if it does not answer, isDone stays false, as a Unity ping to an unreachable host does.
 using System;
+using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -18,19 +19,17 @@ namespace UnityEngine
         public Ping(string address)
         {
             ip = address;
-            string target = Environment.GetEnvironmentVariable("UNITY_PING_ADDRESS");
-            if (string.IsNullOrWhiteSpace(target))
+            IPAddress target;
+            if (!IPAddress.TryParse(Environment.GetEnvironmentVariable("UNITY_PING_ADDRESS")?.Trim() ?? string.Empty, out target) || !IPAddress.IsLoopback(target))
             {
-                m_time = 0;
-                m_done = true;
-                return;
+                target = IPAddress.Loopback;
             }
-            m_ping = new System.Net.NetworkInformation.Ping();
+            System.Net.NetworkInformation.Ping ping = m_ping = new System.Net.NetworkInformation.Ping();
             Task.Run(async () =>
             {
                 try
                 {
-                    System.Net.NetworkInformation.PingReply reply = await m_ping.SendPingAsync(target.Trim(), 10000);
+                    System.Net.NetworkInformation.PingReply reply = await ping.SendPingAsync(target, 10000);
                     if (reply.Status == System.Net.NetworkInformation.IPStatus.Success)
                     {
                         Interlocked.Exchange(ref m_time, (int)reply.RoundtripTime);

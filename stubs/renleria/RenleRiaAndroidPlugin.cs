@@ -4,6 +4,8 @@
 // does what its callers expect of it:
 //   - renleria_init(unity_object, api_url, activity, path): the plug-in is ready at once; it tells the game object named
 //     unity_object "init_finished" on the next frame, and answers that object's HTTP calls from then on.
+//   - renleria_get_vendor_id(): this device's id, as the plug-in reports one: made once (a new GUID) and kept in the
+//     file renleria_vendor_id in the data folder (Application.persistentDataPath), so each data folder is one device.
 //   - _renleria_start_http_call(method, url, body, timeout_seconds, call_id, headers_json, thread): makes the request
 //     for real (HttpClient) on a worker thread. On the main thread (Engine.Post, as UnitySendMessage is) it hands the
 //     answer to the native library (_renleria_set_http_call_result in librenleria, which the game reads back through
@@ -50,9 +52,15 @@ internal static class RenleRiaAndroidPlugin
     [DllImport("renleria")]
     private static extern void _renleria_remove_http_call(int call_id);
 
+    private const string VENDOR_ID_FILE = "renleria_vendor_id";
+
     /// RenleRiaManagerBindings' static methods.
     public static object call_manager_bindings(string method, object[] args)
     {
+        if (method == "renleria_get_vendor_id")
+        {
+            return vendor_id();
+        }
         if (method == "renleria_init" && args.Length > 0)
         {
             string unity_object = args[0] as string;
@@ -60,6 +68,20 @@ internal static class RenleRiaAndroidPlugin
             Engine.Post(() => send_message(unity_object, "init_finished", string.Empty));
         }
         return null;
+    }
+
+    /// The device's id kept in the data folder (made there on first use).
+    private static string vendor_id()
+    {
+        string file = System.IO.Path.Combine(Application.persistentDataPath, VENDOR_ID_FILE);
+        if (System.IO.File.Exists(file))
+        {
+            return System.IO.File.ReadAllText(file).Trim();
+        }
+        string id = Guid.NewGuid().ToString("N");
+        System.IO.Directory.CreateDirectory(Application.persistentDataPath);
+        System.IO.File.WriteAllText(file, id);
+        return id;
     }
 
     /// GCUnityHttpCall's static methods.

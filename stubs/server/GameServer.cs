@@ -314,11 +314,11 @@ public sealed partial class GameServer : IDisposable
 
     // ---- receipt verification (/store): always refused ----
 
-    /// {"verify": {"code": the code sent back, "status": "refused"}}: no receipt is ever taken.
+    /// No receipt is ever taken: an error answer that holds nothing of the request.
     private string store(string action, JsonObject fields)
     {
         if (action != "verify") return error("unknown_action", action);
-        return answer(new JsonObject { ["verify"] = new JsonObject { ["code"] = text(fields, "code"), ["status"] = "refused" } });
+        return error("RECEIPT_REFUSED", "no receipt is taken");
     }
 
     // ---- real-time prediction (/prediction) ----

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using CyleBex.Sweepstakes;
@@ -320,6 +321,47 @@ public class ServerJobTests : IDisposable
 		Assert.False(DownloadManager.Instance.is_bundle_downloaded("seasonal_easter"));
 		Assert.Equal(0, Debug.ExceptionCount);
 		return string.Join(" ", available) + "; loaded seasonal_christmas; failed " + string.Join(" ", failed);
+	}
+
+	// ---- game settings and receipts ----
+
+	[Fact]
+	public void a_setting_the_server_sends_changes_the_games_value()
+	{
+		File.WriteAllText(Path.Combine(m_folder, "server", "config.json"), "{\"Leader.PostScoreInterval\": \"3\"}");
+		Assert.Equal(3, (int)FreshStart.run(typeof(ServerJobTests), nameof(take_the_server_settings), device("phone")));
+	}
+
+	public static object take_the_server_settings(string data)
+	{
+		Play.start_to_machine(data);
+		FieldInfo interval = typeof(RenleRia.Leaderboards.Leaderboards).GetField("_posting_interval_sec", BindingFlags.Instance | BindingFlags.NonPublic);
+		Assert.Equal(5, (int)interval.GetValue(RenleRia.Leaderboards.Leaderboards.Instance));
+		// The settings check runs every 90 seconds.
+		wait(() => "3".Equals(RenleRia.Manager.Instance.ServerSettings.get_setting("Leader.PostScoreInterval")), 120f, "the server's settings");
+		Assert.Equal(0, Debug.ExceptionCount);
+		return interval.GetValue(RenleRia.Leaderboards.Leaderboards.Instance);
+	}
+
+	[Fact]
+	public void a_receipt_sent_for_verification_carries_the_device_id_and_is_refused()
+	{
+		// The verifier reports an error answer as the server's error.
+		Assert.Equal("42008", (string)FreshStart.run(typeof(ServerJobTests), nameof(verify_a_receipt), device("phone")));
+	}
+
+	public static object verify_a_receipt(string data)
+	{
+		Play.start_to_machine(data);
+		// The device's id, as the plug-in reports it, kept in the data folder; the request sends it as its uuid.
+		Assert.Equal(File.ReadAllText(Path.Combine(data, "renleria_vendor_id")), RenleRia.Manager.Instance.DeviceId);
+		object refused = null;
+		RenleRia.IAP.GCIAPVerifier verifier = new RenleRia.IAP.GCIAPVerifier { Receipt = "receipt-data", ProductId = "coins_1" };
+		verifier.add_success_listener((action, status) => refused = "taken: " + status);
+		verifier.add_failure_listener((action, error) => refused = error);
+		verifier.run_action();
+		wait(() => refused != null, 30f, "the verification's answer");
+		return refused;
 	}
 
 	// ---- feedback ----

@@ -11,9 +11,9 @@ namespace UnitTest
 	/// <summary>
 	/// Finds the in-game unit tests (concrete TestCase subclasses in the loaded assemblies, as the maker's plug-in
 	/// layer compiles apart from the game; their [UnitTestMethod] methods) and runs them one after another in a coroutine, so that tests may wait for frames through their
-	/// TestCasePhase. Each test class runs in the test scene as loaded anew (its runner wipes the saved data, and
-	/// the scene's Progression, which every class inits and destroys, is a new one), so nothing a class left over
-	/// reaches the next. Each test's failed asserts and exceptions are logged as they happen; a line per test and a
+	/// TestCasePhase. Each test class runs in the test scene as loaded anew (its runner wipes the saved data, which is
+	/// then saved, so that the save file is there as where the game has run; the scene's Progression, which every
+	/// class inits and destroys, is a new one), so nothing a class left over reaches the next. Each test's failed asserts and exceptions are logged as they happen; a line per test and a
 	/// summary are logged at the end, when IsUnitTestingActive turns false.
 	/// </summary>
 	public static class UnitTestManager
@@ -100,6 +100,8 @@ namespace UnitTest
 				{
 					SceneManager.LoadScene(SceneManager.GetActiveScene().name);
 					yield return null;
+					// The runner's wipe deleted the save file; the wiped data is saved, as the game keeps a save file.
+					SaveSystem.save_game_state("CoinDozerSave", true);
 				}
 				scene_used = true;
 

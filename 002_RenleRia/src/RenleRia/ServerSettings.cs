@@ -194,6 +194,8 @@ namespace RenleRia
 							}
 						}
 
+						m_settings[kvp.Key.ToString()] = kvp.Value;
+						KVOCentral.did_change_key(this, kvp.Key.ToString(), kvp.Value);
 					}
 				}
 				
