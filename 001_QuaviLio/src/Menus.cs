@@ -96,6 +96,8 @@ public class Menus : MonoBehaviourSingleton<Menus> {
 		m_disable_hud_sparkles = NamedValueRegistry.Root.set_bool("Menus.DisableHUDSparkles", false);
 
 		m_dark_shade = NamedValueRegistry.Root.set_bool("Menus.DarkShade", false);
+
+		InputLogger.init(this);
 		
 		StopwatchHelper.Stop(string.Empty);
 	}

@@ -35,7 +35,8 @@ public class InGameUnitTestRunTests
 			"UserFeedback_UnitTest.test_is_available" })
 			Assert.Contains("UnitTest: passed " + test, log);
 		Assert.DoesNotContain(log, line => line.Contains("already exists"));
-		Assert.Equal(log.FindAll(line => line.StartsWith("UnitTest: FAILED ")).Count, UnitTest.UnitTestManager.FailedTestCount);
-		return null;
+		List<string> failed = log.FindAll(line => line.StartsWith("UnitTest: FAILED "));
+		Assert.Equal(failed.Count, UnitTest.UnitTestManager.FailedTestCount);
+		return string.Join(" ", failed.ConvertAll(line => line.Substring("UnitTest: FAILED ".Length)));
 	}
 }

@@ -369,7 +369,7 @@ public class ServerJobTests : IDisposable
 	[Fact]
 	public void the_feedback_screen_opens_from_the_settings_and_its_send_reaches_the_feedback_mailer()
 	{
-		Assert.Equal("InvalidSenderEmail SendFailed", (string)FreshStart.run(typeof(ServerJobTests), nameof(send_feedback), device("phone")));
+		Assert.Equal("InvalidFeedbackBody InvalidSenderEmail SendFailed", (string)FreshStart.run(typeof(ServerJobTests), nameof(send_feedback), device("phone")));
 	}
 
 	public static object send_feedback(string data)
@@ -381,19 +381,48 @@ public class ServerJobTests : IDisposable
 		Play.frames(2);
 		Assert.True(ScreenFeedback.IsShowing);
 
-		// The player types a subject, a wrong email and the message, and sends; then mends the email and sends again.
+		// The player types a subject and an email and sends no message; then a wrong email and the message, and sends;
+		// then mends the email and sends again.
 		GameObject.Find("Subject").GetComponent<UIInput>().value = "Coins";
+		GameObject.Find("Email").GetComponent<UIInput>().value = "player@example.com";
+		GameObject.Find("Body").GetComponent<UIInput>().value = "  ";
+		click("SendButton");
+		wait(() => results.Count == 1, 30f, "the blank message told");
+		click("ErrorButton");
 		GameObject.Find("Email").GetComponent<UIInput>().value = "player at home";
 		GameObject.Find("Body").GetComponent<UIInput>().value = "The pusher stopped.";
 		click("SendButton");
-		wait(() => results.Count == 1, 30f, "the wrong email told");
+		wait(() => results.Count == 2, 30f, "the wrong email told");
 		click("ErrorButton");
 		GameObject.Find("Email").GetComponent<UIInput>().value = "player@example.com";
 		click("SendButton");
 		// No mail server is set up (the Feedback.Sender* A/B values are empty): the mail cannot go out.
-		wait(() => results.Count == 2, 30f, "the send ended");
+		wait(() => results.Count == 3, 30f, "the send ended");
 		Assert.Equal(0, Debug.ExceptionCount);
 		return string.Join(" ", results);
+	}
+
+	// ---- the in-game unit tests where the game has run ----
+
+	[Fact]
+	public void where_the_game_has_run_the_in_game_unit_tests_pass_but_the_two_seasonal_ones()
+	{
+		FreshStart.run(typeof(ServerJobTests), nameof(play_until_the_manifest_is_cached), device("phone"));
+		FreshStart.run(typeof(ServerJobTests), nameof(play_until_the_manifest_is_cached), device("phone"));
+		string failed = (string)FreshStart.run(typeof(InGameUnitTestRunTests), nameof(InGameUnitTestRunTests.run_the_tests), device("phone"));
+		// The game's own tests (this assembly's probe of the test framework is not one of them).
+		Assert.Equal(new[] { "SeasonalEventUnitTests.initialize", "SeasonalEventUnitTests.test_phase_change" },
+			Array.FindAll(failed.Split(' '), test => !test.StartsWith("UnitTestProbe.")));
+	}
+
+	/// <summary>A session (a new player's, then a returning one's) that saves and caches the content manifest.</summary>
+	public static object play_until_the_manifest_is_cached(string data)
+	{
+		Play.start_to_machine(data);
+		wait(() => DownloadManager.Instance.IsSystemReady, 30f, "the manifest");
+		Engine.Quit();
+		Play.frames(2);
+		return null;
 	}
 
 	// ---- real-time prediction ----
