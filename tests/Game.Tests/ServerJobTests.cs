@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using CyleBex.Sweepstakes;
@@ -322,12 +323,53 @@ public class ServerJobTests : IDisposable
 		return string.Join(" ", available) + "; loaded seasonal_christmas; failed " + string.Join(" ", failed);
 	}
 
+	// ---- game settings and receipts ----
+
+	[Fact]
+	public void a_setting_the_server_sends_changes_the_games_value()
+	{
+		File.WriteAllText(Path.Combine(m_folder, "server", "config.json"), "{\"Leader.PostScoreInterval\": \"3\"}");
+		Assert.Equal(3, (int)FreshStart.run(typeof(ServerJobTests), nameof(take_the_server_settings), device("phone")));
+	}
+
+	public static object take_the_server_settings(string data)
+	{
+		Play.start_to_machine(data);
+		FieldInfo interval = typeof(RenleRia.Leaderboards.Leaderboards).GetField("_posting_interval_sec", BindingFlags.Instance | BindingFlags.NonPublic);
+		Assert.Equal(5, (int)interval.GetValue(RenleRia.Leaderboards.Leaderboards.Instance));
+		// The settings check runs every 90 seconds.
+		wait(() => "3".Equals(RenleRia.Manager.Instance.ServerSettings.get_setting("Leader.PostScoreInterval")), 120f, "the server's settings");
+		Assert.Equal(0, Debug.ExceptionCount);
+		return interval.GetValue(RenleRia.Leaderboards.Leaderboards.Instance);
+	}
+
+	[Fact]
+	public void a_receipt_sent_for_verification_carries_the_device_id_and_is_refused()
+	{
+		// The verifier reports an error answer as the server's error.
+		Assert.Equal("42008", (string)FreshStart.run(typeof(ServerJobTests), nameof(verify_a_receipt), device("phone")));
+	}
+
+	public static object verify_a_receipt(string data)
+	{
+		Play.start_to_machine(data);
+		// The device's id, as the plug-in reports it, kept in the data folder; the request sends it as its uuid.
+		Assert.Equal(File.ReadAllText(Path.Combine(data, "renleria_vendor_id")), RenleRia.Manager.Instance.DeviceId);
+		object refused = null;
+		RenleRia.IAP.GCIAPVerifier verifier = new RenleRia.IAP.GCIAPVerifier { Receipt = "receipt-data", ProductId = "coins_1" };
+		verifier.add_success_listener((action, status) => refused = "taken: " + status);
+		verifier.add_failure_listener((action, error) => refused = error);
+		verifier.run_action();
+		wait(() => refused != null, 30f, "the verification's answer");
+		return refused;
+	}
+
 	// ---- feedback ----
 
 	[Fact]
 	public void the_feedback_screen_opens_from_the_settings_and_its_send_reaches_the_feedback_mailer()
 	{
-		Assert.Equal("InvalidSenderEmail SendFailed", (string)FreshStart.run(typeof(ServerJobTests), nameof(send_feedback), device("phone")));
+		Assert.Equal("InvalidFeedbackBody InvalidSenderEmail SendFailed", (string)FreshStart.run(typeof(ServerJobTests), nameof(send_feedback), device("phone")));
 	}
 
 	public static object send_feedback(string data)
@@ -339,19 +381,48 @@ public class ServerJobTests : IDisposable
 		Play.frames(2);
 		Assert.True(ScreenFeedback.IsShowing);
 
-		// The player types a subject, a wrong email and the message, and sends; then mends the email and sends again.
+		// The player types a subject and an email and sends no message; then a wrong email and the message, and sends;
+		// then mends the email and sends again.
 		GameObject.Find("Subject").GetComponent<UIInput>().value = "Coins";
+		GameObject.Find("Email").GetComponent<UIInput>().value = "player@example.com";
+		GameObject.Find("Body").GetComponent<UIInput>().value = "  ";
+		click("SendButton");
+		wait(() => results.Count == 1, 30f, "the blank message told");
+		click("ErrorButton");
 		GameObject.Find("Email").GetComponent<UIInput>().value = "player at home";
 		GameObject.Find("Body").GetComponent<UIInput>().value = "The pusher stopped.";
 		click("SendButton");
-		wait(() => results.Count == 1, 30f, "the wrong email told");
+		wait(() => results.Count == 2, 30f, "the wrong email told");
 		click("ErrorButton");
 		GameObject.Find("Email").GetComponent<UIInput>().value = "player@example.com";
 		click("SendButton");
 		// No mail server is set up (the Feedback.Sender* A/B values are empty): the mail cannot go out.
-		wait(() => results.Count == 2, 30f, "the send ended");
+		wait(() => results.Count == 3, 30f, "the send ended");
 		Assert.Equal(0, Debug.ExceptionCount);
 		return string.Join(" ", results);
+	}
+
+	// ---- the in-game unit tests where the game has run ----
+
+	[Fact]
+	public void where_the_game_has_run_the_in_game_unit_tests_pass_but_the_two_seasonal_ones()
+	{
+		FreshStart.run(typeof(ServerJobTests), nameof(play_until_the_manifest_is_cached), device("phone"));
+		FreshStart.run(typeof(ServerJobTests), nameof(play_until_the_manifest_is_cached), device("phone"));
+		string failed = (string)FreshStart.run(typeof(InGameUnitTestRunTests), nameof(InGameUnitTestRunTests.run_the_tests), device("phone"));
+		// The game's own tests (this assembly's probe of the test framework is not one of them).
+		Assert.Equal(new[] { "SeasonalEventUnitTests.initialize", "SeasonalEventUnitTests.test_phase_change" },
+			Array.FindAll(failed.Split(' '), test => !test.StartsWith("UnitTestProbe.")));
+	}
+
+	/// <summary>A session (a new player's, then a returning one's) that saves and caches the content manifest.</summary>
+	public static object play_until_the_manifest_is_cached(string data)
+	{
+		Play.start_to_machine(data);
+		wait(() => DownloadManager.Instance.IsSystemReady, 30f, "the manifest");
+		Engine.Quit();
+		Play.frames(2);
+		return null;
 	}
 
 	// ---- real-time prediction ----
