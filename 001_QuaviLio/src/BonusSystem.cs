@@ -19,8 +19,8 @@ public class BonusSystem : MonoBehaviourSingleton<BonusSystem>
 	public static readonly int[] XP_BONUS_FOR_PRIZES_AND_SP_COINS_TWO = { 0, 1, 1, 2, 2, 3, 3, 4, 4, 5, 5, 6, 6, 7, 7, 8, 8, 9, 9 };
 	public static readonly int[] BONUS_SPECIAL_DROP_FREQUENCY_MODIFIER = { 0, 1, 3, 5, 7, 9, 11, 13, 15, 17 };
 	public static readonly float[] BONUS_BARRIER_DURATION = { 10f, 12f, 14f, 16f, 18f, 20f, 22f, 24f, 26f, 28f };
-	public static readonly int[] SILVER_BURST_COINS_TO_SPAWN = { 0, 3, 4, 5, 6, 7, 8, 9, 10, 11 };
-	public static readonly int[] JACKPOT_CHIP_BURST_COINS_TO_SPAWN = { 0, 4, 5, 6, 7, 8, 9, 10, 11, 12 };
+	public static readonly int[] SILVER_BURST_COINS_TO_SPAWN = { 3, 4, 5, 6, 7, 8, 9, 10, 11, 12 };
+	public static readonly int[] JACKPOT_CHIP_BURST_COINS_TO_SPAWN = { 4, 5, 6, 7, 8, 9, 10, 11, 12, 13 };
 	public static readonly int[] BONUS_COIN_SHOWER_AMOUNT = { 8, 10, 12, 14, 16, 18, 20, 22, 24, 26 };
 	public static readonly int[] BONUS_GIANT_REWARDER_COIN_VALUE_INCREASE = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 };
 	public static readonly int[] BONUS_COIN_SHOWER_COIN_VALUE_INCREASE = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 };

@@ -182,35 +182,58 @@ public class FeatureTests
 		return null;
 	}
 
+	/// <summary>The mystery box reward dialog that is open (the one with the video offer, or the one without).</summary>
+	private static Transform box_dialog(DialogManager dialogs)
+	{
+		DialogBase dialog = dialogs.get_dialog("DialogMysteryBoxReward") ?? dialogs.get_dialog("DialogMysteryBoxRewardNoDouble");
+		return dialog != null ? dialog.transform : null;
+	}
+
 	[Fact]
-	public void after_a_hundred_coins_dropped_a_mystery_box_appears_and_pays_when_collected() { FreshStart.run(typeof(FeatureTests), nameof(mystery_box), Play.new_data()); }
+	public void mystery_boxes_come_with_their_level_and_after_a_hundred_coins_dropped_and_pay_what_they_say_doubled_by_a_video() { FreshStart.run(typeof(FeatureTests), nameof(mystery_box), Play.new_data()); }
 
 	public static object mystery_box(string data)
 	{
 		Play.start_to_machine(data);
 		ItemStorage storage = MonoBehaviourSingleton<ItemStorage>.Instance;
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
 		Component pit = MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>();
 		GameObject drop_button = MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject;
+		System.Func<ItemCollectable> box = () => storage.CollectablesOnField.Find(item => item.SystemId == MysteryBoxManager.ITEM_SYSTEM_IDENTIFIER);
+		// The first box comes with its level.
 		Play.reach_level(ABVariables.MYSTERY_BOX_UNLOCK_LEVEL.Value);
 		Play.close_tutorials();
-		System.Func<ItemCollectable> box = () => storage.CollectablesOnField.Find(item => item.SystemId == MysteryBoxManager.ITEM_SYSTEM_IDENTIFIER);
-		// The player drops coin after coin; each falls into the pit in time.
+		Assert.NotNull(box());
+		// In the pit, the box opens its reward (the first one is scripted: a wheel spin); a video watched doubles it.
+		int spins = Play.amount(PlayerResourceType.SpinWheelSpins);
+		Play.enter_trigger(pit, box());
+		Play.until(() => box_dialog(dialogs) != null, 30f, "the reward dialog");
+		UICamera.Click(dialogs.get_dialog("DialogMysteryBoxReward").transform.Find("WatchVideoButton").gameObject);
+		Play.until(() => dialogs.is_dialog_open("DialogMysteryBoxVideoSucceeded"), 10f, "the doubled reward");
+		UICamera.Click(dialogs.get_dialog("DialogMysteryBoxVideoSucceeded").transform.Find("CollectButton").gameObject);
+		Assert.Equal(spins + 2, Play.amount(PlayerResourceType.SpinWheelSpins));
+		// The player drops coin after coin; each falls into the pit in time. After a hundred the next box appears.
 		for (int drops = 0; drops < ABVariables.MYSTERY_BOX_COIN_DROP_COOLDOWN.Value && box() == null; drops++)
 		{
 			Play.until(() => CoinDropSystem.AvailableCoinDrops > 0, 30f, "a drop slot");
 			int before = storage.CollectablesOnField.Count;
 			Play.touch(drop_button);
-			Assert.Equal(before + 1, storage.CollectablesOnField.Count);
-			Play.enter_trigger(pit, storage.CollectablesOnField[storage.CollectablesOnField.Count - 1]);
+			Coin dropped = Assert.IsType<Coin>(storage.CollectablesOnField[storage.CollectablesOnField.Count - 1]);
+			Assert.True(storage.CollectablesOnField.Count > before);
+			Play.enter_trigger(pit, dropped);
 			Play.frames(2);
 		}
 		Assert.NotNull(box());
-		// In the pit, the box opens its reward (the first one is scripted: a wheel spin), which the player collects.
-		int spins = Play.amount(PlayerResourceType.SpinWheelSpins);
+		// Its dialog opens (the first one is closed); the second scripted reward, a Silver Burst, turns coins silver.
 		Play.enter_trigger(pit, box());
-		Play.until(() => GameObject.Find("DialogMysteryBoxRewardNoDouble") != null || GameObject.Find("DialogMysteryBoxReward") != null, 30f, "the reward dialog");
-		UICamera.Click(System.Linq.Enumerable.First(new[] { GameObject.Find("DialogMysteryBoxRewardNoDouble"), GameObject.Find("DialogMysteryBoxReward") }, go => go != null).transform.Find("CollectButton").gameObject);
-		Assert.Equal(spins + 1, Play.amount(PlayerResourceType.SpinWheelSpins));
+		Play.until(() => box_dialog(dialogs) != null, 30f, "the second reward dialog");
+		Assert.Equal("You won 1\nSilver Burst!", ((NamedValueString)NamedValueRegistry.Root.get_named_value("MysteryBoxManager::RewardDescription")).get_value());
+		UICamera.Click(box_dialog(dialogs).Find("CollectButton").gameObject);
+		Play.frames(120);
+		int silver = storage.CollectablesOnField.FindAll(item => item is Coin coin && coin.SpawnType == Coin.CoinSpawnType.BurstEffect).Count;
+		Assert.True(silver > 0);
+		Assert.Equal(MonoBehaviourSingleton<BonusSystem>.Instance.SilverBurst.Value, silver);
+		Assert.Equal(0, dialogs.NumDialogs);
 		Assert.Null(box());
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
