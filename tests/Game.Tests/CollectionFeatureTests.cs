@@ -25,12 +25,17 @@ public class CollectionFeatureTests
 	}
 
 	[Fact]
-	public void puzzles_unlock_at_their_level_pieces_fill_the_board_and_a_full_board_pays() { FreshStart.run(typeof(CollectionFeatureTests), nameof(puzzles), Play.new_data()); }
+	public void puzzles_unlock_at_their_level_pieces_fill_the_board_a_full_board_pays_and_no_piece_is_sold_when_none_can_drop() { FreshStart.run(typeof(CollectionFeatureTests), nameof(puzzles), Play.new_data()); }
 
 	public static object puzzles(string data)
 	{
 		Play.start_to_machine(data);
 		PuzzleManager puzzles = MonoBehaviourSingleton<PuzzleManager>.Instance;
+		// Below their level no piece can drop: the HUD's puzzle piece button is off and sells nothing.
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PremiumCurrency, 10, PlayerResourceChangeType.Debug);
+		UICamera.Click(Play.hud_button("PuzzlePieceButton"));
+		Play.frames(2);
+		Assert.False(dialogs().is_dialog_open("BonusItemConfirmation"));
 		// Below their level the puzzles button of the prize screen shows the locked dialog.
 		UICamera.Click(Play.hud_button("PrizesButton"));
 		Play.frames(2);
@@ -59,7 +64,6 @@ public class CollectionFeatureTests
 		Play.frames(2);
 		Assert.Equal(ScreenType.Main, Menus.CurrentScreen);
 		// Pieces bought with dozer dollars from the HUD, each collected; the last fills the board, which pays.
-		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PremiumCurrency, 10, PlayerResourceChangeType.Debug);
 		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
 		int xp = MonoBehaviourSingleton<Progression>.Instance.CurrentXP;
 		for (int piece = 2; piece <= 3; piece++)
@@ -77,6 +81,10 @@ public class CollectionFeatureTests
 		Assert.True(board.IsComplete);
 		Assert.Equal(coins + 200, Play.amount(PlayerResourceType.PrimaryCurrency));
 		Assert.Equal(xp + 50, MonoBehaviourSingleton<Progression>.Instance.CurrentXP);
+		// With the board done and the next one locked, no piece can drop: the button is off again.
+		UICamera.Click(Play.hud_button("PuzzlePieceButton"));
+		Play.frames(2);
+		Assert.False(dialogs().is_dialog_open("BonusItemConfirmation"));
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
@@ -87,7 +95,7 @@ public class CollectionFeatureTests
 	}
 
 	[Fact]
-	public void a_prize_from_play_is_collected_sold_once_and_a_full_set_raises_the_line_and_opens_its_tier_dialog() { FreshStart.run(typeof(CollectionFeatureTests), nameof(prizes), Play.new_data()); }
+	public void a_prize_from_play_is_collected_sold_once_a_full_set_raises_the_line_and_its_tier_upgrade_is_refused_until_the_sets_are_there_then_paid() { FreshStart.run(typeof(CollectionFeatureTests), nameof(prizes), Play.new_data()); }
 
 	public static object prizes(string data)
 	{
@@ -133,10 +141,31 @@ public class CollectionFeatureTests
 		Play.until(() => Menus.CurrentScreen == ScreenType.Prize, 2f, "the prize screen opens on the new tier");
 		Play.frames(60);
 		Assert.Equal("Tier 1 of 3 unlocked!", CollectionsManagerUI.RewardUnlockedPopupText);
-		// Its upgrade button opens the line's tier dialog.
+		// The tier upgrade asks for as many sets as the tier's limit: with one, the line's upgrade button is off.
 		row = GameObject.Find("PrizeScreen").GetComponentsInChildren<WidgetCollectionsPrizeLine>().Single(w => w.PrizeLineIdentifier == "Trinkets").transform;
 		UICamera.Click(row.Find("UpgradeButton").gameObject);
-		Assert.True(MonoBehaviourSingleton<DialogManager>.Instance.is_dialog_open("PrizeTierUpgrade"));
+		Assert.False(dialogs().is_dialog_open("PrizeTierUpgrade"));
+		// The info box of a selected prize opens the tier dialog, which shows what the tier asks; its upgrade is off too.
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PremiumCurrency, ABVariables.PREMIUM_CURRENCY_COST_PRIZE_LINE_TIER_UNLOCK.Value, PlayerResourceChangeType.Debug);
+		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+		UICamera.Click(row.Find("Prize1Button").gameObject);
+		UICamera.Click(GameObject.Find("PrizeScreen").transform.Find("InfoBox/UpgradeButton").gameObject);
+		Transform tiers = dialogs().get_dialog("PrizeTierUpgrade").transform;
+		UICamera.Click(tiers.Find("UpgradeButton").gameObject);
+		Assert.Equal(dollars, Play.amount(PlayerResourceType.PremiumCurrency));
+		UICamera.Click(tiers.Find("CloseButton").gameObject);
+		Play.frames(30);
+		// With the sets the limit asks for, the line's button opens the tier dialog, whose upgrade takes its dozer dollars and raises the tier.
+		for (int set = 1; set < line.TierLimit; set++)
+			for (int i = 0; i < line.ItemPrefabs.Length; i++)
+				Play.enter_trigger(pit(), MonoBehaviourSingleton<CollectionsManager>.Instance.spawn_specific_prize("Trinkets", i, CollectionsManager.PrizeSpawnType.Debug, true).GetComponent<ItemTypePrize>());
+		Play.frames(60);
+		row = GameObject.Find("PrizeScreen").GetComponentsInChildren<WidgetCollectionsPrizeLine>().Single(w => w.PrizeLineIdentifier == "Trinkets").transform;
+		UICamera.Click(row.Find("UpgradeButton").gameObject);
+		Assert.True(dialogs().is_dialog_open("PrizeTierUpgrade"));
+		UICamera.Click(dialogs().get_dialog("PrizeTierUpgrade").transform.Find("UpgradeButton").gameObject);
+		Assert.Equal(dollars - ABVariables.PREMIUM_CURRENCY_COST_PRIZE_LINE_TIER_UNLOCK.Value, Play.amount(PlayerResourceType.PremiumCurrency));
+		Assert.Equal(1, line.Tier);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}

@@ -114,7 +114,7 @@ public class FeatureTests
 	private static bool quest_complete(int i) { return ((NamedValueBool)NamedValueRegistry.Root.get_named_value("DailyQuests.Quest" + i + ".Complete")).get_value(); }
 
 	[Fact]
-	public void daily_quests_count_play_finish_for_dollars_and_pay_their_chest() { FreshStart.run(typeof(FeatureTests), nameof(daily_quests), Play.new_data()); }
+	public void daily_quests_count_play_finish_for_dollars_and_pay_their_chest_once_all_are_done() { FreshStart.run(typeof(FeatureTests), nameof(daily_quests), Play.new_data()); }
 
 	public static object daily_quests(string data)
 	{
@@ -124,6 +124,10 @@ public class FeatureTests
 		Play.frames(2);
 		// A new player's first quests: shake, collect coins, collect mystery boxes.
 		Assert.Equal(new[] { "quest_Shake", "quest_CoinCollect", "quest_MysteryBoxCollect" }, new[] { quest_sprite(0), quest_sprite(1), quest_sprite(2) });
+		// Until all three are done the Claim button is off: a tap opens no chest.
+		UICamera.Click(dialog("DailyQuestScreen").Find("ClaimButton").gameObject);
+		Play.frames(2);
+		Assert.Null(GameObject.Find("RewardedChestScreen"));
 		UICamera.Click(dialog("DailyQuestScreen").Find("CloseButton").gameObject);
 		Play.frames(2);
 		// Twenty coins pushed into the pit.
@@ -144,6 +148,8 @@ public class FeatureTests
 		Play.frames(2);
 		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PremiumCurrency, 20, PlayerResourceChangeType.Debug);
 		UICamera.Click(screen.Find("FinishNowButton0").gameObject);
+		UICamera.Click(screen.Find("ClaimButton").gameObject);
+		Assert.Equal(0, quests.ActiveTier);
 		UICamera.Click(screen.Find("FinishNowButton2").gameObject);
 		Assert.True(quest_complete(0) && quest_complete(2));
 		// The tier's chest: opened and claimed, it spawns its coins on the machine.
@@ -157,6 +163,12 @@ public class FeatureTests
 		Play.frames(600);
 		Assert.Equal(1, quests.ActiveTier);
 		Assert.True(MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count > on_field);
+		// Claimed, the set's Claim button is off: the screen opened again pays no second chest.
+		UICamera.Click(Play.hud_button("DailyQuestButton"));
+		Play.frames(2);
+		UICamera.Click(dialog("DailyQuestScreen").Find("ClaimButton").gameObject);
+		Play.frames(2);
+		Assert.Null(GameObject.Find("RewardedChestScreen"));
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
