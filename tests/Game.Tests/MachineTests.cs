@@ -214,7 +214,7 @@ public class MachineTests
 	public void on_the_haunted_machine_full_moon_starts_counts_down_and_ends() { as_edition("CoinDozerHaunted", nameof(full_moon)); }
 
 	/// <summary>A line of the debug menu's open page, clicked.</summary>
-	private static void click_menu_line(GCPopupList list, string line)
+	internal static void click_menu_line(GCPopupList list, string line)
 	{
 		UICamera.Click(list.DropDownList.transform.Cast<Transform>().First(t => t.GetComponent<UILabel>().text == line).gameObject);
 	}

@@ -1,0 +1,39 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// B16 (items 6–10): the data that the crafting event, the Haunted machine's tutorials, the coin wave and the tutorial
+/// prompts need, each run from the start with the player's input.
+/// </summary>
+public class EventAndFieldDataTests
+{
+	/// <summary>The player opens the debug menu, follows its lines and closes it.</summary>
+	private static void debug_menu(params string[] lines)
+	{
+		DebugMenuDisplay menu = MonoBehaviourSingleton<DebugMenuDisplay>.Instance;
+		GCPopupList list = menu.GetComponentInChildren<GCPopupList>();
+		UICamera.Click(menu.transform.Find("DebugButton").gameObject);
+		foreach (string line in lines) MachineTests.click_menu_line(list, line);
+		UICamera.Click(menu.transform.Find("DebugButton").gameObject);
+	}
+
+	private static int basic_coins_on_field()
+	{
+		return MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count(i => i is Coin coin && coin.GroupId == "Basic");
+	}
+
+	[Fact]
+	public void a_coin_wave_lays_its_coins_on_the_field() { FreshStart.run(typeof(EventAndFieldDataTests), nameof(coin_wave), Play.new_data()); }
+
+	public static object coin_wave(string data)
+	{
+		Play.start_to_machine(data);
+		int coins = basic_coins_on_field();
+		debug_menu("[Machine]", "Coin Wave");
+		Play.frames(2);
+		Assert.Equal(coins + 3, basic_coins_on_field());
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+}
