@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Turns the screen's touches into TouchResults (what lies under each touch, by a ray from the main camera) and hands
+/// Turns the screen's touches into TouchResults (what lies under each touch: the UI object that NGUI's UICamera finds
+/// there, else what a ray from the main camera hits) and hands
 /// them out: first to the input layers over the game, top down, then, unless a layer kept them, to the listeners of
 /// OnTouchResultEvent. The touches are read once a frame while anyone listens; automation and replays feed touches of
 /// their own with simulate_touch.
@@ -79,14 +80,20 @@ public static class InputManager
 	}
 
 	/// <summary>
-	/// What lies under the screen position: the first collider the main camera's ray through it hits.
+	/// What lies under the screen position: the UI object that takes the touch, else the first collider the main
+	/// camera's ray through it hits.
 	/// </summary>
 	private static TouchResult make_touch_result(Vector2 screen_position, TouchPhase phase)
 	{
 		GameObject touched_object = null;
 		Vector3 intersection = Vector3.zero;
 		Camera camera = Camera.main;
-		if (camera != null)
+		if (UICamera.Raycast(screen_position))
+		{
+			touched_object = UICamera.hoveredObject;
+			intersection = UICamera.lastHit.point;
+		}
+		else if (camera != null)
 		{
 			RaycastHit hit;
 			Ray ray = camera.ScreenPointToRay(new Vector3(screen_position.x, screen_position.y, 0f));

@@ -49,6 +49,8 @@ public class UICamera : MonoBehaviour
     public static GameObject genericEventHandler;
     /// The position of the last touch.
     public static Vector2 lastTouchPosition;
+    /// What the last Raycast hit.
+    public static RaycastHit lastHit;
     public static ControlScheme currentScheme = ControlScheme.Touch;
     /// Called when the screen size changed.
     public static Action onScreenResize;
@@ -91,6 +93,29 @@ public class UICamera : MonoBehaviour
         go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
         if (genericEventHandler != null && genericEventHandler != go)
             genericEventHandler.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
+    }
+
+    /// Finds the UI object under a screen position, as NGUI does before it sends a touch's events: the nearest
+    /// collider of an active object that an enabled UI camera's ray through the position hits, among the layers
+    /// that the camera draws and takes events from. Sets hoveredObject (and lastHit); false when there is none.
+    public static bool Raycast(Vector3 inPos)
+    {
+        foreach (UICamera cam in list)
+        {
+            Camera camera = cam != null ? cam.cachedCamera : null;
+            if (camera == null) continue;
+            Vector3 viewport = camera.ScreenToViewportPoint(inPos);
+            if (viewport.x < 0f || viewport.x > 1f || viewport.y < 0f || viewport.y > 1f) continue;
+            foreach (RaycastHit hit in Physics.RaycastAll(camera.ScreenPointToRay(inPos), camera.farClipPlane - camera.nearClipPlane, camera.cullingMask & cam.eventReceiverMask))
+            {
+                if (!hit.collider.gameObject.activeInHierarchy) continue;
+                lastHit = hit;
+                hoveredObject = hit.collider.gameObject;
+                return true;
+            }
+        }
+        hoveredObject = null;
+        return false;
     }
 
     /// Stand-in extra (not NGUI): a touch that goes down and up on the object without moving. It sends

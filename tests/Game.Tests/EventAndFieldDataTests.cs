@@ -36,4 +36,26 @@ public class EventAndFieldDataTests
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
+
+	[Fact]
+	public void a_tutorial_prompt_takes_the_tap_over_the_drop_zone() { FreshStart.run(typeof(EventAndFieldDataTests), nameof(prompt_takes_the_tap), Play.new_data()); }
+
+	public static object prompt_takes_the_tap(string data)
+	{
+		Play.start(data);
+		Play.until_initialized();
+		Play.frames(2);
+		// A new player's first prompt pauses the game over the machine: a tap on the drop zone under it drops nothing.
+		Assert.True(MonoBehaviourSingleton<TutorialManager>.Instance.IsTutorialShowing);
+		GameObject drop = MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject;
+		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
+		Play.touch(drop);
+		Assert.Equal(coins, Play.amount(PlayerResourceType.PrimaryCurrency));
+		// With the prompt closed, the same tap drops a coin.
+		Play.close_tutorials();
+		Play.touch(drop);
+		Assert.Equal(coins - 1, Play.amount(PlayerResourceType.PrimaryCurrency));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
 }
