@@ -58,4 +58,34 @@ public class EventAndFieldDataTests
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
+
+	[Fact]
+	public void on_the_haunted_machine_a_moon_coin_shows_its_prompt_which_closes_and_play_goes_on() { MachineTests.as_edition("CoinDozerHaunted", nameof(moon_coin), typeof(EventAndFieldDataTests)); }
+
+	public static object moon_coin(string data)
+	{
+		Play.start_to_machine(data);
+		Assert.Equal("Haunted", MachineProxy.CurrentMachineIdentifier);
+		Coin moon = Coin.spawn(MachineProxy.CurrentMachine.get_coin_prefab_from_type("Moon"), new Vector3(0f, 0.3f, 0.5f), Quaternion.identity, Coin.CoinSpawnType.Normal);
+		Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(), moon);
+		// The moon coin's prompt pauses play; a tap at once is too quick to close it.
+		HauntedTutorialManager tutorials = MonoBehaviourSingleton<HauntedTutorialManager>.Instance;
+		Play.until(() => tutorials.GetComponentInChildren<OnClickUseCallbackRegistry>() != null, 5f, "the moon coin's prompt");
+		Assert.Equal(0f, Time.timeScale);
+		GameObject ok = tutorials.GetComponentInChildren<OnClickUseCallbackRegistry>().gameObject;
+		UICamera.Click(ok);
+		Play.frames(1);
+		Assert.Equal(0f, Time.timeScale);
+		Play.frames(90);
+		UICamera.Click(ok);
+		Play.frames(2);
+		Assert.Null(tutorials.GetComponentInChildren<OnClickUseCallbackRegistry>());
+		Assert.Equal(1f, Time.timeScale);
+		// Play goes on: a tap on the drop zone drops a coin.
+		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
+		Play.touch(MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject);
+		Assert.Equal(coins - 1, Play.amount(PlayerResourceType.PrimaryCurrency));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
 }

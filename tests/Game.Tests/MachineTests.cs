@@ -155,14 +155,14 @@ public class MachineTests
 	/// Runs the body as the game's edition of that app type: its app info (a settings asset found first in the folder that
 	/// the setting UNITY_RESOURCES_PATH names) says so, and the start places what that edition's scene holds.
 	/// </summary>
-	private static void as_edition(string app_type, string body)
+	internal static void as_edition(string app_type, string body, System.Type tests = null)
 	{
 		string resources = Play.new_data();
 		Directory.CreateDirectory(resources);
 		string app_info = File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Resources", "AppInfo.json"));
 		File.WriteAllText(Path.Combine(resources, "AppInfo.json"), System.Text.RegularExpressions.Regex.Replace(app_info, "\"m_app_type\": \"\\w+\"", "\"m_app_type\": \"" + app_type + "\""));
 		System.Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", resources);
-		try { FreshStart.run(typeof(MachineTests), body, Play.new_data()); }
+		try { FreshStart.run(tests ?? typeof(MachineTests), body, Play.new_data()); }
 		finally { System.Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null); }
 	}
 
