@@ -221,7 +221,7 @@ public class CollectionFeatureTests
 	private static int keys(PlayerResourceType type) { return Play.amount(type); }
 
 	[Fact]
-	public void crafting_opens_at_its_level_goblets_trade_for_keys_and_keys_buy_a_chest_and_the_boost_of_the_day() { FreshStart.run(typeof(CollectionFeatureTests), nameof(crafting), Play.new_data()); }
+	public void crafting_opens_at_its_level_goblets_trade_for_keys_and_keys_buy_a_boost_chest_that_gives_a_boost_and_the_boost_of_the_day() { FreshStart.run(typeof(CollectionFeatureTests), nameof(crafting), Play.new_data()); }
 
 	public static object crafting(string data)
 	{
@@ -265,6 +265,11 @@ public class CollectionFeatureTests
 		if (dialogs().is_dialog_open("DozerFull")) UICamera.Click(dialogs().get_dialog("DozerFull").transform.Find("CloseButton").gameObject);
 		Play.frames(2);
 		Assert.Equal(0, MonoBehaviourSingleton<RewardedChestManager>.Instance.TotalPendingRewards);
+		// The boost chest holds a boost coin, which in the pit starts its boost.
+		Coin boost_coin = Assert.Single(on_field<Coin>(), coin => coin.SpawnType == Coin.CoinSpawnType.RewardedChest);
+		Play.enter_trigger(pit(), boost_coin);
+		Play.frames(2);
+		Assert.True(BoostManager.get_timed_boost((BoostType)System.Enum.Parse(typeof(BoostType), boost_coin.GroupId)).IsActive);
 		// The boost of the day, bought with keys, is given as the crafting screen closes.
 		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemCommon, 20, PlayerResourceChangeType.Debug);
 		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemUncommon, 10, PlayerResourceChangeType.Debug);
