@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -87,5 +89,72 @@ public class EventAndFieldDataTests
 		Assert.Equal(coins - 1, Play.amount(PlayerResourceType.PrimaryCurrency));
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
+	}
+
+	[Fact]
+	public void the_crafting_event_runs_its_phases_from_the_start()
+	{
+		string data = Play.new_data();
+		FreshStart.run(typeof(EventAndFieldDataTests), nameof(claim_a_crafting_chest), data);
+		FreshStart.run(typeof(EventAndFieldDataTests), nameof(crafting_event_on), data);
+		// After the event's end date (stubs/Leanplum/LeanplumVariables.json), by the game's clock, its claim phase; after
+		// its claim end date, it is over.
+		File.WriteAllText(Path.Combine(data, "GCDateTime.txt"), "2100-01-01T12:00:00Z");
+		Assert.Equal(EventContentManager.EventContentPhase.Claim.ToString(), FreshStart.run(typeof(EventAndFieldDataTests), nameof(crafting_event_phase), data));
+		File.WriteAllText(Path.Combine(data, "GCDateTime.txt"), "2100-01-08T12:00:00Z");
+		Assert.Equal(EventContentManager.EventContentPhase.Inactive.ToString(), FreshStart.run(typeof(EventAndFieldDataTests), nameof(crafting_event_phase), data));
+	}
+
+	/// <summary>A new player at the crafting level buys a chest with keys and claims it; the event waits for a returning player.</summary>
+	public static object claim_a_crafting_chest(string data)
+	{
+		Play.start_to_machine(data);
+		Play.reach_level(ABVariables.CRAFTING_SYSTEM_UNLOCK_LEVEL.Value);
+		Play.close_tutorials();
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemCommon, 10, PlayerResourceChangeType.Debug);
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemUncommon, 10, PlayerResourceChangeType.Debug);
+		UICamera.Click(Play.hud_button("CraftingButton"));
+		Play.frames(2);
+		UICamera.Click(MonoBehaviourSingleton<DialogManager>.Instance.get_dialog("CraftingScreen").transform.Find("BoostChestButton").gameObject);
+		Play.until(() => GameObject.Find("RewardedChestScreen") != null, 5f, "the chest");
+		Transform chest = GameObject.Find("RewardedChestScreen").transform;
+		UICamera.Click(chest.Find("OpenButton").gameObject);
+		Play.frames(10);
+		UICamera.Click(chest.Find("ClaimButton").gameObject);
+		Play.frames(120);
+		Assert.Equal(EventContentManager.EventContentPhase.Inactive, CraftingEventManager.Instance.CurrentPhase);
+		Assert.Equal(0, Debug.ExceptionCount);
+		Engine.Quit();
+		return null;
+	}
+
+	/// <summary>
+	/// Back on the same day: the event goes through its preview to its active phase, its prompts lead through the
+	/// crafting screen, and the debug menu's "Set Date Range to Today" keeps it on until the day ends.
+	/// </summary>
+	public static object crafting_event_on(string data)
+	{
+		var phases = new List<EventContentManager.EventContentPhase>();
+		CraftingEventManager.on_phase_changed_event += () => phases.Add(CraftingEventManager.Instance.CurrentPhase);
+		Play.start_to_machine(data);
+		CraftingEventManager crafting_event = CraftingEventManager.Instance;
+		Assert.Equal(new[] { EventContentManager.EventContentPhase.Preview, EventContentManager.EventContentPhase.Active }, phases);
+		Assert.Equal(AssetBundleType.CraftingEventFrostCoin, crafting_event.CurrentThemeType);
+		Assert.True(crafting_event.HasShownEventTutorial);
+		debug_menu("[Game Systems]", "[Crafting]", "[Crafting Event]", "Set Date Range to Today");
+		Play.frames(120);
+		Assert.Equal(GCDateTime.Today.AddDays(1).AddSeconds(-1), crafting_event.EndDate);
+		Assert.Equal(EventContentManager.EventContentPhase.Active, crafting_event.CurrentPhase);
+		Assert.Equal(0, Debug.ExceptionCount);
+		Engine.Quit();
+		return null;
+	}
+
+	public static object crafting_event_phase(string data)
+	{
+		Play.start_to_machine(data);
+		Play.frames(120);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return CraftingEventManager.Instance.CurrentPhase.ToString();
 	}
 }
