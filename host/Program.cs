@@ -32,8 +32,8 @@ public static class Program
 		// that SeasonalContentManager.init inits (SeasonalEventUnitTests) and the ad system that a shown tutorial turns the
 		// banner off with (TutorialManagerUnitTests); the managers that the event managers reach as their phases change
 		// (CraftingEvent, SeasonalEvent tests): the tutorials (not set up, so no tutorial shows), the field's items, the
-		// player's resources, the offer packs and the rewarded chests.
-		{ "UnitTests", new[] { "UnitTestRunner", "Progression", "CollectionsManagerUI", "ResourceManager", "SeasonalPrizeManager", "AdSystemCoinDozer", "TutorialManager", "ItemStorage", "PlayerResourceManager", "OfferPackManager", "RewardedChestManager" } },
+		// player's resources, the offer packs, the rewarded chests and the keys (the event's reward tiers ask keys).
+		{ "UnitTests", new[] { "UnitTestRunner", "Progression", "CollectionsManagerUI", "ResourceManager", "SeasonalPrizeManager", "AdSystemCoinDozer", "TutorialManager", "ItemStorage", "PlayerResourceManager", "OfferPackManager", "RewardedChestManager", "KeySpawnManager" } },
 		// The automation options screen, which then loads Loading (AutomationStartGameButton).
 		{ "Automation", new[] { "AutomationSetup" } },
 	};

@@ -76,8 +76,8 @@ public class RewardedChestManager : MonoBehaviourSingleton<RewardedChestManager>
 	// Structure that holds the rewards we've generated for currently active chests
 	private Dictionary<string, RewardInfo> m_current_rewards = new Dictionary<string, RewardInfo>();
 
-	// List of chests for the current machine
-	private List<Chest> m_rewarded_chests;
+	// List of chests for the current machine (none before a machine's are loaded)
+	private List<Chest> m_rewarded_chests = new List<Chest>();
 
 	// Cached reference to the claim rewarded dialog
 	private RewardedChestDialogUI m_reward_dialog;
