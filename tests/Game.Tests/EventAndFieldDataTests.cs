@@ -1,0 +1,160 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// B16 (items 6–10): the data that the crafting event, the Haunted machine's tutorials, the coin wave and the tutorial
+/// prompts need, each run from the start with the player's input.
+/// </summary>
+public class EventAndFieldDataTests
+{
+	/// <summary>The player opens the debug menu, follows its lines and closes it.</summary>
+	private static void debug_menu(params string[] lines)
+	{
+		DebugMenuDisplay menu = MonoBehaviourSingleton<DebugMenuDisplay>.Instance;
+		GCPopupList list = menu.GetComponentInChildren<GCPopupList>();
+		UICamera.Click(menu.transform.Find("DebugButton").gameObject);
+		foreach (string line in lines) MachineTests.click_menu_line(list, line);
+		UICamera.Click(menu.transform.Find("DebugButton").gameObject);
+	}
+
+	private static int basic_coins_on_field()
+	{
+		return MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count(i => i is Coin coin && coin.GroupId == "Basic");
+	}
+
+	[Fact]
+	public void a_coin_wave_lays_its_coins_on_the_field() { FreshStart.run(typeof(EventAndFieldDataTests), nameof(coin_wave), Play.new_data()); }
+
+	public static object coin_wave(string data)
+	{
+		Play.start_to_machine(data);
+		int coins = basic_coins_on_field();
+		debug_menu("[Machine]", "Coin Wave");
+		Play.frames(2);
+		Assert.Equal(coins + 3, basic_coins_on_field());
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void a_tutorial_prompt_takes_the_tap_over_the_drop_zone() { FreshStart.run(typeof(EventAndFieldDataTests), nameof(prompt_takes_the_tap), Play.new_data()); }
+
+	public static object prompt_takes_the_tap(string data)
+	{
+		Play.start(data);
+		Play.until_initialized();
+		Play.frames(2);
+		// A new player's first prompt pauses the game over the machine: a tap on the drop zone under it drops nothing.
+		Assert.True(MonoBehaviourSingleton<TutorialManager>.Instance.IsTutorialShowing);
+		GameObject drop = MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject;
+		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
+		Play.touch(drop);
+		Assert.Equal(coins, Play.amount(PlayerResourceType.PrimaryCurrency));
+		// With the prompt closed, the same tap drops a coin.
+		Play.close_tutorials();
+		Play.touch(drop);
+		Assert.Equal(coins - 1, Play.amount(PlayerResourceType.PrimaryCurrency));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void on_the_haunted_machine_a_moon_coin_shows_its_prompt_which_closes_and_play_goes_on() { MachineTests.as_edition("CoinDozerHaunted", nameof(moon_coin), typeof(EventAndFieldDataTests)); }
+
+	public static object moon_coin(string data)
+	{
+		Play.start_to_machine(data);
+		Assert.Equal("Haunted", MachineProxy.CurrentMachineIdentifier);
+		Coin moon = Coin.spawn(MachineProxy.CurrentMachine.get_coin_prefab_from_type("Moon"), new Vector3(0f, 0.3f, 0.5f), Quaternion.identity, Coin.CoinSpawnType.Normal);
+		Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(), moon);
+		// The moon coin's prompt pauses play; a tap at once is too quick to close it.
+		HauntedTutorialManager tutorials = MonoBehaviourSingleton<HauntedTutorialManager>.Instance;
+		Play.until(() => tutorials.GetComponentInChildren<OnClickUseCallbackRegistry>() != null, 5f, "the moon coin's prompt");
+		Assert.Equal(0f, Time.timeScale);
+		GameObject ok = tutorials.GetComponentInChildren<OnClickUseCallbackRegistry>().gameObject;
+		UICamera.Click(ok);
+		Play.frames(1);
+		Assert.Equal(0f, Time.timeScale);
+		Play.frames(90);
+		UICamera.Click(ok);
+		Play.frames(2);
+		Assert.Null(tutorials.GetComponentInChildren<OnClickUseCallbackRegistry>());
+		Assert.Equal(1f, Time.timeScale);
+		// Play goes on: a tap on the drop zone drops a coin.
+		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
+		Play.touch(MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject);
+		Assert.Equal(coins - 1, Play.amount(PlayerResourceType.PrimaryCurrency));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void the_crafting_event_runs_its_phases_from_the_start()
+	{
+		string data = Play.new_data();
+		FreshStart.run(typeof(EventAndFieldDataTests), nameof(claim_a_crafting_chest), data);
+		FreshStart.run(typeof(EventAndFieldDataTests), nameof(crafting_event_on), data);
+		// After the event's end date (stubs/Leanplum/LeanplumVariables.json), by the game's clock, its claim phase; after
+		// its claim end date, it is over.
+		File.WriteAllText(Path.Combine(data, "GCDateTime.txt"), "2100-01-01T12:00:00Z");
+		Assert.Equal(EventContentManager.EventContentPhase.Claim.ToString(), FreshStart.run(typeof(EventAndFieldDataTests), nameof(crafting_event_phase), data));
+		File.WriteAllText(Path.Combine(data, "GCDateTime.txt"), "2100-01-08T12:00:00Z");
+		Assert.Equal(EventContentManager.EventContentPhase.Inactive.ToString(), FreshStart.run(typeof(EventAndFieldDataTests), nameof(crafting_event_phase), data));
+	}
+
+	/// <summary>A new player at the crafting level buys a chest with keys and claims it; the event waits for a returning player.</summary>
+	public static object claim_a_crafting_chest(string data)
+	{
+		Play.start_to_machine(data);
+		Play.reach_level(ABVariables.CRAFTING_SYSTEM_UNLOCK_LEVEL.Value);
+		Play.close_tutorials();
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemCommon, 10, PlayerResourceChangeType.Debug);
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemUncommon, 10, PlayerResourceChangeType.Debug);
+		UICamera.Click(Play.hud_button("CraftingButton"));
+		Play.frames(2);
+		UICamera.Click(MonoBehaviourSingleton<DialogManager>.Instance.get_dialog("CraftingScreen").transform.Find("BoostChestButton").gameObject);
+		Play.until(() => GameObject.Find("RewardedChestScreen") != null, 5f, "the chest");
+		Transform chest = GameObject.Find("RewardedChestScreen").transform;
+		UICamera.Click(chest.Find("OpenButton").gameObject);
+		Play.frames(10);
+		UICamera.Click(chest.Find("ClaimButton").gameObject);
+		Play.frames(120);
+		Assert.Equal(EventContentManager.EventContentPhase.Inactive, CraftingEventManager.Instance.CurrentPhase);
+		Assert.Equal(0, Debug.ExceptionCount);
+		Engine.Quit();
+		return null;
+	}
+
+	/// <summary>
+	/// Back on the same day: the event goes through its preview to its active phase, its prompts lead through the
+	/// crafting screen, and the debug menu's "Set Date Range to Today" keeps it on until the day ends.
+	/// </summary>
+	public static object crafting_event_on(string data)
+	{
+		var phases = new List<EventContentManager.EventContentPhase>();
+		CraftingEventManager.on_phase_changed_event += () => phases.Add(CraftingEventManager.Instance.CurrentPhase);
+		Play.start_to_machine(data);
+		CraftingEventManager crafting_event = CraftingEventManager.Instance;
+		Assert.Equal(new[] { EventContentManager.EventContentPhase.Preview, EventContentManager.EventContentPhase.Active }, phases);
+		Assert.Equal(AssetBundleType.CraftingEventFrostCoin, crafting_event.CurrentThemeType);
+		Assert.True(crafting_event.HasShownEventTutorial);
+		debug_menu("[Game Systems]", "[Crafting]", "[Crafting Event]", "Set Date Range to Today");
+		Play.frames(120);
+		Assert.Equal(GCDateTime.Today.AddDays(1).AddSeconds(-1), crafting_event.EndDate);
+		Assert.Equal(EventContentManager.EventContentPhase.Active, crafting_event.CurrentPhase);
+		Assert.Equal(0, Debug.ExceptionCount);
+		Engine.Quit();
+		return null;
+	}
+
+	public static object crafting_event_phase(string data)
+	{
+		Play.start_to_machine(data);
+		Play.frames(120);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return CraftingEventManager.Instance.CurrentPhase.ToString();
+	}
+}
