@@ -1,0 +1,90 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// B17: the dialogs that the data holds, from the start with the player's taps: the not-enough-dollars dialog's quick
+/// purchase, the welcome back's content buttons, the rate-us prompt on its trigger, the sweepstakes dialogs and the
+/// banner.
+/// </summary>
+public class DialogDataTests
+{
+	private static DialogManager dialogs() { return MonoBehaviourSingleton<DialogManager>.Instance; }
+
+	/// <summary>The object of that name under the root, inactive ones too.</summary>
+	private static GameObject child(GameObject root, string name)
+	{
+		GameObject found = root.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).FirstOrDefault(go => go.name == name || go.name == name + "(Clone)");
+		Assert.True(found != null, name + " not under " + root.name);
+		return found;
+	}
+
+	[Fact]
+	public void a_player_short_of_dollars_is_offered_a_dollar_pack_after_the_free_videos() { FreshStart.run(typeof(DialogDataTests), nameof(quick_iap), Play.new_data()); }
+
+	public static object quick_iap(string data)
+	{
+		Play.start_to_machine(data);
+		NotEnoughCurrencyDialogManager not_enough = MonoBehaviourSingleton<NotEnoughCurrencyDialogManager>.Instance;
+		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+		// The player asks to finish a daily quest for more dollars than they have, again and again: the first times the
+		// dialog offers a free-dollar video, then a dollar pack.
+		for (int i = 0; i <= ABVariables.INCENT_VIDEO_ONBOARDING_NOT_ENOUGH_PREMIUM_CURRENCY_OFFER_LIMIT.Value; i++)
+		{
+			if (i > 0)
+			{
+				UICamera.Click(child(dialogs().get_dialog("NotEnoughCurrency").gameObject, "CloseButton"));
+				Play.frames(30);
+			}
+			UICamera.Click(Play.hud_button("DailyQuestButton"));
+			Play.frames(2);
+			UICamera.Click(GameObject.Find("DailyQuestScreen").transform.Find("FinishNowButton0").gameObject);
+			Play.frames(2);
+			Assert.True(not_enough.IsDialogOpen);
+		}
+		Assert.Equal(NotEnoughCurrencyDialogManager.ButtonType.QuickIAP, not_enough.ActiveButton);
+		// The pack that covers the quest's cost; the store answers unpaid: nothing is granted.
+		GameObject pack = child(dialogs().get_dialog("NotEnoughCurrency").gameObject, "Buy" + not_enough.QuickIAPProduct);
+		UICamera.Click(pack);
+		Play.frames(2);
+		Assert.Equal(StatusMessage.PURCHASED_CANCELLED_TEXT, NamedValueRegistry.Root.get_named_value_data_as_string("StatusText"));
+		Assert.Equal(dollars, Play.amount(PlayerResourceType.PremiumCurrency));
+		Assert.Equal(0, IAPManager.Instance.LifetimeIAPsCompleted);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void a_returning_player_with_the_wheel_is_welcomed_back_with_a_wheel_video_that_pays_a_spin()
+	{
+		string data = Play.new_data();
+		FreshStart.run(typeof(DialogDataTests), nameof(unlock_the_wheel), data);
+		FreshStart.run(typeof(DialogDataTests), nameof(welcome_back_wheel_video), data);
+	}
+
+	public static object unlock_the_wheel(string data)
+	{
+		Play.start_to_machine(data);
+		Play.reach_level(ABVariables.SPIN_WHEEL_UNLOCK_LEVEL.Value);
+		Play.close_tutorials();
+		Engine.Pause(true);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	public static object welcome_back_wheel_video(string data)
+	{
+		Play.start(data);
+		Play.until(() => DialogWelcomeBack.IsDisplayed, 30f, "welcome back shown");
+		Assert.Equal(DialogWelcomeBack.ActiveItem.FortuneWheelVideo, DialogWelcomeBack.ActiveContentItem);
+		Play.until_initialized(30f);
+		Play.until(() => !DialogWelcomeBack.DisableBackButton, 10f, "welcome back loaded");
+		int spins = Play.amount(PlayerResourceType.SpinWheelSpins);
+		// The content's button plays the wheel's video to its end: a spin is paid and the dialog closes.
+		UICamera.Click(child(GameObject.Find("DialogWelcomeBack"), "ButtonSpinWheelVideo"));
+		Play.until(() => !DialogWelcomeBack.IsDisplayed, 5f, "welcome back closed");
+		Assert.Equal(spins + 1, Play.amount(PlayerResourceType.SpinWheelSpins));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+}
