@@ -87,4 +87,51 @@ public class DialogDataTests
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
+
+	[Fact]
+	public void the_rate_us_prompt_comes_when_the_regen_limit_reward_has_shown_and_stops_once_rated() { FreshStart.run(typeof(DialogDataTests), nameof(rate_us), Play.new_data()); }
+
+	/// <summary>
+	/// The player reaches the level before the next regen-limit reward of the machine's level bonuses and taps away
+	/// what that brings, then takes the level of the reward and lets its popup run out.
+	/// </summary>
+	private static void regen_limit_reward()
+	{
+		System.Collections.Generic.IList<LevelBonus> bonuses = MachineProxy.CurrentMachine.OrderedLevelUpBonuses;
+		Assert.Contains(bonuses, b => b.RewardType == LevelBonus.LevelBonusType.RegenLimitIncrease);
+		int level = MonoBehaviourSingleton<Progression>.Instance.CurrentLevel + 1;
+		while (bonuses[(level - 2) % bonuses.Count].RewardType != LevelBonus.LevelBonusType.RegenLimitIncrease) level++;
+		Play.reach_level(level - 1);
+		Play.close_tutorials();
+		while (dialogs().NumDialogs > 0)
+		{
+			UICamera.Click(child(dialogs().get_dialog(dialogs().NumDialogs - 1).gameObject, "CloseButton"));
+			Play.close_tutorials();
+		}
+		int limit_bonus = MonoBehaviourSingleton<LevelBonusManager>.Instance.RegenLimitBonus;
+		Play.reach_level(level);
+		Assert.Equal(limit_bonus + 1, MonoBehaviourSingleton<LevelBonusManager>.Instance.RegenLimitBonus);
+		Assert.True(MonoBehaviourSingleton<PopupManager>.Instance.IsPopupShowing);
+		Play.until(() => !MonoBehaviourSingleton<PopupManager>.Instance.IsPopupShowing, 10f, "the regen limit popup ends");
+		Play.frames(2);
+	}
+
+	public static object rate_us(string data)
+	{
+		Play.start_to_machine(data);
+		// "Later" closes the prompt, and the next reward asks again; "Rate" opens the store page, and the next asks nothing.
+		regen_limit_reward();
+		Assert.True(dialogs().is_dialog_open("RateUs"));
+		UICamera.Click(child(dialogs().get_dialog("RateUs").gameObject, "LaterButton"));
+		Play.frames(2);
+		Assert.False(dialogs().is_dialog_open("RateUs"));
+		regen_limit_reward();
+		UICamera.Click(child(dialogs().get_dialog("RateUs").gameObject, "RateButton"));
+		Play.frames(2);
+		Assert.False(dialogs().is_dialog_open("RateUs"));
+		regen_limit_reward();
+		Assert.False(dialogs().is_dialog_open("RateUs"));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
 }
