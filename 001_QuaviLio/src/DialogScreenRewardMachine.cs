@@ -499,11 +499,9 @@ public class DialogScreenRewardMachine : MonoBehaviour, INamedValueProvider, ICa
             DialogSweepstakesWinnerAffidavit dialog_component = dialog.GetComponent<DialogSweepstakesWinnerAffidavit>();
             if (dialog_component != null)
             {
-                DialogBase this_dialog = gameObject.GetComponent<DialogBase>();
-                // The listener hangs on this dialog's own destroy event, not the affidavit's, so
-                // the sequence resumes only when this dialog is destroyed. If the affidavit is
-                // missing, the sequence does not resume.
-                this_dialog.on_destroy_event += on_winner_affidavit_dialog_closed_listener;
+                // The sequence resumes once the affidavit closes. If the affidavit is missing, the
+                // sequence does not resume.
+                dialog.GetComponent<DialogBase>().on_destroy_event += on_winner_affidavit_dialog_closed_listener;
                 dialog_component.populate(this.Result);
             }
         }

@@ -1,8 +1,9 @@
 // Stand-in for the game's servers (see GameServer.cs): the account server (/accounts) and the cloud save server
 // (/V1/cloudsave.php). Accounts have a user name, a password (kept as its MD5), a display name ("Anonymous" until the
-// player names it) and the platform services bound to them; a device's own account is named by the device's user guid
-// and has no password. Every login or creation opens a session (a token); the cloud saves of an account are kept per
-// save type, the last five of each. Errors are the names the client's AccountsApiRelay.ErrorCode gives them.
+// player names it; a given name gets the account's tag: "name#1234") and the platform services bound to them; a
+// device's own account is named by the device's user guid and has no password. Every login or creation opens a session
+// (a token); the cloud saves of an account are kept per save type, the last five of each. Errors are the names the
+// client's AccountsApiRelay.ErrorCode gives them.
 using System;
 using System.Linq;
 using System.Security.Cryptography;
@@ -62,6 +63,8 @@ public sealed partial class GameServer
                 if (gc_id == null) return error("NOT_LOGGED_IN", "no such session");
                 string name = text(fields, "display_name").Trim();
                 if (name.Length == 0) return error("INVALID_NAME_ERROR", "the display name is empty");
+                // Display names are told apart by the account's tag: "name#1234".
+                name += "#" + gc_id.Substring(gc_id.Length - 4);
                 ((JsonObject)accounts[gc_id])["display_name"] = name;
                 save();
                 return answer(new JsonObject { ["display_name"] = name });

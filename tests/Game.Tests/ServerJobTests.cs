@@ -237,13 +237,15 @@ public class ServerJobTests : IDisposable
 	// ---- sweepstakes ----
 
 	[Fact]
-	public void the_daily_entry_is_claimed_once_named_and_the_next_day_the_drawing_gives_its_result()
+	public void the_daily_entry_is_claimed_once_named_and_the_next_day_the_winner_claims_the_prize()
 	{
-		Assert.Equal("daily 1, weekly 0", (string)FreshStart.run(typeof(ServerJobTests), nameof(claim_the_daily_entry), device("phone")));
-		// A day later, on the server's clock and the time server's.
+		// Three players enter the day's drawing.
+		foreach (string player in new[] { "tablet", "laptop", "phone" })
+			Assert.Equal("daily 1, weekly 0", (string)FreshStart.run(typeof(ServerJobTests), nameof(enter_the_drawing), device(player)));
+		// A day later, on the server's clock and the time server's: each of the three won one of the top prizes.
 		m_server.ClockOffset = TimeSpan.FromDays(1);
 		m_time.ClockOffset = TimeSpan.FromDays(1);
-		Assert.Equal("daily 1 Grand Prize, won 1", (string)FreshStart.run(typeof(ServerJobTests), nameof(see_the_result), device("phone")));
+		Assert.Equal("daily 1, won 1", (string)FreshStart.run(typeof(ServerJobTests), nameof(see_the_result_and_claim_the_prize), device("phone")));
 	}
 
 	/// <summary>The sweepstakes, as the tester's debug menu unlocks them once the account and the date are there.</summary>
@@ -254,42 +256,128 @@ public class ServerJobTests : IDisposable
 		return SweepstakesClientManager.Instance;
 	}
 
-	public static object claim_the_daily_entry(string data)
+	/// <summary>
+	/// Once the sweepstakes are there, their tutorial shows: the player taps through its three pages to the name prompt
+	/// (an "Anonymous" player's), which is returned.
+	/// </summary>
+	private static GameObject sweepstakes_tutorial_to_the_name_prompt(SweepstakesClientManager sweepstakes)
 	{
-		Play.start_to_machine(data);
-		SweepstakesClientManager sweepstakes = unlock_sweepstakes();
 		wait(() => sweepstakes.ActiveSweepstakes != null && sweepstakes.HasUnclaimedEntries, 30f, "the sweepstakes and an entry to claim");
-		Sweepstake daily = sweepstakes.ActiveSweepstakes.Find(s => s.Type == "daily");
-		Sweepstake weekly = sweepstakes.ActiveSweepstakes.Find(s => s.Type == "weekly");
-		Assert.Equal(2, sweepstakes.ActiveSweepstakes.Count);
+		for (int page = 0; page < 3; page++)
+		{
+			wait(() => GameObject.Find("SweepstakesInfo") != null, 10f, "the tutorial's page " + page);
+			click("OkButton");
+			Play.frames(2);
+		}
+		wait(() => GameObject.Find("SweepstakesSubmitName") != null, 10f, "the tutorial's name prompt");
+		return GameObject.Find("SweepstakesSubmitName");
+	}
 
-		// Claiming while still "Anonymous" asks for a name first; nothing is claimed.
-		press("Sweepstakes.OnReceiveEntriesClick");
-		Play.frames(60);
-		Assert.Equal(0, daily.CurrentEntryCount);
+	/// <summary>The player types the name in the prompt showing and submits it; the server takes it.</summary>
+	private static void submit_name(GameObject prompt, string name)
+	{
 		List<string> names = new List<string>();
-		AccountsManager.on_display_name_change_event += (error, name) => names.Add(error + " " + name);
-		AccountsManager.Instance.display_name = "Dozer Fan";
+		Action<AccountsApiRelay.ErrorCode, string> on_name = (error, taken) => names.Add(error + " " + taken);
+		AccountsManager.on_display_name_change_event += on_name;
+		prompt.transform.Find("NameInput").GetComponent<UIInput>().value = name;
+		UICamera.Click(prompt.transform.Find("SubmitButton").gameObject);
 		wait(() => names.Count == 1, 30f, "the name taken");
-		Assert.Equal("SUCCESS Dozer Fan", names[0]);
+		AccountsManager.on_display_name_change_event -= on_name;
+		Assert.Equal("SUCCESS " + name, names[0]);
+		Play.frames(2);
+	}
 
-		press("Sweepstakes.OnReceiveEntriesClick");
+	/// <summary>The player taps the sweepstakes' button of the HUD.</summary>
+	private static void open_sweepstakes()
+	{
+		wait(() => MonoBehaviourSingleton<HUDManager>.Instance.CurrentHUDBottom != null, 30f, "the sweepstakes' HUD");
+		UICamera.Click(MonoBehaviourSingleton<HUDManager>.Instance.CurrentHUDBottom.transform.Find("SweepstakesButton").gameObject);
+		Play.frames(2);
+	}
+
+	/// <summary>The player takes the day's entry in the sweepstakes' dialog, declining to double it.</summary>
+	private static void take_the_entry(Sweepstake daily)
+	{
+		click("ReceiveEntriesButton");
 		// With a video to be had, the game offers to double the entry first; the player declines.
 		Play.frames(2);
 		click("MissOutButton");
-		wait(() => daily.CurrentEntryCount == 1 && !sweepstakes.HasUnclaimedEntries, 30f, "the entry claimed");
+		wait(() => daily.CurrentEntryCount == 1 && !SweepstakesClientManager.Instance.HasUnclaimedEntries, 30f, "the entry claimed");
+	}
+
+	public static object enter_the_drawing(string data)
+	{
+		Play.start_to_machine(data);
+		SweepstakesClientManager sweepstakes = unlock_sweepstakes();
+		// The tutorial's name prompt refuses "Anonymous", in any case, then takes the player's name.
+		GameObject prompt = sweepstakes_tutorial_to_the_name_prompt(sweepstakes);
+		prompt.transform.Find("NameInput").GetComponent<UIInput>().value = "anonymous";
+		UICamera.Click(prompt.transform.Find("SubmitButton").gameObject);
+		Assert.True(((NamedValueBool)NamedValueRegistry.Root.get_named_value("Sweepstakes.SubmitName.InvalidName")).get_value());
+		submit_name(prompt, "Fan " + Path.GetFileName(data));
+		Assert.False(MonoBehaviourSingleton<TutorialManager>.Instance.IsTutorialShowing);
+		Sweepstake daily = sweepstakes.ActiveSweepstakes.Find(s => s.Type == "daily");
+		Sweepstake weekly = sweepstakes.ActiveSweepstakes.Find(s => s.Type == "weekly");
+		open_sweepstakes();
+		take_the_entry(daily);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return "daily " + daily.CurrentEntryCount + ", weekly " + weekly.CurrentEntryCount;
 	}
 
-	public static object see_the_result(string data)
+	public static object see_the_result_and_claim_the_prize(string data)
 	{
 		Play.start_to_machine(data);
 		SweepstakesClientManager sweepstakes = unlock_sweepstakes();
 		wait(() => sweepstakes.HasPendingResults && sweepstakes.UserHistory.IsValidObject, 30f, "the drawing's result and the prize history");
 		CyleBex.Sweepstakes.SweepstakesResultInfo result = sweepstakes.ActiveResults[0];
+		// The HUD's button opens the drawing machine, which draws the top prizes one after the other; at the player's,
+		// the claim.
+		open_sweepstakes();
+		Play.until(() => ((NamedValueBool)NamedValueRegistry.Root.get_named_value("SweepstakesResults.ShowYouWonUI")).get_value(), 60f, "the player's prize drawn");
+		Assert.Equal(result.UserReward.TierIdentifier, NamedValueRegistry.Root.get_named_value_data_as_string("SweepstakesResults.RewardTierName"));
+		click("ClaimPrizeButton");
+		Play.frames(2);
+
+		// The winner's form refuses a wrong email, then takes the player's: a verification email is sent.
+		GameObject form = GameObject.Find("DialogSweepstakesWinnerAffidavit");
+		form.transform.Find("FullNameInput").GetComponent<UIInput>().value = "Fan Phone";
+		form.transform.Find("EmailInput").GetComponent<UIInput>().value = "player at home";
+		click("AgreementCheckbox");
+		click("SubmitButton");
+		Assert.True(((NamedValueBool)NamedValueRegistry.Root.get_named_value("Sweepstakes.WinnerAffidavit.EmailInvalid")).get_value());
+		Assert.Null(GameObject.Find("DialogSweepstakesSendVerifyEmail"));
+		click("InvalidEmailButton");
+		form.transform.Find("EmailInput").GetComponent<UIInput>().value = "player@example.com";
+		click("SubmitButton");
+		wait(() => GameObject.Find("DialogSweepstakesSendVerifyEmail") != null, 30f, "the verification offered");
+		bool sent = false;
+		Action<string, string> on_sent = (guid, what) => sent = guid == result.SweepstakeGUID && what == "Validate";
+		DialogSweepstakesWinnerAffidavit.on_email_sent_success += on_sent;
+		click("SendButton");
+		wait(() => sent, 30f, "the verification email sent");
+		DialogSweepstakesWinnerAffidavit.on_email_sent_success -= on_sent;
+		UICamera.Click(GameObject.Find("DialogSweepstakesSendVerifyEmail").transform.Find("CloseButton").gameObject);
+		Play.frames(2);
+		Assert.Null(GameObject.Find("DialogSweepstakesWinnerAffidavit"));
+
+		// The machine draws the rest, then its end screen shows all the winners, the player's name at the prize won.
+		Play.until(() => GameObject.Find("DialogSweepstakesRewardEndCap") != null, 60f, "the drawing's end");
+		Assert.False(sweepstakes.HasPendingResults);
+		click("SeeAllWinnersButton");
+		Play.frames(2);
+		Assert.Contains(GameObject.Find("DialogSweepstakesResults").GetComponentsInChildren<SweepstakesRewardTierWidget>(),
+			w => w.Identitifer == result.UserReward.TierIdentifier && w.WinnerName == "Fan phone");
+		UICamera.Click(GameObject.Find("DialogSweepstakesResults").transform.Find("CloseButton").gameObject);
+		UICamera.Click(GameObject.Find("DialogSweepstakesRewardEndCap").transform.Find("CloseButton").gameObject);
+		Play.frames(2);
+
+		// The sweepstakes' dialog opens the player's winnings.
+		open_sweepstakes();
+		click("WinningsButton");
+		Play.frames(2);
+		Assert.NotNull(GameObject.Find("DialogSweepstakesLifetimeWinnings"));
 		Assert.Equal(0, Debug.ExceptionCount);
-		return result.Type + " " + result.UserEntryCount + " " + result.UserReward.TierIdentifier + ", won " + sweepstakes.UserHistory.Sweepstakes.Count;
+		return result.Type + " " + result.UserEntryCount + ", won " + sweepstakes.UserHistory.Sweepstakes.Count;
 	}
 
 	// ---- downloads ----
