@@ -4,8 +4,8 @@ using Xunit;
 
 /// <summary>
 /// B17: the dialogs that the data holds, from the start with the player's taps: the not-enough-dollars dialog's quick
-/// purchase, the welcome back's content buttons, the rate-us prompt on its trigger, the sweepstakes dialogs and the
-/// banner.
+/// purchase, the welcome back's content buttons and the rate-us prompt on its trigger (the sweepstakes' dialogs are
+/// walked in ServerJobTests, beside the server stand-in).
 /// </summary>
 public class DialogDataTests
 {
