@@ -35,12 +35,12 @@ public class ReachByTapsTests
 	}
 
 	/// <summary>
-	/// The player earns the XP of the levels up to the one that unlocks the machines, as XP rewards give it, and taps
-	/// away the prompts and the screens that the new levels bring.
+	/// The player earns the XP of the levels up to the one given (the one that unlocks the machines), as XP rewards
+	/// give it, and taps away the prompts and the screens that the new levels bring.
 	/// </summary>
-	private static void reach_unlock_level()
+	private static void reach_unlock_level(int level = MachineProxy.LOWEST_DOZER_UNLOCK_LEVEL)
 	{
-		Play.reach_level(MachineProxy.LOWEST_DOZER_UNLOCK_LEVEL);
+		Play.reach_level(level);
 		Play.close_tutorials();
 		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
 		for (int i = 0; i < 10 && dialogs.NumDialogs > 0; i++) tap(dialogs.get_dialog(dialogs.NumDialogs - 1).transform.Find("CloseButton").gameObject);
@@ -152,17 +152,16 @@ public class ReachByTapsTests
 		return null;
 	}
 
-	[Fact]
-	public void the_options_open_from_the_hud_and_from_them_the_feedback_screen_and_the_cloud_save_and_load()
+	/// <summary>The test body in a fresh start whose game servers are the loopback stand-in.</summary>
+	private static void with_server(string body)
 	{
-		// The cloud buttons ask the game's servers (the loopback stand-in) with the device's account.
 		string data = Play.new_data();
 		GameServer server = new GameServer(Path.Combine(data, "server"));
 		server.Start(0);
 		Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
 		try
 		{
-			FreshStart.run(typeof(ReachByTapsTests), nameof(options), data);
+			FreshStart.run(typeof(ReachByTapsTests), body, data);
 		}
 		finally
 		{
@@ -170,6 +169,10 @@ public class ReachByTapsTests
 			server.Dispose();
 		}
 	}
+
+	/// <summary>The cloud buttons ask the game's servers with the device's account.</summary>
+	[Fact]
+	public void the_options_open_from_the_hud_and_from_them_the_feedback_screen_and_the_cloud_save_and_load() { with_server(nameof(options)); }
 
 	public static object options(string data)
 	{
@@ -191,6 +194,65 @@ public class ReachByTapsTests
 			tap(button("DialogCloudSaveLoad", "CloseButton"));
 		}
 		Assert.True(dialogs.is_dialog_open("Settings"));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void the_options_sign_in_buttons_find_no_play_games_service_and_sign_the_devices_account_out() { with_server(nameof(sign_in)); }
+
+	public static object sign_in(string data)
+	{
+		Play.start_to_machine(data);
+		Play.until(() => AccountsManagerCoinDozer.AccountSessionHasStarted, 30f, "the device's account session");
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		tap(Play.hud_button("SettingsButton"));
+		// The device has no Play Games service: its sign-in leaves the player signed out, its sign-out opens nothing,
+		// and its achievements and leaderboards tell the player so.
+		tap(button("ScreenSettings", "GooglePlayGamesButton"));
+		Assert.False(GCGooglePlayGamesManager.Instance.IsLoggedIn);
+		tap(button("ScreenSettings", "GooglePlayGamesSignOutButton"));
+		Assert.Equal(1, dialogs.NumDialogs);
+		foreach (string name in new[] { "AchievementsButton", "LeaderboardsButton" })
+		{
+			tap(button("ScreenSettings", name));
+			Assert.Equal("Unable to connect to Google Play Games.", NamedValueRegistry.Root.get_named_value_data_as_string("StatusText"));
+			Play.until(() => NamedValueRegistry.Root.get_named_value_data_as_string("StatusText") == string.Empty, 10f, "the message gone");
+		}
+		// The device's account is signed in: the sign-in button asks to sign it out, and the player confirms.
+		tap(button("ScreenSettings", "SocialLoginButton"));
+		Assert.True(dialogs.is_dialog_open("SignOut"));
+		tap(button("DialogSignOut", "YesButton"));
+		Assert.False(AccountsManager.Instance.IsLoggedIn);
+		Assert.False(dialogs.is_dialog_open("SignOut"));
+		// Signed out, the button signs in with Play Games, which the device lacks: nothing opens.
+		tap(button("ScreenSettings", "SocialLoginButton"));
+		Assert.False(AccountsManager.Instance.IsLoggedIn);
+		Assert.Equal(1, dialogs.NumDialogs);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void at_level_8_the_select_screen_shows_the_pick_a_dozer_dialog_once_and_its_button_closes_it() { FreshStart.run(typeof(ReachByTapsTests), nameof(pick_a_dozer), Play.new_data()); }
+
+	public static object pick_a_dozer(string data)
+	{
+		Play.start_to_machine(data);
+		reach_unlock_level(8);
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		tap(Play.hud_button("MachineSelectButton"));
+		Play.frames(60);
+		Assert.True(dialogs.is_dialog_open("PickADozer"));
+		tap(button("DialogPickADozer", "CloseButton"));
+		Assert.False(dialogs.is_dialog_open("PickADozer"));
+		Assert.Equal(ScreenType.MachineSelect, Menus.CurrentScreen);
+		// Once closed, it does not come again.
+		tap(button("ScreenMachineSelect", "BackButton"));
+		tap(Play.hud_button("MachineSelectButton"));
+		Play.frames(60);
+		Assert.Equal(ScreenType.MachineSelect, Menus.CurrentScreen);
+		Assert.False(dialogs.is_dialog_open("PickADozer"));
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
