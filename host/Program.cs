@@ -6,7 +6,8 @@
 // --unit-tests runs the batch-mode start instead (Unity's -batchmode -executeMethod): a UnitTestRunner object.
 // The game's servers: the start runs their loopback stand-in (stubs/server/GameServer) for the run, its data in the
 // folder GAME_SERVER_DATA (default: a folder under the system temp dir), unless the setting GAME_SERVER names one; and
-// the time server's (stubs/server/NtpResponder) on a free port, unless NTP_SERVER or NTP_PORT is set.
+// the time server's (stubs/server/NtpResponder) on a free port, unless NTP_SERVER or NTP_PORT is set; and the feedback
+// mail server's (stubs/server/SmtpResponder) where the A/B values name it, unless FEEDBACK_MAIL_SERVER is set.
 // Exit code: 0, or 1 when the game logged an exception (or, with --unit-tests, an in-game unit test failed).
 using System;
 using System.Collections.Generic;
@@ -63,10 +64,11 @@ public static class Program
 			}
 		}
 		if (frames == int.MaxValue && seconds == float.MaxValue && scene != "UnitTests") frames = 600;
+		string server_data = Environment.GetEnvironmentVariable("GAME_SERVER_DATA") ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unity-standin", "server");
 		GameServer server = null;
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER")))
 		{
-			server = new GameServer(Environment.GetEnvironmentVariable("GAME_SERVER_DATA") ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unity-standin", "server"));
+			server = new GameServer(server_data);
 			server.Start(0);
 			Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
 		}
@@ -79,6 +81,14 @@ public static class Program
 			time_server = new NtpResponder();
 			Environment.SetEnvironmentVariable("NTP_PORT", time_server.Start(0).ToString());
 		}
+		// The feedback mail server that the dashboard's values name (localhost, its port and account): the loopback
+		// SmtpResponder, its mail in the server data's mail/, unless the setting FEEDBACK_MAIL_SERVER says one runs there.
+		SmtpResponder mail_server = null;
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("FEEDBACK_MAIL_SERVER")))
+		{
+			try { mail_server = SmtpResponder.StartServed(System.IO.Path.Combine(server_data, "mail")); }
+			catch (System.Net.Sockets.SocketException e) { Debug.Log("host: no feedback mail server: " + e.Message); }
+		}
 		start(scene, accept_terms);
 		if (scene == "UnitTests" && UnityEngine.Object.FindObjectOfType(typeof(MonoBehaviour)) == null)
 		{
@@ -88,6 +98,7 @@ public static class Program
 		Engine.Run(frames, seconds);
 		server?.Stop();
 		time_server?.Stop();
+		mail_server?.Stop();
 		Debug.Log("host: ran " + Time.frameCount + " frames, " + Debug.ErrorCount + " errors, " + Debug.ExceptionCount + " exceptions");
 		// The in-game unit tests fail the run when one of them failed.
 		object failed_tests = scene == "UnitTests" ? Type.GetType("UnitTest.UnitTestManager, Game")?.GetProperty("FailedTestCount")?.GetValue(null) : null;

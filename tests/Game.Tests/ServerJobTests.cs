@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using CyleBex.Sweepstakes;
@@ -369,7 +370,16 @@ public class ServerJobTests : IDisposable
 	[Fact]
 	public void the_feedback_screen_opens_from_the_settings_and_its_send_reaches_the_feedback_mailer()
 	{
-		Assert.Equal("InvalidFeedbackBody InvalidSenderEmail SendFailed", (string)FreshStart.run(typeof(ServerJobTests), nameof(send_feedback), device("phone")));
+		// The feedback mail server that the dashboard's values name runs on loopback.
+		string mail = Path.Combine(m_folder, "server", "mail");
+		using (SmtpResponder.StartServed(mail))
+			Assert.Equal("InvalidFeedbackBody InvalidSenderEmail Valid", (string)FreshStart.run(typeof(ServerJobTests), nameof(send_feedback), device("phone")));
+		// The mail holds the player's text, the screen's report after the separator (quoted-printable), and the files.
+		string sent = File.ReadAllText(Assert.Single(Directory.GetFiles(mail, "*.eml")));
+		string text = Regex.Replace(sent.Replace("=\r\n", ""), "=([0-9A-F]{2})", m => ((char)Convert.ToByte(m.Groups[1].Value, 16)).ToString());
+		Assert.Contains("The pusher stopped." + UserFeedback.SEPARATOR + "Global Data:", text);
+		foreach (string file in new[] { "CoinDozerSave.json", "ABVariables.json", "ABVariables.Cached.json", "manifest.json" })
+			Assert.Contains("name=" + file, sent);
 	}
 
 	public static object send_feedback(string data)
@@ -396,7 +406,6 @@ public class ServerJobTests : IDisposable
 		click("ErrorButton");
 		GameObject.Find("Email").GetComponent<UIInput>().value = "player@example.com";
 		click("SendButton");
-		// No mail server is set up (the Feedback.Sender* A/B values are empty): the mail cannot go out.
 		wait(() => results.Count == 3, 30f, "the send ended");
 		Assert.Equal(0, Debug.ExceptionCount);
 		return string.Join(" ", results);
