@@ -97,6 +97,7 @@ public class EventAndFieldDataTests
 		string data = Play.new_data();
 		FreshStart.run(typeof(EventAndFieldDataTests), nameof(claim_a_crafting_chest), data);
 		FreshStart.run(typeof(EventAndFieldDataTests), nameof(crafting_event_on), data);
+		FreshStart.run(typeof(EventAndFieldDataTests), nameof(claim_the_event_tiers), data);
 		// After the event's end date (stubs/Leanplum/LeanplumVariables.json), by the game's clock, its claim phase; after
 		// its claim end date, it is over.
 		File.WriteAllText(Path.Combine(data, "GCDateTime.txt"), "2100-01-01T12:00:00Z");
@@ -148,6 +149,68 @@ public class EventAndFieldDataTests
 		Assert.Equal(0, Debug.ExceptionCount);
 		Engine.Quit();
 		return null;
+	}
+
+	/// <summary>
+	/// The player buys the event's two tier chests with keys on the crafting screen and claims each: the keys are spent,
+	/// the chest's coins and prize land, and the chest flies to the event's bar, after which the screen takes taps again
+	/// (the back button too). The second tier brings the grand prize dialog, which unlocks the frost coin.
+	/// </summary>
+	public static object claim_the_event_tiers(string data)
+	{
+		Play.start_to_machine(data);
+		CraftingEventManager crafting_event = CraftingEventManager.Instance;
+		GameObject frost_coin = MachineProxy.CurrentMachine.get_coin_prefab_from_type("InstantBoostFrost");
+		Assert.False(FeaturePrerequisite.are_feature_prerequisites_met(frost_coin));
+		UICamera.Click(Play.hud_button("CraftingButton"));
+		Play.frames(2);
+		claim_event_tier(3, 2, 0, 20, 40);
+		Assert.False(crafting_event.ChestPurchaseBusy);
+		Assert.Null(GameObject.Find("DialogCraftingEventGrandPrize"));
+		claim_event_tier(5, 3, 1, 40, 80);
+		Play.until(() => GameObject.Find("DialogCraftingEventGrandPrize") != null, 5f, "the grand prize dialog");
+		Assert.True(FeaturePrerequisite.are_feature_prerequisites_met(frost_coin));
+		UICamera.Click(GameObject.Find("DialogCraftingEventGrandPrize").transform.Find("CloseButton").gameObject);
+		Play.frames(2);
+		Assert.False(crafting_event.ChestPurchaseBusy);
+		Assert.True(MonoBehaviourSingleton<HardwareButtonInputManager>.Instance.AreHardwareButtonsEnabled);
+		Assert.True(MonoBehaviourSingleton<CraftingManager>.Instance.CraftingScreenShowing);
+		UICamera.Click(MonoBehaviourSingleton<DialogManager>.Instance.get_dialog("CraftingScreen").transform.Find("CloseButton").gameObject);
+		Play.frames(2);
+		Assert.Equal(0, MonoBehaviourSingleton<DialogManager>.Instance.NumDialogs);
+		Assert.Equal(0, Debug.ExceptionCount);
+		Engine.Quit();
+		return null;
+	}
+
+	/// <summary>The player, given the tier's keys, taps the event chest on the crafting screen, opens and claims it.</summary>
+	private static void claim_event_tier(int event_keys, int common_keys, int uncommon_keys, int coins_min, int coins_max)
+	{
+		PlayerResourceManager resources = MonoBehaviourSingleton<PlayerResourceManager>.Instance;
+		resources.add_amount(PlayerResourceType.CraftingItemSpecialEvent, event_keys, PlayerResourceChangeType.Debug);
+		resources.add_amount(PlayerResourceType.CraftingItemCommon, common_keys, PlayerResourceChangeType.Debug);
+		resources.add_amount(PlayerResourceType.CraftingItemUncommon, uncommon_keys, PlayerResourceChangeType.Debug);
+		int[] keys = held_keys();
+		int coins = basic_coins_on_field();
+		int prizes = MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count(i => i is ItemTypePrize);
+		UICamera.Click(MonoBehaviourSingleton<DialogManager>.Instance.get_dialog("CraftingScreen").transform.Find("SpecialEventChestButton").gameObject);
+		Assert.Equal(new[] { keys[0] - event_keys, keys[1] - common_keys, keys[2] - uncommon_keys }, held_keys());
+		Play.until(() => GameObject.Find("RewardedChestScreen") != null, 5f, "the event chest");
+		Transform chest = GameObject.Find("RewardedChestScreen").transform;
+		UICamera.Click(chest.Find("OpenButton").gameObject);
+		Play.frames(10);
+		UICamera.Click(chest.Find("ClaimButton").gameObject);
+		Play.frames(2);
+		Assert.False(MonoBehaviourSingleton<HardwareButtonInputManager>.Instance.AreHardwareButtonsEnabled);
+		RewardedChestManager chests = MonoBehaviourSingleton<RewardedChestManager>.Instance;
+		Play.until(() => MonoBehaviourSingleton<HardwareButtonInputManager>.Instance.AreHardwareButtonsEnabled && !chests.RewardsAreSpawning && !chests.HasPendingRewards, 10f, "the event chest claimed");
+		Assert.InRange(basic_coins_on_field() - coins, coins_min, coins_max);
+		Assert.Equal(prizes + 1, MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count(i => i is ItemTypePrize));
+	}
+
+	private static int[] held_keys()
+	{
+		return new[] { Play.amount(PlayerResourceType.CraftingItemSpecialEvent), Play.amount(PlayerResourceType.CraftingItemCommon), Play.amount(PlayerResourceType.CraftingItemUncommon) };
 	}
 
 	public static object crafting_event_phase(string data)
