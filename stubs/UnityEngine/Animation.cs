@@ -1,6 +1,7 @@
 // Stand-in for Unity's animation types (the engine is not here): Animation plays its clips' states in game time
 // (Time.time): a playing state stays playing for its clip's length (divided by its speed), or for ever when it
-// loops; nothing is sampled onto the objects but by AnimationClip.SampleAnimation (Transform curves). The engine sends
+// loops; nothing is sampled onto the objects but by AnimationClip.SampleAnimation (Transform curves) and a playing
+// clip's GameObject active curves, which the engine applies as it sends the clip's events. The engine sends
 // a playing clip's animation events to the animated object's scripts in the frame its time passes them (forward, in
 // reverse, and in each turn of a loop), and a clip's last ones when it ends. Animator keeps its parameters and the
 // state last played.
@@ -107,6 +108,18 @@ namespace UnityEngine
         public void ClearCurves() { m_curves = new List<Binding>(); }
         public void EnsureQuaternionContinuity() { }
 
+        /// Sets the active state of the objects (by path) that the clip's GameObject m_IsActive curves animate, at the
+        /// given time, as a playing clip does.
+        internal void SampleActive(GameObject go, float time)
+        {
+            foreach (Binding b in m_curves)
+            {
+                if (b.type != typeof(GameObject) || b.property != "m_IsActive" || b.curve == null) continue;
+                Transform t = string.IsNullOrEmpty(b.path) ? go.transform : go.transform.Find(b.path);
+                if (t != null) t.gameObject.SetActive(b.curve.Evaluate(time) > 0.5f);
+            }
+        }
+
         /// Applies the clip's Transform curves (localPosition/localScale/localEulerAngles .x/.y/.z, Unity's m_ names
         /// too) at the given time to the object and its children by path; other curves are not applied.
         public void SampleAnimation(GameObject go, float time)
@@ -204,6 +217,7 @@ namespace UnityEngine
             WrapMode w = EffectiveWrap;
             bool loops = (w == WrapMode.Loop || w == WrapMode.PingPong) && len > 0f;
             if (!loops) to = Math.Max(0f, Math.Min(to, len));
+            m_clip.SampleActive(go, loops ? to % len : to);
             var due = new List<KeyValuePair<float, AnimationEvent>>();
             foreach (AnimationEvent e in m_clip.events)
             {

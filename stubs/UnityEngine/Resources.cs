@@ -130,7 +130,8 @@ namespace UnityEngine
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
 
         /// An animation clip from Resources/<path>.json: {"length": seconds, "wrapMode": "Loop", "events": [{"time",
-        /// "functionName", "stringParameter", "floatParameter", "intParameter"}]} (its curves are art, not here).
+        /// "functionName", "stringParameter", "floatParameter", "intParameter"}], "active": {"child/path": [[time, 0|1]]}}
+        /// (its other curves are art, not here).
         private static AnimationClip MakeClip(string file)
         {
             using JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file));
@@ -147,6 +148,11 @@ namespace UnityEngine
                     floatParameter = e.TryGetProperty("floatParameter", out v) ? v.GetSingle() : 0f,
                     intParameter = e.TryGetProperty("intParameter", out v) ? v.GetInt32() : 0,
                 }).ToArray();
+            // An object's active state over the clip (Unity's GameObject m_IsActive curve): [time, 0 or 1] keys.
+            if (root.TryGetProperty("active", out value))
+                foreach (JsonProperty path in value.EnumerateObject())
+                    clip.SetCurve(path.Name, typeof(GameObject), "m_IsActive", new AnimationCurve(path.Value.EnumerateArray()
+                        .Select(k => new Keyframe(k[0].GetSingle(), k[1].GetSingle())).ToArray()));
             return clip;
         }
 
