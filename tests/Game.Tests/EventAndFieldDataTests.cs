@@ -117,11 +117,7 @@ public class EventAndFieldDataTests
 		UICamera.Click(Play.hud_button("CraftingButton"));
 		Play.frames(2);
 		UICamera.Click(MonoBehaviourSingleton<DialogManager>.Instance.get_dialog("CraftingScreen").transform.Find("BoostChestButton").gameObject);
-		Play.until(() => GameObject.Find("RewardedChestScreen") != null, 5f, "the chest");
-		Transform chest = GameObject.Find("RewardedChestScreen").transform;
-		UICamera.Click(chest.Find("OpenButton").gameObject);
-		Play.frames(10);
-		UICamera.Click(chest.Find("ClaimButton").gameObject);
+		Play.open_and_claim_chest("the chest");
 		Play.frames(120);
 		Assert.Equal(EventContentManager.EventContentPhase.Inactive, CraftingEventManager.Instance.CurrentPhase);
 		Assert.Equal(0, Debug.ExceptionCount);
@@ -195,11 +191,7 @@ public class EventAndFieldDataTests
 		int prizes = MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count(i => i is ItemTypePrize);
 		UICamera.Click(MonoBehaviourSingleton<DialogManager>.Instance.get_dialog("CraftingScreen").transform.Find("SpecialEventChestButton").gameObject);
 		Assert.Equal(new[] { keys[0] - event_keys, keys[1] - common_keys, keys[2] - uncommon_keys }, held_keys());
-		Play.until(() => GameObject.Find("RewardedChestScreen") != null, 5f, "the event chest");
-		Transform chest = GameObject.Find("RewardedChestScreen").transform;
-		UICamera.Click(chest.Find("OpenButton").gameObject);
-		Play.frames(10);
-		UICamera.Click(chest.Find("ClaimButton").gameObject);
+		Play.open_and_claim_chest("the event chest");
 		Play.frames(2);
 		Assert.False(MonoBehaviourSingleton<HardwareButtonInputManager>.Instance.AreHardwareButtonsEnabled);
 		RewardedChestManager chests = MonoBehaviourSingleton<RewardedChestManager>.Instance;

@@ -158,11 +158,7 @@ public class FeatureTests
 		// The tier's chest: opened and claimed, it spawns its coins on the machine.
 		int on_field = MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count;
 		UICamera.Click(screen.Find("ClaimButton").gameObject);
-		Play.frames(2);
-		Transform chest = dialog("RewardedChestScreen");
-		UICamera.Click(chest.Find("OpenButton").gameObject);
-		Play.frames(10);
-		UICamera.Click(chest.Find("ClaimButton").gameObject);
+		Play.open_and_claim_chest("the quest chest");
 		Play.frames(600);
 		Assert.Equal(1, quests.ActiveTier);
 		Assert.True(MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count > on_field);

@@ -120,6 +120,16 @@ public static class Play
 		while (progression.CurrentLevel < level) progression.add_xp(progression.NextLevelXPRequirement - progression.CurrentXP);
 	}
 
+	/// <summary>The player opens the rewarded chest screen that comes, then claims what it shows.</summary>
+	public static void open_and_claim_chest(string what)
+	{
+		until(() => GameObject.Find("RewardedChestScreen") != null, 10f, what);
+		Transform chest = GameObject.Find("RewardedChestScreen").transform;
+		UICamera.Click(chest.Find("OpenButton").gameObject);
+		frames(10);
+		UICamera.Click(chest.Find("ClaimButton").gameObject);
+	}
+
 	/// <summary>The HUD's button of that name.</summary>
 	public static GameObject hud_button(string name)
 	{

@@ -89,11 +89,7 @@ public class ScratchOffTests
 		// The tier reached: its chest, opened and claimed, spawns its coins on the machine.
 		int on_field = MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count;
 		UICamera.Click(GameObject.Find("ReplayOptions").transform.Find("ClaimButton").gameObject);
-		Play.until(() => dialogs.is_dialog_open("RewardedChest"), 10f, "the chest screen");
-		Transform screen = GameObject.Find("RewardedChestScreen").transform;
-		UICamera.Click(screen.Find("OpenButton").gameObject);
-		Play.frames(10);
-		UICamera.Click(screen.Find("ClaimButton").gameObject);
+		Play.open_and_claim_chest("the chest screen");
 		Play.until(() => !Menus.IsScreenLocked, 30f, "the rewards spawned");
 		Assert.Equal(1, MonoBehaviourSingleton<RewardedChestManager>.Instance.get_chest(RewardedChestSource.ScratchOff, "Tier1").TimesCollected);
 		Assert.True(MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count > on_field);
