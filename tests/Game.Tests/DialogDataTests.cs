@@ -11,13 +11,6 @@ public class DialogDataTests
 {
 	private static DialogManager dialogs() { return MonoBehaviourSingleton<DialogManager>.Instance; }
 
-	/// <summary>The object of that name under the root, inactive ones too.</summary>
-	private static GameObject child(GameObject root, string name)
-	{
-		GameObject found = root.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).FirstOrDefault(go => go.name == name || go.name == name + "(Clone)");
-		Assert.True(found != null, name + " not under " + root.name);
-		return found;
-	}
 
 	[Fact]
 	public void a_player_short_of_dollars_is_offered_a_dollar_pack_after_the_free_videos() { FreshStart.run(typeof(DialogDataTests), nameof(quick_iap), Play.new_data()); }
@@ -33,7 +26,7 @@ public class DialogDataTests
 		{
 			if (i > 0)
 			{
-				UICamera.Click(child(dialogs().get_dialog("NotEnoughCurrency").gameObject, "CloseButton"));
+				UICamera.Click(Play.child(dialogs().get_dialog("NotEnoughCurrency").gameObject, "CloseButton"));
 				Play.frames(30);
 			}
 			UICamera.Click(Play.hud_button("DailyQuestButton"));
@@ -44,7 +37,7 @@ public class DialogDataTests
 		}
 		Assert.Equal(NotEnoughCurrencyDialogManager.ButtonType.QuickIAP, not_enough.ActiveButton);
 		// The pack that covers the quest's cost; the store answers unpaid: nothing is granted.
-		GameObject pack = child(dialogs().get_dialog("NotEnoughCurrency").gameObject, "Buy" + not_enough.QuickIAPProduct);
+		GameObject pack = Play.child(dialogs().get_dialog("NotEnoughCurrency").gameObject, "Buy" + not_enough.QuickIAPProduct);
 		UICamera.Click(pack);
 		Play.frames(2);
 		Assert.Equal(StatusMessage.PURCHASED_CANCELLED_TEXT, NamedValueRegistry.Root.get_named_value_data_as_string("StatusText"));
@@ -81,7 +74,7 @@ public class DialogDataTests
 		Play.until(() => !DialogWelcomeBack.DisableBackButton, 10f, "welcome back loaded");
 		int spins = Play.amount(PlayerResourceType.SpinWheelSpins);
 		// The content's button plays the wheel's video to its end: a spin is paid and the dialog closes.
-		UICamera.Click(child(GameObject.Find("DialogWelcomeBack"), "ButtonSpinWheelVideo"));
+		UICamera.Click(Play.child(GameObject.Find("DialogWelcomeBack"), "ButtonSpinWheelVideo"));
 		Play.until(() => !DialogWelcomeBack.IsDisplayed, 5f, "welcome back closed");
 		Assert.Equal(spins + 1, Play.amount(PlayerResourceType.SpinWheelSpins));
 		Assert.Equal(0, Debug.ExceptionCount);
@@ -105,7 +98,7 @@ public class DialogDataTests
 		Play.close_tutorials();
 		while (dialogs().NumDialogs > 0)
 		{
-			UICamera.Click(child(dialogs().get_dialog(dialogs().NumDialogs - 1).gameObject, "CloseButton"));
+			UICamera.Click(Play.child(dialogs().get_dialog(dialogs().NumDialogs - 1).gameObject, "CloseButton"));
 			Play.close_tutorials();
 		}
 		int limit_bonus = MonoBehaviourSingleton<LevelBonusManager>.Instance.RegenLimitBonus;
@@ -122,11 +115,11 @@ public class DialogDataTests
 		// "Later" closes the prompt, and the next reward asks again; "Rate" opens the store page, and the next asks nothing.
 		regen_limit_reward();
 		Assert.True(dialogs().is_dialog_open("RateUs"));
-		UICamera.Click(child(dialogs().get_dialog("RateUs").gameObject, "LaterButton"));
+		UICamera.Click(Play.child(dialogs().get_dialog("RateUs").gameObject, "LaterButton"));
 		Play.frames(2);
 		Assert.False(dialogs().is_dialog_open("RateUs"));
 		regen_limit_reward();
-		UICamera.Click(child(dialogs().get_dialog("RateUs").gameObject, "RateButton"));
+		UICamera.Click(Play.child(dialogs().get_dialog("RateUs").gameObject, "RateButton"));
 		Play.frames(2);
 		Assert.False(dialogs().is_dialog_open("RateUs"));
 		regen_limit_reward();

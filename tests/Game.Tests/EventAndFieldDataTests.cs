@@ -20,21 +20,16 @@ public class EventAndFieldDataTests
 		UICamera.Click(menu.transform.Find("DebugButton").gameObject);
 	}
 
-	private static int basic_coins_on_field()
-	{
-		return MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count(i => i is Coin coin && coin.GroupId == "Basic");
-	}
-
 	[Fact]
 	public void a_coin_wave_lays_its_coins_on_the_field() { FreshStart.run(typeof(EventAndFieldDataTests), nameof(coin_wave), Play.new_data()); }
 
 	public static object coin_wave(string data)
 	{
 		Play.start_to_machine(data);
-		int coins = basic_coins_on_field();
+		int coins = Play.basic_coins_on_field();
 		debug_menu("[Machine]", "Coin Wave");
 		Play.frames(2);
-		Assert.Equal(coins + 3, basic_coins_on_field());
+		Assert.Equal(coins + 3, Play.basic_coins_on_field());
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
@@ -187,7 +182,7 @@ public class EventAndFieldDataTests
 		resources.add_amount(PlayerResourceType.CraftingItemCommon, common_keys, PlayerResourceChangeType.Debug);
 		resources.add_amount(PlayerResourceType.CraftingItemUncommon, uncommon_keys, PlayerResourceChangeType.Debug);
 		int[] keys = held_keys();
-		int coins = basic_coins_on_field();
+		int coins = Play.basic_coins_on_field();
 		int prizes = MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count(i => i is ItemTypePrize);
 		UICamera.Click(MonoBehaviourSingleton<DialogManager>.Instance.get_dialog("CraftingScreen").transform.Find("SpecialEventChestButton").gameObject);
 		Assert.Equal(new[] { keys[0] - event_keys, keys[1] - common_keys, keys[2] - uncommon_keys }, held_keys());
@@ -196,7 +191,7 @@ public class EventAndFieldDataTests
 		Assert.False(MonoBehaviourSingleton<HardwareButtonInputManager>.Instance.AreHardwareButtonsEnabled);
 		RewardedChestManager chests = MonoBehaviourSingleton<RewardedChestManager>.Instance;
 		Play.until(() => MonoBehaviourSingleton<HardwareButtonInputManager>.Instance.AreHardwareButtonsEnabled && !chests.RewardsAreSpawning && !chests.HasPendingRewards, 10f, "the event chest claimed");
-		Assert.InRange(basic_coins_on_field() - coins, coins_min, coins_max);
+		Assert.InRange(Play.basic_coins_on_field() - coins, coins_min, coins_max);
 		Assert.Equal(prizes + 1, MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count(i => i is ItemTypePrize));
 	}
 

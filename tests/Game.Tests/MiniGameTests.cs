@@ -152,8 +152,7 @@ public class MiniGameTests
 		to_casino(data);
 		MiniGameGamblers chance_chip = (MiniGameGamblers)MonoBehaviourSingleton<MiniGameManager>.Instance.get_mini_game_by_name("ChanceChip");
 		MiniGameSlots slots = (MiniGameSlots)MonoBehaviourSingleton<MiniGameManager>.Instance.get_mini_game_by_name("SlotMachine");
-		ItemStorage storage = MonoBehaviourSingleton<ItemStorage>.Instance;
-		int coins = storage.CollectablesOnField.Count(item => item.GroupId == "Basic");
+		int coins = Play.basic_coins_on_field();
 		// A gambler chip reaches the pit: the chance-chip box opens.
 		Coin chip = Coin.spawn(MachineProxy.CurrentMachine.get_coin_prefab_from_type("Gambler"), new Vector3(0f, 0.3f, 0.5f), Quaternion.identity, Coin.CoinSpawnType.Normal);
 		Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(), chip);
@@ -171,7 +170,7 @@ public class MiniGameTests
 		Play.until(() => !chance_chip.IsGameShowing, 5f, "the reward's fly-off");
 		Assert.False(chance_chip.HasPendingReward);
 		if (string.IsNullOrEmpty(amount)) Play.until(() => slots.IsGameShowing && slots.ConsumableCount == 1, 10f, "the slots with a spin");
-		else Play.until(() => storage.CollectablesOnField.Count(item => item.GroupId == "Basic") == coins + int.Parse(amount), 30f, "the coin shower");
+		else Play.until(() => Play.basic_coins_on_field() == coins + int.Parse(amount), 30f, "the coin shower");
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}

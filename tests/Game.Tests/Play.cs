@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -128,6 +129,20 @@ public static class Play
 		UICamera.Click(chest.Find("OpenButton").gameObject);
 		frames(10);
 		UICamera.Click(chest.Find("ClaimButton").gameObject);
+	}
+
+	/// <summary>The machine's basic coins on the field.</summary>
+	public static int basic_coins_on_field()
+	{
+		return MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count(item => item is Coin coin && coin.GroupId == "Basic");
+	}
+
+	/// <summary>The object of that name (or its instance's) under the root, inactive ones too.</summary>
+	public static GameObject child(GameObject root, string name)
+	{
+		GameObject found = root.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).FirstOrDefault(go => go.name == name || go.name == name + "(Clone)");
+		Assert.True(found != null, name + " not under " + root.name);
+		return found;
 	}
 
 	/// <summary>The HUD's button of that name.</summary>

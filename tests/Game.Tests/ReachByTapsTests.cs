@@ -46,11 +46,6 @@ public class ReachByTapsTests
 		for (int i = 0; i < 10 && dialogs.NumDialogs > 0; i++) tap(dialogs.get_dialog(dialogs.NumDialogs - 1).transform.Find("CloseButton").gameObject);
 	}
 
-	private static int coins_on_field()
-	{
-		return MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count(item => item.GroupId == "Basic");
-	}
-
 	[Fact]
 	public void from_the_hud_the_machine_select_screen_opens_and_a_machine_above_the_players_level_does_nothing() { FreshStart.run(typeof(ReachByTapsTests), nameof(locked_machine), Play.new_data()); }
 
@@ -94,7 +89,7 @@ public class ReachByTapsTests
 			if (id != "RedBrick")
 			{
 				Assert.NotEmpty(MachineProxy.CurrentMachine.StartingBasicCoinLayoutData);
-				Assert.Equal(MachineProxy.CurrentMachine.StartingBasicCoinLayoutData.Length, coins_on_field());
+				Assert.Equal(MachineProxy.CurrentMachine.StartingBasicCoinLayoutData.Length, Play.basic_coins_on_field());
 			}
 			if (id == "Casino")
 			{
@@ -122,13 +117,13 @@ public class ReachByTapsTests
 		// The player drops a coin: the field is no longer the machine's first layout.
 		Play.touch(MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject);
 		Play.frames(30);
-		int on_field = coins_on_field();
+		int on_field = Play.basic_coins_on_field();
 		Assert.Equal(MachineProxy.CurrentMachine.StartingBasicCoinLayoutData.Length + 1, on_field);
 		select_machine("RedBrick");
 		select_machine("Jackpot");
 		Assert.Equal("Jackpot", MachineProxy.CurrentMachineIdentifier);
 		Assert.True(MachineProxy.IsMachineLoaded);
-		Assert.Equal(on_field, coins_on_field());
+		Assert.Equal(on_field, Play.basic_coins_on_field());
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
@@ -174,12 +169,18 @@ public class ReachByTapsTests
 	[Fact]
 	public void the_options_open_from_the_hud_and_from_them_the_feedback_screen_and_the_cloud_save_and_load() { with_server(nameof(options)); }
 
-	public static object options(string data)
+	/// <summary>The start with the device's account session begun, then the HUD's settings button.</summary>
+	private static DialogManager to_options(string data)
 	{
 		Play.start_to_machine(data);
 		Play.until(() => AccountsManagerCoinDozer.AccountSessionHasStarted, 30f, "the device's account session");
-		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
 		tap(Play.hud_button("SettingsButton"));
+		return MonoBehaviourSingleton<DialogManager>.Instance;
+	}
+
+	public static object options(string data)
+	{
+		DialogManager dialogs = to_options(data);
 		Assert.True(dialogs.is_dialog_open("Settings"));
 		tap(button("ScreenSettings", "FeedbackButton"));
 		Assert.True(dialogs.is_dialog_open("Feedback"));
@@ -203,10 +204,7 @@ public class ReachByTapsTests
 
 	public static object sign_in(string data)
 	{
-		Play.start_to_machine(data);
-		Play.until(() => AccountsManagerCoinDozer.AccountSessionHasStarted, 30f, "the device's account session");
-		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
-		tap(Play.hud_button("SettingsButton"));
+		DialogManager dialogs = to_options(data);
 		// The device has no Play Games service: its sign-in leaves the player signed out, its sign-out opens nothing,
 		// and its achievements and leaderboards tell the player so.
 		tap(button("ScreenSettings", "GooglePlayGamesButton"));

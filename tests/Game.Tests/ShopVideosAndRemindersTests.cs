@@ -25,11 +25,6 @@ public class ShopVideosAndRemindersTests
 		return found;
 	}
 
-	private static GameObject child(GameObject root, string name)
-	{
-		return root.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).First(go => go.name == name);
-	}
-
 	private static int coins { get { return Play.amount(PlayerResourceType.PrimaryCurrency); } }
 
 	[Fact]
@@ -123,7 +118,7 @@ public class ShopVideosAndRemindersTests
 			AdSystem.DebugFailIncentivized = false;
 		}
 		Assert.Equal(20, coins);
-		UICamera.Click(child(video_button.transform.parent.parent.gameObject, "CloseButton"));
+		UICamera.Click(Play.child(video_button.transform.parent.parent.gameObject, "CloseButton"));
 		Play.frames(2);
 		Assert.False(not_enough.IsDialogOpen);
 
@@ -187,7 +182,7 @@ public class ShopVideosAndRemindersTests
 		find("VolumeSlider").GetComponent<UISlider>().value = 0.3f;
 		UICamera.Click(find("NotificationsCheckbox"));
 		UICamera.Click(find("VibrationCheckbox"));
-		UICamera.Click(child(find("ScreenSettings"), "CloseButton"));
+		UICamera.Click(Play.child(find("ScreenSettings"), "CloseButton"));
 		Play.frames(2);
 		Assert.Equal(0, dialogs.NumDialogs);
 		Assert.False(NotificationsManager.Instance.NotificationsEnabled);
@@ -238,7 +233,7 @@ public class ShopVideosAndRemindersTests
 		Assert.Equal(0.3f, find("VolumeSlider").GetComponent<UISlider>().value, 3);
 		Assert.True(find("NotificationsCheckbox").GetComponent<UICheckbox>().isChecked);
 		Assert.True(find("VibrationCheckbox").GetComponent<UIToggle>().value);
-		UICamera.Click(child(find("ScreenSettings"), "CloseButton"));
+		UICamera.Click(Play.child(find("ScreenSettings"), "CloseButton"));
 		Play.frames(2);
 
 		// The player rated the game: it is not asked again.
