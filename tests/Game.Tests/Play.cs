@@ -15,12 +15,12 @@ public static class Play
 		return System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 	}
 
-	/// <summary>The start, with the player's data in the folder given.</summary>
-	public static void start(string data_path)
+	/// <summary>The start (of the scene given), with the player's data in the folder given.</summary>
+	public static void start(string data_path, string scene = "Loading")
 	{
 		Debug.WriteToConsole = false;
 		Application.persistentDataPath = data_path;
-		Program.start("Loading", true);
+		Program.start(scene, true);
 	}
 
 	/// <summary>
@@ -51,6 +51,12 @@ public static class Play
 	public static void start_to_machine(string data_path)
 	{
 		start(data_path);
+		to_machine();
+	}
+
+	/// <summary>The game, once started, up to a loaded machine, as start_to_machine.</summary>
+	public static void to_machine()
+	{
 		until_initialized();
 		frames(2);
 		if (DialogWelcomeBack.IsDisplayed)
