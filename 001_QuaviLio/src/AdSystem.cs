@@ -1548,6 +1548,7 @@ public class AdSystem : MonoBehaviour
 			s_internal_interstitial_listeners_added = true;
 			InternalInterstitial.on_show_event += on_internal_interstitial_shown_listener;
 			InternalInterstitial.on_dismiss_event += on_internal_interstitial_dismissed_listener;
+			InternalInterstitial.on_fail_event += on_internal_interstitial_failed_listener;
 		}
 
 		foreach(AdWrapperBase network in ad_system.GetComponents<AdWrapperBase>())
@@ -1645,6 +1646,15 @@ public class AdSystem : MonoBehaviour
 			return;
 		}
 
+		ad_system.ask_interstitial_networks(placement);
+	}
+
+	/// <summary>
+	/// The placement's waterfall once the game's own interstitials have shown none: the networks in their order
+	/// when the placement takes them, else the request fails.
+	/// </summary>
+	private void ask_interstitial_networks(string placement)
+	{
 		if(!placement.Contains(EXTERNAL_PLACEMENT_POSTFIX) || !AreNetworkAdsAllowed)
 		{
 			raise(OnInterstitialFailedEvent, INTERNAL_PROVIDER, placement);
@@ -1652,9 +1662,9 @@ public class AdSystem : MonoBehaviour
 			return;
 		}
 
-		ad_system.m_interstitial_placement = placement;
-		ad_system.m_interstitial_network_index = -1;
-		ad_system.ask_next_interstitial_network(NO_PROVIDER);
+		m_interstitial_placement = placement;
+		m_interstitial_network_index = -1;
+		ask_next_interstitial_network(NO_PROVIDER);
 	}
 
 	/// <summary>
@@ -2159,6 +2169,19 @@ public class AdSystem : MonoBehaviour
 		IsInterstitialActive = false;
 		raise(OnInterstitialDismissedEvent, INTERNAL_PROVIDER, interstitial.Identifier);
 		end_quit_request(false);
+	}
+
+	/// <summary>
+	/// The game's own interstitial could not show after all: the placement's waterfall goes on as after a network's
+	/// failure.
+	/// </summary>
+	private static void on_internal_interstitial_failed_listener(string placement)
+	{
+		AdSystem ad_system = get_instance();
+		if(ad_system != null)
+		{
+			ad_system.ask_interstitial_networks(placement);
+		}
 	}
 #endregion
 	[Serializable]

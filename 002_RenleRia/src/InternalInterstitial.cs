@@ -22,6 +22,11 @@ public abstract class InternalInterstitial
 	public static event Action<InternalInterstitial> on_dismiss_event;
 
 	/// <summary>
+	/// Raised with the placement's alias when an interstitial that the placement asked for could not show after all.
+	/// </summary>
+	public static event Action<string> on_fail_event;
+
+	/// <summary>
 	/// The name the interstitial goes by in the placements' waterfall lists.
 	/// </summary>
 	public abstract string Identifier { get; }
@@ -76,10 +81,14 @@ public abstract class InternalInterstitial
 	}
 
 	/// <summary>
-	/// Reports that the interstitial could not show for the placement (nothing in the game listens for it).
+	/// Reports that the interstitial could not show for the placement: raises on_fail_event.
 	/// </summary>
 	public void on_fail(string placement_alias, string placement_id)
 	{
+		if (on_fail_event != null)
+		{
+			on_fail_event(placement_alias);
+		}
 	}
 
 	/// <summary>

@@ -98,10 +98,11 @@ namespace UnityEngine
         public static void SetTouches(params Touch[] touches) { s_touches = touches != null ? (Touch[])touches.Clone() : new Touch[0]; }
         /// Stand-in extra: the acceleration that Input reports from now on; zero by default.
         public static void SetAcceleration(Vector3 acceleration) { s_acceleration = acceleration; }
-        /// Stand-in extra: the keys that Input reports released from now on (until set again), as a device's back or
-        /// menu button is; none by default.
-        public static void SetKeysUp(params KeyCode[] keys) { s_keys_up = keys != null ? (KeyCode[])keys.Clone() : new KeyCode[0]; }
+        /// Stand-in extra: the keys released now, as a device's back or menu button is, which Input reports released
+        /// in the next frame only, as Unity does; none by default.
+        public static void SetKeysUp(params KeyCode[] keys) { s_keys_up = keys != null ? (KeyCode[])keys.Clone() : new KeyCode[0]; s_keys_up_frame = Time.frameCount + 1; }
         private static KeyCode[] s_keys_up = new KeyCode[0];
+        private static int s_keys_up_frame;
 
         public static Touch[] touches { get { return (Touch[])s_touches.Clone(); } }
         public static int touchCount { get { return s_touches.Length; } }
@@ -131,7 +132,7 @@ namespace UnityEngine
         public static bool GetKey(string name) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
         public static bool GetKeyDown(string name) { return false; }
-        public static bool GetKeyUp(KeyCode key) { return Array.IndexOf(s_keys_up, key) >= 0; }
+        public static bool GetKeyUp(KeyCode key) { return Time.frameCount == s_keys_up_frame && Array.IndexOf(s_keys_up, key) >= 0; }
         public static bool GetKeyUp(string name) { return false; }
         public static bool GetButton(string buttonName) { return false; }
         public static bool GetButtonDown(string buttonName) { return false; }

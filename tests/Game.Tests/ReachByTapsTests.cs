@@ -8,7 +8,7 @@ using Xunit;
 /// <summary>
 /// B14: from the start, a player reaches each screen and each machine by taps alone: the HUD's machine select screen
 /// and its machines, the Jackpot machine again, the shop, the options with the feedback screen and the cloud
-/// buttons, and the quit prompt of the device's back button.
+/// buttons, and the quit prompt of the device's back button, with the interstitials asked on the way (none fills).
 /// </summary>
 public class ReachByTapsTests
 {
@@ -256,29 +256,43 @@ public class ReachByTapsTests
 	}
 
 	[Fact]
-	public void the_back_button_opens_the_quit_prompt_which_closes_or_quits_the_game() { FreshStart.run(typeof(ReachByTapsTests), nameof(quit_prompt), Play.new_data()); }
+	public void the_back_button_opens_the_quit_prompt_which_closes_or_quits_the_game_and_interstitials_without_fill_let_play_go_on() { FreshStart.run(typeof(ReachByTapsTests), nameof(quit_prompt), Play.new_data()); }
 
 	/// <summary>The player presses and lets go of the device's back button.</summary>
 	private static void back_button()
 	{
 		Input.SetKeysUp(KeyCode.Escape);
-		Engine.RunFrame();
-		Input.SetKeysUp();
 		Play.frames(30);
 	}
 
 	public static object quit_prompt(string data)
 	{
+		List<string> asked = new List<string>();
+		AdSystem.OnInterstitialFailedEvent += (provider, placement) => asked.Add(placement);
 		Play.start_to_machine(data);
 		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		// After a first coin, the shop's exit, a new session and idle time each ask the ad networks, which have none.
+		GameObject drop = MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject;
+		Play.touch(drop);
+		tap(Play.hud_button("CoinShopButton"));
+		tap(button("DialogShop", "CloseButton"));
+		Engine.Pause(true);
+		Engine.Pause(false);
+		Play.frames(92 * 60);
+		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
+		Play.touch(drop);
+		Assert.Equal(coins - 1, Play.amount(PlayerResourceType.PrimaryCurrency));
 		back_button();
 		Assert.True(dialogs.is_dialog_open(Menus.EXIT_PROMPT_DIALOG_NAME));
 		tap(button("ScreenExit", "CloseButton"));
 		Assert.False(dialogs.is_dialog_open(Menus.EXIT_PROMPT_DIALOG_NAME));
 		Assert.False(Engine.QuitRequested);
 		back_button();
+		// The quit's waterfall (as the A/B values name it) first offers the bonus mode, which has no offer to show.
+		InternalInterstitialAdapter.add_placement("game_quit", new[] { "BonusMode" });
 		tap(button("ScreenExit", "YesButton"));
 		Assert.True(Engine.QuitRequested);
+		Assert.Equal(new[] { "ShopExitInterstitial", "LaunchInterstitial", "IdleInterstitial", "game_quit" }.Select(p => p + "_internal_external"), asked);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
