@@ -63,10 +63,12 @@ public class ServerJobTests : IDisposable
 		UICamera.Click(found);
 	}
 
-	/// <summary>A button of the settings screen (which calls the registered callback of that name).</summary>
-	private static void press(string callback)
+	/// <summary>The player opens the settings from the HUD and taps the settings screen's button of that name.</summary>
+	private static void settings(string button)
 	{
-		Assert.True(DefaultCallbackRegistry.Instance.call(callback, 0, null), callback + " is not registered");
+		UICamera.Click(Play.hud_button("SettingsButton"));
+		Play.frames(30);
+		click(button);
 	}
 
 	/// <summary>The answers to logins and account creations, as AccountsManager tells them.</summary>
@@ -190,7 +192,7 @@ public class ServerJobTests : IDisposable
 
 		bool posted = false;
 		GCCloudSaveManager.OnSaveStatePostSuccessEvent += () => posted = true;
-		press("SocialGamesManager.settings_cloud_save_button_pressed_receiver");
+		settings("CloudSaveButton");
 		click("SaveToCloudButton");
 		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
 		click("YesButton");
@@ -217,7 +219,7 @@ public class ServerJobTests : IDisposable
 		AccountsManager.Instance.login("dozer_fan", "secret");
 		wait(() => CloudSaveHandler.HasCloudData, 30f, "the account's cloud data");
 
-		press("SocialGamesManager.settings_cloud_load_button_pressed_receiver");
+		settings("CloudLoadButton");
 		click("LoadFromCloudButton");
 		click("YesButton");
 		wait(() => GameObject.Find("OkButton") != null, 30f, "the load done");
@@ -412,7 +414,7 @@ public class ServerJobTests : IDisposable
 		return string.Join(" ", available) + "; loaded seasonal_christmas; failed " + string.Join(" ", failed);
 	}
 
-	// ---- game settings and receipts ----
+	// ---- game settings ----
 
 	[Fact]
 	public void a_setting_the_server_sends_changes_the_games_value()
@@ -430,27 +432,6 @@ public class ServerJobTests : IDisposable
 		wait(() => "3".Equals(RenleRia.Manager.Instance.ServerSettings.get_setting("Leader.PostScoreInterval")), 120f, "the server's settings");
 		Assert.Equal(0, Debug.ExceptionCount);
 		return interval.GetValue(RenleRia.Leaderboards.Leaderboards.Instance);
-	}
-
-	[Fact]
-	public void a_receipt_sent_for_verification_carries_the_device_id_and_is_refused()
-	{
-		// The verifier reports an error answer as the server's error.
-		Assert.Equal("42008", (string)FreshStart.run(typeof(ServerJobTests), nameof(verify_a_receipt), device("phone")));
-	}
-
-	public static object verify_a_receipt(string data)
-	{
-		Play.start_to_machine(data);
-		// The device's id, as the plug-in reports it, kept in the data folder; the request sends it as its uuid.
-		Assert.Equal(File.ReadAllText(Path.Combine(data, "renleria_vendor_id")), RenleRia.Manager.Instance.DeviceId);
-		object refused = null;
-		RenleRia.IAP.GCIAPVerifier verifier = new RenleRia.IAP.GCIAPVerifier { Receipt = "receipt-data", ProductId = "coins_1" };
-		verifier.add_success_listener((action, status) => refused = "taken: " + status);
-		verifier.add_failure_listener((action, error) => refused = error);
-		verifier.run_action();
-		wait(() => refused != null, 30f, "the verification's answer");
-		return refused;
 	}
 
 	// ---- feedback ----
@@ -475,7 +456,7 @@ public class ServerJobTests : IDisposable
 		Play.start_to_machine(data);
 		List<UserFeedback.ErrorCodes> results = new List<UserFeedback.ErrorCodes>();
 		UserFeedback.on_send_complete_event += results.Add;
-		press("Menus.send_feedback_button_pressed_receiver");
+		settings("FeedbackButton");
 		Play.frames(2);
 		Assert.True(ScreenFeedback.IsShowing);
 

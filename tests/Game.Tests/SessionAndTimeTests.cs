@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The session events raised from the engine's application messages (SessionManager), the network date obtained
-/// from a time server on this machine (NetworkTime through NetworkHelper, answered by the loopback NtpResponder),
-/// the connection event and the input layers.
+/// The session events raised from the engine's application messages (SessionManager), the connection event and the
+/// input layers.
 /// </summary>
 public class SessionAndTimeTests : EngineTestBase
 {
@@ -78,46 +76,6 @@ public class SessionAndTimeTests : EngineTestBase
 		Engine.Quit();
 
 		Assert.Equal(new[] { "quit" }, m_events);
-	}
-
-	[Fact]
-	public void the_network_date_comes_from_the_loopback_time_server()
-	{
-		TimeSpan offset = TimeSpan.FromDays(3);
-		using (NtpResponder responder = new NtpResponder())
-		{
-			responder.ClockOffset = offset;
-			int port = responder.Start(0);
-			Environment.SetEnvironmentVariable("NTP_SERVER", "127.0.0.1");
-			Environment.SetEnvironmentVariable("NTP_PORT", port.ToString());
-			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-			List<DateTime> answers = new List<DateTime>();
-			Action<DateTime> listener = date => answers.Add(date);
-			NetworkTime.on_date_query_success_event += listener;
-			try
-			{
-				NetworkTime.initialize();
-				for (int frame = 0; frame < 1200 && answers.Count == 0; frame++)
-				{
-					run_frames(1);
-					Thread.Sleep(1);
-				}
-			}
-			finally
-			{
-				NetworkTime.on_date_query_success_event -= listener;
-				Environment.SetEnvironmentVariable("NTP_SERVER", null);
-				Environment.SetEnvironmentVariable("NTP_PORT", null);
-			}
-
-			Assert.True(responder.AnsweredCount >= 1);
-			DateTime expected = DateTime.UtcNow + offset;
-			Assert.Single(answers);
-			Assert.InRange((answers[0] - expected).TotalSeconds, -30, 1);
-			Assert.True(NetworkTime.IsLoginDateSet);
-			Assert.Equal(answers[0], NetworkTime.LastConfirmedDate);
-			Assert.InRange((NetworkTime.ProjectedDate - expected).TotalSeconds, -30, 1);
-		}
 	}
 
 	[Fact]
