@@ -303,10 +303,14 @@ public sealed partial class GameServer
         };
     }
 
+    /// The prize tiers; once drawn, only those with a winner (the game shows each listed tier's first winner).
     private JsonArray describe_tiers(Drawing drawing, JsonArray tiers)
     {
         var described = new JsonArray();
-        for (int tier = 0; tier < TIER_NAMES.Length; tier++) described.Add(describe_tier(drawing, tiers, tier));
+        for (int tier = 0; tier < TIER_NAMES.Length; tier++)
+        {
+            if (tiers == null || ((JsonArray)tiers[tier]).Count > 0) described.Add(describe_tier(drawing, tiers, tier));
+        }
         return described;
     }
 

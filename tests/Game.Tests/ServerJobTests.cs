@@ -241,8 +241,8 @@ public class ServerJobTests : IDisposable
 	[Fact]
 	public void the_daily_entry_is_claimed_once_named_and_the_next_day_the_winner_claims_the_prize()
 	{
-		// Three players enter the day's drawing.
-		foreach (string player in new[] { "tablet", "laptop", "phone" })
+		// Two players enter the day's drawing, fewer than its prize tiers.
+		foreach (string player in new[] { "laptop", "phone" })
 			Assert.Equal("daily 1, weekly 0", (string)FreshStart.run(typeof(ServerJobTests), nameof(enter_the_drawing), device(player)));
 		// A day later, on the server's clock and the time server's: each of the three won one of the top prizes.
 		m_server.ClockOffset = TimeSpan.FromDays(1);
