@@ -10,7 +10,8 @@
 // query appid, nonce and key; the key is checked (a request that does not match is refused), and every answer is
 //   {"data": {...}, "key": "<13 characters>"}, the key that GCBaseApiRequestAction checks, or {"err": {"code": ...}}.
 // Routes: /game (config; score: putScore/getScore), /accounts, /V1/cloudsave.php, /sweepstakes, /prediction, /store
-// (receipt verification: it always refuses), and GET/HEAD /content/<file> (manifest.json lists the stored bundles).
+// (receipt verification: it always refuses), GET/HEAD /content/<file> (manifest.json lists the stored bundles) and GET
+// /sweepstakes/verify (a verification email's link).
 // The start (host/Program.cs) runs it for its run; tests start it themselves.
 using System;
 using System.Collections.Generic;
@@ -142,6 +143,13 @@ public sealed partial class GameServer : IDisposable
         if (path.StartsWith("/" + CONTENT_FOLDER + "/", StringComparison.Ordinal))
         {
             serve_content(context, path.Substring(CONTENT_FOLDER.Length + 2));
+            return;
+        }
+        if (path == "/sweepstakes/verify")
+        {
+            string code;
+            read_query(context.Request.Url.Query).TryGetValue("code", out code);
+            write(context.Response, verify_email(code));
             return;
         }
 

@@ -3,12 +3,14 @@
 // account session. Each day a player can claim one general entry to the daily drawing (the video multiplier's worth
 // when doubled, up to the drawing's maximum); every fifth daily claim adds an entry to the weekly drawing. Once a
 // drawing has ended it is drawn (at the first ask): winners are picked at random, weighted by their entries, tier by
-// tier; a player's results name the prize tier won, and a won prize can be claimed with a name and email (which the
-// server then counts as verified). Prizes: Dozer Dollars (PremiumCurrency) for the daily, gift cards (amounts in
-// cents) for the weekly.
+// tier; a player's results name the prize tier won. A winner's name and email make the claim and get a verification
+// email, whose link (GET /sweepstakes/verify?code=...) verifies them; the prize of a claim with verified details is
+// paid once, by an email naming the prize and its payment. The server's mail goes to its data folder's mail/ as .eml
+// files. Prizes: Dozer Dollars (PremiumCurrency) for the daily, gift cards (amounts in cents) for the weekly.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -159,16 +161,19 @@ public sealed partial class GameServer
                 {
                     JsonObject claim = table_in(table_in(player, "claims"), drawing.Guid);
                     int tier = tier_won((JsonArray)table("drawings")[drawing.Guid]["tiers"], gc_id);
-                    won_list.Add(new JsonObject
+                    foreach (string state in claim_states(player, claim, drawing.End.AddDays(CLAIM_DAYS) <= now))
                     {
-                        ["sweepstakes_guid"] = drawing.Guid,
-                        ["drawing_date"] = iso(drawing.End),
-                        ["expire_date"] = iso(drawing.End.AddDays(CLAIM_DAYS)),
-                        ["claim_state"] = claim["claim_state"]?.GetValue<string>() ?? (drawing.End.AddDays(CLAIM_DAYS) <= now ? "Expired" : "Pending"),
-                        ["claimed_email"] = text(claim, "email"),
-                        ["claimed_full_name"] = text(claim, "full_name"),
-                        ["awards"] = new JsonArray(new JsonObject { ["reward_type"] = drawing.RewardType, ["reward_amount"] = drawing.Prizes[tier] })
-                    });
+                        won_list.Add(new JsonObject
+                        {
+                            ["sweepstakes_guid"] = drawing.Guid,
+                            ["drawing_date"] = iso(drawing.End),
+                            ["expire_date"] = iso(drawing.End.AddDays(CLAIM_DAYS)),
+                            ["claim_state"] = state,
+                            ["claimed_email"] = text(claim, "email"),
+                            ["claimed_full_name"] = text(claim, "full_name"),
+                            ["awards"] = new JsonArray(new JsonObject { ["reward_type"] = drawing.RewardType, ["reward_amount"] = drawing.Prizes[tier] })
+                        });
+                    }
                 }
                 return answer(new JsonObject
                 {
@@ -191,27 +196,84 @@ public sealed partial class GameServer
                 if (drawing == null) return error("NOT_A_WINNER", "the player won no prize in this drawing");
                 if (action == "request_tax_info") return answer(new JsonObject { ["email_sent"] = true });
                 string email = text(fields, "email").Trim();
-                string full_name = string.Join(" ", text(fields, "full_name").Trim().ToLowerInvariant().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries));
+                string full_name = name_key(text(fields, "full_name"));
                 if (!email.Contains("@") || full_name.Length == 0) return error("INVALID_PERSONAL_INFO", "a name and an email are needed");
-                // A verification email goes out; a claim is taken as the player's confirmation of the name and email.
-                bool confirmed = action == "claim_reward";
-                table_in(player, "emails")[email_hash(email)] = confirmed;
-                table_in(player, "names")[full_name] = confirmed;
-                if (!confirmed)
+                JsonObject claim = table_in(table_in(player, "claims"), drawing.Guid);
+                if (action == "claim_reward" && !is_verified(player, email, full_name)) return error("NOT_VERIFIED", "the name and email are not verified");
+                if (claim["paid"] == null)
                 {
+                    claim["email"] = email;
+                    claim["full_name"] = text(fields, "full_name").Trim();
+                }
+                if (action == "submit_personal_info")
+                {
+                    // The details make the claim; the verification email's link verifies them.
+                    table_in(player, "emails")[email_hash(email)] ??= false;
+                    table_in(player, "names")[full_name] ??= false;
+                    string code = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
+                    table("verifications")[code] = new JsonObject { ["gc_id"] = gc_id, ["email"] = email_hash(email), ["name"] = full_name };
+                    send_mail(email, "Verify your email", "Confirm your email for your sweepstakes prize: " + Url + "/sweepstakes/verify?code=" + code);
                     save();
                     return answer(new JsonObject { ["email_sent"] = true });
                 }
-                JsonObject claim = table_in(table_in(player, "claims"), drawing.Guid);
-                claim["claim_state"] = "Processing";
-                claim["email"] = email;
-                claim["full_name"] = text(fields, "full_name").Trim();
+                // The prize is paid at the first claim; a later one sends its email again.
+                claim["paid"] ??= Convert.ToHexString(RandomNumberGenerator.GetBytes(8));
+                int prize = drawing.Prizes[tier_won((JsonArray)table("drawings")[drawing.Guid]["tiers"], gc_id)];
+                send_mail(text(claim, "email"), "Your sweepstakes prize", (drawing.RewardType == "PremiumCurrency" ? prize + " Dozer Dollars" : "$" + prize / 100 + " gift card")
+                    + ", payment " + text(claim, "paid"));
                 save();
-                return answer(new JsonObject { ["claim_state"] = "Processing" });
+                return answer(new JsonObject { ["claim_state"] = "Sent" });
             }
             default:
                 return error("unknown_action", action);
         }
+    }
+
+    /// The link of a verification email, followed: the email and name it was sent for are verified.
+    private string verify_email(string code)
+    {
+        if (!(table("verifications")[code ?? string.Empty] is JsonObject verification)) return error("UNKNOWN_CODE", "no such verification");
+        table("verifications").Remove(code);
+        JsonObject player = player_of(text(verification, "gc_id"));
+        table_in(player, "emails")[text(verification, "email")] = true;
+        table_in(player, "names")[text(verification, "name")] = true;
+        save();
+        return answer(new JsonObject { ["verified"] = true });
+    }
+
+    /// Where a won prize's claim stands, under each of the two sets of names that the game reads from a history's
+    /// "claim_state": the prize's (Pending, Processing, Sent, Expired), which its prize flags read, and the claim's
+    /// steps, which the winnings dialog makes its rows of; the history lists the drawing once under each.
+    private static string[] claim_states(JsonObject player, JsonObject claim, bool expired)
+    {
+        if (claim["paid"] != null) return new[] { "Sent", "PaymentConfirmationPending" };
+        if (claim["email"] != null)
+        {
+            return new[] { "Processing", is_verified(player, text(claim, "email"), name_key(text(claim, "full_name"))) ? "ClaimedAndValidatedPendingRewardChoice" : "ClaimedButNotValidated" };
+        }
+        if (expired) return new[] { "Expired" };
+        return new[] { "Pending", table_in(player, "emails").Any(e => e.Value.GetValue<bool>()) ? "ReadyToClaimSweepstakes" : "NotValidatedButReadyToClaim" };
+    }
+
+    /// Whether the player's email and name (as name_key gives it) are verified.
+    private static bool is_verified(JsonObject player, string email, string name)
+    {
+        return table_in(player, "emails")[email_hash(email)]?.GetValue<bool>() == true && table_in(player, "names")[name]?.GetValue<bool>() == true;
+    }
+
+    /// A full name as the server keeps it: trimmed, single spaces, lower case.
+    private static string name_key(string full_name)
+    {
+        return string.Join(" ", full_name.Trim().ToLowerInvariant().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries));
+    }
+
+    /// Sends the player a mail: into the data folder's mail/, as a .eml file (no mail leaves this machine).
+    private void send_mail(string to, string subject, string body)
+    {
+        string folder = Path.Combine(m_folder, "mail");
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, DateTime.UtcNow.ToString("yyyyMMdd-HHmmss-fffffff", CultureInfo.InvariantCulture) + ".eml"),
+            "From: sweepstakes@127.0.0.1\r\nTo: " + to + "\r\nSubject: " + subject + "\r\n\r\n" + body + "\r\n");
     }
 
     private JsonObject player_of(string gc_id)

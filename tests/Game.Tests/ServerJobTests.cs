@@ -248,6 +248,16 @@ public class ServerJobTests : IDisposable
 		m_server.ClockOffset = TimeSpan.FromDays(1);
 		m_time.ClockOffset = TimeSpan.FromDays(1);
 		Assert.Equal("daily 1, won 1", (string)FreshStart.run(typeof(ServerJobTests), nameof(see_the_result_and_claim_the_prize), device("phone")));
+		// The player follows the verification email's link, then comes back and takes the prize: it is paid once, its
+		// email sent again at a second tap with the same payment.
+		string[] mails = Directory.GetFiles(Path.Combine(m_folder, "server", "mail"));
+		string link = Regex.Match(File.ReadAllText(Assert.Single(mails)), @"http://\S+").Value;
+		using (var web = new System.Net.Http.HttpClient()) Assert.Contains("\"verified\":true", web.GetStringAsync(link).Result);
+		FreshStart.run(typeof(ServerJobTests), nameof(take_the_verified_prize), device("phone"));
+		string[] prize_mails = Array.FindAll(Directory.GetFiles(Path.Combine(m_folder, "server", "mail")), f => Array.IndexOf(mails, f) < 0);
+		Assert.Equal(2, prize_mails.Length);
+		Assert.Contains("Dozer Dollars, payment ", File.ReadAllText(prize_mails[0]));
+		Assert.Equal(File.ReadAllText(prize_mails[0]), File.ReadAllText(prize_mails[1]));
 	}
 
 	/// <summary>The sweepstakes, as the tester's debug menu unlocks them once the account and the date are there.</summary>
@@ -322,6 +332,7 @@ public class ServerJobTests : IDisposable
 		Sweepstake weekly = sweepstakes.ActiveSweepstakes.Find(s => s.Type == "weekly");
 		open_sweepstakes();
 		take_the_entry(daily);
+		Engine.Pause(true); // the player leaves the game, which saves it
 		Assert.Equal(0, Debug.ExceptionCount);
 		return "daily " + daily.CurrentEntryCount + ", weekly " + weekly.CurrentEntryCount;
 	}
@@ -373,13 +384,39 @@ public class ServerJobTests : IDisposable
 		UICamera.Click(GameObject.Find("DialogSweepstakesRewardEndCap").transform.Find("CloseButton").gameObject);
 		Play.frames(2);
 
-		// The sweepstakes' dialog opens the player's winnings.
+		// The sweepstakes' dialog opens the player's winnings: the won prize's row.
+		Assert.Equal(result.SweepstakeGUID, open_winnings_row("ClaimButton").GetComponentInParent<SweepstakesHistoryWidget>().PriorWin.SweepstakeGUID);
+		Assert.Equal(0, Debug.ExceptionCount);
+		Assert.True(sweepstakes.HasUnclaimedPrizes);
+		return result.Type + " " + result.UserEntryCount + ", won " + sweepstakes.UserHistory.Sweepstakes.FindAll(s => s.CurrentState == ClaimState.Pending).Count;
+	}
+
+	/// <summary>The player opens the winnings from the sweepstakes' dialog; the button of that name on its row is returned.</summary>
+	private static GameObject open_winnings_row(string button)
+	{
 		open_sweepstakes();
 		click("WinningsButton");
 		Play.frames(2);
-		Assert.NotNull(GameObject.Find("DialogSweepstakesLifetimeWinnings"));
+		return Play.child(GameObject.Find("DialogSweepstakesLifetimeWinnings"), button);
+	}
+
+	public static object take_the_verified_prize(string data)
+	{
+		Play.start_to_machine(data);
+		SweepstakesClientManager sweepstakes = unlock_sweepstakes();
+		wait(() => sweepstakes.UserHistory.IsValidObject, 30f, "the prize history");
+		// The claimed prize's row, its details verified, opens the claim, whose button claims the prize.
+		UICamera.Click(open_winnings_row("ViewButton"));
+		Play.frames(2);
+		for (int tap = 1; tap <= 2; tap++)
+		{
+			click("ResendPrizeEmailButton");
+			wait(() => GameObject.Find("DialogSweepstakesClaimedPrizeConfirmation") != null, 30f, "the prize claimed");
+			UICamera.Click(Play.child(GameObject.Find("DialogSweepstakesClaimedPrizeConfirmation"), "CloseButton"));
+			Play.frames(2);
+		}
 		Assert.Equal(0, Debug.ExceptionCount);
-		return result.Type + " " + result.UserEntryCount + ", won " + sweepstakes.UserHistory.Sweepstakes.Count;
+		return null;
 	}
 
 	// ---- downloads ----
