@@ -206,6 +206,8 @@ public class Main : MonoBehaviourSingleton<Main>
 		MonoBehaviourSingleton<DisplayValueManager>.Instance.init();
 
 		MonoBehaviourSingleton<sGame>.Instance.init();
+		// After StateScript: its remove-ads case reads whether the player is new.
+		Singleton<MultivariativeTestManager>.Instance.init();
 
 		MonoBehaviourSingleton<Menus>.Instance.init();
 

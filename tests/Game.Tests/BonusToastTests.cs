@@ -1,0 +1,105 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// B20: the machine's timed bonus toasts, from the start: the timer shows one test's slide-in button at a time while
+/// its test passes, and the toast's tap buys its bonus, plays its video or opens its feature.
+/// </summary>
+public class BonusToastTests
+{
+	private static DialogManager dialogs() { return MonoBehaviourSingleton<DialogManager>.Instance; }
+
+	/// <summary>The HUD's slide-in button of that identifier: its toast.</summary>
+	private static GameObject toast(string identifier) { return Play.hud_button(identifier + "/Toast"); }
+
+	private static int giant_coins() { return MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count(item => item is Coin coin && coin.GroupId == "Giant"); }
+
+	/// <summary>The start, then the player at the toasts' level drops a coin, which takes the tap-here hint away.</summary>
+	private static void start(string data)
+	{
+		Play.start_to_machine(data);
+		Play.reach_level(ABVariables.TOAST_GLOBAL_MIN_LEVEL.Value);
+		Play.close_tutorials();
+		Play.touch(MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject);
+	}
+
+	/// <summary>The player plays on until the timer shows that toast, the only one.</summary>
+	private static GameObject wait_for_toast(string identifier)
+	{
+		Play.until(() => toast(identifier).activeSelf, 120f, identifier + " toast");
+		Assert.Single(MonoBehaviourSingleton<HUDManager>.Instance.CurrentHUDTop.GetComponentsInChildren<ToastBase>());
+		return toast(identifier);
+	}
+
+	/// <summary>The player taps the toast, then the button of the confirmation dialog that it opens.</summary>
+	private static void buy(GameObject toast)
+	{
+		UICamera.Click(toast);
+		Play.frames(2);
+		UICamera.Click(dialogs().get_dialog("BonusItemConfirmation").GetComponentInChildren<BonusItemButton>().gameObject);
+		Play.frames(2);
+	}
+
+	[Fact]
+	public void a_bought_toast_applies_its_bonus_with_enough_dollars_and_offers_dollars_without_and_toasts_hide_at_their_duration() { FreshStart.run(typeof(BonusToastTests), nameof(bought), Play.new_data()); }
+
+	public static object bought(string data)
+	{
+		start(data);
+		// Not before the delay after the start; then the first toast, a new daily quest, stays for its duration.
+		GameObject quests = wait_for_toast("DailyQuestsRewardUnlockedNewQuest");
+		Assert.True(Time.realtimeSinceStartup > ABVariables.TOAST_GLOBAL_DELAY_AFTER_APP_START.Value);
+		float shown = Time.unscaledTime;
+		Play.until(() => !quests.activeSelf, 10f, "the toast hidden");
+		Assert.InRange(Time.unscaledTime - shown, ABVariables.TOAST_DAILY_QUESTS_DURATION.Value, ABVariables.TOAST_DAILY_QUESTS_DURATION.Value + 1f);
+		// The giant coin toast: with the dollars, the player's confirmation drops a giant coin.
+		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+		buy(wait_for_toast("GiantCoin"));
+		Assert.Equal(dollars - ABVariables.PREMIUM_CURRENCY_COST_GIANT_COIN.Value, Play.amount(PlayerResourceType.PremiumCurrency));
+		Play.until(() => giant_coins() == 1, 3f, "a giant coin");
+		// The next time, without them, the not-enough-dollars dialog opens and nothing drops.
+		buy(wait_for_toast("GiantCoin"));
+		Assert.True(dialogs().is_dialog_open("NotEnoughCurrency"));
+		Play.frames(120);
+		Assert.Equal(1, giant_coins());
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void a_video_toast_plays_its_video_which_pays_its_bonus() { FreshStart.run(typeof(BonusToastTests), nameof(video), Play.new_data()); }
+
+	public static object video(string data)
+	{
+		start(data);
+		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+		UICamera.Click(wait_for_toast("GiantCoinVideo"));
+		Play.until(() => giant_coins() == 1, 5f, "a giant coin for the video");
+		Assert.Equal(dollars, Play.amount(PlayerResourceType.PremiumCurrency));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void during_the_crafting_events_preview_its_toast_opens_the_preview_dialog()
+	{
+		string data = Play.new_data();
+		FreshStart.run(typeof(EventAndFieldDataTests), nameof(EventAndFieldDataTests.claim_a_crafting_chest), data);
+		// The day of the event's preview (stubs/Leanplum/LeanplumVariables.json), by the game's clock.
+		File.WriteAllText(Path.Combine(data, "GCDateTime.txt"), "2020-01-01T12:00:00Z");
+		FreshStart.run(typeof(BonusToastTests), nameof(preview), data);
+	}
+
+	public static object preview(string data)
+	{
+		start(data);
+		Assert.Equal(EventContentManager.EventContentPhase.Preview, CraftingEventManager.Instance.CurrentPhase);
+		UICamera.Click(wait_for_toast("CraftingEventPreview"));
+		Play.frames(2);
+		Assert.True(dialogs().is_dialog_open("DialogCraftingEventPreview"));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+}
