@@ -33,15 +33,6 @@ public class BonusToastTests
 		return toast(identifier);
 	}
 
-	/// <summary>The player taps the toast, then the button of the confirmation dialog that it opens.</summary>
-	private static void buy(GameObject toast)
-	{
-		UICamera.Click(toast);
-		Play.frames(2);
-		UICamera.Click(dialogs().get_dialog("BonusItemConfirmation").GetComponentInChildren<BonusItemButton>().gameObject);
-		Play.frames(2);
-	}
-
 	[Fact]
 	public void a_bought_toast_applies_its_bonus_with_enough_dollars_and_offers_dollars_without_and_toasts_hide_at_their_duration() { FreshStart.run(typeof(BonusToastTests), nameof(bought), Play.new_data()); }
 
@@ -56,11 +47,11 @@ public class BonusToastTests
 		Assert.InRange(Time.unscaledTime - shown, ABVariables.TOAST_DAILY_QUESTS_DURATION.Value, ABVariables.TOAST_DAILY_QUESTS_DURATION.Value + 1f);
 		// The giant coin toast: with the dollars, the player's confirmation drops a giant coin.
 		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
-		buy(wait_for_toast("GiantCoin"));
+		Play.buy(wait_for_toast("GiantCoin"));
 		Assert.Equal(dollars - ABVariables.PREMIUM_CURRENCY_COST_GIANT_COIN.Value, Play.amount(PlayerResourceType.PremiumCurrency));
 		Play.until(() => giant_coins() == 1, 3f, "a giant coin");
 		// The next time, without them, the not-enough-dollars dialog opens and nothing drops.
-		buy(wait_for_toast("GiantCoin"));
+		Play.buy(wait_for_toast("GiantCoin"));
 		Assert.True(dialogs().is_dialog_open("NotEnoughCurrency"));
 		Play.frames(120);
 		Assert.Equal(1, giant_coins());

@@ -15,14 +15,7 @@ public class CollectionFeatureTests
 	private static DialogManager dialogs() { return MonoBehaviourSingleton<DialogManager>.Instance; }
 
 	/// <summary>A HUD bonus button, then the button of the confirmation dialog that it opens.</summary>
-	private static void buy_from_hud(string item)
-	{
-		UICamera.Click(Play.hud_button(item + "Button"));
-		Play.frames(2);
-		GameObject confirmation = dialogs().get_dialog("BonusItemConfirmation").gameObject;
-		UICamera.Click(confirmation.GetComponentInChildren<BonusItemButton>().gameObject);
-		Play.frames(2);
-	}
+	private static void buy_from_hud(string item) { Play.buy(Play.hud_button(item + "Button")); }
 
 	[Fact]
 	public void puzzles_unlock_at_their_level_pieces_fill_the_board_a_full_board_pays_and_no_piece_is_sold_when_none_can_drop() { FreshStart.run(typeof(CollectionFeatureTests), nameof(puzzles), Play.new_data()); }

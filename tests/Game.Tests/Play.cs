@@ -131,6 +131,15 @@ public static class Play
 		UICamera.Click(chest.Find("ClaimButton").gameObject);
 	}
 
+	/// <summary>The player taps a bonus item's button (the HUD's, a toast), then the button of the confirmation dialog that it opens.</summary>
+	public static void buy(GameObject button)
+	{
+		UICamera.Click(button);
+		frames(2);
+		UICamera.Click(MonoBehaviourSingleton<DialogManager>.Instance.get_dialog("BonusItemConfirmation").GetComponentInChildren<BonusItemButton>().gameObject);
+		frames(2);
+	}
+
 	/// <summary>The machine's basic coins on the field.</summary>
 	public static int basic_coins_on_field()
 	{
