@@ -40,6 +40,28 @@ public class MiniGameTests
 		Play.frames(90);
 	}
 
+	/// <summary>
+	/// The player drops six coins each time the drop allows and five of the field's coins run into the pit, until the
+	/// special drop has turned a coin into a chip of the group; the other special coins fall into the gutter.
+	/// </summary>
+	private static Coin chip_from_play(string group)
+	{
+		ItemStorage storage = MonoBehaviourSingleton<ItemStorage>.Instance;
+		GameObject drop = MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject;
+		for (int run = 0; run < 300; run++)
+		{
+			Coin chip = storage.CollectablesOnField.OfType<Coin>().FirstOrDefault(coin => coin.GroupId == group);
+			if (chip != null) return chip;
+			Play.until(() => MonoBehaviourSingleton<CoinDropLimiter>.Instance.NumAvailableIndicators == 6, 10f, "the drop's six coins back");
+			for (int i = 0; i < 6; i++) Play.touch(drop, 0.1f * i - 0.25f);
+			foreach (Coin coin in storage.CollectablesOnField.OfType<Coin>().Where(coin => coin.GroupId != "Basic").ToArray()) Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorGutter>(), coin);
+			foreach (Coin coin in storage.CollectablesOnField.OfType<Coin>().Where(coin => coin.GroupId == "Basic").Take(5).ToArray()) Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(), coin);
+			Play.frames(90);
+		}
+		Assert.Fail("no " + group + " chip from play");
+		return null;
+	}
+
 	[Fact]
 	public void a_slot_chip_collected_on_the_casino_starts_the_slots_and_a_win_is_paid()
 	{
@@ -99,7 +121,7 @@ public class MiniGameTests
 	}
 
 	[Fact]
-	public void with_no_spin_left_the_slots_offer_one_for_dollars_and_without_them_nothing_is_spent()
+	public void a_slot_chip_from_play_opens_the_slots_and_with_no_spin_left_they_offer_one_for_dollars_and_without_them_nothing_is_spent()
 	{
 		string data = Play.new_data();
 		FreshStart.run(typeof(MachineSwitchTests), nameof(MachineSwitchTests.played_to_unlock_level), data);
@@ -112,10 +134,15 @@ public class MiniGameTests
 		MiniGameSlots slots = (MiniGameSlots)MonoBehaviourSingleton<MiniGameManager>.Instance.get_mini_game_by_name("SlotMachine");
 		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
 		PlayerResourceManager resources = MonoBehaviourSingleton<PlayerResourceManager>.Instance;
-		// A slot chip's one spin, spent: the spin offer.
-		collect_slot_chip();
-		drag(GameObject.Find("SlotsHUD").GetComponentInChildren<Lever>().m_lever_button, 0.2f);
-		Play.until(() => dialogs.is_dialog_open("PurchaseSpins") || slots.ConsumableCount > 0, 30f, "the spin offer");
+		// A slot chip from play, in the pit, opens the slots; its spin, and those that the spins win, spent: the spin offer.
+		Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(), chip_from_play("Slots"));
+		Play.frames(90);
+		Assert.True(slots.IsGameShowing);
+		for (int spins = 0; spins < 20 && !dialogs.is_dialog_open("PurchaseSpins"); spins++)
+		{
+			drag(GameObject.Find("SlotsHUD").GetComponentInChildren<Lever>().m_lever_button, 0.2f);
+			Play.until(() => dialogs.is_dialog_open("PurchaseSpins") || slots.ConsumableCount > 0, 30f, "the spin offer");
+		}
 		Assert.Equal(0, slots.ConsumableCount);
 		GameObject buy = GameObject.Find("DialogPurchaseSpins").transform.Find("BuyButton").gameObject;
 		// Without the dollars, the offer opens the not-enough-dollars dialog and nothing is spent or given.
@@ -140,7 +167,7 @@ public class MiniGameTests
 	}
 
 	[Fact]
-	public void a_gambler_chip_collected_on_the_casino_plays_the_chance_chip_box_and_pays_its_reward()
+	public void a_gambler_chip_from_play_on_the_casino_plays_the_chance_chip_box_and_pays_its_reward()
 	{
 		string data = Play.new_data();
 		FreshStart.run(typeof(MachineSwitchTests), nameof(MachineSwitchTests.played_to_unlock_level), data);
@@ -152,10 +179,8 @@ public class MiniGameTests
 		to_casino(data);
 		MiniGameGamblers chance_chip = (MiniGameGamblers)MonoBehaviourSingleton<MiniGameManager>.Instance.get_mini_game_by_name("ChanceChip");
 		MiniGameSlots slots = (MiniGameSlots)MonoBehaviourSingleton<MiniGameManager>.Instance.get_mini_game_by_name("SlotMachine");
-		int coins = Play.basic_coins_on_field();
-		// A gambler chip reaches the pit: the chance-chip box opens.
-		Coin chip = Coin.spawn(MachineProxy.CurrentMachine.get_coin_prefab_from_type("Gambler"), new Vector3(0f, 0.3f, 0.5f), Quaternion.identity, Coin.CoinSpawnType.Normal);
-		Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(), chip);
+		// A gambler chip from play reaches the pit: the chance-chip box opens.
+		Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(), chip_from_play("Gambler"));
 		Play.frames(10);
 		Assert.True(chance_chip.IsGameShowing);
 		// The box's intro clip ends (its event): the chip is spent on a reward, which the reel cycles to.
@@ -170,7 +195,7 @@ public class MiniGameTests
 		Play.until(() => !chance_chip.IsGameShowing, 5f, "the reward's fly-off");
 		Assert.False(chance_chip.HasPendingReward);
 		if (string.IsNullOrEmpty(amount)) Play.until(() => slots.IsGameShowing && slots.ConsumableCount == 1, 10f, "the slots with a spin");
-		else Play.until(() => Play.basic_coins_on_field() == coins + int.Parse(amount), 30f, "the coin shower");
+		else Play.until(() => MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count(item => item is Coin coin && coin.SpawnType == Coin.CoinSpawnType.ShowerEffect) == int.Parse(amount), 30f, "the coin shower");
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
