@@ -57,11 +57,14 @@ public class EventAndFieldDataTests
 	}
 
 	[Fact]
-	public void on_the_haunted_machine_a_moon_coin_shows_its_prompt_which_closes_and_play_goes_on() { MachineTests.as_edition("CoinDozerHaunted", nameof(moon_coin), typeof(EventAndFieldDataTests)); }
+	public void on_the_haunted_machine_from_the_select_screen_a_moon_coin_shows_its_prompt_which_closes_and_play_goes_on() { FreshStart.run(typeof(EventAndFieldDataTests), nameof(moon_coin), Play.new_data()); }
 
 	public static object moon_coin(string data)
 	{
+		// The default app offers the Haunted machine on its select screen, and the machine's prompts with it.
 		Play.start_to_machine(data);
+		ReachByTapsTests.reach_unlock_level();
+		ReachByTapsTests.select_machine("Haunted");
 		Assert.Equal("Haunted", MachineProxy.CurrentMachineIdentifier);
 		Coin moon = Coin.spawn(MachineProxy.CurrentMachine.get_coin_prefab_from_type("Moon"), new Vector3(0f, 0.3f, 0.5f), Quaternion.identity, Coin.CoinSpawnType.Normal);
 		Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(), moon);

@@ -26,7 +26,7 @@ public class ReachByTapsTests
 	}
 
 	/// <summary>The HUD's machine select button, then the machine's button on the screen that it opens.</summary>
-	private static void select_machine(string machine)
+	internal static void select_machine(string machine)
 	{
 		tap(Play.hud_button("MachineSelectButton"));
 		Assert.Equal(ScreenType.MachineSelect, Menus.CurrentScreen);
@@ -38,7 +38,7 @@ public class ReachByTapsTests
 	/// The player earns the XP of the levels up to the one given (the one that unlocks the machines), as XP rewards
 	/// give it, and taps away the prompts and the screens that the new levels bring.
 	/// </summary>
-	private static void reach_unlock_level(int level = MachineProxy.LOWEST_DOZER_UNLOCK_LEVEL)
+	internal static void reach_unlock_level(int level = MachineProxy.LOWEST_DOZER_UNLOCK_LEVEL)
 	{
 		Play.reach_level(level);
 		Play.close_tutorials();
