@@ -295,7 +295,7 @@ public class JackpotEffect : MonoBehaviourSingleton<JackpotEffect>
         MonoBehaviourSingleton<JackpotMachineAnimation>.Instance.play_lights(SlotMachineLightsType.CelebrationLargeLooping, SlotMachineLightsType.Invalid);
         MonoBehaviourSingleton<JackpotMachineAnimation>.Instance.play_fireworks(m_firework_duration);
 
-        MonoBehaviourSingleton<BonusItemsManager>.Instance.get_item("CoinsWalls").apply_effects();
+        MonoBehaviourSingleton<BonusItemsManager>.Instance.get_item("CoinWalls").apply_effects();
 
         yield return new WaitForSeconds(m_jackpot_reward_delay);
 

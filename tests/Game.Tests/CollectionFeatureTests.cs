@@ -316,6 +316,51 @@ public class CollectionFeatureTests
 	}
 
 	[Fact]
+	public void the_jackpot_sequence_as_boost_of_the_day_plays_with_the_plow_off_and_ends_with_it_running_again()
+	{
+		string data = Play.new_data();
+		FreshStart.run(typeof(CollectionFeatureTests), nameof(jackpot_sequence_of_the_day), data);
+		FreshStart.run(typeof(CollectionFeatureTests), nameof(jackpot_sequence), data);
+	}
+
+	/// <summary>
+	/// A player on the Jackpot machine whose day's boost (as the save holds it after the game's own) is the jackpot
+	/// sequence.
+	/// </summary>
+	public static object jackpot_sequence_of_the_day(string data)
+	{
+		Play.start_to_machine(data);
+		ReachByTapsTests.reach_unlock_level();
+		ReachByTapsTests.select_machine("Jackpot");
+		Main.on_before_save_event += () => SaveSystemHelper.set_string("CraftingSystem.BoostOfTheDay.CurrentBoostID", "InstantBoostJackpotSequence");
+		Engine.Pause(true);
+		return null;
+	}
+
+	public static object jackpot_sequence(string data)
+	{
+		Play.start_to_machine(data);
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemCommon, 20, PlayerResourceChangeType.Debug);
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemUncommon, 10, PlayerResourceChangeType.Debug);
+		UICamera.Click(Play.hud_button("CraftingButton"));
+		Play.frames(2);
+		Assert.IsType<InstantBoostJackpotSequence>(CraftingManager.BoostOfTheDay.CurrentBoost);
+		UICamera.Click(dialogs().get_dialog("CraftingScreen").transform.Find("BoostOfTheDayButton").gameObject);
+		UICamera.Click(dialogs().get_dialog("CraftingScreen").transform.Find("CloseButton").gameObject);
+		// The sequence stops the plow while its rewards drop at the slot machine; once they have, the camera comes back,
+		// the plow runs again, and after the spin button's prompt, tapped away, the sequence ends.
+		JackpotEffect jackpot = MonoBehaviourSingleton<JackpotEffect>.Instance;
+		Play.until(() => MachineProxy.CurrentMachine.Plow.Disabled, 10f, "the plow stopped");
+		Play.until(() => !MachineProxy.CurrentMachine.Plow.Disabled, 30f, "the plow running again");
+		Play.until(() => GameObject.Find("JackpotSpinButton") != null, 5f, "the spin button's prompt");
+		UICamera.Click(GameObject.Find("JackpotSpinButton").transform.Find("OkButton").gameObject);
+		Play.until(() => !jackpot.IsJackpotEffectActive, 30f, "the sequence's end");
+		Assert.False(MachineProxy.CurrentMachine.Plow.Disabled);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
 	public void the_built_in_event_starts_at_its_level_with_the_daily_prize_its_screen_sells_another_and_a_prize_pays_its_points() { FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal), Play.new_data()); }
 
 	private static ItemCollectable[] seasonal_prizes() { return MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Where(i => i.SystemId == SeasonalPrizeManager.ITEM_SYSTEM_IDENTIFIER).ToArray(); }
