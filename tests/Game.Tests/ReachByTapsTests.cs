@@ -129,16 +129,20 @@ public class ReachByTapsTests
 	}
 
 	[Fact]
-	public void the_shop_opens_from_the_huds_shop_button_and_coin_and_dollar_counters_and_closes() { FreshStart.run(typeof(ReachByTapsTests), nameof(shop), Play.new_data()); }
+	public void the_shop_opens_from_the_huds_shop_button_and_coin_and_dollar_counters_asking_the_free_videos_and_closes() { FreshStart.run(typeof(ReachByTapsTests), nameof(shop), Play.new_data()); }
 
 	public static object shop(string data)
 	{
 		Play.start_to_machine(data);
+		// The free videos' availability, not asked yet, is asked as the shop opens.
+		OfferWallManagerCoinDozer offers = MonoBehaviourSingleton<OfferWallManagerCoinDozer>.Instance;
+		Assert.False(offers.IsFreePrimaryVideoAvailable || offers.IsFreePremiumVideoAvailable);
 		foreach (var (name, source) in new[] { ("CoinShopButton", ShopDisplaySource.HUDCoinShopButton), ("CoinCounter", ShopDisplaySource.CoinCounterButton), ("PremiumCurrencyCounter", ShopDisplaySource.PremiumCounterButton) })
 		{
 			tap(Play.hud_button(name));
 			Assert.True(DialogShop.IsVisible);
 			Assert.Equal(source, DialogShop.Source);
+			Assert.True(offers.IsFreePrimaryVideoAvailable && offers.IsFreePremiumVideoAvailable);
 			tap(button("DialogShop", "CloseButton"));
 			Assert.False(DialogShop.IsVisible);
 			Assert.Equal(0, MonoBehaviourSingleton<DialogManager>.Instance.NumDialogs);
