@@ -4,7 +4,7 @@
 // Color, Color32, Rect, Bounds, Matrix4x4), array or List<T> of those, and UnityEngine.Object ({"instanceID":n});
 // a null string is written "", a null array [], a null [Serializable] object as a new one, ten levels deep at most.
 // Read: the fields found in the JSON are set, the others keep their values; object references are not read (but for
-// the start's scene and prefab data, SceneData).
+// the start's scene and prefab data, SceneData); an AnimationCurve is read from its keys, [time, value] each (written {}).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -114,7 +114,7 @@ namespace UnityEngine
         }
         private static bool Serializable(Type t, bool allow_collection)
         {
-            if (t.IsPrimitive || t == typeof(string) || t.IsEnum || s_unity_structs.Contains(t)) return true;
+            if (t.IsPrimitive || t == typeof(string) || t.IsEnum || s_unity_structs.Contains(t) || t == typeof(AnimationCurve)) return true;
             if (t == typeof(decimal) || t == typeof(IntPtr) || t == typeof(UIntPtr)) return false;
             if (typeof(Object).IsAssignableFrom(t)) return true;
             Type element = ElementType(t);
@@ -276,6 +276,8 @@ namespace UnityEngine
                     return true;
                 }
                 if (s_unity_structs.Contains(type)) { value = ReadUnityStruct(v, type, current ?? Activator.CreateInstance(type)); return true; }
+                // A curve: its keys, [time, value] each.
+                if (type == typeof(AnimationCurve)) { value = new AnimationCurve(v.EnumerateArray().Select(k => new Keyframe(k[0].GetSingle(), k[1].GetSingle())).ToArray()); return true; }
                 Type element = ElementType(type);
                 if (element != null)
                 {

@@ -9,7 +9,7 @@ using Xunit;
 public class FeatureTests
 {
 	[Fact]
-	public void the_spin_wheel_opens_at_its_level_a_spin_earned_by_video_pays_its_reward_and_spins_are_bought() { FreshStart.run(typeof(FeatureTests), nameof(spin_wheel), Play.new_data()); }
+	public void the_spin_wheel_opens_at_its_level_a_spin_earned_by_video_pays_its_reward_spins_are_bought_and_a_spin_turns_the_wheel_onto_its_slice() { FreshStart.run(typeof(FeatureTests), nameof(spin_wheel), Play.new_data()); }
 
 	public static object spin_wheel(string data)
 	{
@@ -50,6 +50,14 @@ public class FeatureTests
 		finally { IAPPlatformEditor.StandInPurchaseSucceeds = false; }
 		Play.frames(2);
 		Assert.True(Play.amount(PlayerResourceType.SpinWheelSpins) > 0);
+		// A spin turns the wheel from where it stands, the first reward's slice (135°), onto its reward's, the second
+		// scripted one's (45°): halfway through the spin it is on its way.
+		Transform wheel_turn = screen.Find("Wheel");
+		UICamera.Click(screen.Find("SpinButton").gameObject);
+		Play.frames(60);
+		Assert.InRange(wheel_turn.localEulerAngles.z, 60f, 120f);
+		Play.until(() => !screen.GetComponent<SpinWheel>().IsBusy, 30f, "the second spin ends");
+		Assert.Equal(45f, wheel_turn.localEulerAngles.z, 0.01f);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
