@@ -124,7 +124,6 @@ public class JackpotLetterManager : MonoBehaviourSingleton<JackpotLetterManager>
 
 		Activator.activate_all_activators(item, Activator.TriggerType.OnCollection);
 
-		MonoBehaviourSingleton<ItemStorage>.Instance.remove_item_collectable(item);
 		Destroy(item.gameObject);
 		MonoBehaviourSingleton<ResourceManager>.Instance.unload_unused_assets_next_frame();
 
@@ -141,7 +140,6 @@ public class JackpotLetterManager : MonoBehaviourSingleton<JackpotLetterManager>
 
 		Activator.activate_all_activators(item, Activator.TriggerType.OnGutter);
 
-		MonoBehaviourSingleton<ItemStorage>.Instance.remove_item_collectable(item);
 		Destroy(item.gameObject);
 		MonoBehaviourSingleton<ResourceManager>.Instance.unload_unused_assets_next_frame();
 

@@ -254,7 +254,6 @@ public class MysteryBoxManager : MonoBehaviourSingleton<MysteryBoxManager>
 		Activator.activate_all_activators(item, Activator.TriggerType.OnCollection);
 
 		// remove the mystery box
-		MonoBehaviourSingleton<ItemStorage>.Instance.remove_item_collectable(item);
 		GameObject.Destroy(item.gameObject);
 		MonoBehaviourSingleton<ResourceManager>.Instance.unload_unused_assets_next_frame();
 
@@ -370,7 +369,6 @@ public class MysteryBoxManager : MonoBehaviourSingleton<MysteryBoxManager>
 		Activator.activate_all_activators(item, Activator.TriggerType.OnGutter);
 
 		// remove the mystery box
-		MonoBehaviourSingleton<ItemStorage>.Instance.remove_item_collectable(item);
 		GameObject.Destroy(item.gameObject);
 		MonoBehaviourSingleton<ResourceManager>.Instance.unload_unused_assets_next_frame();
 		

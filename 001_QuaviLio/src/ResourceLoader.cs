@@ -64,6 +64,8 @@ public class ResourceLoader : MonoBehaviour
         // Removes by name even if this loader was already replaced by a duplicate, which also
         // drops the newer entry.
         s_all_loaders.Remove(gameObject.name);
+        // A loader destroyed with what holds it (a machine's HUD) no longer answers the machine's close.
+        MachineProxy.on_machine_close_event -= on_machine_close_listener;
     }
 
     public static ResourceLoader get_loader_from_id(ResourceID resource_id)

@@ -34,10 +34,9 @@ public class SeasonalPrizeManager : MonoBehaviourSingleton<SeasonalPrizeManager>
 			return;
 		}
 
-		// Activators run before the item is removed and destroyed so they still see it registered;
-		// Destroy is deferred to frame end, so subscribers still get a live reference.
+		// ItemCollector has taken the item off the field (the delist path); Destroy is deferred to
+		// frame end, so subscribers still get a live reference.
 		Activator.activate_all_activators(item, Activator.TriggerType.OnCollection);
-		MonoBehaviourSingleton<ItemStorage>.Instance.remove_item_collectable(item);
 		UnityEngine.Object.Destroy(item.gameObject);
 
 		if (on_seasonal_prize_collected_event != null)
@@ -54,7 +53,6 @@ public class SeasonalPrizeManager : MonoBehaviourSingleton<SeasonalPrizeManager>
 		}
 
 		Activator.activate_all_activators(item, Activator.TriggerType.OnGutter);
-		MonoBehaviourSingleton<ItemStorage>.Instance.remove_item_collectable(item);
 		UnityEngine.Object.Destroy(item.gameObject);
 
 		if (on_seasonal_prize_guttered_event != null)

@@ -399,8 +399,10 @@ public class CollectionFeatureTests
 		UICamera.Click(dialogs().get_dialog("SeasonalObjectives").transform.Find("CloseButton").gameObject);
 		Play.frames(30);
 		// A prize in the pit opens the event's reward hunt: one reward revealed, then claimed, is paid.
+		int errors = Debug.ErrorCount;
 		Play.enter_trigger(pit(), seasonal_prizes()[0]);
 		Play.until(() => seasonal.IsRewardMiniGameActive, 10f, "the reward hunt");
+		Assert.Equal(errors, Debug.ErrorCount);
 		Transform hunt = dialogs().get_dialog("SeasonalRewardHunt").transform;
 		UICamera.Click(hunt.Find("Reveal1Button").gameObject);
 		RewardBase revealed = ((SeasonalContentRewardHunt)seasonal.CurrentSeasonalContent).get_revealed_reward(0);

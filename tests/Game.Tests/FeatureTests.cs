@@ -231,9 +231,10 @@ public class FeatureTests
 		Play.close_tutorials();
 		Assert.NotNull(box());
 		// In the pit, the box opens its reward (the first one is scripted: a wheel spin); a video watched doubles it.
-		int spins = Play.amount(PlayerResourceType.SpinWheelSpins);
+		int spins = Play.amount(PlayerResourceType.SpinWheelSpins), errors = Debug.ErrorCount;
 		Play.enter_trigger(pit, box());
 		Play.until(() => box_dialog(dialogs) != null, 30f, "the reward dialog");
+		Assert.Equal(errors, Debug.ErrorCount);
 		UICamera.Click(dialogs.get_dialog("DialogMysteryBoxReward").transform.Find("WatchVideoButton").gameObject);
 		Play.until(() => dialogs.is_dialog_open("DialogMysteryBoxVideoSucceeded"), 10f, "the doubled reward");
 		UICamera.Click(dialogs.get_dialog("DialogMysteryBoxVideoSucceeded").transform.Find("CollectButton").gameObject);

@@ -80,7 +80,7 @@ public class ReachByTapsTests
 		Application.logMessageReceived += (message, stack, type) => { if (message.StartsWith("Cannot unload")) unloads.Add(message); };
 		Play.start_to_machine(data);
 		reach_unlock_level();
-		foreach (string id in new[] { "Casino", "Jackpot", "Haunted", "RedBrick", "Pirates" })
+		foreach (string id in new[] { "Jackpot", "Haunted", "RedBrick", "Jackpot", "Casino", "Pirates" })
 		{
 			select_machine(id);
 			Assert.Equal(id, MachineProxy.CurrentMachineIdentifier);
@@ -94,7 +94,7 @@ public class ReachByTapsTests
 			if (id == "Casino")
 			{
 				// The HUD's machine button leaves the Casino for the other machine of the list, unloading only what
-				// the Casino loaded.
+				// the Casino loaded (not what the machines left before loaded).
 				tap(Play.hud_button("MachineButton"));
 				Assert.Equal("RedBrick", MachineProxy.CurrentMachineIdentifier);
 				Assert.Empty(unloads);
