@@ -324,8 +324,8 @@ public class CollectionFeatureTests
 	}
 
 	/// <summary>
-	/// A player on the Jackpot machine whose day's boost (as the save holds it after the game's own) is the jackpot
-	/// sequence.
+	/// A player on the Jackpot machine whose day's boost is the jackpot sequence (written into the save after the
+	/// game's own values).
 	/// </summary>
 	public static object jackpot_sequence_of_the_day(string data)
 	{
