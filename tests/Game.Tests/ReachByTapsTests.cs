@@ -26,7 +26,7 @@ public class ReachByTapsTests
 	}
 
 	/// <summary>The HUD's machine select button, then the machine's button on the screen that it opens.</summary>
-	private static void select_machine(string machine)
+	internal static void select_machine(string machine)
 	{
 		tap(Play.hud_button("MachineSelectButton"));
 		Assert.Equal(ScreenType.MachineSelect, Menus.CurrentScreen);
@@ -38,7 +38,7 @@ public class ReachByTapsTests
 	/// The player earns the XP of the levels up to the one given (the one that unlocks the machines), as XP rewards
 	/// give it, and taps away the prompts and the screens that the new levels bring.
 	/// </summary>
-	private static void reach_unlock_level(int level = MachineProxy.LOWEST_DOZER_UNLOCK_LEVEL)
+	internal static void reach_unlock_level(int level = MachineProxy.LOWEST_DOZER_UNLOCK_LEVEL)
 	{
 		Play.reach_level(level);
 		Play.close_tutorials();
@@ -80,7 +80,7 @@ public class ReachByTapsTests
 		Application.logMessageReceived += (message, stack, type) => { if (message.StartsWith("Cannot unload")) unloads.Add(message); };
 		Play.start_to_machine(data);
 		reach_unlock_level();
-		foreach (string id in new[] { "Casino", "Jackpot", "Haunted", "RedBrick", "Pirates" })
+		foreach (string id in new[] { "Jackpot", "Haunted", "RedBrick", "Jackpot", "Casino", "Pirates" })
 		{
 			select_machine(id);
 			Assert.Equal(id, MachineProxy.CurrentMachineIdentifier);
@@ -94,7 +94,7 @@ public class ReachByTapsTests
 			if (id == "Casino")
 			{
 				// The HUD's machine button leaves the Casino for the other machine of the list, unloading only what
-				// the Casino loaded.
+				// the Casino loaded (not what the machines left before loaded).
 				tap(Play.hud_button("MachineButton"));
 				Assert.Equal("RedBrick", MachineProxy.CurrentMachineIdentifier);
 				Assert.Empty(unloads);
@@ -129,16 +129,20 @@ public class ReachByTapsTests
 	}
 
 	[Fact]
-	public void the_shop_opens_from_the_huds_shop_button_and_coin_and_dollar_counters_and_closes() { FreshStart.run(typeof(ReachByTapsTests), nameof(shop), Play.new_data()); }
+	public void the_shop_opens_from_the_huds_shop_button_and_coin_and_dollar_counters_asking_the_free_videos_and_closes() { FreshStart.run(typeof(ReachByTapsTests), nameof(shop), Play.new_data()); }
 
 	public static object shop(string data)
 	{
 		Play.start_to_machine(data);
+		// The free videos' availability, not asked yet, is asked as the shop opens.
+		OfferWallManagerCoinDozer offers = MonoBehaviourSingleton<OfferWallManagerCoinDozer>.Instance;
+		Assert.False(offers.IsFreePrimaryVideoAvailable || offers.IsFreePremiumVideoAvailable);
 		foreach (var (name, source) in new[] { ("CoinShopButton", ShopDisplaySource.HUDCoinShopButton), ("CoinCounter", ShopDisplaySource.CoinCounterButton), ("PremiumCurrencyCounter", ShopDisplaySource.PremiumCounterButton) })
 		{
 			tap(Play.hud_button(name));
 			Assert.True(DialogShop.IsVisible);
 			Assert.Equal(source, DialogShop.Source);
+			Assert.True(offers.IsFreePrimaryVideoAvailable && offers.IsFreePremiumVideoAvailable);
 			tap(button("DialogShop", "CloseButton"));
 			Assert.False(DialogShop.IsVisible);
 			Assert.Equal(0, MonoBehaviourSingleton<DialogManager>.Instance.NumDialogs);
