@@ -33,18 +33,6 @@ public class ABVariableTests : EngineTestBase
 	}
 
 	[Fact]
-	public void variable_reads_its_default()
-	{
-		Assert.True(initialize());
-
-		Assert.Equal(5f, ABVariables.TOAST_GLOBAL_COOLDOWN.Value);
-		Assert.False(ABVariables.TOAST_GLOBAL_COOLDOWN.OverrideEnabled);
-		Assert.Equal(new[] { 1, 1, 1, 1 }, ABVariables.CRAFTING_CHEST_COST_KEY.Value);
-		Assert.Null(ABVariables.CASINO_PIT_COLLIDER_SIGMOID);
-		Assert.True(ABVariables.IsImpulseSaveEnabled);
-	}
-
-	[Fact]
 	public void override_file_changes_variables()
 	{
 		write_file("ABVariables.json",

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -240,8 +239,6 @@ public class CollectionFeatureTests
 		return null;
 	}
 
-	private static int keys(PlayerResourceType type) { return Play.amount(type); }
-
 	[Fact]
 	public void crafting_opens_at_its_level_goblets_trade_for_keys_and_keys_buy_a_boost_chest_that_gives_a_boost_and_the_boost_of_the_day() { FreshStart.run(typeof(CollectionFeatureTests), nameof(crafting), Play.new_data()); }
 
@@ -270,18 +267,13 @@ public class CollectionFeatureTests
 		UICamera.Click(screen.Find("TradeCommonGobletButton").gameObject);
 		UICamera.Click(screen.Find("TradeUncommonGobletButton").gameObject);
 		UICamera.Click(screen.Find("TradeRareGobletButton").gameObject);
-		Assert.Equal(new[] { 2, 1, 0 }, new[] { keys(PlayerResourceType.CraftingItemCommon), keys(PlayerResourceType.CraftingItemUncommon), keys(PlayerResourceType.CraftingItemRare) });
+		Assert.Equal(new[] { 2, 1, 0 }, new[] { Play.amount(PlayerResourceType.CraftingItemCommon), Play.amount(PlayerResourceType.CraftingItemUncommon), Play.amount(PlayerResourceType.CraftingItemRare) });
 		Assert.Equal(0, gacha.CommonCount + gacha.UncommonCount);
 		// The keys buy a boost chest, which opens to show its reward; a second chest with no keys left is refused.
 		UICamera.Click(screen.Find("BoostChestButton").gameObject);
-		Assert.Equal(0, keys(PlayerResourceType.CraftingItemCommon) + keys(PlayerResourceType.CraftingItemUncommon));
+		Assert.Equal(0, Play.amount(PlayerResourceType.CraftingItemCommon) + Play.amount(PlayerResourceType.CraftingItemUncommon));
 		UICamera.Click(screen.Find("BoostChestButton").gameObject);
-		Play.until(() => GameObject.Find("RewardedChestScreen") != null, 5f, "the chest");
-		Transform chest = GameObject.Find("RewardedChestScreen").transform;
-		UICamera.Click(chest.Find("OpenButton").gameObject);
-		Play.frames(10);
-		Assert.True(MonoBehaviourSingleton<RewardedChestManager>.Instance.TotalPendingRewards > 0);
-		UICamera.Click(chest.Find("ClaimButton").gameObject);
+		Play.open_and_claim_chest("the chest");
 		Play.frames(120);
 		// More coins than the field takes at once: the dozer-full dialog, which the player closes to take them anyway.
 		if (dialogs().is_dialog_open("DozerFull")) UICamera.Click(dialogs().get_dialog("DozerFull").transform.Find("CloseButton").gameObject);
@@ -297,9 +289,9 @@ public class CollectionFeatureTests
 		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemUncommon, 10, PlayerResourceChangeType.Debug);
 		crafting.show_crafting_screen();
 		Play.frames(2);
-		int common = keys(PlayerResourceType.CraftingItemCommon);
+		int common = Play.amount(PlayerResourceType.CraftingItemCommon);
 		UICamera.Click(dialogs().get_dialog("CraftingScreen").transform.Find("BoostOfTheDayButton").gameObject);
-		Assert.True(keys(PlayerResourceType.CraftingItemCommon) < common);
+		Assert.True(Play.amount(PlayerResourceType.CraftingItemCommon) < common);
 		UICamera.Click(dialogs().get_dialog("CraftingScreen").transform.Find("CloseButton").gameObject);
 		Play.frames(30);
 		BoostBase boost = CraftingManager.BoostOfTheDay.CurrentBoost;

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -29,21 +28,21 @@ public class DebugMenuTests
 		Assert.InRange(System.Array.IndexOf(lines(list), "[LP Attributes]"), 0, System.Array.IndexOf(lines(list), "[Automation]") - 1);
 		Assert.DoesNotContain(DebugMenuDisplay.BACK_SELECTION, lines(list));
 
-		click_line(list, "[Resources]");
+		Play.click_menu_line(list, "[Resources]");
 		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
 		int dozer_dollars = Play.amount(PlayerResourceType.PremiumCurrency);
-		click_line(list, "+100 Coin");
+		Play.click_menu_line(list, "+100 Coin");
 		// The open page is rebuilt every second meanwhile.
 		Play.frames(90);
-		click_line(list, "+100 Coin");
-		click_line(list, "+50 Dozer $");
+		Play.click_menu_line(list, "+100 Coin");
+		Play.click_menu_line(list, "+50 Dozer $");
 		// An entry whose body is empty does nothing.
-		click_line(list, "+1 Level");
+		Play.click_menu_line(list, "+1 Level");
 		Assert.Equal(coins + 200, Play.amount(PlayerResourceType.PrimaryCurrency));
 		Assert.Equal(dozer_dollars + 50, Play.amount(PlayerResourceType.PremiumCurrency));
 		Assert.Equal(1, MonoBehaviourSingleton<Progression>.Instance.CurrentLevel);
 
-		click_line(list, DebugMenuDisplay.BACK_SELECTION);
+		Play.click_menu_line(list, DebugMenuDisplay.BACK_SELECTION);
 		Assert.Contains("[Resources]", lines(list));
 		Assert.DoesNotContain("+100 Coin", lines(list));
 
@@ -59,11 +58,5 @@ public class DebugMenuTests
 	{
 		Assert.True(list.isOpen);
 		return list.DropDownList.GetComponentsInChildren<UILabel>().Select(l => l.text).ToArray();
-	}
-
-	private static void click_line(GCPopupList list, string line)
-	{
-		Assert.Contains(line, lines(list));
-		UICamera.Click(list.DropDownList.transform.Cast<Transform>().First(t => t.GetComponent<UILabel>().text == line).gameObject);
 	}
 }

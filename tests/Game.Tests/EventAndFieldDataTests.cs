@@ -10,16 +10,6 @@ using Xunit;
 /// </summary>
 public class EventAndFieldDataTests
 {
-	/// <summary>The player opens the debug menu, follows its lines and closes it.</summary>
-	private static void debug_menu(params string[] lines)
-	{
-		DebugMenuDisplay menu = MonoBehaviourSingleton<DebugMenuDisplay>.Instance;
-		GCPopupList list = menu.GetComponentInChildren<GCPopupList>();
-		UICamera.Click(menu.transform.Find("DebugButton").gameObject);
-		foreach (string line in lines) MachineTests.click_menu_line(list, line);
-		UICamera.Click(menu.transform.Find("DebugButton").gameObject);
-	}
-
 	[Fact]
 	public void a_coin_wave_lays_its_coins_on_the_field() { FreshStart.run(typeof(EventAndFieldDataTests), nameof(coin_wave), Play.new_data()); }
 
@@ -27,7 +17,7 @@ public class EventAndFieldDataTests
 	{
 		Play.start_to_machine(data);
 		int coins = Play.basic_coins_on_field();
-		debug_menu("[Machine]", "Coin Wave");
+		Play.debug_menu("[Machine]", "Coin Wave");
 		Play.frames(2);
 		Assert.Equal(coins + 3, Play.basic_coins_on_field());
 		Assert.Equal(0, Debug.ExceptionCount);
@@ -136,7 +126,7 @@ public class EventAndFieldDataTests
 		Assert.Equal(new[] { EventContentManager.EventContentPhase.Preview, EventContentManager.EventContentPhase.Active }, phases);
 		Assert.Equal(AssetBundleType.CraftingEventFrostCoin, crafting_event.CurrentThemeType);
 		Assert.True(crafting_event.HasShownEventTutorial);
-		debug_menu("[Game Systems]", "[Crafting]", "[Crafting Event]", "Set Date Range to Today");
+		Play.debug_menu("[Game Systems]", "[Crafting]", "[Crafting Event]", "Set Date Range to Today");
 		Play.frames(120);
 		Assert.Equal(GCDateTime.Today.AddDays(1).AddSeconds(-1), crafting_event.EndDate);
 		Assert.Equal(EventContentManager.EventContentPhase.Active, crafting_event.CurrentPhase);

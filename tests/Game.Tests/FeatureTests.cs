@@ -1,4 +1,4 @@
-using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -109,7 +109,7 @@ public class FeatureTests
 		{
 			foreach (int count in new[] { 6, 3 })
 			{
-				foreach (Coin coin in System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Take(System.Linq.Enumerable.OfType<Coin>(storage.CollectablesOnField), count))) Play.enter_trigger(pit, coin);
+				foreach (Coin coin in storage.CollectablesOnField.OfType<Coin>().Take(count).ToArray()) Play.enter_trigger(pit, coin);
 				Play.frames(90);
 			}
 		}
@@ -145,7 +145,7 @@ public class FeatureTests
 		Component pit = MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>();
 		for (int i = 0; i < 20; i++)
 		{
-			Play.enter_trigger(pit, System.Linq.Enumerable.First(System.Linq.Enumerable.OfType<Coin>(MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField)));
+			Play.enter_trigger(pit, MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.OfType<Coin>().First());
 			Play.frames(80);
 		}
 		Assert.True(quest_complete(1));

@@ -1,10 +1,9 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B8: the five machines, each loaded and set up from the start, and the switch between them at the level that
-/// unlocks it.
+/// B8: the switch between machines below the level that unlocks it, and the starts that other tests share: a player
+/// at the unlock level, and one who comes back (each machine by taps: ReachByTapsTests).
 /// </summary>
 public class MachineSwitchTests
 {
@@ -27,37 +26,6 @@ public class MachineSwitchTests
 		SaveSystemHelper.delete_key(GameSaveKeys.get_save_key(GameSaveKeys.Ids.PlayerLevel));
 		SaveSystemHelper.set_int(GameSaveKeys.get_save_key(GameSaveKeys.Ids.PlayerXp), 2300);
 		Engine.Pause(true);
-		return null;
-	}
-
-	[Fact]
-	public void at_the_unlock_level_each_machine_loads_and_the_last_one_is_where_the_player_comes_back()
-	{
-		string data = Play.new_data();
-		FreshStart.run(typeof(MachineSwitchTests), nameof(played_to_unlock_level), data);
-		FreshStart.run(typeof(MachineSwitchTests), nameof(each_machine), data);
-		Assert.Equal("Haunted", (string)FreshStart.run(typeof(MachineSwitchTests), nameof(coming_back), data));
-	}
-
-	public static object each_machine(string data)
-	{
-		Play.start_to_machine(data);
-		Assert.Equal(MachineProxy.LOWEST_DOZER_UNLOCK_LEVEL, MonoBehaviourSingleton<Progression>.Instance.CurrentLevel);
-		// The HUD's machine button goes to the other machine of the list and back.
-		press_change_machine();
-		Assert.IsType<MachineCasino>(MachineProxy.CurrentMachine);
-		press_change_machine();
-		Assert.IsType<MachineOriginal>(MachineProxy.CurrentMachine);
-		// A machine's select button loads it by name.
-		foreach (string id in new[] { "Jackpot", "Pirates", "Haunted" })
-		{
-			MonoBehaviourSingleton<MachineProxy>.Instance.load_machine(id, "MSS");
-			Play.frames(30);
-			Assert.Equal(id, MachineProxy.CurrentMachineIdentifier);
-		}
-		Assert.IsType<MachineHaunted>(MachineProxy.CurrentMachine);
-		Engine.Pause(true);
-		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
 

@@ -202,7 +202,7 @@ public class MachineTests
 		Transform left = MachineProxy.CurrentMachine.get_named_transform("MachineJackpotDice01");
 		charge_and_shake();
 		// The launch clip's event throws the dice: two, from the machine's die spawn points.
-		System.Func<Rigidbody[]> dice = () => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(Object.FindObjectsOfType<Rigidbody>(), body => body.name.StartsWith("Die")));
+		System.Func<Rigidbody[]> dice = () => Object.FindObjectsOfType<Rigidbody>().Where(body => body.name.StartsWith("Die")).ToArray();
 		Assert.Empty(dice());
 		Play.until(() => dice().Length == 2, 5f, "the dice launched");
 		Assert.Contains(dice(), die => die.transform.position == left.position);
@@ -213,12 +213,6 @@ public class MachineTests
 	[Fact]
 	public void on_the_haunted_machine_full_moon_starts_counts_down_and_ends() { as_edition("CoinDozerHaunted", nameof(full_moon)); }
 
-	/// <summary>A line of the debug menu's open page, clicked.</summary>
-	internal static void click_menu_line(GCPopupList list, string line)
-	{
-		UICamera.Click(list.DropDownList.transform.Cast<Transform>().First(t => t.GetComponent<UILabel>().text == line).gameObject);
-	}
-
 	public static object full_moon(string data)
 	{
 		Play.start_to_machine(data);
@@ -228,13 +222,7 @@ public class MachineTests
 		System.Func<float> remaining = () => moon.FullMoonModeTimeRemaining;
 		Assert.False(active());
 		// The full moon time comes from the debug menu's machine page (the only giver of full moon time in the game).
-		DebugMenuDisplay menu = MonoBehaviourSingleton<DebugMenuDisplay>.Instance;
-		GCPopupList list = menu.GetComponentInChildren<GCPopupList>();
-		UICamera.Click(menu.transform.Find("DebugButton").gameObject);
-		click_menu_line(list, "[Machine]");
-		click_menu_line(list, "[Full Moon]");
-		click_menu_line(list, "+30 Seconds Full Moon");
-		UICamera.Click(menu.transform.Find("DebugButton").gameObject);
+		Play.debug_menu("[Machine]", "[Full Moon]", "+30 Seconds Full Moon");
 		Play.until(active, 10f, "full moon on");
 		float start = remaining();
 		Play.frames(5 * 60);

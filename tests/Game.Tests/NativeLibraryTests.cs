@@ -13,7 +13,7 @@ public class NativeLibraryTests : EngineTestBase
 	private const string KEY = "0123456789abcdefg4c1";
 
 	[Fact]
-	public void encrypted_settings_file_round_trips_and_is_not_plain_text_on_disk()
+	public void encrypted_settings_file_round_trips_and_is_not_plain_text_on_disk_and_does_not_load_with_another_key()
 	{
 		Directory.CreateDirectory(m_data_path);
 		string path = Path.Combine(m_data_path, "settings.json");
@@ -26,16 +26,6 @@ public class NativeLibraryTests : EngineTestBase
 
 		GCJsonFile read = new GCJsonFile(path, true, KEY);
 		Assert.Equal("12345", read.get_setting("best_score", null));
-	}
-
-	[Fact]
-	public void encrypted_settings_file_does_not_load_with_another_key()
-	{
-		Directory.CreateDirectory(m_data_path);
-		string path = Path.Combine(m_data_path, "settings.json");
-		GCJsonFile file = new GCJsonFile();
-		file.set_setting("best_score", "12345");
-		Assert.True(file.save_file_as(path, true, KEY));
 
 		GCJsonFile other = new GCJsonFile();
 		Assert.False(other.load_file(path, true, "another key"));

@@ -146,6 +146,22 @@ public static class Play
 		frames(2);
 	}
 
+	/// <summary>The player opens the debug menu, follows its lines and closes it.</summary>
+	public static void debug_menu(params string[] lines)
+	{
+		DebugMenuDisplay menu = MonoBehaviourSingleton<DebugMenuDisplay>.Instance;
+		GCPopupList list = menu.GetComponentInChildren<GCPopupList>();
+		UICamera.Click(menu.transform.Find("DebugButton").gameObject);
+		foreach (string line in lines) click_menu_line(list, line);
+		UICamera.Click(menu.transform.Find("DebugButton").gameObject);
+	}
+
+	/// <summary>A line of the debug menu's open page, clicked.</summary>
+	public static void click_menu_line(GCPopupList list, string line)
+	{
+		UICamera.Click(list.DropDownList.transform.Cast<Transform>().First(t => t.GetComponent<UILabel>().text == line).gameObject);
+	}
+
 	/// <summary>The machine's basic coins on the field.</summary>
 	public static int basic_coins_on_field()
 	{

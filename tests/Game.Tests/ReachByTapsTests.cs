@@ -7,8 +7,8 @@ using Xunit;
 
 /// <summary>
 /// B14: from the start, a player reaches each screen and each machine by taps alone: the HUD's machine select screen
-/// and its machines, the Jackpot machine again, the shop, the options with the feedback screen and the cloud
-/// buttons, and the quit prompt of the device's back button, with the interstitials asked on the way (none fills).
+/// and its machines, the Jackpot machine again, the shop, the options' sign-in buttons (their feedback and cloud
+/// buttons: ServerJobTests), and the quit prompt of the device's back button, with the interstitials asked on the way (none fills).
 /// </summary>
 public class ReachByTapsTests
 {
@@ -151,64 +151,24 @@ public class ReachByTapsTests
 		return null;
 	}
 
-	/// <summary>The test body in a fresh start whose game servers are the loopback stand-in.</summary>
-	private static void with_server(string body)
+	/// <summary>A fresh start whose game servers are the loopback stand-in.</summary>
+	[Fact]
+	public void the_options_sign_in_buttons_find_no_play_games_service_and_sign_the_devices_account_out()
 	{
 		string data = Play.new_data();
-		GameServer server = new GameServer(Path.Combine(data, "server"));
+		using GameServer server = new GameServer(Path.Combine(data, "server"));
 		server.Start(0);
 		Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
-		try
-		{
-			FreshStart.run(typeof(ReachByTapsTests), body, data);
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("GAME_SERVER", null);
-			server.Dispose();
-		}
+		try { FreshStart.run(typeof(ReachByTapsTests), nameof(sign_in), data); }
+		finally { Environment.SetEnvironmentVariable("GAME_SERVER", null); }
 	}
 
-	/// <summary>The cloud buttons ask the game's servers with the device's account.</summary>
-	[Fact]
-	public void the_options_open_from_the_hud_and_from_them_the_feedback_screen_and_the_cloud_save_and_load() { with_server(nameof(options)); }
-
-	/// <summary>The start with the device's account session begun, then the HUD's settings button.</summary>
-	private static DialogManager to_options(string data)
+	public static object sign_in(string data)
 	{
 		Play.start_to_machine(data);
 		Play.until(() => AccountsManagerCoinDozer.AccountSessionHasStarted, 30f, "the device's account session");
 		tap(Play.hud_button("SettingsButton"));
-		return MonoBehaviourSingleton<DialogManager>.Instance;
-	}
-
-	public static object options(string data)
-	{
-		DialogManager dialogs = to_options(data);
-		Assert.True(dialogs.is_dialog_open("Settings"));
-		tap(button("ScreenSettings", "FeedbackButton"));
-		Assert.True(dialogs.is_dialog_open("Feedback"));
-		tap(button("ScreenFeedback", "CloseButton"));
-		Assert.False(dialogs.is_dialog_open("Feedback"));
-		// The cloud buttons open the cloud dialog, to save to the cloud and to load from it.
-		foreach (string cloud in new[] { "Save", "Load" })
-		{
-			tap(button("ScreenSettings", "Cloud" + cloud + "Button"));
-			Assert.True(dialogs.is_dialog_open("CloudSaveLoad"));
-			Assert.Equal((cloud == "Save").ToString(), NamedValueRegistry.Root.get_named_value_data_as_string("SocialGamesManager.save_to_cloud_mode"), StringComparer.OrdinalIgnoreCase);
-			tap(button("DialogCloudSaveLoad", "CloseButton"));
-		}
-		Assert.True(dialogs.is_dialog_open("Settings"));
-		Assert.Equal(0, Debug.ExceptionCount);
-		return null;
-	}
-
-	[Fact]
-	public void the_options_sign_in_buttons_find_no_play_games_service_and_sign_the_devices_account_out() { with_server(nameof(sign_in)); }
-
-	public static object sign_in(string data)
-	{
-		DialogManager dialogs = to_options(data);
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
 		// The device has no Play Games service: its sign-in leaves the player signed out, its sign-out opens nothing,
 		// and its achievements and leaderboards tell the player so.
 		tap(button("ScreenSettings", "GooglePlayGamesButton"));

@@ -525,9 +525,7 @@ public class ServerJobTests : IDisposable
 		FreshStart.run(typeof(ServerJobTests), nameof(play_until_the_manifest_is_cached), device("phone"));
 		FreshStart.run(typeof(ServerJobTests), nameof(play_until_the_manifest_is_cached), device("phone"));
 		string failed = (string)FreshStart.run(typeof(InGameUnitTestRunTests), nameof(InGameUnitTestRunTests.run_the_tests), device("phone"));
-		// The game's own tests (this assembly's probe of the test framework is not one of them).
-		Assert.Equal(new[] { "SeasonalEventUnitTests.initialize", "SeasonalEventUnitTests.test_phase_change" },
-			Array.FindAll(failed.Split(' '), test => !test.StartsWith("UnitTestProbe.")));
+		Assert.Equal("SeasonalEventUnitTests.initialize SeasonalEventUnitTests.test_phase_change", failed);
 	}
 
 	/// <summary>A session (a new player's, then a returning one's) that saves and caches the content manifest.</summary>

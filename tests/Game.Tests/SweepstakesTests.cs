@@ -7,8 +7,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The sweepstakes client (SweepstakesManager through SweepstakesApiRelay) on the canned server answers of
-/// SweepstakesUnitTestTables, the way the debug menu plays them, and without a network.
+/// The branches of the sweepstakes client (SweepstakesManager through SweepstakesApiRelay) that the server stand-in
+/// of ServerJobTests does not reach, on the canned answers of SweepstakesUnitTestTables, and without a network.
 /// </summary>
 public class SweepstakesTests : EngineTestBase
 {
@@ -22,65 +22,6 @@ public class SweepstakesTests : EngineTestBase
 		SweepstakesApiRelay.UnitTestResponseData = null;
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		base.Dispose();
-	}
-
-	/// <summary>
-	/// Plays the answers one request after the other, as the debug menu's chain of message listeners does.
-	/// </summary>
-	private static void play_answers(params Dictionary<string, object>[] answers)
-	{
-		Queue<Dictionary<string, object>> queue = new Queue<Dictionary<string, object>>(answers);
-		SweepstakesApiRelay.UnitTestResponseData = queue.Dequeue();
-		Action<NetworkMessage> next = null;
-		next = message =>
-		{
-			if (queue.Count > 0) SweepstakesApiRelay.UnitTestResponseData = queue.Dequeue();
-			else SweepstakesApiRelay.on_message_received_event -= next;
-		};
-		SweepstakesApiRelay.on_message_received_event += next;
-	}
-
-	[Fact]
-	public void claiming_the_daily_entry_records_it_in_both_sweepstakes()
-	{
-		List<Sweepstake> active = null;
-		Action<List<Sweepstake>, SweepstakesApiRelay.ErrorCode> on_active = (list, error) => active = list;
-		List<ClaimResult> claimed = null;
-		Action<List<ClaimResult>, Dictionary<string, List<EntryInfo>>> on_claimed = (results, remaining) => claimed = results;
-		SweepstakesManager.on_get_active_sweepstakes_complete += on_active;
-		SweepstakesManager.on_claim_entry_complete += on_claimed;
-		try
-		{
-			play_answers(SweepstakesUnitTestTables.TEST_GET_ACTIVE_SWEEPSTAKES_HASHTABLE, SweepstakesUnitTestTables.TEST_CLIENT_GET_PROMOTION_INFO_HASHTABLE,
-				SweepstakesUnitTestTables.TEST_GET_USER_INFO_HASHTABLE, SweepstakesUnitTestTables.TEST_CLIENT_GET_AVAILABLE_ENTRIES_HASHTABLE);
-			Singleton<SweepstakesManager>.Instance.get_active_sweepstakes();
-			run_frames(6);
-
-			Assert.Equal(2, active.Count);
-			Assert.Equal(5, Convert.ToInt32(SweepstakesManager.get_player_required_value(SweepstakesManager.PlayerValueType.Level)));
-			Sweepstake daily = active.Single(x => x.Type == "daily");
-			Sweepstake weekly = active.Single(x => x.Type == "weekly");
-			Assert.Equal(11, daily.TotalWinners);
-			Assert.Equal(4, daily.AutoEntries.Single(x => x.SweepstakeGUID == weekly.SweepstakeGUID).CurrentEntryProgress);
-			EntryInfo entry = daily.get_first_available_entry_by_type("general");
-			Assert.True(entry.IsValidObject);
-
-			SweepstakesApiRelay.UnitTestResponseData = SweepstakesUnitTestTables.TEST_CLAIM_ENTRY_MULTIPLE_HASHTABLE;
-			Singleton<SweepstakesManager>.Instance.claim_entry(entry.EntryGUID, false);
-			Assert.Null(claimed); // the answer comes on a later frame
-			run_frames(2);
-
-			Assert.Equal(2, claimed.Count);
-			Assert.Equal(1, daily.CurrentEntryCount);
-			Assert.Equal(4, weekly.CurrentEntryCount);
-			Assert.False(daily.get_first_available_entry_by_type("general").IsValidObject);
-			Assert.Equal(0, daily.AutoEntries.Single().CurrentEntryProgress);
-		}
-		finally
-		{
-			SweepstakesManager.on_get_active_sweepstakes_complete -= on_active;
-			SweepstakesManager.on_claim_entry_complete -= on_claimed;
-		}
 	}
 
 	[Fact]
