@@ -105,13 +105,6 @@ public class BonusItemButton : MonoBehaviour, ICallbackRegistry
 		DefaultCallbackRegistry.Instance.register_callback(string.Format("Toast.{0}.WatchAdButtonClicked", this.m_premium_item_identifier), this.watch_ad_button_clicked);
 		this.m_show_confirmation = ABVariables.TOAST_GLOBAL_SHOW_CONFIRMATION.Value;
 
-		// In Start m_premium_item is only set if display ran earlier, so this check can be false
-		// even for an impulse-save item.
-		if (this.m_premium_item is ImpulseSavePremiumItem)
-		{
-			this.m_show_confirmation = true;
-		}
-
 		// if there is no power identifier then there is no need to continue any further
 		if (string.IsNullOrEmpty(this.m_premium_item_identifier))
 		{
@@ -119,6 +112,10 @@ public class BonusItemButton : MonoBehaviour, ICallbackRegistry
 		}
 
 		this.m_premium_item = BonusItemsManager.Instance.get_item(this.m_premium_item_identifier);
+		if (this.m_premium_item is ImpulseSavePremiumItem)
+		{
+			this.m_show_confirmation = true;
+		}
 		// The named-value keys follow "Toast.<identifier>.<Field>"; item "Shield" writes
 		// "Toast.Shield.Cost", and the toast and confirmation dialog bind to those names.
 		this.m_base_cost = NamedValueRegistry.Root.set_int(string.Format("Toast.{0}.BaseCost", this.m_premium_item_identifier), 0);

@@ -22,9 +22,19 @@ public class ImpulseSavePremiumItem : PremiumItem
         get { return ABVariables.PREMIUM_CURRENCY_COST_IMPULSE_SAVE.Value; }
     }
 
+    /// <summary>
+    /// The toast's press is heard from the start, before each machine's BonusTestTimer, whose press listener
+    /// hides the toast: the dialog is marked open before that dismissal comes.
+    /// </summary>
+    protected override void Awake()
+    {
+        base.Awake();
+        BonusItemSlideInButtonsManager.on_button_pressed_event += on_bonus_dialog_open;
+    }
+
     public override void init()
     {
-        // When the feature is off no listeners are attached, so nothing is ever saved.
+        // When the feature is off no gutter listeners are attached, so nothing is ever saved.
         if (!ABVariables.IsImpulseSaveEnabled)
         {
             return;
@@ -34,7 +44,6 @@ public class ImpulseSavePremiumItem : PremiumItem
         Singleton<ItemCollector>.Instance.on_item_guttered_event += on_item_guttered_listener;
         CollectionsManager.on_prize_guttered_event += on_prize_guttered_listener;
         BonusItemSlideInButtonsManager.on_bonus_button_dismissed += on_button_dismissed;
-        BonusItemSlideInButtonsManager.on_button_pressed_event += on_bonus_dialog_open;
     }
 
     protected override void OnDestroy()

@@ -39,13 +39,13 @@ public class RotatingObject : MonoBehaviour
 		if (item_collectable_id.SystemID == "Puzzle")
 		{
 			// Puzzle pieces are not unique so the instance would break things if it were directly referenced. Instantiate a copy.
-			GameObject puzzle_piece = MonoBehaviourSingleton<PuzzleManager>.Instance.create_item(item_collectable_id.GroupID, item_collectable_id.ItemID).gameObject;
-			// Only the copy is shown; the created puzzle piece is not passed on as a prefab.
+			GameObject puzzle_piece = MonoBehaviourSingleton<PuzzleManager>.Instance.create_item(item_collectable_id.GroupID, item_collectable_id.ItemID, true).gameObject;
+			// Only the copy is shown; the piece's prefab is not passed on.
 			setup_display_object(GameObject.Instantiate(puzzle_piece));
 		}
 		else
 		{
-			GameObject game_object = Singleton<ItemCollector>.Instance.create_item(item_collectable_id).gameObject;
+			GameObject game_object = Singleton<ItemCollector>.Instance.create_item(item_collectable_id, true).gameObject;
 			GameObject copy = GameObject.Instantiate(game_object);
 			setup_display_object(copy, null, game_object);
 		}

@@ -14,6 +14,8 @@ public class BonusToastTests
 	/// <summary>The HUD's slide-in button of that identifier: its toast.</summary>
 	private static GameObject toast(string identifier) { return Play.hud_button(identifier + "/Toast"); }
 
+	private static System.Collections.Generic.IEnumerable<ItemTypePuzzle> puzzle_pieces() { return MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.OfType<ItemTypePuzzle>(); }
+
 	private static int giant_coins() { return MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count(item => item is Coin coin && coin.GroupId == "Giant"); }
 
 	/// <summary>The start, then the player at the toasts' level drops a coin, which takes the tap-here hint away.</summary>
@@ -90,6 +92,32 @@ public class BonusToastTests
 		UICamera.Click(wait_for_toast("CraftingEventPreview"));
 		Play.frames(2);
 		Assert.True(dialogs().is_dialog_open("DialogCraftingEventPreview"));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void a_puzzle_piece_lost_in_the_gutter_shows_the_impulse_save_toast_whose_dialog_buys_it_back() { FreshStart.run(typeof(BonusToastTests), nameof(impulse_save), Play.new_data()); }
+
+	public static object impulse_save(string data)
+	{
+		Play.start_to_machine(data);
+		// The puzzles' level drops the first piece, which falls into the gutter: the toast shows at once.
+		Play.reach_level(ABVariables.PUZZLE_UNLOCK_LEVEL.Value);
+		Play.close_tutorials();
+		ItemTypePuzzle piece = puzzle_pieces().Single();
+		Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorGutter>(), piece);
+		Play.frames(2);
+		Assert.Empty(puzzle_pieces());
+		UICamera.Click(wait_for_toast("ImpulseSave"));
+		Play.frames(2);
+		// Its dialog's confirmation, with the dollars, brings the piece back onto the field.
+		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+		UICamera.Click(dialogs().get_dialog("DialogImpulseSave").transform.Find("ConfirmButton").gameObject);
+		Play.frames(2);
+		Assert.False(dialogs().is_dialog_open("DialogImpulseSave"));
+		Assert.Equal(dollars - ABVariables.PREMIUM_CURRENCY_COST_IMPULSE_SAVE.Value, Play.amount(PlayerResourceType.PremiumCurrency));
+		Assert.Equal(piece.ItemId, puzzle_pieces().Single().ItemId);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
