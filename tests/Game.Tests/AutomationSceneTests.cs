@@ -4,9 +4,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B12, B22 (4): the Automation scene from its start, by taps: the tester records an input loop in a run of the game,
-/// then in the scene picks a case of a case study, applies it, picks the loop and starts; the game goes on with the
-/// chosen case and replays the loop's taps.
+/// B12, B22 (4), B26 (1): the Automation scene from its start, by taps: the tester records an input loop in a run of the
+/// game, then in the scene picks a case of a case study, applies it, picks the loop and starts; the game goes on with the
+/// chosen case and replays the loop's taps, as often as the settings panel says, following its switches.
 /// </summary>
 public class AutomationSceneTests
 {
@@ -67,6 +67,58 @@ public class AutomationSceneTests
 		Assert.Contains("Repeat number 0/1. Step 2.", File.ReadAllText(AutomationSetup.MetricsFileName));
 		Assert.Equal(0, Debug.ExceptionCount);
 		return dropped;
+	}
+
+	[Fact]
+	public void the_settings_panel_sets_the_repeat_count_by_taps_and_the_switches_which_the_replay_follows()
+	{
+		string data = Play.new_data();
+		FreshStart.run(typeof(AutomationSceneTests), nameof(record_two_taps), data);
+		FreshStart.run(typeof(AutomationSceneTests), nameof(set_and_replay), data);
+	}
+
+	/// <summary>
+	/// The settings panel (shown first): the count down (at 0 already), typed on the device's keyboard past the top, up
+	/// (at 999 already), typed again and down; each switch on. The loop picked then replays twice, a screenshot at each
+	/// step, and the game quits.
+	/// </summary>
+	public static object set_and_replay(string data)
+	{
+		Play.start(data, "Automation");
+		Play.frames(3);
+		GameObject settings = GameObject.Find("SettingsPanel");
+		UICamera.Click(Play.child(settings, "RepeatDownButton"));
+		Assert.Equal(0, AutomationSetup.TimesToRepeat);
+		type_repeats(settings, "1000");
+		Assert.Equal(999, AutomationSetup.TimesToRepeat);
+		UICamera.Click(Play.child(settings, "RepeatUpButton"));
+		Assert.Equal(999, AutomationSetup.TimesToRepeat);
+		type_repeats(settings, "3");
+		UICamera.Click(Play.child(settings, "RepeatDownButton"));
+		Assert.Equal(2, AutomationSetup.TimesToRepeat);
+		UICamera.Click(Play.child(settings, "AutoExitButton"));
+		UICamera.Click(Play.child(settings, "ScreenshotsButton"));
+		UICamera.Click(Play.child(settings, "AutoCloseInterstitialsButton"));
+		Assert.True(AutomationSetup.ExitWhenFinished && MonoBehaviourSingleton<AutomationSetup>.Instance.SaveScreenshots && AutomationSetup.AutoCloseInterstitial);
+		int screenshots = 0;
+		Application.logMessageReceived += (message, stack, kind) => screenshots += message.StartsWith("Application.CaptureScreenshot") ? 1 : 0;
+		UICamera.Click(GameObject.Find("InputLoopsButton"));
+		UICamera.Click(Play.child(GameObject.Find("InputLoopsPanel"), "InputLoop_drop.txt"));
+		UICamera.Click(GameObject.Find("StartGameButton"));
+		Play.to_machine();
+		Play.until(() => Engine.QuitRequested, 60f, "the loop replayed twice, then the quit");
+		Assert.Contains("Repeat number 1/2. Step 2.", File.ReadAllText(AutomationSetup.MetricsFileName));
+		Assert.Equal(4, screenshots);
+		return null;
+	}
+
+	/// <summary>The tester taps the count and types it on the device's keyboard.</summary>
+	private static void type_repeats(GameObject settings, string count)
+	{
+		UICamera.Click(Play.child(settings, "RepeatCountButton"));
+		AutomationSetup.s_keyboard_input.text = count;
+		AutomationSetup.s_keyboard_input.done = true;
+		Play.frames(1);
 	}
 
 	/// <summary>Where the coins that come on the field meanwhile lie (x, from left to right).</summary>
