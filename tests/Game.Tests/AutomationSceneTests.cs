@@ -20,8 +20,9 @@ public class AutomationSceneTests
 	}
 
 	/// <summary>
-	/// The tester starts the game from the scene and records two taps on the machine's drop button (the debug menu's
-	/// Begin and End Input Logging, the loop named on the device's keyboard); the places of the coins they drop.
+	/// The tester starts the game from the scene and records two taps on the machine's drop button (the test begins
+	/// input logging through AutomationSetup.start_input_logging, names the loop on the device's keyboard and ends it
+	/// through InputLogger.end_logging, what the debug menu's input logging lines call); the places of the coins they drop.
 	/// </summary>
 	public static object record_two_taps(string data)
 	{

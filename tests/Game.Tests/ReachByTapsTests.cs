@@ -233,6 +233,10 @@ public class ReachByTapsTests
 	{
 		List<string> asked = new List<string>();
 		AdSystem.OnInterstitialFailedEvent += (provider, placement) => asked.Add(placement);
+		// The quit's waterfall, as the A/B values name it (here a QA override file in the data folder): first the bonus
+		// mode, which has no offer to show.
+		Directory.CreateDirectory(data);
+		File.WriteAllText(Path.Combine(data, ABVariableFileOverrides.FILE_NAME_DASHBOARD), "{\"InterstitialValues.ExitInterstitial.InternalWaterfall\": [\"BonusMode\"]}");
 		Play.start_to_machine(data);
 		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
 		// After a first coin, the shop's exit, a new session and idle time each ask the ad networks, which have none.
@@ -252,8 +256,7 @@ public class ReachByTapsTests
 		Assert.False(dialogs.is_dialog_open(Menus.EXIT_PROMPT_DIALOG_NAME));
 		Assert.False(Engine.QuitRequested);
 		back_button();
-		// The quit's waterfall (as the A/B values name it) first offers the bonus mode, which has no offer to show.
-		InternalInterstitialAdapter.add_placement("game_quit", new[] { "BonusMode" });
+		Assert.Equal(new[] { "BonusMode" }, InternalInterstitialAdapter.get_interstitials_for_placement("game_quit").Select(i => i.Identifier));
 		tap(button("ScreenExit", "YesButton"));
 		Assert.True(Engine.QuitRequested);
 		Assert.Equal(new[] { "ShopExitInterstitial", "LaunchInterstitial", "IdleInterstitial", "game_quit" }.Select(p => p + "_internal_external"), asked);

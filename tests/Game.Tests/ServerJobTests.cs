@@ -246,7 +246,7 @@ public class ServerJobTests : IDisposable
 		// Two players enter the day's drawing, fewer than its prize tiers.
 		foreach (string player in new[] { "laptop", "phone" })
 			Assert.Equal("daily 1, weekly 0", (string)FreshStart.run(typeof(ServerJobTests), nameof(enter_the_drawing), device(player)));
-		// A day later, on the server's clock and the time server's: each of the three won one of the top prizes.
+		// A day later, on the server's clock and the time server's: each of the two won one of the top prizes.
 		m_server.ClockOffset = TimeSpan.FromDays(1);
 		m_time.ClockOffset = TimeSpan.FromDays(1);
 		Assert.Equal("daily 1, won 1", (string)FreshStart.run(typeof(ServerJobTests), nameof(see_the_result_and_claim_the_prize), device("phone")));
