@@ -105,6 +105,7 @@ public class GCPopupList : MonoBehaviour
 			row.name = items[i];
 			row.transform.localPosition = row_local_position(i);
 			row.AddComponent<UILabel>().text = items[i];
+			row.AddComponent<BoxCollider>();
 			ItemRow item_row = row.AddComponent<ItemRow>();
 			item_row.m_popup_list = this;
 			item_row.m_item = items[i];

@@ -120,13 +120,11 @@ public class UICamera : MonoBehaviour
 
     /// Stand-in extra (not NGUI): a touch that goes down and up on the object without moving. It sends
     /// OnPress(true), OnPress(false) and OnClick by SendMessage, with currentTouch (and hoveredObject) set to
-    /// the object while it runs; tests and the start click buttons with it. Like NGUI's raycast, the touch misses an
-    /// object whose colliders are all turned off (a disabled button): then nothing is sent.
+    /// the object while it runs; tests and the start click buttons with it. Like NGUI's raycast, the touch reaches only
+    /// an object with an enabled collider (not one without a collider, nor a disabled button): else nothing is sent.
     public static void Click(GameObject go)
     {
-        if (go == null) return;
-        Collider[] colliders = go.GetComponents<Collider>();
-        if (colliders.Length > 0 && !Array.Exists(colliders, c => c.enabled)) return;
+        if (go == null || !Array.Exists(go.GetComponents<Collider>(), c => c.enabled)) return;
         MouseOrTouch previous = currentTouch;
         int previous_id = currentTouchID;
         var touch = new MouseOrTouch { current = go, last = go, pressed = go, pressTime = Time.unscaledTime, clickTime = Time.unscaledTime };

@@ -2,13 +2,14 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B21 item 4: a dialog open over the machine takes the player's taps (its background on the UI layer, the scene's
-/// input blocker); once it is closed, a tap on the machine drops a coin again.
+/// B21 item 4, B24 items 1 and 2: a dialog or screen open over the machine takes the player's taps (its background on
+/// the UI layer, the scene's input blocker); once it is closed, or after a tap on a HUD button that opens nothing, taps
+/// on the machine drop coins again.
 /// </summary>
 public class DialogTapTests
 {
 	[Fact]
-	public void a_tap_under_the_menu_the_quest_screen_or_the_welcome_back_drops_no_coin_and_drops_one_once_it_is_closed()
+	public void a_tap_under_the_menu_the_quest_screen_the_machine_select_screen_or_the_welcome_back_drops_no_coin_and_drops_one_once_it_is_closed()
 	{
 		string data = Play.new_data();
 		FreshStart.run(typeof(DialogTapTests), nameof(under_menu_and_quests), data);
@@ -16,13 +17,13 @@ public class DialogTapTests
 	}
 
 	/// <summary>The player taps the machine's drop zone under the dialog, closes the dialog and taps it again.</summary>
-	private static void tap_under_then_close(string dialog)
+	private static void tap_under_then_close(string dialog, string close_button = "CloseButton")
 	{
 		GameObject drop = MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject;
 		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
 		Play.touch(drop);
 		Assert.Equal(coins, Play.amount(PlayerResourceType.PrimaryCurrency));
-		UICamera.Click(GameObject.Find(dialog).transform.Find("CloseButton").gameObject);
+		UICamera.Click(GameObject.Find(dialog).transform.Find(close_button).gameObject);
 		Play.frames(30);
 		Play.touch(drop);
 		Assert.Equal(coins - 1, Play.amount(PlayerResourceType.PrimaryCurrency));
@@ -38,7 +39,30 @@ public class DialogTapTests
 		UICamera.Click(Play.hud_button("DailyQuestButton"));
 		Play.frames(30);
 		tap_under_then_close("DailyQuestScreen");
+		UICamera.Click(Play.hud_button("MachineSelectButton"));
+		Play.frames(30);
+		tap_under_then_close("ScreenMachineSelect", "BackButton");
 		Engine.Quit();
+		return null;
+	}
+
+	[Fact]
+	public void after_a_tap_on_a_hud_button_that_opens_nothing_taps_on_the_machine_drop_coins_again() { FreshStart.run(typeof(DialogTapTests), nameof(after_hud_tap), Play.new_data()); }
+
+	public static object after_hud_tap(string data)
+	{
+		Play.start_to_machine(data);
+		GameObject drop = MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject;
+		// The machine button at level 1, with no other machine to go to, opens nothing; the blocker that the tap turned
+		// on keeps the next touch, then lets go as NGUI hovers no UI object.
+		UICamera.Click(Play.hud_button("MachineButton"));
+		Play.frames(30);
+		Play.touch(drop);
+		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
+		Play.touch(drop);
+		Play.touch(drop);
+		Assert.Equal(coins - 2, Play.amount(PlayerResourceType.PrimaryCurrency));
+		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
 

@@ -12,6 +12,7 @@ public class MendTests : EngineTestBase
 	public void click_plays_tweens_forward_from_start_then_reverse()
 	{
 		GameObject button = new GameObject("Button");
+		button.AddComponent<BoxCollider>();
 		TweenScale tween = button.AddComponent<TweenScale>();
 		tween.tweenFactor = 0.5f;
 		OnClickPlayTweens on_click = button.AddComponent<OnClickPlayTweens>();

@@ -200,7 +200,7 @@ public class MiniGameTests
 	}
 
 	[Fact]
-	public void a_spin_bought_on_the_jackpot_machine_spins_the_slot_machine_and_its_doubled_win_drops_onto_the_machine() { FreshStart.run(typeof(MiniGameTests), nameof(jackpot_slot_machine), Play.new_data()); }
+	public void a_spin_bought_on_the_jackpot_machine_spins_the_slot_machine_its_doubled_win_drops_onto_the_machine_and_the_lever_under_the_offer_buys_another() { FreshStart.run(typeof(MiniGameTests), nameof(jackpot_slot_machine), Play.new_data()); }
 
 	public static object jackpot_slot_machine(string data)
 	{
@@ -236,8 +236,17 @@ public class MiniGameTests
 		int coins = slot_machine_coins(storage);
 		UICamera.Click(GameObject.Find("DialogDoubleOrNothing").transform.Find("DoubleButton").gameObject);
 		Play.until(() => slot_machine_coins(storage) == coins + 20, 20f, "the doubled win's coins");
-		// The camera zooms out; with no spin left the slot machine offers more, and the player goes back to the machine.
+		// The camera zooms out; with no spin left the slot machine offers more: the lever, pulled under the offer, buys a
+		// spin for a dollar and spins.
 		Play.until(() => dialogs.is_dialog_open("KeepSpinning"), 10f, "the offer of more spins");
+		drag(Object.FindObjectOfType<Lever>().m_lever_button, 0.2f);
+		Assert.Equal(premium - 2, Play.amount(PlayerResourceType.PremiumCurrency));
+		Assert.False(dialogs.is_dialog_open("KeepSpinning"));
+		Assert.Equal(0, slot_machine.Spins);
+		// Its win, if any, collected; then the player goes back to the machine.
+		Play.until(() => dialogs.is_dialog_open("KeepSpinning") || dialogs.is_dialog_open("DoubleOrNothing"), 20f, "the second spin's end");
+		if (dialogs.is_dialog_open("DoubleOrNothing")) UICamera.Click(GameObject.Find("DialogDoubleOrNothing").transform.Find("CollectButton").gameObject);
+		Play.until(() => dialogs.is_dialog_open("KeepSpinning"), 20f, "the offer of more spins");
 		UICamera.Click(GameObject.Find("DialogKeepSpinning").transform.Find("CloseButton").gameObject);
 		Assert.False(dialogs.is_dialog_open("KeepSpinning"));
 		Play.until(() => !camera.IsViewingSlotMachine && !camera.IsAnimating, 5f, "the camera back on the machine");
