@@ -76,6 +76,26 @@ public class BonusToastTests
 	}
 
 	[Fact]
+	public void after_the_hud_free_coins_video_and_a_video_toast_the_machine_runs_and_toasts_come_again() { FreshStart.run(typeof(BonusToastTests), nameof(video_ends), Play.new_data()); }
+
+	public static object video_ends(string data)
+	{
+		start(data);
+		// The video's loading blocker pauses the machine; it goes with the video.
+		UICamera.Click(wait_for_toast("GiantCoinVideo"));
+		Play.until(() => giant_coins() == 1, 5f, "a giant coin for the video");
+		Assert.False(MachineProxy.CurrentMachine.IsPaused);
+		// A video watched, the HUD's free coins button plays one too.
+		UICamera.Click(Play.hud_button("FreeCoinsButton"));
+		Play.frames(2);
+		Assert.True(MachineProxy.CurrentMachine.IsPaused);
+		Play.until(() => !MachineProxy.CurrentMachine.IsPaused, 5f, "the machine running after the free coins video");
+		Play.until(() => MonoBehaviourSingleton<HUDManager>.Instance.CurrentHUDTop.GetComponentsInChildren<ToastBase>().Length > 0, 60f, "a toast again");
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
 	public void during_the_crafting_events_preview_its_toast_opens_the_preview_dialog()
 	{
 		string data = Play.new_data();
