@@ -51,6 +51,20 @@ public class PrizeBoxPremiumPower : BonusItemSpawner
 		s_collections_manager = collections_manager;
 	}
 
+	public override void init()
+	{
+		base.init();
+		IncentiveRewardPrizeBox.on_video_complete_event += on_video_complete_listener;
+		IncentiveRewardPrizeBox.on_video_failed_event += on_video_failed_listener;
+	}
+
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		IncentiveRewardPrizeBox.on_video_complete_event -= on_video_complete_listener;
+		IncentiveRewardPrizeBox.on_video_failed_event -= on_video_failed_listener;
+	}
+
 	public override bool can_activate()
 	{
 		// Keeps a new purchase out until the close animation finishes, so coins are not charged

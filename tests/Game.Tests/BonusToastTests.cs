@@ -96,6 +96,19 @@ public class BonusToastTests
 	}
 
 	[Fact]
+	public void the_prize_box_video_toast_brings_prizes() { FreshStart.run(typeof(BonusToastTests), nameof(prize_box_video), Play.new_data()); }
+
+	public static object prize_box_video(string data)
+	{
+		start(data);
+		int prizes = MonoBehaviourSingleton<ItemStorage>.Instance.count_items("Prize", null, null);
+		UICamera.Click(wait_for_toast("PrizeBoxVideo"));
+		Play.until(() => MonoBehaviourSingleton<ItemStorage>.Instance.count_items("Prize", null, null) > prizes, 10f, "a prize for the video");
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
 	public void during_the_crafting_events_preview_its_toast_opens_the_preview_dialog()
 	{
 		string data = Play.new_data();
