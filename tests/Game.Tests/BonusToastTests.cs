@@ -109,6 +109,23 @@ public class BonusToastTests
 	}
 
 	[Fact]
+	public void an_untapped_impulse_save_toast_stays_for_its_duration() { FreshStart.run(typeof(BonusToastTests), nameof(impulse_save_stays), Play.new_data()); }
+
+	public static object impulse_save_stays(string data)
+	{
+		start(data);
+		// Once the toasts have begun, the puzzles' first piece falls into the gutter.
+		wait_for_toast("DailyQuestsRewardUnlockedNewQuest");
+		Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorGutter>(), puzzle_pieces().Single());
+		GameObject impulse_save = wait_for_toast("ImpulseSave");
+		float shown = Time.unscaledTime;
+		Play.until(() => !impulse_save.activeSelf, 20f, "the toast hidden");
+		Assert.True(Time.unscaledTime - shown >= MachineProxy.CurrentMachine.GetComponentInChildren<BonusTestImpulse>().Duration, "hidden after " + (Time.unscaledTime - shown) + " s");
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
 	public void during_the_crafting_events_preview_its_toast_opens_the_preview_dialog()
 	{
 		string data = Play.new_data();
