@@ -80,6 +80,22 @@ public class EventAndFieldDataTests
 	}
 
 	[Fact]
+	public void the_seasonal_event_names_its_user_attribute_and_its_values() { FreshStart.run(typeof(EventAndFieldDataTests), nameof(seasonal_names), Play.new_data()); }
+
+	public static object seasonal_names(string data)
+	{
+		// The built-in seasonal event comes with its level.
+		Play.start_to_machine(data);
+		Play.reach_level(ABVariables.LIFE_CYCLE_EVENT_UNLOCK.Value);
+		Play.close_tutorials();
+		Play.until(() => SeasonalContentManager.Instance.CurrentPhase == EventContentManager.EventContentPhase.Active, 5f, "the event is on");
+		Assert.Equal("LifeCycleEvent", Singleton<ABTestManager>.Instance.user_attributes["CurrentSeasonalEvent"]);
+		Assert.Equal((int)EventContentManager.EventContentPhase.Active, ((NamedValueInt)NamedValueRegistry.Root.get_named_value("SeasonalContent.CurrentPhase")).get_value());
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
 	public void the_crafting_event_runs_its_phases_from_the_start()
 	{
 		string data = Play.new_data();
