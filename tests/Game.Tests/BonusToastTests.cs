@@ -76,6 +76,56 @@ public class BonusToastTests
 	}
 
 	[Fact]
+	public void after_the_hud_free_coins_video_and_a_video_toast_the_machine_runs_and_toasts_come_again() { FreshStart.run(typeof(BonusToastTests), nameof(video_ends), Play.new_data()); }
+
+	public static object video_ends(string data)
+	{
+		start(data);
+		// The video's loading blocker pauses the machine; it goes with the video.
+		UICamera.Click(wait_for_toast("GiantCoinVideo"));
+		Play.until(() => giant_coins() == 1, 5f, "a giant coin for the video");
+		Assert.False(MachineProxy.CurrentMachine.IsPaused);
+		// A video watched, the HUD's free coins button plays one too.
+		UICamera.Click(Play.hud_button("FreeCoinsButton"));
+		Play.frames(2);
+		Assert.True(MachineProxy.CurrentMachine.IsPaused);
+		Play.until(() => !MachineProxy.CurrentMachine.IsPaused, 5f, "the machine running after the free coins video");
+		Play.until(() => MonoBehaviourSingleton<HUDManager>.Instance.CurrentHUDTop.GetComponentsInChildren<ToastBase>().Length > 0, 60f, "a toast again");
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void the_prize_box_video_toast_brings_prizes() { FreshStart.run(typeof(BonusToastTests), nameof(prize_box_video), Play.new_data()); }
+
+	public static object prize_box_video(string data)
+	{
+		start(data);
+		int prizes = MonoBehaviourSingleton<ItemStorage>.Instance.count_items("Prize", null, null);
+		UICamera.Click(wait_for_toast("PrizeBoxVideo"));
+		Play.until(() => MonoBehaviourSingleton<ItemStorage>.Instance.count_items("Prize", null, null) > prizes, 10f, "a prize for the video");
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void an_untapped_impulse_save_toast_stays_for_its_duration() { FreshStart.run(typeof(BonusToastTests), nameof(impulse_save_stays), Play.new_data()); }
+
+	public static object impulse_save_stays(string data)
+	{
+		start(data);
+		// Once the toasts have begun, the puzzles' first piece falls into the gutter.
+		wait_for_toast("DailyQuestsRewardUnlockedNewQuest");
+		Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorGutter>(), puzzle_pieces().Single());
+		GameObject impulse_save = wait_for_toast("ImpulseSave");
+		float shown = Time.unscaledTime;
+		Play.until(() => !impulse_save.activeSelf, 20f, "the toast hidden");
+		Assert.True(Time.unscaledTime - shown >= MachineProxy.CurrentMachine.GetComponentInChildren<BonusTestImpulse>().Duration, "hidden after " + (Time.unscaledTime - shown) + " s");
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
 	public void during_the_crafting_events_preview_its_toast_opens_the_preview_dialog()
 	{
 		string data = Play.new_data();
