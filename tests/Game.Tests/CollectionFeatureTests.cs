@@ -301,7 +301,7 @@ public class CollectionFeatureTests
 	}
 
 	[Fact]
-	public void the_jackpot_sequence_as_boost_of_the_day_plays_with_the_plow_off_and_ends_with_it_running_again()
+	public void the_jackpot_sequence_as_boost_of_the_day_plays_with_the_plow_off_drops_its_chute_rewards_and_ends_with_it_running_again()
 	{
 		string data = Play.new_data();
 		FreshStart.run(typeof(CollectionFeatureTests), nameof(jackpot_sequence_of_the_day), data);
@@ -317,14 +317,28 @@ public class CollectionFeatureTests
 		Play.start_to_machine(data);
 		ReachByTapsTests.reach_unlock_level();
 		ReachByTapsTests.select_machine("Jackpot");
+		return jackpot_sequence_saved_as_boost_of_the_day();
+	}
+
+	/// <summary>The same on RedBrick, the first machine, at the crafting level.</summary>
+	public static object jackpot_sequence_of_the_day_elsewhere(string data)
+	{
+		Play.start_to_machine(data);
+		Play.reach_level(ABVariables.CRAFTING_SYSTEM_UNLOCK_LEVEL.Value);
+		Play.close_tutorials();
+		return jackpot_sequence_saved_as_boost_of_the_day();
+	}
+
+	private static object jackpot_sequence_saved_as_boost_of_the_day()
+	{
 		Main.on_before_save_event += () => SaveSystemHelper.set_string("CraftingSystem.BoostOfTheDay.CurrentBoostID", "InstantBoostJackpotSequence");
 		Engine.Pause(true);
 		return null;
 	}
 
-	public static object jackpot_sequence(string data)
+	/// <summary>The player buys the day's boost, the jackpot sequence, with keys on the crafting screen, then closes it.</summary>
+	private static void buy_jackpot_sequence()
 	{
-		Play.start_to_machine(data);
 		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemCommon, 20, PlayerResourceChangeType.Debug);
 		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemUncommon, 10, PlayerResourceChangeType.Debug);
 		UICamera.Click(Play.hud_button("CraftingButton"));
@@ -332,14 +346,40 @@ public class CollectionFeatureTests
 		Assert.IsType<InstantBoostJackpotSequence>(CraftingManager.BoostOfTheDay.CurrentBoost);
 		UICamera.Click(dialogs().get_dialog("CraftingScreen").transform.Find("BoostOfTheDayButton").gameObject);
 		UICamera.Click(dialogs().get_dialog("CraftingScreen").transform.Find("CloseButton").gameObject);
-		// The sequence stops the plow while its rewards drop at the slot machine; once they have, the camera comes back,
-		// the plow runs again, and after the spin button's prompt, tapped away, the sequence ends.
+	}
+
+	public static object jackpot_sequence(string data)
+	{
+		Play.start_to_machine(data);
+		buy_jackpot_sequence();
+		// The sequence stops the plow while its rewards drop from the slot machine's chute; once they have, the camera
+		// comes back, the plow runs again, and after the spin button's prompt, tapped away, the sequence ends.
 		JackpotEffect jackpot = MonoBehaviourSingleton<JackpotEffect>.Instance;
 		Play.until(() => MachineProxy.CurrentMachine.Plow.Disabled, 10f, "the plow stopped");
 		Play.until(() => !MachineProxy.CurrentMachine.Plow.Disabled, 30f, "the plow running again");
+		Assert.Contains(on_field<Coin>(), coin => coin.GroupId == "ChipStack" && coin.ItemId == "4");
 		Play.until(() => GameObject.Find("JackpotSpinButton") != null, 5f, "the spin button's prompt");
 		UICamera.Click(GameObject.Find("JackpotSpinButton").transform.Find("OkButton").gameObject);
 		Play.until(() => !jackpot.IsJackpotEffectActive, 30f, "the sequence's end");
+		Assert.False(MachineProxy.CurrentMachine.Plow.Disabled);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void the_jackpot_sequence_as_boost_of_the_day_bought_on_another_machine_ends_at_once_and_play_goes_on()
+	{
+		string data = Play.new_data();
+		FreshStart.run(typeof(CollectionFeatureTests), nameof(jackpot_sequence_of_the_day_elsewhere), data);
+		FreshStart.run(typeof(CollectionFeatureTests), nameof(jackpot_sequence_elsewhere), data);
+	}
+
+	public static object jackpot_sequence_elsewhere(string data)
+	{
+		Play.start_to_machine(data);
+		Assert.Equal("RedBrick", MachineProxy.CurrentMachineIdentifier);
+		buy_jackpot_sequence();
+		Play.frames(300);
 		Assert.False(MachineProxy.CurrentMachine.Plow.Disabled);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
