@@ -293,6 +293,9 @@ namespace UnityEngine
         /// destroys, scene load.
         public static void RunFrame()
         {
+            // What was destroyed between frames (a test's tap, which stands for the last frame's input) is gone before
+            // this frame runs, as Unity destroys it at the end of the frame that took the input.
+            DestroyDue();
             Time.frameCount++;
             Time.unscaledDeltaTime = FrameStep;
             Time.unscaledTime += FrameStep;
@@ -329,9 +332,13 @@ namespace UnityEngine
                         if (a.enabled && !a.m_destroyed) a.SendEvents();
             Each("LateUpdate");
             Resume(Phase.EndOfFrame);
+            DestroyDue();
+            if (s_pending_scene != null) LoadPendingScene();
+        }
+        private static void DestroyDue()
+        {
             foreach (var d in s_destroy_queue.ToArray())
                 if (d.Value <= Time.time) { s_destroy_queue.Remove(d); DestroyNow(d.Key); }
-            if (s_pending_scene != null) LoadPendingScene();
         }
         /// Runs frames until Application.Quit(), or the given number of frames or seconds of game time; then quits.
         public static void Run(int max_frames, float max_seconds = float.MaxValue)

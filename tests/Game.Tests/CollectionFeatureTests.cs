@@ -301,6 +301,48 @@ public class CollectionFeatureTests
 	}
 
 	[Fact]
+	public void two_chests_bought_at_once_show_one_after_the_other_pay_out_once_the_dozer_full_dialog_closes_and_later_chests_open() { FreshStart.run(typeof(CollectionFeatureTests), nameof(two_chests_at_once), Play.new_data()); }
+
+	/// <summary>The player opens the crafting screen from the HUD and taps the boost chest as many times as given.</summary>
+	private static void tap_boost_chest(int taps)
+	{
+		UICamera.Click(Play.hud_button("CraftingButton"));
+		Play.frames(2);
+		for (int i = 0; i < taps; i++) UICamera.Click(dialogs().get_dialog("CraftingScreen").transform.Find("BoostChestButton").gameObject);
+	}
+
+	public static object two_chests_at_once(string data)
+	{
+		Play.start_to_machine(data);
+		Play.reach_level(ABVariables.CRAFTING_SYSTEM_UNLOCK_LEVEL.Value);
+		Play.close_tutorials();
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemCommon, 20, PlayerResourceChangeType.Debug);
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemUncommon, 10, PlayerResourceChangeType.Debug);
+		RewardedChestManager chests = MonoBehaviourSingleton<RewardedChestManager>.Instance;
+		// A first chest, bought alone and paid out: the two that follow are not the player's first, whose claim closes the
+		// crafting screen.
+		tap_boost_chest(1);
+		Play.open_and_claim_chest("the first chest");
+		Play.frames(2);
+		if (dialogs().is_dialog_open("DozerFull")) UICamera.Click(dialogs().get_dialog("DozerFull").transform.Find("CloseButton").gameObject);
+		Play.until(() => chests.TotalPendingRewards == 0 && !chests.RewardsAreSpawning, 30f, "the first chest paid");
+		// Two chests with two quick taps show one after the other; their rewards, more than the field takes at once,
+		// wait for the dozer-full dialog, whose close pays them.
+		tap_boost_chest(2);
+		Play.open_and_claim_chest("the first of two chests");
+		Play.open_and_claim_chest("the second of two chests");
+		Play.frames(2);
+		Assert.True(dialogs().is_top_dialog("DozerFull"));
+		UICamera.Click(dialogs().get_dialog("DozerFull").transform.Find("CloseButton").gameObject);
+		Play.until(() => chests.TotalPendingRewards == 0 && !chests.RewardsAreSpawning, 30f, "the two chests paid");
+		Assert.False(dialogs().is_dialog_open("DozerFull"));
+		tap_boost_chest(1);
+		Play.until(() => GameObject.Find("RewardedChestScreen") != null, 10f, "a later chest");
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
 	public void the_jackpot_sequence_as_boost_of_the_day_plays_with_the_plow_off_drops_its_chute_rewards_and_ends_with_it_running_again()
 	{
 		string data = Play.new_data();
