@@ -9,7 +9,7 @@ using Xunit;
 public class DialogTapTests
 {
 	[Fact]
-	public void a_tap_under_the_menu_the_quest_screen_the_machine_select_screen_or_the_welcome_back_drops_no_coin_and_drops_one_once_it_is_closed()
+	public void a_tap_under_the_menu_the_quest_screen_the_machine_select_screen_the_spin_wheel_after_a_level_up_or_the_welcome_back_drops_no_coin_and_drops_one_once_it_is_closed()
 	{
 		string data = Play.new_data();
 		FreshStart.run(typeof(DialogTapTests), nameof(under_menu_and_quests), data);
@@ -42,6 +42,10 @@ public class DialogTapTests
 		UICamera.Click(Play.hud_button("MachineSelectButton"));
 		Play.frames(30);
 		tap_under_then_close("ScreenMachineSelect", "BackButton");
+		// Two levels from the debug menu bring the spin wheel's prompts, which open its screen over the machine.
+		Play.debug_menu("[Resources]", "+100 XP", "+100 XP");
+		Play.close_tutorials();
+		tap_under_then_close("SpinWheelScreen");
 		Engine.Quit();
 		return null;
 	}
