@@ -285,8 +285,7 @@ public class CollectionFeatureTests
 		Play.frames(2);
 		Assert.True(BoostManager.get_timed_boost((BoostType)System.Enum.Parse(typeof(BoostType), boost_coin.GroupId)).IsActive);
 		// The boost of the day, bought with keys, is given as the crafting screen closes.
-		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemCommon, 20, PlayerResourceChangeType.Debug);
-		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemUncommon, 10, PlayerResourceChangeType.Debug);
+		give_keys();
 		crafting.show_crafting_screen();
 		Play.frames(2);
 		int common = Play.amount(PlayerResourceType.CraftingItemCommon);
@@ -303,6 +302,21 @@ public class CollectionFeatureTests
 	[Fact]
 	public void two_chests_bought_at_once_show_one_after_the_other_pay_out_once_the_dozer_full_dialog_closes_and_later_chests_open() { FreshStart.run(typeof(CollectionFeatureTests), nameof(two_chests_at_once), Play.new_data()); }
 
+	/// <summary>Keys enough for a boost chest or the boost of the day, given as a debug change.</summary>
+	private static void give_keys()
+	{
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemCommon, 20, PlayerResourceChangeType.Debug);
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemUncommon, 10, PlayerResourceChangeType.Debug);
+	}
+
+	/// <summary>From the start to the crafting system's level, its prompts tapped away.</summary>
+	private static void to_crafting_level(string data)
+	{
+		Play.start_to_machine(data);
+		Play.reach_level(ABVariables.CRAFTING_SYSTEM_UNLOCK_LEVEL.Value);
+		Play.close_tutorials();
+	}
+
 	/// <summary>The player opens the crafting screen from the HUD and taps the boost chest as many times as given.</summary>
 	private static void tap_boost_chest(int taps)
 	{
@@ -313,11 +327,8 @@ public class CollectionFeatureTests
 
 	public static object two_chests_at_once(string data)
 	{
-		Play.start_to_machine(data);
-		Play.reach_level(ABVariables.CRAFTING_SYSTEM_UNLOCK_LEVEL.Value);
-		Play.close_tutorials();
-		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemCommon, 20, PlayerResourceChangeType.Debug);
-		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemUncommon, 10, PlayerResourceChangeType.Debug);
+		to_crafting_level(data);
+		give_keys();
 		RewardedChestManager chests = MonoBehaviourSingleton<RewardedChestManager>.Instance;
 		// A first chest, bought alone and paid out: the two that follow are not the player's first, whose claim closes the
 		// crafting screen.
@@ -365,9 +376,7 @@ public class CollectionFeatureTests
 	/// <summary>The same on RedBrick, the first machine, at the crafting level.</summary>
 	public static object jackpot_sequence_of_the_day_elsewhere(string data)
 	{
-		Play.start_to_machine(data);
-		Play.reach_level(ABVariables.CRAFTING_SYSTEM_UNLOCK_LEVEL.Value);
-		Play.close_tutorials();
+		to_crafting_level(data);
 		return jackpot_sequence_saved_as_boost_of_the_day();
 	}
 
@@ -381,8 +390,7 @@ public class CollectionFeatureTests
 	/// <summary>The player buys the day's boost, the jackpot sequence, with keys on the crafting screen, then closes it.</summary>
 	private static void buy_jackpot_sequence()
 	{
-		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemCommon, 20, PlayerResourceChangeType.Debug);
-		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.CraftingItemUncommon, 10, PlayerResourceChangeType.Debug);
+		give_keys();
 		UICamera.Click(Play.hud_button("CraftingButton"));
 		Play.frames(2);
 		Assert.IsType<InstantBoostJackpotSequence>(CraftingManager.BoostOfTheDay.CurrentBoost);
