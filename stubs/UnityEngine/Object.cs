@@ -48,7 +48,13 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.m_dont_destroy_on_load = true;
+            if (go == null) return;
+            // The start groups each scene's objects under one object named after the scene; Unity keeps the object's
+            // own top-level object of the scene, which it moves out of the scene.
+            Transform top = go.transform;
+            while (top.parent != null && !(top.parent.parent == null && Engine.SceneNames.Contains(top.parent.name))) top = top.parent;
+            if (top.parent != null) top.SetParent(null, true);
+            top.gameObject.m_dont_destroy_on_load = true;
         }
 
         public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }

@@ -53,7 +53,7 @@ public class MiniGameTests
 			if (chip != null) return chip;
 			Play.until(() => MonoBehaviourSingleton<CoinDropLimiter>.Instance.NumAvailableIndicators == 6, 10f, "the drop's six coins back");
 			for (int i = 0; i < 6; i++) Play.touch(drop, 0.1f * i - 0.25f);
-			foreach (Coin coin in storage.CollectablesOnField.OfType<Coin>().Where(coin => coin.GroupId != "Basic").ToArray()) Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorGutter>(), coin);
+			foreach (Coin coin in storage.CollectablesOnField.OfType<Coin>().Where(coin => coin.GroupId != "Basic" && coin.GroupId != group).ToArray()) Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorGutter>(), coin);
 			foreach (Coin coin in storage.CollectablesOnField.OfType<Coin>().Where(coin => coin.GroupId == "Basic").Take(5).ToArray()) Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(), coin);
 			Play.frames(90);
 		}
