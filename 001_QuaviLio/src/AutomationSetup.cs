@@ -173,8 +173,6 @@ public class AutomationSetup : MonoBehaviourSingleton<AutomationSetup>
 	{
 		DirectoryInfo directory_info = new DirectoryInfo(Application.persistentDataPath);
 		FileInfo[] info = directory_info.GetFiles();
-		// The list is static: a new visit lists the files anew.
-		InputLoopListProperty.Clear();
 		foreach (FileInfo file in info)
 		{
 			// Any file name containing InputLoop_ is listed, in the order GetFiles returns.

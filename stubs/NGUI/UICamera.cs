@@ -120,7 +120,7 @@ public class UICamera : MonoBehaviour
 
     /// Stand-in extra (not NGUI): a touch that goes down and up on the object without moving. It sends
     /// OnPress(true), OnPress(false) and OnClick by SendMessage, with currentTouch (and hoveredObject) set to
-    /// the object while it runs; tests and the start click buttons with it. Like NGUI's raycast, the touch reaches only
+    /// the object while it runs; once the touch is lifted it hovers nothing. Tests and the start click buttons with it. Like NGUI's raycast, the touch reaches only
     /// an object with an enabled collider (not one without a collider, nor a disabled button): else nothing is sent.
     public static void Click(GameObject go)
     {
@@ -142,6 +142,7 @@ public class UICamera : MonoBehaviour
         {
             currentTouch = previous;
             currentTouchID = previous_id;
+            hoveredObject = null;
         }
     }
 

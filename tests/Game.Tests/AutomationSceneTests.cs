@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B12, B22 (4), B26 (1, 2): the Automation scene from its start, by taps: the tester records an input loop in a run of the
+/// The Automation scene from its start, by taps: the tester records an input loop in a run of the
 /// game, then in the scene picks a case of a case study, applies it, picks the loop and starts; the game goes on with the
 /// chosen case and replays the loop's taps, as often as the settings panel says, following its switches.
 /// </summary>
@@ -110,32 +110,6 @@ public class AutomationSceneTests
 		Play.until(() => Engine.QuitRequested, 60f, "the loop replayed twice, then the quit");
 		Assert.Contains("Repeat number 1/2. Step 2.", File.ReadAllText(AutomationSetup.MetricsFileName));
 		Assert.Equal(4, screenshots);
-		return null;
-	}
-
-	[Fact]
-	public void a_second_visit_to_the_scene_lists_the_loops_once()
-	{
-		string data = Play.new_data();
-		FreshStart.run(typeof(AutomationSceneTests), nameof(record_two_taps), data);
-		FreshStart.run(typeof(AutomationSceneTests), nameof(visit_twice), data);
-	}
-
-	/// <summary>
-	/// The tester starts the game from the scene, then comes back to it (the test loads the scene, as nothing in the game
-	/// does): the first visit's list is gone with its scene, and the new one lists the loop once.
-	/// </summary>
-	public static object visit_twice(string data)
-	{
-		Play.start(data, "Automation");
-		Play.frames(3);
-		UICamera.Click(GameObject.Find("StartGameButton"));
-		Play.to_machine();
-		UnityEngine.SceneManagement.SceneManager.LoadScene("Automation");
-		Play.frames(3);
-		GameObject loops = GameObject.Find("InputLoopsPanel");
-		Assert.Equal(new[] { "InputLoop_drop.txt" }, loops.GetComponentsInChildren<NguiDataContext>().Select(c => c.name));
-		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
 

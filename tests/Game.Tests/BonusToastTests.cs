@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B20: the machine's timed bonus toasts, from the start: the timer shows one test's slide-in button at a time while
+/// The machine's timed bonus toasts, from the start: the timer shows one test's slide-in button at a time while
 /// its test passes, and the toast's tap buys its bonus, plays its video or opens its feature.
 /// </summary>
 public class BonusToastTests
@@ -62,28 +62,16 @@ public class BonusToastTests
 	}
 
 	[Fact]
-	public void a_video_toast_plays_its_video_which_pays_its_bonus() { FreshStart.run(typeof(BonusToastTests), nameof(video), Play.new_data()); }
+	public void a_video_toast_plays_its_video_which_pays_its_bonus_then_the_machine_runs_and_toasts_come_again() { FreshStart.run(typeof(BonusToastTests), nameof(video), Play.new_data()); }
 
 	public static object video(string data)
 	{
 		start(data);
 		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
-		UICamera.Click(wait_for_toast("GiantCoinVideo"));
-		Play.until(() => giant_coins() == 1, 5f, "a giant coin for the video");
-		Assert.Equal(dollars, Play.amount(PlayerResourceType.PremiumCurrency));
-		Assert.Equal(0, Debug.ExceptionCount);
-		return null;
-	}
-
-	[Fact]
-	public void after_the_hud_free_coins_video_and_a_video_toast_the_machine_runs_and_toasts_come_again() { FreshStart.run(typeof(BonusToastTests), nameof(video_ends), Play.new_data()); }
-
-	public static object video_ends(string data)
-	{
-		start(data);
 		// The video's loading blocker pauses the machine; it goes with the video.
 		UICamera.Click(wait_for_toast("GiantCoinVideo"));
 		Play.until(() => giant_coins() == 1, 5f, "a giant coin for the video");
+		Assert.Equal(dollars, Play.amount(PlayerResourceType.PremiumCurrency));
 		Assert.False(MachineProxy.CurrentMachine.IsPaused);
 		// A video watched, the HUD's free coins button plays one too.
 		UICamera.Click(Play.hud_button("FreeCoinsButton"));

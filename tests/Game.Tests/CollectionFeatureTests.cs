@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B13: prizes and collections, puzzles, premium items and powers, boosts, crafting, seasonal content, from the start.
+/// Prizes and collections, puzzles, premium items and powers, boosts, crafting, seasonal content, from the start.
 /// </summary>
 public class CollectionFeatureTests
 {
@@ -451,6 +451,9 @@ public class CollectionFeatureTests
 		Play.until(() => seasonal.CurrentPhase == EventContentManager.EventContentPhase.Active, 5f, "the event is on");
 		if (dialogs().is_dialog_open("SpinWheel")) UICamera.Click(dialogs().get_dialog("SpinWheel").transform.Find("CloseButton").gameObject);
 		Assert.Equal(AssetBundleType.LifeCycleEvent, seasonal.CurrentSeasonalContent.ThemeType);
+		// It names its user attribute and its values.
+		Assert.Equal("LifeCycleEvent", Singleton<ABTestManager>.Instance.user_attributes["CurrentSeasonalEvent"]);
+		Assert.Equal((int)EventContentManager.EventContentPhase.Active, ((NamedValueInt)NamedValueRegistry.Root.get_named_value("SeasonalContent.CurrentPhase")).get_value());
 		Assert.Single(seasonal_prizes());
 		Assert.False(seasonal.CanSpawnDailySeasonalPrize);
 		// Its button opens its screen, which sells another prize for dozer dollars.

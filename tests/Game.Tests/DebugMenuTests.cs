@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B12: the debug menu from the start: its button opens the main page, a page's entries run, "[Go Back]" and the
+/// The debug menu from the start: its button opens the main page, a page's entries run, "[Go Back]" and the
 /// button again close it.
 /// </summary>
 public class DebugMenuTests

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B17: the dialogs that the data holds, from the start with the player's taps: the not-enough-dollars dialog's quick
+/// The dialogs that the data holds, from the start with the player's taps: the not-enough-dollars dialog's quick
 /// purchase, the welcome back's content buttons and the rate-us prompt on its trigger (the sweepstakes' dialogs are
 /// walked in ServerJobTests, beside the server stand-in).
 /// </summary>

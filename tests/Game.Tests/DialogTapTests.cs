@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B21 item 4, B24 items 1 and 2: a dialog or screen open over the machine takes the player's taps (its background on
+/// A dialog or screen open over the machine takes the player's taps (its background on
 /// the UI layer, the scene's input blocker); once it is closed, or after a tap on a HUD button that opens nothing, taps
 /// on the machine drop coins again.
 /// </summary>
@@ -57,15 +57,13 @@ public class DialogTapTests
 	{
 		Play.start_to_machine(data);
 		GameObject drop = MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject;
-		// The machine button at level 1, with no other machine to go to, opens nothing; the blocker that the tap turned
-		// on keeps the next touch, then lets go as NGUI hovers no UI object.
+		// The machine button at level 1, with no other machine to go to, opens nothing; the lifted touch hovers nothing,
+		// so the first touch on the machine after it drops a coin.
 		UICamera.Click(Play.hud_button("MachineButton"));
 		Play.frames(30);
-		Play.touch(drop);
 		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
 		Play.touch(drop);
-		Play.touch(drop);
-		Assert.Equal(coins - 2, Play.amount(PlayerResourceType.PrimaryCurrency));
+		Assert.Equal(coins - 1, Play.amount(PlayerResourceType.PrimaryCurrency));
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}

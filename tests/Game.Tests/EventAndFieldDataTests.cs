@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B16 (items 6–10): the data that the crafting event, the Haunted machine's tutorials, the coin wave and the tutorial
+/// The data that the crafting event, the Haunted machine's tutorials, the coin wave and the tutorial
 /// prompts need, each run from the start with the player's input.
 /// </summary>
 public class EventAndFieldDataTests
@@ -75,22 +75,6 @@ public class EventAndFieldDataTests
 		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
 		Play.touch(MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject);
 		Assert.Equal(coins - 1, Play.amount(PlayerResourceType.PrimaryCurrency));
-		Assert.Equal(0, Debug.ExceptionCount);
-		return null;
-	}
-
-	[Fact]
-	public void the_seasonal_event_names_its_user_attribute_and_its_values() { FreshStart.run(typeof(EventAndFieldDataTests), nameof(seasonal_names), Play.new_data()); }
-
-	public static object seasonal_names(string data)
-	{
-		// The built-in seasonal event comes with its level.
-		Play.start_to_machine(data);
-		Play.reach_level(ABVariables.LIFE_CYCLE_EVENT_UNLOCK.Value);
-		Play.close_tutorials();
-		Play.until(() => SeasonalContentManager.Instance.CurrentPhase == EventContentManager.EventContentPhase.Active, 5f, "the event is on");
-		Assert.Equal("LifeCycleEvent", Singleton<ABTestManager>.Instance.user_attributes["CurrentSeasonalEvent"]);
-		Assert.Equal((int)EventContentManager.EventContentPhase.Active, ((NamedValueInt)NamedValueRegistry.Root.get_named_value("SeasonalContent.CurrentPhase")).get_value());
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B9: the machine's features from the start: the spin wheel, mini-games, scratch-off, mystery boxes and chests,
+/// The machine's features from the start: the spin wheel, mini-games, scratch-off, mystery boxes and chests,
 /// daily quests, tutorials, levels.
 /// </summary>
 public class FeatureTests

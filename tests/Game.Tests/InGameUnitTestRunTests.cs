@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B12: the in-game unit tests from their start (the test scene and its UnitTestRunner): each test class runs in the
+/// The in-game unit tests from their start (the test scene and its UnitTestRunner): each test class runs in the
 /// test scene loaded anew, with the scene's machine and test resource, and the run quits at the end.
 /// </summary>
 public class InGameUnitTestRunTests

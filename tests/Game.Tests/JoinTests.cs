@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B18: joins from their start: the load-time ping.
+/// Joins from their start: the load-time ping.
 /// </summary>
 public class JoinTests
 {

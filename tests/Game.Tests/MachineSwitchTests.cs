@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B8: the switch between machines below the level that unlocks it, and the starts that other tests share: a player
+/// The switch between machines below the level that unlocks it, and the starts that other tests share: a player
 /// at the unlock level, and one who comes back (each machine by taps: ReachByTapsTests).
 /// </summary>
 public class MachineSwitchTests
@@ -18,7 +18,7 @@ public class MachineSwitchTests
 	/// <summary>
 	/// A player who has played up to the level at which the other machines unlock: 2300 XP, level 25 by the game's
 	/// level table, in the saved state (the game works the level out from the XP when it loads), then the game is
-	/// left. (Levelling up in play reaches the puzzle unlock at level 2, which needs the puzzle boards, B13.)
+	/// left. (Levelling up in play reaches the puzzle unlock at level 2, which needs the puzzle boards.)
 	/// </summary>
 	public static object played_to_unlock_level(string data)
 	{

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B8: play on a machine from the start: drop coins with the drop button, collect and gutter them.
+/// Play on a machine from the start: drop coins with the drop button, collect and gutter them.
 /// </summary>
 public class MachineTests
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B9: the Casino machine's mini-games (the slots and the chance chip) and the Jackpot machine's slot machine, from
+/// The Casino machine's mini-games (the slots and the chance chip) and the Jackpot machine's slot machine, from
 /// the start. The clips that end with an event (the camera moves, the reels' spin, the box's) send it from their data
 /// (Resources/Animations) when they end, as the engine plays them.
 /// </summary>

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B14: from the start, a player reaches each screen and each machine by taps alone: the HUD's machine select screen
+/// From the start, a player reaches each screen and each machine by taps alone: the HUD's machine select screen
 /// and its machines, the Jackpot machine again, the shop, the options' sign-in buttons (their feedback and cloud
 /// buttons: ServerJobTests), and the quit prompt of the device's back button, with the interstitials asked on the way (none fills).
 /// </summary>

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B9: the scratch-off from the start: a token from the scratch-off coin at the unlock level, the game it launches, the
+/// The scratch-off from the start: a token from the scratch-off coin at the unlock level, the game it launches, the
 /// tickets played by tapping fields, their points counted towards the chest tiers and the tier's chest paid.
 /// </summary>
 public class ScratchOffTests

@@ -9,7 +9,7 @@ using CyleBex.Sweepstakes;
 using Xunit;
 
 /// <summary>
-/// B11: the game's server calls from the start, through the maker's HTTP transport (GCHttpCall and the Android
+/// The game's server calls from the start, through the maker's HTTP transport (GCHttpCall and the Android
 /// plug-in's stand-in) to the loopback server stand-in (GameServer), which each test starts on a free port with a
 /// data folder of its own, with a time server (NtpResponder) beside it.
 /// </summary>

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B10: the shop and its purchases, rewarded videos and the not-enough-currency dialog, local reminders, and the
+/// The shop and its purchases, rewarded videos and the not-enough-currency dialog, local reminders, and the
 /// options, rate-us and welcome-back dialogs, each from the start with the player's input.
 /// </summary>
 public class ShopVideosAndRemindersTests

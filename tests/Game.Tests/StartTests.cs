@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B7: the start, from Loading to a loaded machine, for a new player and for a returning one on the same data.
+/// The start, from Loading to a loaded machine, for a new player and for a returning one on the same data.
 /// </summary>
 public class StartTests
 {

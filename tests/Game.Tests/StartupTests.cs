@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B1: game classes that compile with the engine stand-in, driven through their own code in the frame loop.
+/// Game classes that compile with the engine stand-in, driven through their own code in the frame loop.
 /// </summary>
 public class StartupTests : EngineTestBase
 {
