@@ -162,6 +162,85 @@ public class CollectionFeatureTests
 		return null;
 	}
 
+	/// <summary>
+	/// The sets that the Trinkets line's tier limit asks for fall into the pit, the prize screen opens on the line, and
+	/// its upgrade is paid; returns the screen's info box, which then shows the line's tier.
+	/// </summary>
+	private static Transform upgrade_trinkets_tier(string data)
+	{
+		Play.start_to_machine(data);
+		Collection line = MonoBehaviourSingleton<CollectionsManager>.Instance.find_collection_by_identifier("Trinkets");
+		for (int set = 0; set < line.TierLimit; set++)
+			for (int i = 0; i < line.ItemPrefabs.Length; i++)
+				Play.enter_trigger(pit(), MonoBehaviourSingleton<CollectionsManager>.Instance.spawn_specific_prize("Trinkets", i, CollectionsManager.PrizeSpawnType.Debug, true).GetComponent<ItemTypePrize>());
+		Play.until(() => Menus.CurrentScreen == ScreenType.Prize, 2f, "the prize screen");
+		Play.frames(60);
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PremiumCurrency, ABVariables.PREMIUM_CURRENCY_COST_PRIZE_LINE_TIER_UNLOCK.Value, PlayerResourceChangeType.Debug);
+		Transform screen = GameObject.Find("PrizeScreen").transform;
+		UICamera.Click(screen.GetComponentsInChildren<WidgetCollectionsPrizeLine>().Single(w => w.PrizeLineIdentifier == "Trinkets").transform.Find("UpgradeButton").gameObject);
+		UICamera.Click(dialogs().get_dialog("PrizeTierUpgrade").transform.Find("UpgradeButton").gameObject);
+		Play.frames(30);
+		Assert.Equal(1, line.Tier);
+		return screen.Find("InfoBox");
+	}
+
+	/// <summary>The player closes the prize screen; the prizes bought come onto the machine.</summary>
+	private static ItemTypePrize[] close_prize_screen_for_prizes()
+	{
+		UICamera.Click(GameObject.Find("PrizeScreen").transform.Find("CloseButton").gameObject);
+		Play.frames(5 * 60);
+		return on_field<ItemTypePrize>().Where(prize => prize.GroupId == "Trinkets").ToArray();
+	}
+
+	[Fact]
+	public void after_a_tier_upgrade_the_info_box_sells_a_spawn_of_the_lines_prizes_once_for_its_dollars_and_refuses_it_at_too_few() { FreshStart.run(typeof(CollectionFeatureTests), nameof(prize_spawn_bought), Play.new_data()); }
+
+	public static object prize_spawn_bought(string data)
+	{
+		GameObject buy = upgrade_trinkets_tier(data).Find("PrizelineSpawnPurchaseButton").gameObject;
+		int cost = MonoBehaviourSingleton<CollectionsManager>.Instance.find_collection_by_identifier("Trinkets").PrizelineSpawnPremiumCost;
+		// With fewer dollars than the offer's cost, the not-enough-currency dialog opens and nothing is taken.
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.remove_amount(PlayerResourceType.PremiumCurrency, Play.amount(PlayerResourceType.PremiumCurrency), PlayerResourceChangeType.Debug);
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PremiumCurrency, cost - 1, PlayerResourceChangeType.Debug);
+		UICamera.Click(buy);
+		Play.frames(2);
+		Assert.Equal(cost - 1, Play.amount(PlayerResourceType.PremiumCurrency));
+		UICamera.Click(dialogs().get_dialog("NotEnoughCurrency").transform.Find("CloseButton").gameObject);
+		Play.frames(30);
+		// With enough for two, the offer is bought once: a second tap takes nothing.
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PremiumCurrency, cost + 1, PlayerResourceChangeType.Debug);
+		UICamera.Click(buy);
+		UICamera.Click(buy);
+		Assert.Equal(cost, Play.amount(PlayerResourceType.PremiumCurrency));
+		// Once the screen is closed, the line's prizes, the rare one too, drop onto the machine.
+		Assert.Contains(close_prize_screen_for_prizes(), prize => prize.Rarity == Rarity.Rare);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void after_a_tier_upgrade_the_info_box_gives_a_spawn_of_the_lines_prizes_for_a_video_which_offline_is_refused() { FreshStart.run(typeof(CollectionFeatureTests), nameof(prize_spawn_video), Play.new_data()); }
+
+	public static object prize_spawn_video(string data)
+	{
+		GameObject video = upgrade_trinkets_tier(data).Find("PrizelineSpawnVideoButton").gameObject;
+		// Offline, the button asks for no video; the offer stays.
+		Application.internetReachability = NetworkReachability.NotReachable;
+		UICamera.Click(video);
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Play.frames(3 * 60);
+		Assert.True(MonoBehaviourSingleton<CollectionsManager>.Instance.find_collection_by_identifier("Trinkets").IsPrizeSpawnOfferActive);
+		// Online, the video plays to its end; the offer is used, and once the screen is closed the line's prizes but
+		// the rare one drop onto the machine.
+		UICamera.Click(video);
+		Play.until(() => !MonoBehaviourSingleton<CollectionsManager>.Instance.find_collection_by_identifier("Trinkets").IsPrizeSpawnOfferActive, 5f, "the video's end");
+		ItemTypePrize[] prizes = close_prize_screen_for_prizes();
+		Assert.NotEmpty(prizes);
+		Assert.DoesNotContain(prizes, prize => prize.Rarity == Rarity.Rare);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
 	[Fact]
 	public void each_hud_bonus_button_buys_its_power_which_acts_on_the_machine_and_too_few_dollars_buy_nothing() { FreshStart.run(typeof(CollectionFeatureTests), nameof(premium_items), Play.new_data()); }
 

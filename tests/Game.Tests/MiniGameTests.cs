@@ -258,6 +258,102 @@ public class MiniGameTests
 		return null;
 	}
 
+	[Fact]
+	public void on_the_jackpot_machine_spins_bring_each_next_letter_after_its_cooldown_the_pit_saves_it_and_shows_it_on_the_plaque_and_the_last_starts_the_jackpot_whose_end_resets_them()
+	{
+		string data = Play.new_data();
+		FreshStart.run(typeof(MiniGameTests), nameof(first_jackpot_letter), data);
+		FreshStart.run(typeof(MiniGameTests), nameof(last_jackpot_letter), data);
+	}
+
+	private static ItemCollectable letter_on_field()
+	{
+		return MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.FirstOrDefault(item => item.SystemId == JackpotLetterManager.ITEM_SYSTEM_IDENTIFIER);
+	}
+
+	/// <summary>
+	/// The HUD's spin button (a spin bought) to the slot machine, then the lever (a spin bought under the offer of more,
+	/// a win collected) until a letter drops onto the machine, and back to it; returns the spins that it took.
+	/// </summary>
+	private static int spin_until_letter()
+	{
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		JackpotCameraAnimation camera = MonoBehaviourSingleton<JackpotCameraAnimation>.Instance;
+		UICamera.Click(MachineProxy.CurrentMachine.GetComponentInChildren<HUDJackpot>().transform.Find("Layout/HUDJackpotLayout/SpinButton").gameObject);
+		Play.frames(5);
+		UICamera.Click(GameObject.Find("DialogBuySpin").transform.Find("BuyButton").gameObject);
+		Play.until(() => camera.IsViewingSlotMachine && !camera.IsAnimating, 5f, "the camera at the slot machine");
+		int spins = 0;
+		while (letter_on_field() == null)
+		{
+			Assert.True(++spins < 10, "no letter");
+			drag(Object.FindObjectOfType<Lever>().m_lever_button, 0.2f);
+			Play.until(() => dialogs.is_dialog_open("KeepSpinning") || dialogs.is_dialog_open("DoubleOrNothing"), 20f, "the spin's end");
+			if (dialogs.is_dialog_open("DoubleOrNothing")) UICamera.Click(GameObject.Find("DialogDoubleOrNothing").transform.Find("CollectButton").gameObject);
+			Play.until(() => dialogs.is_dialog_open("KeepSpinning"), 20f, "the offer of more spins");
+		}
+		UICamera.Click(GameObject.Find("DialogKeepSpinning").transform.Find("CloseButton").gameObject);
+		Play.until(() => !camera.IsViewingSlotMachine && !camera.IsAnimating, 5f, "the camera back on the machine");
+		return spins;
+	}
+
+	/// <summary>What lies on the machine, the letter and the wins, falls into the pit.</summary>
+	private static void field_into_pit()
+	{
+		foreach (ItemCollectable item in MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.ToArray())
+			Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(), item);
+		Play.frames(2);
+	}
+
+	public static object first_jackpot_letter(string data)
+	{
+		Play.start_to_machine(data);
+		ReachByTapsTests.reach_unlock_level();
+		ReachByTapsTests.select_machine("Jackpot");
+		JackpotLetterManager letters = MonoBehaviourSingleton<JackpotLetterManager>.Instance;
+		Animation plaque = MonoBehaviourSingleton<JackpotPlaque>.Instance.GetComponent<Animation>();
+		// The spins count up to the first letter's cooldown; the next one queues J, which the one after drops.
+		Assert.Equal("LetterJ", letters.NextLetter);
+		Assert.Equal(letters.Cooldown + 2, spin_until_letter());
+		Assert.Equal("J", letter_on_field().ItemId);
+		UICamera.Click(GameObject.Find("JackpotSpinButton").transform.Find("OkButton").gameObject);
+		// J in the pit is collected, A is next, and J shows on the plaque (with the letters' prompt, tapped away).
+		field_into_pit();
+		Assert.True(letters.letter_is_collected(0));
+		Assert.Equal("LetterA", letters.NextLetter);
+		Play.until(() => plaque.IsPlaying("JackpotPlaqueJ"), 5f, "J on the plaque");
+		Play.until(() => GameObject.Find("JackpotLetter") != null, 5f, "the letters' prompt");
+		UICamera.Click(GameObject.Find("JackpotLetter").transform.Find("OkButton").gameObject);
+		Play.until(() => !plaque.isPlaying, 5f, "the plaque's end");
+		// The app paused saves; the save holds A to O collected as well, so that T comes next.
+		Main.on_before_save_event += () => { foreach (char letter in "ACKPO") SaveSystemHelper.save_bool("JackpotLetterManager::Letter" + letter + "IsCollected", true); };
+		Engine.Pause(true);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	public static object last_jackpot_letter(string data)
+	{
+		Play.start_to_machine(data);
+		Assert.Equal("Jackpot", MachineProxy.CurrentMachineIdentifier);
+		JackpotLetterManager letters = MonoBehaviourSingleton<JackpotLetterManager>.Instance;
+		JackpotEffect jackpot = MonoBehaviourSingleton<JackpotEffect>.Instance;
+		// J stays collected; T, the last letter, comes next and drops; in the pit it shows and starts the jackpot.
+		Assert.True(letters.letter_is_collected(0));
+		Assert.Equal("LetterT", letters.NextLetter);
+		spin_until_letter();
+		Assert.Equal("T", letter_on_field().ItemId);
+		field_into_pit();
+		Assert.True(jackpot.IsJackpotEffectActive);
+		Play.until(() => MonoBehaviourSingleton<JackpotPlaque>.Instance.GetComponent<Animation>().IsPlaying("JackpotPlaqueT"), 5f, "T on the plaque");
+		// Its end resets the letters: J is next again.
+		Play.until(() => !jackpot.IsJackpotEffectActive, 60f, "the jackpot's end");
+		Assert.False(letters.letter_is_collected(0));
+		Assert.Equal("LetterJ", letters.NextLetter);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
 	/// <summary>The coins that the items on the machine are worth: a coin one, a chip stack its height.</summary>
 	private static int slot_machine_coins(ItemStorage storage)
 	{
