@@ -8,7 +8,8 @@ using Xunit;
 /// <summary>
 /// From the start, a player reaches each screen and each machine by taps alone: the HUD's machine select screen
 /// and its machines, the Jackpot machine again, the shop, the options' sign-in buttons (their feedback and cloud
-/// buttons: ServerJobTests), and the quit prompt of the device's back button, with the interstitials asked on the way (none fills).
+/// buttons: ServerJobTests), and the quit prompt of the device's back button, with the interstitials asked on the way (none fills);
+/// where the A/B values name a placement's internal waterfall, the game's own offer or promo that it shows there.
 /// </summary>
 public class ReachByTapsTests
 {
@@ -233,10 +234,10 @@ public class ReachByTapsTests
 	{
 		List<string> asked = new List<string>();
 		AdSystem.OnInterstitialFailedEvent += (provider, placement) => asked.Add(placement);
-		// The quit's waterfall, as the A/B values name it (here a QA override file in the data folder): first the bonus
-		// mode, which has no offer to show.
+		// The quit's waterfall, as the A/B values name it (here a QA override file in the data folder): the puzzle piece
+		// offer, which does not show while the puzzles are locked.
 		Directory.CreateDirectory(data);
-		File.WriteAllText(Path.Combine(data, ABVariableFileOverrides.FILE_NAME_DASHBOARD), "{\"InterstitialValues.ExitInterstitial.InternalWaterfall\": [\"BonusMode\"]}");
+		File.WriteAllText(Path.Combine(data, ABVariableFileOverrides.FILE_NAME_DASHBOARD), "{\"InterstitialValues.ExitInterstitial.InternalWaterfall\": [\"PuzzleSpawn\"]}");
 		Play.start_to_machine(data);
 		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
 		// After a first coin, the shop's exit, a new session and idle time each ask the ad networks, which have none.
@@ -256,10 +257,125 @@ public class ReachByTapsTests
 		Assert.False(dialogs.is_dialog_open(Menus.EXIT_PROMPT_DIALOG_NAME));
 		Assert.False(Engine.QuitRequested);
 		back_button();
-		Assert.Equal(new[] { "BonusMode" }, InternalInterstitialAdapter.get_interstitials_for_placement("game_quit").Select(i => i.Identifier));
+		Assert.Equal(new[] { "PuzzleSpawn" }, InternalInterstitialAdapter.get_interstitials_for_placement("game_quit").Select(i => i.Identifier));
 		tap(button("ScreenExit", "YesButton"));
 		Assert.True(Engine.QuitRequested);
 		Assert.Equal(new[] { "ShopExitInterstitial", "LaunchInterstitial", "IdleInterstitial", "game_quit" }.Select(p => p + "_internal_external"), asked);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	/// <summary>
+	/// The lines of the debug menu's page that the lines given lead to, as the player reads them; then the line of the
+	/// page that begins with then_tap, if one is given, is tapped before the menu closes.
+	/// </summary>
+	private static string[] debug_menu_page(string then_tap, params string[] lines)
+	{
+		DebugMenuDisplay menu = MonoBehaviourSingleton<DebugMenuDisplay>.Instance;
+		GCPopupList list = menu.GetComponentInChildren<GCPopupList>();
+		tap(menu.transform.Find("DebugButton").gameObject);
+		foreach (string line in lines) Play.click_menu_line(list, line);
+		string[] page = list.DropDownList.transform.Cast<Transform>().Select(t => t.GetComponent<UILabel>().text).ToArray();
+		if (then_tap != null) Play.click_menu_line(list, page.First(line => line.StartsWith(then_tap, StringComparison.Ordinal)));
+		tap(menu.transform.Find("DebugButton").gameObject);
+		return page;
+	}
+
+	[Fact]
+	public void the_shop_exit_shows_the_games_own_offer_which_sells_when_paid_and_closes_after_its_delay_under_its_cooldown() { FreshStart.run(typeof(ReachByTapsTests), nameof(shop_exit_offer), Play.new_data()); }
+
+	public static object shop_exit_offer(string data)
+	{
+		// The shop exit's internal waterfall and the offer's cooldown (ten minutes), named in the QA override file.
+		Directory.CreateDirectory(data);
+		File.WriteAllText(Path.Combine(data, ABVariableFileOverrides.FILE_NAME_DASHBOARD), "{\"InterstitialValues.ShopExitInterstitial.InternalWaterfall\": [\"ChestPackTwo\"], \"InterstitialValues.Internal.ChestPackTwoCooldown\": \"600,600\"}");
+		Play.start_to_machine(data);
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		GameObject drop = MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject;
+		Play.touch(drop);
+		tap(Play.hud_button("CoinShopButton"));
+		tap(button("DialogShop", "CloseButton"));
+		// The offer shows its price and the amounts of its actions.
+		Transform offer = GameObject.Find("InternalInterstitialChestPackTwo").transform;
+		Assert.Equal("$4.99", offer.Find("Price").GetComponent<ValueStringBinding>().calc_parameter_state());
+		Assert.Equal("1000", offer.Find("RewardPrimaryCurrency").GetComponent<UILabel>().text);
+		Assert.Equal("50", offer.Find("RewardPremiumCurrency").GetComponent<UILabel>().text);
+		// Unpaid, Buy gives nothing and the offer stays; its back button takes taps only after five seconds.
+		int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
+		tap(offer.Find("BuyButton").gameObject);
+		tap(offer.Find("BackButton").gameObject);
+		Assert.True(dialogs.is_dialog_open("InternalInterstitialChestPackTwo"));
+		Assert.Equal(coins, Play.amount(PlayerResourceType.PrimaryCurrency));
+		Play.frames(5 * 60);
+		tap(offer.Find("BackButton").gameObject);
+		Assert.False(dialogs.is_dialog_open("InternalInterstitialChestPackTwo"));
+		// Play goes on; at the next shop exit the cooldown holds the offer back.
+		Play.touch(drop);
+		Assert.Equal(coins - 1, Play.amount(PlayerResourceType.PrimaryCurrency));
+		tap(Play.hud_button("CoinShopButton"));
+		tap(button("DialogShop", "CloseButton"));
+		Assert.False(dialogs.is_dialog_open("InternalInterstitialChestPackTwo"));
+		// The debug menu lists the six offers with their cooldowns; tapping the offer's line ends its cooldown.
+		string[] page = debug_menu_page("ChestPackTwo", "[Plugins]", "[Interstitials]", "[Internal]", "[IAP]");
+		Assert.Equal(new[] { "BonusMode", "ChestPackOne", "ChestPackTwo", "OfflineRegenBoost", "PuzzleSpawn", "RarePrizeChest" }, page.Where(line => line.Contains(" Cooldown: ")).Select(line => line.Split(' ')[0]));
+		Assert.StartsWith("ChestPackTwo Cooldown: 00:09:", page[2]);
+		// Paid, the offer closes and its actions pay: coins, dozer dollars and a chest.
+		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+		tap(Play.hud_button("CoinShopButton"));
+		tap(button("DialogShop", "CloseButton"));
+		IAPPlatformEditor.StandInPurchaseSucceeds = true;
+		try { tap(button("InternalInterstitialChestPackTwo", "BuyButton")); }
+		finally { IAPPlatformEditor.StandInPurchaseSucceeds = false; }
+		Assert.False(dialogs.is_dialog_open("InternalInterstitialChestPackTwo"));
+		Assert.Equal(coins - 1 + 1000, Play.amount(PlayerResourceType.PrimaryCurrency));
+		Assert.Equal(dollars + 50, Play.amount(PlayerResourceType.PremiumCurrency));
+		Assert.NotNull(GameObject.Find("RewardedChestScreen"));
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void a_day_after_the_crafting_event_starts_idle_time_shows_its_promo_which_dismiss_closes_and_activate_leads_to_the_crafting_screen()
+	{
+		string data = Play.new_data();
+		FreshStart.run(typeof(EventAndFieldDataTests), nameof(EventAndFieldDataTests.claim_a_crafting_chest), data);
+		// The idle placement's internal waterfall, named in the QA override file: the crafting event's promo.
+		File.WriteAllText(Path.Combine(data, ABVariableFileOverrides.FILE_NAME_DASHBOARD), "{\"InterstitialValues.IdleInterstitial.InternalWaterfall\": [\"CraftingEventPromo\"]}");
+		// Back on the same day, the event starts; the promo waits a day from then: the player comes back two days later
+		// (the game's clock set by its QA override file).
+		FreshStart.run(typeof(ReachByTapsTests), nameof(crafting_event_starts), data);
+		File.WriteAllText(Path.Combine(data, "GCDateTime.txt"), DateTime.UtcNow.AddDays(2).ToString("o"));
+		FreshStart.run(typeof(ReachByTapsTests), nameof(crafting_event_promo), data);
+	}
+
+	public static object crafting_event_starts(string data)
+	{
+		Play.start_to_machine(data);
+		Assert.True(CraftingEventManager.Instance.IsPhaseActive);
+		Engine.Quit();
+		return null;
+	}
+
+	public static object crafting_event_promo(string data)
+	{
+		Play.start_to_machine(data);
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		// After a coin, idle time shows the promo; its Dismiss takes taps only after five seconds, then closes it.
+		Play.touch(MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject);
+		Play.frames(92 * 60);
+		tap(button("InternalInterstitialCraftingEventPromo", "DismissButton"));
+		Assert.True(dialogs.is_dialog_open("InternalInterstitialCraftingEventPromo"));
+		Play.frames(5 * 60);
+		tap(button("InternalInterstitialCraftingEventPromo", "DismissButton"));
+		Assert.False(dialogs.is_dialog_open("InternalInterstitialCraftingEventPromo"));
+		// The debug menu lists the two promos with their cooldowns.
+		string[] page = debug_menu_page(null, "[Plugins]", "[Interstitials]", "[Internal]", "[Promo]");
+		Assert.Equal(new[] { "CraftingEventPromo", "SweepstakesPromo" }, page.Where(line => line.Contains(" Cooldown: ")).Select(line => line.Split(' ')[0]));
+		// Idle again, it shows again; its Activate closes it and opens the crafting screen.
+		Play.frames(92 * 60);
+		tap(button("InternalInterstitialCraftingEventPromo", "ActivateButton"));
+		Assert.False(dialogs.is_dialog_open("InternalInterstitialCraftingEventPromo"));
+		Assert.True(dialogs.is_dialog_open("CraftingScreen"));
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
