@@ -17,6 +17,9 @@ public class NotificationThemedSaleEnding : Notification
 	{
 		get
 		{
+			// With no end date (MinValue: no themed sale) the default date, which Schedulable rejects as past.
+			if (MonoBehaviourSingleton<ShopSaleManager>.Instance.ThemedSaleEndDate == default(DateTime))
+				return default(DateTime);
 			// The lead time comes from an A/B variable. For example, an end at 18:00 with a value
 			// of 3 fires at 15:00.
 			return MonoBehaviourSingleton<ShopSaleManager>.Instance.ThemedSaleEndDate.Subtract(TimeSpan.FromHours(ABVariables.NOTIFICATION_THEMED_SALES_BEFORE_EXPIRATION_HOURS.Value));

@@ -137,6 +137,20 @@ public static class Play
 		UICamera.Click(chest.Find("ClaimButton").gameObject);
 	}
 
+	/// <summary>
+	/// The tester gives three quest tokens (debug menu); the player opens the quest screen and finishes the day's three
+	/// quests with them. The screen, still open, is returned.
+	/// </summary>
+	public static Transform finish_quests_with_tokens()
+	{
+		debug_menu("[Game Systems]", "[Daily Quests]", "+3 Tokens");
+		UICamera.Click(hud_button("DailyQuestButton"));
+		frames(2);
+		Transform screen = GameObject.Find("DailyQuestScreen").transform;
+		for (int i = 0; i < 3; i++) UICamera.Click(screen.Find("FinishNowButton" + i).gameObject);
+		return screen;
+	}
+
 	/// <summary>The player taps a bonus item's button (the HUD's, a toast), then the button of the confirmation dialog that it opens.</summary>
 	public static void buy(GameObject button)
 	{

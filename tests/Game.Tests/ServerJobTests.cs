@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
+using LocalNotifications;
 using UnityEngine;
 using CyleBex.Sweepstakes;
 using Xunit;
@@ -417,6 +419,37 @@ public class ServerJobTests : IDisposable
 			UICamera.Click(Play.child(GameObject.Find("DialogSweepstakesClaimedPrizeConfirmation"), "CloseButton"));
 			Play.frames(2);
 		}
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void leaving_with_the_quest_reward_unclaimed_and_the_days_entry_open_schedules_their_reminders()
+	{
+		FreshStart.run(typeof(ServerJobTests), nameof(forgotten_reminders), device("phone"));
+	}
+
+	public static object forgotten_reminders(string data)
+	{
+		Play.start_to_machine(data);
+		SweepstakesClientManager sweepstakes = unlock_sweepstakes();
+		wait(() => sweepstakes.ActiveSweepstakes != null && sweepstakes.HasUnclaimedEntries, 30f, "the day's entry");
+		Play.close_tutorials();
+		Play.finish_quests_with_tokens();
+		// The player leaves with the quests' chest unclaimed and the day's entry not taken: beside the day reminders, the
+		// forgotten reward's and the forgotten entry's, each in 30 seconds (not the entry's own, whose start has passed).
+		Engine.Pause(true);
+		LocalNotification[] reminders = LocalNotificationCenter.Scheduled.Where(n => n.Id != "Day Notification").ToArray();
+		Assert.Equal(new[] { "Daily Quests", "Sweepstakes" }, reminders.Select(n => n.Id));
+		Assert.Equal("Oops! You forgot to claim your Daily Reward", reminders[0].Body);
+		Assert.Equal("Oops. You forgot to claim your free entry into the " + sweepstakes.get_grand_prize_amount(SweepstakesUIType.daily) + " Dozer Dollar Giveaway!", reminders[1].Body);
+		Assert.All(reminders, n => Assert.InRange((n.FireTime - DateTime.Now).TotalSeconds, 25, 30));
+		// The player taps the quest reminder: the device opens the game, which tells that the reminder was opened.
+		Engine.Pause(false);
+		string opened = null;
+		Notification.on_notification_pressed_event += metric => opened = metric;
+		NotificationsManager.Instance.on_notification_opened("Daily Quests", null);
+		Assert.Equal("DailyQuests", opened);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}

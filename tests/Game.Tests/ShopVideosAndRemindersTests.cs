@@ -161,6 +161,35 @@ public class ShopVideosAndRemindersTests
 	}
 
 	[Fact]
+	public void reminders_whose_rule_does_not_hold_are_left_out()
+	{
+		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(left_out), Play.new_data());
+	}
+
+	public static object left_out(string data)
+	{
+		Play.start_to_machine(data);
+		// The built-in event comes with its level and drops the day's prize; it ends within the day.
+		Play.reach_level(ABVariables.LIFE_CYCLE_EVENT_UNLOCK.Value);
+		Play.close_tutorials();
+		Play.until(() => SeasonalContentManager.Instance.CurrentPhase == EventContentManager.EventContentPhase.Active, 5f, "the event is on");
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		if (dialogs.is_dialog_open("SpinWheel")) UICamera.Click(dialogs.get_dialog("SpinWheel").transform.Find("CloseButton").gameObject);
+		// The day's quests finished and their chest claimed.
+		UICamera.Click(Play.finish_quests_with_tokens().Find("ClaimButton").gameObject);
+		Play.open_and_claim_chest("the quest chest");
+		// The player leaves: beside the day reminders only the new quests' one, when these expire; not the forgotten
+		// reward's, nor the event's ending (it ends sooner than its lead time) or next prize (ready after its end).
+		Engine.Pause(true);
+		LocalNotification quests = Assert.Single(LocalNotificationCenter.Scheduled, n => n.Id != "Day Notification");
+		Assert.Equal("Daily Quests", quests.Id);
+		Assert.Equal("Today's quest is active now!", quests.Body);
+		Assert.Equal(MonoBehaviourSingleton<DailyQuestManager>.Instance.ExpiryDate, quests.FireTime);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
 	public void options_and_a_rating_are_kept_and_a_returning_player_is_welcomed_back_with_a_reward()
 	{
 		string data = Play.new_data();
