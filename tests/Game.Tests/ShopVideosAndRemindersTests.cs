@@ -88,6 +88,10 @@ public class ShopVideosAndRemindersTests
 		MonoBehaviourSingleton<PlayerResourceManager>.Instance.remove_amount(PlayerResourceType.PrimaryCurrency, coins, PlayerResourceChangeType.Debug);
 		MonoBehaviourSingleton<CoinDropSystem>.Instance.drop_coin(Vector3.zero);
 		Play.frames(2);
+		// The first time in the session the inventory pack shows instead (its own test); the player lets it go.
+		close_pack_dialog();
+		MonoBehaviourSingleton<CoinDropSystem>.Instance.drop_coin(Vector3.zero);
+		Play.frames(2);
 		NotEnoughCurrencyDialogManager not_enough = MonoBehaviourSingleton<NotEnoughCurrencyDialogManager>.Instance;
 		Assert.True(not_enough.IsDialogOpen);
 		// A new player is offered the free-coins video.
@@ -127,6 +131,90 @@ public class ShopVideosAndRemindersTests
 		Play.frames(2);
 		GCIronSource.stand_in_complete_video(IncentVideoPlacement.FreePrimary.ToString(), 1);
 		Assert.Equal(20 + 50, coins);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	private static DialogManager dialogs { get { return MonoBehaviourSingleton<DialogManager>.Instance; } }
+
+	private static GameObject drop_button { get { return MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject; } }
+
+	/// <summary>The player closes the offer pack's dialog with its miss-out button, which takes taps after its wait.</summary>
+	private static void close_pack_dialog()
+	{
+		Play.frames(6 * 60);
+		UICamera.Click(dialogs.get_dialog("StarterPack").transform.Find("CloseButton").gameObject);
+		Play.frames(30);
+	}
+
+	[Fact]
+	public void past_the_starter_packs_coin_drops_its_dialog_shows_once_and_the_pack_stays_on_offer_until_bought()
+	{
+		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(starter_pack), Play.new_data());
+	}
+
+	public static object starter_pack(string data)
+	{
+		Play.start_to_machine(data);
+		// The player drops the coins that the starter pack asks for (an A/B value); its dialog opens at the next check.
+		while (Statistics.CoinsDroppedLifetime < ABVariables.get_int("OfferPacks.StarterPack01.CoinsDropped"))
+		{
+			Play.touch(drop_button);
+			Play.frames(10);
+		}
+		Play.until(() => dialogs.is_dialog_open("StarterPack"), 15f, "the starter pack's dialog");
+		int coins_before = coins;
+		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+		// Buy, the store answering unpaid: nothing is granted.
+		UICamera.Click(dialogs.get_dialog("StarterPack").transform.Find("BuyButton").gameObject);
+		Play.frames(2);
+		Assert.Equal(StatusMessage.PURCHASED_CANCELLED_TEXT, text("StatusText"));
+		Assert.Equal(dollars, Play.amount(PlayerResourceType.PremiumCurrency));
+		// Closed, the dialog does not come back, and the pack stays on offer: the shop shows it.
+		close_pack_dialog();
+		Play.frames(25 * 60);
+		Assert.False(dialogs.is_dialog_open("StarterPack"));
+		Assert.True(MonoBehaviourSingleton<ShopManager>.Instance.IsOfferPackAvailable);
+		UICamera.Click(Play.hud_button("CoinShopButton"));
+		Play.frames(2);
+		// Bought there, the store answering paid (this test's own call on the store stand-in): its coins and dollars
+		// come once, and the pack ends.
+		coins_before = coins;
+		IAPPlatformEditor.StandInPurchaseSucceeds = true;
+		try { UICamera.Click(find("BuyButton")); }
+		finally { IAPPlatformEditor.StandInPurchaseSucceeds = false; }
+		Play.frames(2);
+		Assert.Equal(coins_before + 200, coins);
+		Assert.Equal(dollars + 20, Play.amount(PlayerResourceType.PremiumCurrency));
+		Assert.Null(MonoBehaviourSingleton<OfferPackManager>.Instance.CurrentPack);
+		Assert.Equal(0, dialogs.get_dialog("ShopDialog").transform.Find("SpecialOfferPacks").childCount);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void out_of_coins_the_player_is_offered_the_inventory_pack_instead_of_the_not_enough_dialog()
+	{
+		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(inventory_pack), Play.new_data());
+	}
+
+	public static object inventory_pack(string data)
+	{
+		// A player short of the starter pack's coin drops (an A/B value, raised here in the QA override file).
+		System.IO.Directory.CreateDirectory(data);
+		System.IO.File.WriteAllText(System.IO.Path.Combine(data, ABVariableFileOverrides.FILE_NAME_DASHBOARD), "{\"OfferPacks.StarterPack01.CoinsDropped\": 1000}");
+		Play.start_to_machine(data);
+		// The player drops every coin; low on coins, the inventory pack's dialog may open at a check: closed.
+		while (coins > 0)
+		{
+			if (dialogs.is_dialog_open("StarterPack")) close_pack_dialog();
+			Play.touch(drop_button);
+			Play.frames(10);
+		}
+		// Out of coins, taps on the machine show the inventory pack, not the not-enough dialog.
+		Play.until(() => { Play.touch(drop_button); return dialogs.is_dialog_open("StarterPack"); }, 10f, "the pack out of coins");
+		Assert.Equal("InventoryPack", MonoBehaviourSingleton<OfferPackManager>.Instance.CurrentPack.name);
+		Assert.False(MonoBehaviourSingleton<NotEnoughCurrencyDialogManager>.Instance.IsDialogOpen);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
