@@ -243,6 +243,8 @@ public class FeatureTests
 		for (int drops = 0; drops < ABVariables.MYSTERY_BOX_COIN_DROP_COOLDOWN.Value && box() == null; drops++)
 		{
 			Play.until(() => CoinDropSystem.AvailableCoinDrops > 0, 30f, "a drop slot");
+			// Past its coin drops, the starter pack's dialog opens at a check: the player closes it.
+			if (dialogs.is_dialog_open("StarterPack")) Play.close_pack_dialog();
 			int before = storage.CollectablesOnField.Count;
 			Play.touch(drop_button);
 			Coin dropped = Assert.IsType<Coin>(storage.CollectablesOnField[storage.CollectablesOnField.Count - 1]);

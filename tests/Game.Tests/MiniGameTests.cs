@@ -52,6 +52,8 @@ public class MiniGameTests
 			Coin chip = storage.CollectablesOnField.OfType<Coin>().FirstOrDefault(coin => coin.GroupId == group);
 			if (chip != null) return chip;
 			Play.until(() => MonoBehaviourSingleton<CoinDropLimiter>.Instance.NumAvailableIndicators == 6, 10f, "the drop's six coins back");
+			// Past its coin drops, the starter pack's dialog opens at a check: the player closes it.
+			if (MonoBehaviourSingleton<DialogManager>.Instance.is_dialog_open("StarterPack")) Play.close_pack_dialog();
 			for (int i = 0; i < 6; i++) Play.touch(drop, 0.1f * i - 0.25f);
 			foreach (Coin coin in storage.CollectablesOnField.OfType<Coin>().Where(coin => coin.GroupId != "Basic" && coin.GroupId != group).ToArray()) Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorGutter>(), coin);
 			foreach (Coin coin in storage.CollectablesOnField.OfType<Coin>().Where(coin => coin.GroupId == "Basic").Take(5).ToArray()) Play.enter_trigger(MachineProxy.CurrentMachine.GetComponentInChildren<DetectorCollection>(), coin);

@@ -186,4 +186,11 @@ public static class Play
 	{
 		return MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(type);
 	}
+	/// <summary>The player closes the offer pack's dialog with its miss-out button, which takes taps after its wait.</summary>
+	public static void close_pack_dialog()
+	{
+		frames(6 * 60);
+		UICamera.Click(MonoBehaviourSingleton<DialogManager>.Instance.get_dialog("StarterPack").transform.Find("CloseButton").gameObject);
+		frames(30);
+	}
 }

@@ -88,10 +88,6 @@ public class ShopVideosAndRemindersTests
 		MonoBehaviourSingleton<PlayerResourceManager>.Instance.remove_amount(PlayerResourceType.PrimaryCurrency, coins, PlayerResourceChangeType.Debug);
 		MonoBehaviourSingleton<CoinDropSystem>.Instance.drop_coin(Vector3.zero);
 		Play.frames(2);
-		// The first time in the session the inventory pack shows instead (its own test); the player lets it go.
-		close_pack_dialog();
-		MonoBehaviourSingleton<CoinDropSystem>.Instance.drop_coin(Vector3.zero);
-		Play.frames(2);
 		NotEnoughCurrencyDialogManager not_enough = MonoBehaviourSingleton<NotEnoughCurrencyDialogManager>.Instance;
 		Assert.True(not_enough.IsDialogOpen);
 		// A new player is offered the free-coins video.
@@ -139,14 +135,6 @@ public class ShopVideosAndRemindersTests
 
 	private static GameObject drop_button { get { return MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject; } }
 
-	/// <summary>The player closes the offer pack's dialog with its miss-out button, which takes taps after its wait.</summary>
-	private static void close_pack_dialog()
-	{
-		Play.frames(6 * 60);
-		UICamera.Click(dialogs.get_dialog("StarterPack").transform.Find("CloseButton").gameObject);
-		Play.frames(30);
-	}
-
 	[Fact]
 	public void past_the_starter_packs_coin_drops_its_dialog_shows_once_and_the_pack_stays_on_offer_until_bought()
 	{
@@ -171,7 +159,7 @@ public class ShopVideosAndRemindersTests
 		Assert.Equal(StatusMessage.PURCHASED_CANCELLED_TEXT, text("StatusText"));
 		Assert.Equal(dollars, Play.amount(PlayerResourceType.PremiumCurrency));
 		// Closed, the dialog does not come back, and the pack stays on offer: the shop shows it.
-		close_pack_dialog();
+		Play.close_pack_dialog();
 		Play.frames(25 * 60);
 		Assert.False(dialogs.is_dialog_open("StarterPack"));
 		Assert.True(MonoBehaviourSingleton<ShopManager>.Instance.IsOfferPackAvailable);
@@ -193,7 +181,7 @@ public class ShopVideosAndRemindersTests
 	}
 
 	[Fact]
-	public void out_of_coins_the_player_is_offered_the_inventory_pack_instead_of_the_not_enough_dialog()
+	public void out_of_coins_a_player_past_onboarding_is_offered_the_inventory_pack_instead_of_the_not_enough_dialog()
 	{
 		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(inventory_pack), Play.new_data());
 	}
@@ -204,10 +192,19 @@ public class ShopVideosAndRemindersTests
 		System.IO.Directory.CreateDirectory(data);
 		System.IO.File.WriteAllText(System.IO.Path.Combine(data, ABVariableFileOverrides.FILE_NAME_DASHBOARD), "{\"OfferPacks.StarterPack01.CoinsDropped\": 1000}");
 		Play.start_to_machine(data);
+		// The player buys dollars in the shop, the store answering paid (this test's own call): past onboarding, where
+		// only the starter packs show.
+		UICamera.Click(Play.hud_button("CoinShopButton"));
+		Play.frames(2);
+		IAPPlatformEditor.StandInPurchaseSucceeds = true;
+		try { UICamera.Click(find("BuyPremiumCurrencyOne")); }
+		finally { IAPPlatformEditor.StandInPurchaseSucceeds = false; }
+		UICamera.Click(find("CloseButton"));
+		Play.frames(2);
 		// The player drops every coin; low on coins, the inventory pack's dialog may open at a check: closed.
 		while (coins > 0)
 		{
-			if (dialogs.is_dialog_open("StarterPack")) close_pack_dialog();
+			if (dialogs.is_dialog_open("StarterPack")) Play.close_pack_dialog();
 			Play.touch(drop_button);
 			Play.frames(10);
 		}
