@@ -186,6 +186,7 @@ public static class Play
 	{
 		return MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(type);
 	}
+
 	/// <summary>The player closes the offer pack's dialog with its miss-out button, which takes taps after its wait.</summary>
 	public static void close_pack_dialog()
 	{

@@ -145,11 +145,7 @@ public class ShopVideosAndRemindersTests
 	{
 		Play.start_to_machine(data);
 		// The player drops the coins that the starter pack asks for (an A/B value); its dialog opens at the next check.
-		while (Statistics.CoinsDroppedLifetime < ABVariables.get_int("OfferPacks.StarterPack01.CoinsDropped"))
-		{
-			Play.touch(drop_button);
-			Play.frames(10);
-		}
+		Play.until(() => { Play.touch(drop_button); Play.frames(10); return Statistics.CoinsDroppedLifetime >= ABVariables.get_int("OfferPacks.StarterPack01.CoinsDropped"); }, 60f, "the coins dropped");
 		Play.until(() => dialogs.is_dialog_open("StarterPack"), 15f, "the starter pack's dialog");
 		int coins_before = coins;
 		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
@@ -199,15 +195,16 @@ public class ShopVideosAndRemindersTests
 		IAPPlatformEditor.StandInPurchaseSucceeds = true;
 		try { UICamera.Click(find("BuyPremiumCurrencyOne")); }
 		finally { IAPPlatformEditor.StandInPurchaseSucceeds = false; }
-		UICamera.Click(find("CloseButton"));
+		UICamera.Click(Play.child(dialogs.get_dialog("ShopDialog").gameObject, "CloseButton"));
 		Play.frames(2);
 		// The player drops every coin; low on coins, the inventory pack's dialog may open at a check: closed.
-		while (coins > 0)
+		Play.until(() =>
 		{
 			if (dialogs.is_dialog_open("StarterPack")) Play.close_pack_dialog();
 			Play.touch(drop_button);
 			Play.frames(10);
-		}
+			return coins == 0;
+		}, 120f, "every coin dropped");
 		// Out of coins, taps on the machine show the inventory pack, not the not-enough dialog.
 		Play.until(() => { Play.touch(drop_button); return dialogs.is_dialog_open("StarterPack"); }, 10f, "the pack out of coins");
 		Assert.Equal("InventoryPack", MonoBehaviourSingleton<OfferPackManager>.Instance.CurrentPack.name);
