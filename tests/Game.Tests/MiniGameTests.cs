@@ -356,6 +356,44 @@ public class MiniGameTests
 		return null;
 	}
 
+	[Fact]
+	public void a_spin_that_ends_with_the_jackpot_machine_full_warns_of_it_and_its_close_goes_back_to_the_machine() { FreshStart.run(typeof(MiniGameTests), nameof(jackpot_full), Play.new_data()); }
+
+	public static object jackpot_full(string data)
+	{
+		Play.start_to_machine(data);
+		MonoBehaviourSingleton<MachineProxy>.Instance.load_machine("Jackpot", "MSS");
+		Play.frames(30);
+		// With 20 coins more from the debug menu, the player drops coins (closing the starter pack's offer) until the
+		// machine holds the slot machine's threshold of items.
+		Play.debug_menu("[Resources]", "+10 Coin", "+10 Coin");
+		GameObject drop = MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject;
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		Play.until(() =>
+		{
+			if (dialogs.is_dialog_open("StarterPack")) Play.close_pack_dialog();
+			Play.touch(drop);
+			Play.frames(10);
+			return MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count >= 75;
+		}, 60f, "a full machine");
+		// A spin that ends with the machine full warns of it instead of offering more spins; its close goes back.
+		UICamera.Click(MachineProxy.CurrentMachine.GetComponentInChildren<HUDJackpot>().transform.Find("Layout/HUDJackpotLayout/SpinButton").gameObject);
+		Play.frames(5);
+		UICamera.Click(GameObject.Find("DialogBuySpin").transform.Find("BuyButton").gameObject);
+		JackpotCameraAnimation camera = MonoBehaviourSingleton<JackpotCameraAnimation>.Instance;
+		Play.until(() => camera.IsViewingSlotMachine && !camera.IsAnimating, 5f, "the camera at the slot machine");
+		drag(Object.FindObjectOfType<Lever>().m_lever_button, 0.2f);
+		Play.until(() => dialogs.is_dialog_open("DoubleOrNothing") || dialogs.is_dialog_open("DozerFull"), 20f, "the spin's end");
+		if (dialogs.is_dialog_open("DoubleOrNothing")) UICamera.Click(GameObject.Find("DialogDoubleOrNothing").transform.Find("CollectButton").gameObject);
+		Play.until(() => dialogs.is_dialog_open("DozerFull"), 20f, "the full machine's warning");
+		Assert.False(dialogs.is_dialog_open("KeepSpinning"));
+		Play.until(() => !camera.IsAnimating, 5f, "the zoom-out's end");
+		UICamera.Click(dialogs.get_dialog("DozerFull").transform.Find("CloseButton").gameObject);
+		Play.until(() => !camera.IsViewingSlotMachine && !camera.IsAnimating, 5f, "the camera back on the machine");
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
 	/// <summary>The coins that the items on the machine are worth: a coin one, a chip stack its height.</summary>
 	private static int slot_machine_coins(ItemStorage storage)
 	{
