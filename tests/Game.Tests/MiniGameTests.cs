@@ -201,6 +201,14 @@ public class MiniGameTests
 		return null;
 	}
 
+	/// <summary>The Jackpot machine's HUD spin button, with no spin, offers one; the player buys it.</summary>
+	private static void buy_spin()
+	{
+		UICamera.Click(MachineProxy.CurrentMachine.GetComponentInChildren<HUDJackpot>().transform.Find("Layout/HUDJackpotLayout/SpinButton").gameObject);
+		Play.frames(5);
+		UICamera.Click(GameObject.Find("DialogBuySpin").transform.Find("BuyButton").gameObject);
+	}
+
 	[Fact]
 	public void a_spin_bought_on_the_jackpot_machine_spins_the_slot_machine_its_doubled_win_drops_onto_the_machine_and_the_lever_under_the_offer_buys_another() { FreshStart.run(typeof(MiniGameTests), nameof(jackpot_slot_machine), Play.new_data()); }
 
@@ -215,10 +223,8 @@ public class MiniGameTests
 		ItemStorage storage = MonoBehaviourSingleton<ItemStorage>.Instance;
 		Assert.Equal(0, slot_machine.Spins);
 		int premium = Play.amount(PlayerResourceType.PremiumCurrency);
-		// The HUD's spin button, with no spin, offers one; the player buys it and the camera moves to the slot machine.
-		UICamera.Click(MachineProxy.CurrentMachine.GetComponentInChildren<HUDJackpot>().transform.Find("Layout/HUDJackpotLayout/SpinButton").gameObject);
-		Play.frames(5);
-		UICamera.Click(GameObject.Find("DialogBuySpin").transform.Find("BuyButton").gameObject);
+		// The player buys a spin from the HUD's spin button and the camera moves to the slot machine.
+		buy_spin();
 		Assert.Equal(premium - 1, Play.amount(PlayerResourceType.PremiumCurrency));
 		Assert.Equal(1, slot_machine.Spins);
 		Assert.False(dialogs.is_dialog_open("BuySpin"));
@@ -281,9 +287,7 @@ public class MiniGameTests
 	{
 		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
 		JackpotCameraAnimation camera = MonoBehaviourSingleton<JackpotCameraAnimation>.Instance;
-		UICamera.Click(MachineProxy.CurrentMachine.GetComponentInChildren<HUDJackpot>().transform.Find("Layout/HUDJackpotLayout/SpinButton").gameObject);
-		Play.frames(5);
-		UICamera.Click(GameObject.Find("DialogBuySpin").transform.Find("BuyButton").gameObject);
+		buy_spin();
 		Play.until(() => camera.IsViewingSlotMachine && !camera.IsAnimating, 5f, "the camera at the slot machine");
 		int spins = 0;
 		while (letter_on_field() == null)
@@ -377,9 +381,7 @@ public class MiniGameTests
 			return MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Count >= 75;
 		}, 60f, "a full machine");
 		// A spin that ends with the machine full warns of it instead of offering more spins; its close goes back.
-		UICamera.Click(MachineProxy.CurrentMachine.GetComponentInChildren<HUDJackpot>().transform.Find("Layout/HUDJackpotLayout/SpinButton").gameObject);
-		Play.frames(5);
-		UICamera.Click(GameObject.Find("DialogBuySpin").transform.Find("BuyButton").gameObject);
+		buy_spin();
 		JackpotCameraAnimation camera = MonoBehaviourSingleton<JackpotCameraAnimation>.Instance;
 		Play.until(() => camera.IsViewingSlotMachine && !camera.IsAnimating, 5f, "the camera at the slot machine");
 		drag(Object.FindObjectOfType<Lever>().m_lever_button, 0.2f);
