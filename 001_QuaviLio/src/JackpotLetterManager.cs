@@ -100,6 +100,17 @@ public class JackpotLetterManager : MonoBehaviourSingleton<JackpotLetterManager>
 		Singleton<ItemCollector>.Instance.add_interface(ItemInterface.SystemType.JackpotLetters, item_interface);
 	}
 
+	/// <summary>
+	/// Saves, as the machine's info is saved at its shutdown, so that the next init loads the letters collected since
+	/// the last save, and removes the listeners that init added.
+	/// </summary>
+	public void shutdown()
+	{
+		save();
+		Main.on_before_save_event -= on_before_save_listener;
+		JackpotSlotMachineUI.on_spin_finished_event -= on_spin_finished_listener;
+	}
+
 	public void reset_letter_collected()
 	{
 		Array.ForEach(m_letter_data, x => { x.IsCollected = false; });

@@ -186,6 +186,18 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 		Main.on_before_save_event += new System.Action(this.on_before_save_listener);
 	}
 
+	/// <summary>
+	/// Saves, as the machine's info is saved at its shutdown, so that the next init loads what the player had, and
+	/// removes what init added.
+	/// </summary>
+	public void shutdown()
+	{
+		this.save();
+		JackpotCameraAnimation.on_main_screen_to_slot_machine_event -= new System.Action(this.on_main_screen_to_slot_machine_listener);
+		JackpotCameraAnimation.on_slot_machine_to_main_screen_event -= new System.Action(this.on_slot_machine_to_main_screen_listener);
+		Main.on_before_save_event -= new System.Action(this.on_before_save_listener);
+	}
+
 	public void add_spins(int num_spins)
 	{
 		if (num_spins <= 0) {

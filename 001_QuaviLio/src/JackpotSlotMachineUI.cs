@@ -706,6 +706,18 @@ public class JackpotSlotMachineUI : MonoBehaviourSingleton<JackpotSlotMachineUI>
         m_can_pull_lever = true;
     }
 
+    /// <summary>
+    /// Removes what init added, when the machine shuts down.
+    /// </summary>
+    public void shutdown()
+    {
+        JackpotCameraAnimation.on_main_screen_to_slot_machine_event -= on_main_screen_to_slot_machine_listener;
+        JackpotCameraAnimation.on_slot_machine_to_main_screen_event -= on_slot_machine_to_main_screen_listener;
+        JackpotMachineAnimation.on_spin_finished_event -= on_spin_finished_listener;
+        JackpotMachineAnimation.on_spin_double_or_nothing_finished_event -= on_spin_double_or_nothing_finished_listener;
+        InputManager.OnTouchResultEvent -= on_touched_event_listener;
+    }
+
     public void close_ui()
     {
         hide_ui();

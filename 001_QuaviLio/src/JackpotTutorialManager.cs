@@ -22,6 +22,12 @@ public class JackpotTutorialManager : MonoBehaviourSingleton<JackpotTutorialMana
 		DefaultCallbackRegistry.Instance.register_callback( "JackpotTutorialManager.OnJackpotTutorialClicked", on_jackpot_letter_tutorial_clicked );
 	}
 
+	public void shutdown()
+	{
+		JackpotPlaque.on_play_event                                       -= on_jackpot_plaque_play_listener;
+		JackpotCameraAnimation.on_slot_machine_to_main_screen_finished_event -= on_slot_machine_to_main_screen_finished_listener;
+	}
+
 	private void on_jackpot_plaque_play_listener()
 	{
 		if ( TutorialManager.IgnorePlayerRedirects )

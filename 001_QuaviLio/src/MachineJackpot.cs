@@ -199,6 +199,11 @@ public class MachineJackpot : Machine
 	{
 		base.shutdown();
 
+		// The jackpot singletons undo their init, so that the next load of the machine subscribes them once.
+		MonoBehaviourSingleton<JackpotSlotMachine>.Instance.shutdown();
+		MonoBehaviourSingleton<JackpotSlotMachineUI>.Instance.shutdown();
+		MonoBehaviourSingleton<JackpotLetterManager>.Instance.shutdown();
+		MonoBehaviourSingleton<JackpotTutorialManager>.Instance.shutdown();
 		MonoBehaviourSingleton<ScratchOffManager>.Instance.shutdown();
 		ResourceLoader.get_loader_from_id(m_scratch_off_mini_game_resource_id).unload();
 	}

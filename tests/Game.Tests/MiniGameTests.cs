@@ -361,6 +361,45 @@ public class MiniGameTests
 	}
 
 	[Fact]
+	public void back_on_the_jackpot_machine_from_another_the_letter_collected_just_before_leaving_stays_collected_and_each_spin_ends_once_with_the_next_letter() { FreshStart.run(typeof(MiniGameTests), nameof(jackpot_return), Play.new_data()); }
+
+	public static object jackpot_return(string data)
+	{
+		Play.start_to_machine(data);
+		ReachByTapsTests.reach_unlock_level();
+		Play.debug_menu("[Resources]", "+50 Dozer $");
+		ReachByTapsTests.select_machine("Jackpot");
+		// J drops and falls into the pit; the player leaves for RedBrick before the next autosave and comes back.
+		spin_until_letter();
+		UICamera.Click(GameObject.Find("JackpotSpinButton").transform.Find("OkButton").gameObject);
+		field_into_pit();
+		Play.until(() => GameObject.Find("JackpotLetter") != null, 5f, "the letters' prompt");
+		UICamera.Click(GameObject.Find("JackpotLetter").transform.Find("OkButton").gameObject);
+		Animation plaque = MonoBehaviourSingleton<JackpotPlaque>.Instance.GetComponent<Animation>();
+		Play.until(() => !plaque.isPlaying, 5f, "the plaque's end");
+		ReachByTapsTests.select_machine("RedBrick");
+		ReachByTapsTests.select_machine("Jackpot");
+		JackpotLetterManager letters = MonoBehaviourSingleton<JackpotLetterManager>.Instance;
+		Assert.True(letters.letter_is_collected(0));
+		Assert.Equal("LetterA", letters.NextLetter);
+		// A spin bought from the HUD is pulled by the lever, each spin ends once, and A drops next.
+		int ends = 0, spins = letters.Cooldown + 2;
+		JackpotSlotMachineUI.on_spin_finished_event += () => ends++;
+		Assert.Equal(spins, spin_until_letter());
+		Assert.Equal(spins, ends);
+		Assert.Equal("A", letter_on_field().ItemId);
+		// A in the pit: C comes next, each letter once.
+		field_into_pit();
+		plaque = MonoBehaviourSingleton<JackpotPlaque>.Instance.GetComponent<Animation>();
+		Play.until(() => plaque.IsPlaying("JackpotPlaqueA"), 5f, "A on the plaque");
+		Play.until(() => !plaque.isPlaying, 5f, "the plaque's end");
+		spin_until_letter();
+		Assert.Equal("C", letter_on_field().ItemId);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
 	public void a_spin_that_ends_with_the_jackpot_machine_full_warns_of_it_and_its_close_goes_back_to_the_machine() { FreshStart.run(typeof(MiniGameTests), nameof(jackpot_full), Play.new_data()); }
 
 	public static object jackpot_full(string data)
