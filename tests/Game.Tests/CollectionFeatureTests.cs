@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -515,7 +516,31 @@ public class CollectionFeatureTests
 	}
 
 	[Fact]
-	public void the_built_in_event_starts_at_its_level_with_the_daily_prize_its_screen_sells_another_and_a_prize_pays_its_points() { FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal), Play.new_data()); }
+	public void the_built_in_event_starts_at_its_level_with_the_daily_prize_its_screen_sells_another_and_a_prize_pays_its_points_its_start_tip_opens_its_screen_once_and_its_end_tip_the_claim_screen()
+	{
+		string data = Play.new_data();
+		FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal), data);
+		// Its start tip comes once: not at the next machine load.
+		Assert.DoesNotContain("SeasonalObjectives", (List<string>)FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal_returning), data));
+		// After its end (its active hours, LifeCycleEvent.ActiveDuration), by the game's clock, with its points to claim:
+		// its end tip, whose OK opens the claim screen.
+		System.IO.File.WriteAllText(System.IO.Path.Combine(data, "GCDateTime.txt"), System.DateTime.UtcNow.AddHours(8).ToString("o"));
+		Assert.Contains("SeasonalObjectives", (List<string>)FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal_returning), data));
+	}
+
+	/// <summary>
+	/// A returning player's start (the tips tapped, the screens closed): the dialogs that it opened are returned. The
+	/// event is shown (SeasonalContent.IsVisible) while it is on or has a reward to claim.
+	/// </summary>
+	public static object seasonal_returning(string data)
+	{
+		var opened = new List<string>();
+		DialogManager.on_dialog_opened_event += opened.Add;
+		Play.start_to_machine(data);
+		Assert.True(((NamedValueBool)NamedValueRegistry.Root.get_named_value("SeasonalContent.IsVisible")).get_value());
+		Assert.Equal(0, Debug.ExceptionCount);
+		return opened;
+	}
 
 	private static ItemCollectable[] seasonal_prizes() { return MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField.Where(i => i.SystemId == SeasonalPrizeManager.ITEM_SYSTEM_IDENTIFIER).ToArray(); }
 
@@ -528,16 +553,20 @@ public class CollectionFeatureTests
 		Play.reach_level(ABVariables.LIFE_CYCLE_EVENT_UNLOCK.Value);
 		Play.close_tutorials();
 		Play.until(() => seasonal.CurrentPhase == EventContentManager.EventContentPhase.Active, 5f, "the event is on");
-		if (dialogs().is_dialog_open("SpinWheel")) UICamera.Click(dialogs().get_dialog("SpinWheel").transform.Find("CloseButton").gameObject);
+		// The spin wheel's prompts (its level came before) wait for a spin: a video on its screen earns one.
+		Transform wheel = dialogs().get_dialog("SpinWheel").transform;
+		UICamera.Click(wheel.Find("WatchVideoButton").gameObject);
+		Play.until(() => Play.amount(PlayerResourceType.SpinWheelSpins) == 1, 10f, "a spin from the video");
+		UICamera.Click(wheel.Find("CloseButton").gameObject);
 		Assert.Equal(AssetBundleType.LifeCycleEvent, seasonal.CurrentSeasonalContent.ThemeType);
 		// It names its user attribute and its values.
 		Assert.Equal("LifeCycleEvent", Singleton<ABTestManager>.Instance.user_attributes["CurrentSeasonalEvent"]);
 		Assert.Equal((int)EventContentManager.EventContentPhase.Active, ((NamedValueInt)NamedValueRegistry.Root.get_named_value("SeasonalContent.CurrentPhase")).get_value());
 		Assert.Single(seasonal_prizes());
 		Assert.False(seasonal.CanSpawnDailySeasonalPrize);
-		// Its button opens its screen, which sells another prize for dozer dollars.
-		Play.close_tutorials();
-		UICamera.Click(Play.hud_button("SeasonalButton"));
+		// Then its start tip, whose OK opens its screen, which sells another prize for dozer dollars.
+		Play.until(() => MonoBehaviourSingleton<TutorialManager>.Instance.IsTutorialShowing, 5f, "the event's start tip");
+		Play.close_tutorial();
 		Play.frames(2);
 		Assert.True(dialogs().is_dialog_open("SeasonalObjectives"));
 		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
@@ -569,7 +598,10 @@ public class CollectionFeatureTests
 		UICamera.Click(hunt.Find("ClaimButton").gameObject);
 		Play.until(() => !seasonal.IsRewardMiniGameActive, 10f, "the hunt closes");
 		Assert.Equal(revealed.get_reward_amount(0), Play.amount(PlayerResourceType.PrimaryCurrency) - coins + Play.amount(PlayerResourceType.SeasonalPoints) - points + Play.amount(PlayerResourceType.PremiumCurrency) - dollars);
+		// The tester gives the points of the event's first reward, left unclaimed.
+		Play.debug_menu("[Game Systems]", "[Seasonal Content]", "[Seasonal Points]", "+10 Seasonal Points");
 		Assert.Equal(0, Debug.ExceptionCount);
+		Engine.Quit();
 		return null;
 	}
 }
