@@ -211,7 +211,7 @@ public class MachineTests
 	}
 
 	[Fact]
-	public void on_the_haunted_machine_full_moon_starts_counts_down_and_ends() { as_edition("CoinDozerHaunted", nameof(full_moon)); }
+	public void on_the_haunted_machine_full_moon_starts_counts_down_its_hud_button_opens_its_dialog_and_it_ends() { as_edition("CoinDozerHaunted", nameof(full_moon)); }
 
 	public static object full_moon(string data)
 	{
@@ -227,6 +227,20 @@ public class MachineTests
 		float start = remaining();
 		Play.frames(5 * 60);
 		Assert.InRange(remaining(), start - 6f, start - 4f);
+		// The HUD's full moon button opens its dialog: its bar shows the dialog's fill value, its more-time button buys
+		// (as the code stands, no time at no cost), its Close closes it.
+		bool bought = false;
+		FullMoonMode.on_full_moon_time_purchased_event += time => bought = true;
+		UICamera.Click(Play.child(MachineProxy.CurrentMachine.gameObject, "FullMoonButton"));
+		Play.frames(2);
+		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
+		Transform dialog = dialogs.get_dialog("FullMoon").transform;
+		Assert.Equal(moon.m_full_moon_mode_dialog_fill_bar.get_value(), dialog.Find("FillBar").GetComponent<UISprite>().fillAmount);
+		UICamera.Click(dialog.Find("MoreTimeButton").gameObject);
+		Assert.True(bought);
+		UICamera.Click(dialog.Find("CloseButton").gameObject);
+		Play.frames(2);
+		Assert.False(dialogs.is_dialog_open("FullMoon"));
 		Play.until(() => !active(), 60f, "full moon over");
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
