@@ -82,17 +82,17 @@ public class DebugMenuFunction
 
 	/// <summary>
 	/// Adds an entry that runs the action when selected, at the given position (less than 0 or past the end: at
-	/// the end), shown only while one of the requirements holds (none: always). A null action adds nothing, and a
-	/// name already on the page keeps its first entry.
+	/// the end), shown only while one of the requirements holds (none: always). A null action adds a line that does
+	/// nothing when selected, and a name already on the page keeps its first entry.
 	/// </summary>
 	public void insert(string item_name, Action action_to_execute, int index = -1, List<string> requirements = null)
 	{
-		if (action_to_execute == null || m_entries.Exists(e => e.Name == item_name))
+		if (m_entries.Exists(e => e.Name == item_name))
 		{
 			return;
 		}
 
-		Entry entry = new Entry { Name = item_name, Action = action_to_execute, Requirements = requirements };
+		Entry entry = new Entry { Name = item_name, Action = action_to_execute ?? no_op, Requirements = requirements };
 		if (index < 0 || index > m_entries.Count)
 		{
 			m_entries.Add(entry);

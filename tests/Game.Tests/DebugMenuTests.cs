@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The debug menu from the start: its button opens the main page, a page's entries run, "[Go Back]" and the
-/// button again close it.
+/// The debug menu from the start: its button opens the main page, a page's entries run, its information lines
+/// show, "[Go Back]" and the button again close it.
 /// </summary>
 public class DebugMenuTests
 {
@@ -45,6 +45,14 @@ public class DebugMenuTests
 		Play.click_menu_line(list, DebugMenuDisplay.BACK_SELECTION);
 		Assert.Contains("[Resources]", lines(list));
 		Assert.DoesNotContain("+100 Coin", lines(list));
+
+		// Information lines show; tapping one does nothing (the page stays).
+		Play.click_menu_line(list, "[IAP]");
+		Play.click_menu_line(list, lines(list).Single(l => l.StartsWith("IAPReadyForPurchase: ")));
+		Play.click_menu_line(list, "[Offer Packs]");
+		Assert.Single(lines(list), l => l.StartsWith("Current: "));
+		Play.click_menu_line(list, DebugMenuDisplay.BACK_SELECTION);
+		Play.click_menu_line(list, DebugMenuDisplay.BACK_SELECTION);
 
 		UICamera.Click(button);
 		Assert.False(list.isOpen);
