@@ -56,8 +56,6 @@ public class Collection : MonoBehaviour, ISortable
 	[SerializeField] ItemTypePrize m_featured_new_prize;
 	[SerializeField] bool m_featured_new_prize_line_dialog_enabled;
 
-	bool m_prize_spawn_offer_active = true;
-
 	public string MachineName { get { return m_machine_name; } }
 	public string PrizeLineIdentifier { get { return m_prize_line_identifier; } }
 	public string BonusIdentifier { get { return m_bonus_identifier; } }
@@ -114,15 +112,16 @@ public class Collection : MonoBehaviour, ISortable
 	public bool IsAvailable { get { return !IsLocked; } }
 
 	/// <summary>
-	/// The offer to buy a spawn of this line's prizes; never active while the line is locked.
+	/// The offer to buy a spawn of this line's prizes; never active while the line is locked. Saved, so that a used
+	/// offer stays used until the next tier upgrade turns it on.
 	/// </summary>
 	public bool IsPrizeSpawnOfferActive
 	{
-		get { return !IsLocked && m_prize_spawn_offer_active; }
+		get { return !IsLocked && SaveSystemHelper.load_bool(build_key("PrizeSpawnOfferActive"), true); }
 		set
 		{
-			if (m_prize_spawn_offer_active == value) { return; }
-			m_prize_spawn_offer_active = value;
+			if (SaveSystemHelper.load_bool(build_key("PrizeSpawnOfferActive"), true) == value) { return; }
+			SaveSystemHelper.save_bool(build_key("PrizeSpawnOfferActive"), value);
 			if (on_prizeline_offer_changed_event != null) { on_prizeline_offer_changed_event(); }
 		}
 	}

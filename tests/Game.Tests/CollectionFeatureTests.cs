@@ -219,7 +219,12 @@ public class CollectionFeatureTests
 	}
 
 	[Fact]
-	public void after_a_tier_upgrade_the_info_box_gives_a_spawn_of_the_lines_prizes_for_a_video_which_offline_is_refused() { FreshStart.run(typeof(CollectionFeatureTests), nameof(prize_spawn_video), Play.new_data()); }
+	public void after_a_tier_upgrade_the_info_box_gives_a_spawn_of_the_lines_prizes_for_a_video_which_offline_is_refused_and_once_used_stays_used_after_a_restart()
+	{
+		string data = Play.new_data();
+		FreshStart.run(typeof(CollectionFeatureTests), nameof(prize_spawn_video), data);
+		FreshStart.run(typeof(CollectionFeatureTests), nameof(prize_spawn_used), data);
+	}
 
 	public static object prize_spawn_video(string data)
 	{
@@ -237,6 +242,22 @@ public class CollectionFeatureTests
 		ItemTypePrize[] prizes = close_prize_screen_for_prizes();
 		Assert.NotEmpty(prizes);
 		Assert.DoesNotContain(prizes, prize => prize.Rarity == Rarity.Rare);
+		Engine.Pause(true);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	/// <summary>After a restart, the line's info box keeps the used offer's buttons off.</summary>
+	public static object prize_spawn_used(string data)
+	{
+		Play.start_to_machine(data);
+		UICamera.Click(Play.hud_button("PrizesButton"));
+		Play.until(() => GameObject.Find("PrizeScreen") != null, 2f, "the prize screen");
+		Transform screen = GameObject.Find("PrizeScreen").transform;
+		UICamera.Click(screen.GetComponentsInChildren<WidgetCollectionsPrizeLine>().Single(w => w.PrizeLineIdentifier == "Trinkets").transform.Find("Prize1Button").gameObject);
+		Play.frames(2);
+		Assert.False(screen.Find("InfoBox/PrizelineSpawnVideoButton").GetComponent<Collider>().enabled);
+		Assert.False(screen.Find("InfoBox/PrizelineSpawnPurchaseButton").GetComponent<Collider>().enabled);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
