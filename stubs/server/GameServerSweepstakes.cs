@@ -1,7 +1,7 @@
 // Stand-in for the game's servers (see GameServer.cs): the sweepstakes server (/sweepstakes). It runs, on its own
 // clock (UTC), a daily drawing each day and a weekly one each week from Monday, for players of at least level 1 with an
 // account session. Each day a player can claim one general entry to the daily drawing (the video multiplier's worth
-// when doubled, up to the drawing's maximum); every fifth daily claim adds an entry to the weekly drawing. Once a
+// when doubled, up to the drawing's maximum), listed with the next day's entry, which opens at its start; every fifth daily claim adds an entry to the weekly drawing. Once a
 // drawing has ended it is drawn (at the first ask): winners are picked at random, weighted by their entries, tier by
 // tier; a player's results name the prize tier won. A winner's name and email make the claim and get a verification
 // email, whose link (GET /sweepstakes/verify?code=...) verifies them; the prize of a claim with verified details is
@@ -326,17 +326,21 @@ public sealed partial class GameServer
     private JsonArray available_entries(JsonObject player, string gc_id, JsonObject fields, Drawing daily, Drawing weekly)
     {
         var entries = new JsonArray();
-        string entry_guid = entry_of(daily, gc_id);
-        if (is_eligible(fields) && !claimed(player).Any(c => c.GetValue<string>() == entry_guid) && entries_of(player, daily.Guid) < daily.MaxEntries)
+        // The day's entry, then the next day's (of the next daily drawing, claimed once its start has come).
+        foreach (Drawing drawing in new[] { daily, Drawing.Daily(daily.End) })
         {
-            entries.Add(new JsonObject
+            string entry_guid = entry_of(drawing, gc_id);
+            if (is_eligible(fields) && !claimed(player).Any(c => c.GetValue<string>() == entry_guid) && entries_of(player, drawing.Guid) < drawing.MaxEntries)
             {
-                ["entry_guid"] = entry_guid,
-                ["entry_type"] = "general",
-                ["start_date"] = iso(daily.Start),
-                ["end_date"] = iso(daily.End),
-                ["num_entries_awarded"] = 1
-            });
+                entries.Add(new JsonObject
+                {
+                    ["entry_guid"] = entry_guid,
+                    ["entry_type"] = "general",
+                    ["start_date"] = iso(drawing.Start),
+                    ["end_date"] = iso(drawing.End),
+                    ["num_entries_awarded"] = 1
+                });
+            }
         }
         var auto = new JsonObject
         {

@@ -336,7 +336,10 @@ public class ServerJobTests : IDisposable
 		Sweepstake weekly = sweepstakes.ActiveSweepstakes.Find(s => s.Type == "weekly");
 		open_sweepstakes();
 		take_the_entry(daily);
+		// The next day's entry lies ahead: the sweepstakes wait for it, and leaving schedules its reminder at its start.
+		Assert.Equal(SweepstakesState.WaitingForEntries, sweepstakes.State);
 		Engine.Pause(true); // the player leaves the game, which saves it
+		Assert.Contains(LocalNotificationCenter.Scheduled, n => n.Body.Contains("YOUR chance to WIN!") && n.FireTime == daily.EndDate.ToLocalTime());
 		Assert.Equal(0, Debug.ExceptionCount);
 		return "daily " + daily.CurrentEntryCount + ", weekly " + weekly.CurrentEntryCount;
 	}
@@ -419,6 +422,10 @@ public class ServerJobTests : IDisposable
 			UICamera.Click(Play.child(GameObject.Find("DialogSweepstakesClaimedPrizeConfirmation"), "CloseButton"));
 			Play.frames(2);
 		}
+		// The day's entry, listed the day before as the next one, is claimed once; then the next day's is waited for.
+		open_sweepstakes();
+		take_the_entry(sweepstakes.ActiveSweepstakes.Find(s => s.Type == "daily"));
+		Assert.Equal(SweepstakesState.WaitingForEntries, sweepstakes.State);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
