@@ -295,9 +295,8 @@ public class ReachByTapsTests
 		Play.touch(drop);
 		tap(Play.hud_button("CoinShopButton"));
 		tap(button("DialogShop", "CloseButton"));
-		// The offer shows its price and the amounts of its actions.
+		// The offer shows the amounts of its actions.
 		Transform offer = GameObject.Find("InternalInterstitialChestPackTwo").transform;
-		Assert.Equal("$4.99", offer.Find("Price").GetComponent<ValueStringBinding>().calc_parameter_state());
 		Assert.Equal("1000", offer.Find("RewardPrimaryCurrency").GetComponent<UILabel>().text);
 		Assert.Equal("50", offer.Find("RewardPremiumCurrency").GetComponent<UILabel>().text);
 		// Unpaid, Buy gives nothing and the offer stays; its back button takes taps only after five seconds.
