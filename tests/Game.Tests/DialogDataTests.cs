@@ -28,11 +28,7 @@ public class DialogDataTests
 				UICamera.Click(Play.child(dialogs().get_dialog("NotEnoughCurrency").gameObject, "CloseButton"));
 				Play.frames(30);
 			}
-			UICamera.Click(Play.hud_button("DailyQuestButton"));
-			Play.frames(2);
-			UICamera.Click(GameObject.Find("DailyQuestScreen").transform.Find("FinishNowButton0").gameObject);
-			Play.frames(2);
-			Assert.True(not_enough.IsDialogOpen);
+			finish_quest_short_of_dollars();
 		}
 		Assert.Equal(NotEnoughCurrencyDialogManager.ButtonType.QuickIAP, not_enough.ActiveButton);
 		// The pack that covers the quest's cost; the store answers unpaid: nothing is granted.
@@ -42,6 +38,37 @@ public class DialogDataTests
 		Assert.Equal(StatusMessage.PURCHASED_CANCELLED_TEXT, NamedValueRegistry.Root.get_named_value_data_as_string("StatusText"));
 		Assert.Equal(dollars, Play.amount(PlayerResourceType.PremiumCurrency));
 		Assert.Equal(0, IAPManager.Instance.LifetimeIAPsCompleted);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	/// <summary>The player asks to finish a daily quest for more dollars than they have: the not-enough dialog opens.</summary>
+	private static void finish_quest_short_of_dollars()
+	{
+		UICamera.Click(Play.hud_button("DailyQuestButton"));
+		Play.frames(2);
+		UICamera.Click(GameObject.Find("DailyQuestScreen").transform.Find("FinishNowButton0").gameObject);
+		Play.frames(2);
+		Assert.True(MonoBehaviourSingleton<NotEnoughCurrencyDialogManager>.Instance.IsDialogOpen);
+	}
+
+	[Fact]
+	public void a_player_short_of_dollars_while_the_starter_pack_is_on_is_offered_the_pack() { FreshStart.run(typeof(DialogDataTests), nameof(special_offer), Play.new_data()); }
+
+	public static object special_offer(string data)
+	{
+		// A player past the free-dollar videos, whose starter pack comes at once (A/B values of the QA override file).
+		System.IO.Directory.CreateDirectory(data);
+		System.IO.File.WriteAllText(System.IO.Path.Combine(data, ABVariableFileOverrides.FILE_NAME_DASHBOARD), "{\"OfferPacks.StarterPack01.CoinsDropped\": 0, \"IncentivizedValues.Onboarding.NotEnoughPremiumCurrencyOfferLimit\": 0}");
+		Play.start_to_machine(data);
+		Play.until(() => dialogs().is_dialog_open("StarterPack"), 15f, "the starter pack's dialog");
+		Play.close_pack_dialog();
+		// Short of dollars, the dialog offers the pack; its tap opens the pack's dialog.
+		finish_quest_short_of_dollars();
+		Assert.Equal(NotEnoughCurrencyDialogManager.ButtonType.SpecialOffer, MonoBehaviourSingleton<NotEnoughCurrencyDialogManager>.Instance.ActiveButton);
+		UICamera.Click(Play.child(dialogs().get_dialog("NotEnoughCurrency").gameObject, "ButtonSpecialOffer"));
+		Play.frames(2);
+		Assert.True(dialogs().is_dialog_open("StarterPack"));
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
