@@ -26,6 +26,12 @@ public class ShopVideosAndRemindersTests
 
 	private static int coins { get { return Play.amount(PlayerResourceType.PrimaryCurrency); } }
 
+	/// <summary>The coins and dollars that a pack's dialog or shop object shows.</summary>
+	private static string pack_amounts(GameObject pack)
+	{
+		return Play.child(pack, "PrimaryCurrencyAmount").GetComponent<UILabel>().text + " " + Play.child(pack, "PremiumCurrencyAmount").GetComponent<UILabel>().text;
+	}
+
 	[Fact]
 	public void the_shop_sells_its_products_refusing_an_unpaid_answer_and_granting_a_paid_one()
 	{
@@ -147,6 +153,8 @@ public class ShopVideosAndRemindersTests
 		// The player drops the coins that the starter pack asks for (an A/B value); its dialog opens at the next check.
 		Play.until(() => { Play.touch(drop_button); Play.frames(10); return Statistics.CoinsDroppedLifetime >= ABVariables.get_int("OfferPacks.StarterPack01.CoinsDropped"); }, 60f, "the coins dropped");
 		Play.until(() => dialogs.is_dialog_open("StarterPack"), 15f, "the starter pack's dialog");
+		Play.frames(2);
+		Assert.Equal("200 20", pack_amounts(dialogs.get_dialog("StarterPack").gameObject));
 		int coins_before = coins;
 		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
 		// Buy, the store answering unpaid: nothing is granted.
@@ -161,6 +169,7 @@ public class ShopVideosAndRemindersTests
 		Assert.True(MonoBehaviourSingleton<ShopManager>.Instance.IsOfferPackAvailable);
 		UICamera.Click(Play.hud_button("CoinShopButton"));
 		Play.frames(2);
+		Assert.Equal("200 20", pack_amounts(dialogs.get_dialog("ShopDialog").transform.Find("SpecialOfferPacks").gameObject));
 		// Bought there, the store answering paid (this test's own call on the store stand-in): its coins and dollars
 		// come once, and the pack ends.
 		coins_before = coins;
@@ -172,6 +181,9 @@ public class ShopVideosAndRemindersTests
 		Assert.Equal(dollars + 20, Play.amount(PlayerResourceType.PremiumCurrency));
 		Assert.Null(MonoBehaviourSingleton<OfferPackManager>.Instance.CurrentPack);
 		Assert.Equal(0, dialogs.get_dialog("ShopDialog").transform.Find("SpecialOfferPacks").childCount);
+		// The player leaves: the reminder of the next pack tells its contents in its texts.
+		Engine.Pause(true);
+		Assert.Equal("Your Starter Pack is active now! Get 300 Coins and 30 Dozer Dollars in one pack!", Assert.Single(LocalNotificationCenter.Scheduled, n => n.Id == "Starter Pack Sale Started").Body);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
