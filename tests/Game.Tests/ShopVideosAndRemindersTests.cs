@@ -189,6 +189,67 @@ public class ShopVideosAndRemindersTests
 	}
 
 	[Fact]
+	public void the_discount_and_themed_sales_sell_their_offers_in_the_shop()
+	{
+		string data = Play.new_data();
+		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(discount_sale), data);
+		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(themed_sale), data);
+	}
+
+	/// <summary>The player taps the shop's product, the store answering paid (this test's own call), and closes the shop.</summary>
+	private static void buy_paid(string product)
+	{
+		IAPPlatformEditor.StandInPurchaseSucceeds = true;
+		try { UICamera.Click(find(product)); }
+		finally { IAPPlatformEditor.StandInPurchaseSucceeds = false; }
+		UICamera.Click(Play.child(dialogs.get_dialog("ShopDialog").gameObject, "CloseButton"));
+		Play.frames(2);
+	}
+
+	public static object discount_sale(string data)
+	{
+		// A themed sale from an hour ago to two days on (the QA override file).
+		System.IO.Directory.CreateDirectory(data);
+		System.IO.File.WriteAllText(System.IO.Path.Combine(data, ABVariableFileOverrides.FILE_NAME_DASHBOARD), "{\"ThemedSales.StartDate\": \"" + DateTime.Now.AddHours(-1).ToString("s") + "\", \"ThemedSales.EndDate\": \"" + DateTime.Now.AddDays(2).ToString("s") + "\", \"ThemedSales.Theme\": 1}");
+		Play.start_to_machine(data);
+		// The tester shows the second starter pack (debug menu), which starts the first discount sale; a new player gets no
+		// themed sale. A paid dollar pack pays its discount offer.
+		Play.debug_menu("[IAP]", "[Offer Packs]", "[StarterPack02]", "Show Now");
+		Play.close_pack_dialog();
+		Assert.False(MonoBehaviourSingleton<ShopSaleManager>.Instance.IsThemedSaleActive);
+		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+		UICamera.Click(Play.hud_button("CoinShopButton"));
+		Play.frames(2);
+		buy_paid("BuyPremiumCurrencyOne");
+		Assert.Equal(dollars + 50, Play.amount(PlayerResourceType.PremiumCurrency));
+		Engine.Pause(true);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	public static object themed_sale(string data)
+	{
+		// The player who paid comes back: the themed sale is on.
+		Play.start_to_machine(data);
+		Assert.Equal("True", text("Shop.Sale.IsThemedSaleActive"));
+		// A coin pack, the store answering unpaid: nothing; paid: the sale offer's coins, once.
+		int coins_before = coins;
+		UICamera.Click(Play.hud_button("CoinShopButton"));
+		Play.frames(2);
+		UICamera.Click(find("BuyPrimaryCurrencyOne"));
+		Play.frames(2);
+		Assert.Equal(StatusMessage.PURCHASED_CANCELLED_TEXT, text("StatusText"));
+		Assert.Equal(coins_before, coins);
+		buy_paid("BuyPrimaryCurrencyOne");
+		Assert.Equal(coins_before + 1000, coins);
+		// The player leaves: the sale's reminders name its theme.
+		Engine.Pause(true);
+		Assert.Equal("January Sale is almost over! SALE! on all purchases!", Assert.Single(LocalNotificationCenter.Scheduled, n => n.Id == "Sale Ending").Body);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
 	public void out_of_coins_a_player_past_onboarding_is_offered_the_inventory_pack_instead_of_the_not_enough_dialog()
 	{
 		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(inventory_pack), Play.new_data());
