@@ -26,6 +26,12 @@ public class ShopVideosAndRemindersTests
 
 	private static int coins { get { return Play.amount(PlayerResourceType.PrimaryCurrency); } }
 
+	/// <summary>The coins and dollars that a pack's dialog or shop object shows.</summary>
+	private static string pack_amounts(GameObject pack)
+	{
+		return Play.child(pack, "PrimaryCurrencyAmount").GetComponent<UILabel>().text + " " + Play.child(pack, "PremiumCurrencyAmount").GetComponent<UILabel>().text;
+	}
+
 	[Fact]
 	public void the_shop_sells_its_products_refusing_an_unpaid_answer_and_granting_a_paid_one()
 	{
@@ -147,6 +153,8 @@ public class ShopVideosAndRemindersTests
 		// The player drops the coins that the starter pack asks for (an A/B value); its dialog opens at the next check.
 		Play.until(() => { Play.touch(drop_button); Play.frames(10); return Statistics.CoinsDroppedLifetime >= ABVariables.get_int("OfferPacks.StarterPack01.CoinsDropped"); }, 60f, "the coins dropped");
 		Play.until(() => dialogs.is_dialog_open("StarterPack"), 15f, "the starter pack's dialog");
+		Play.frames(2);
+		Assert.Equal("200 20", pack_amounts(dialogs.get_dialog("StarterPack").gameObject));
 		int coins_before = coins;
 		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
 		// Buy, the store answering unpaid: nothing is granted.
@@ -161,6 +169,7 @@ public class ShopVideosAndRemindersTests
 		Assert.True(MonoBehaviourSingleton<ShopManager>.Instance.IsOfferPackAvailable);
 		UICamera.Click(Play.hud_button("CoinShopButton"));
 		Play.frames(2);
+		Assert.Equal("200 20", pack_amounts(dialogs.get_dialog("ShopDialog").transform.Find("SpecialOfferPacks").gameObject));
 		// Bought there, the store answering paid (this test's own call on the store stand-in): its coins and dollars
 		// come once, and the pack ends.
 		coins_before = coins;
@@ -172,6 +181,70 @@ public class ShopVideosAndRemindersTests
 		Assert.Equal(dollars + 20, Play.amount(PlayerResourceType.PremiumCurrency));
 		Assert.Null(MonoBehaviourSingleton<OfferPackManager>.Instance.CurrentPack);
 		Assert.Equal(0, dialogs.get_dialog("ShopDialog").transform.Find("SpecialOfferPacks").childCount);
+		// The player leaves: the reminder of the next pack tells its contents in its texts.
+		Engine.Pause(true);
+		Assert.Equal("Your Starter Pack is active now! Get 300 Coins and 30 Dozer Dollars in one pack!", Assert.Single(LocalNotificationCenter.Scheduled, n => n.Id == "Starter Pack Sale Started").Body);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	[Fact]
+	public void the_discount_and_themed_sales_sell_their_offers_in_the_shop()
+	{
+		string data = Play.new_data();
+		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(discount_sale), data);
+		FreshStart.run(typeof(ShopVideosAndRemindersTests), nameof(themed_sale), data);
+	}
+
+	/// <summary>The player taps the shop's product, the store answering paid (this test's own call), and closes the shop.</summary>
+	private static void buy_paid(string product)
+	{
+		IAPPlatformEditor.StandInPurchaseSucceeds = true;
+		try { UICamera.Click(find(product)); }
+		finally { IAPPlatformEditor.StandInPurchaseSucceeds = false; }
+		UICamera.Click(Play.child(dialogs.get_dialog("ShopDialog").gameObject, "CloseButton"));
+		Play.frames(2);
+	}
+
+	public static object discount_sale(string data)
+	{
+		// A themed sale from an hour ago to two days on (the QA override file).
+		System.IO.Directory.CreateDirectory(data);
+		System.IO.File.WriteAllText(System.IO.Path.Combine(data, ABVariableFileOverrides.FILE_NAME_DASHBOARD), "{\"ThemedSales.StartDate\": \"" + DateTime.Now.AddHours(-1).ToString("s") + "\", \"ThemedSales.EndDate\": \"" + DateTime.Now.AddDays(2).ToString("s") + "\", \"ThemedSales.Theme\": 1}");
+		Play.start_to_machine(data);
+		// The tester shows the second starter pack (debug menu), which starts the first discount sale; a new player gets no
+		// themed sale. A paid dollar pack pays its discount offer.
+		Play.debug_menu("[IAP]", "[Offer Packs]", "[StarterPack02]", "Show Now");
+		Play.close_pack_dialog();
+		Assert.False(MonoBehaviourSingleton<ShopSaleManager>.Instance.IsThemedSaleActive);
+		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
+		UICamera.Click(Play.hud_button("CoinShopButton"));
+		Play.frames(2);
+		buy_paid("BuyPremiumCurrencyOne");
+		Assert.Equal(dollars + 50, Play.amount(PlayerResourceType.PremiumCurrency));
+		Engine.Pause(true);
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
+	}
+
+	public static object themed_sale(string data)
+	{
+		// The player who paid comes back: the themed sale is on.
+		Play.start_to_machine(data);
+		Assert.Equal("True", text("Shop.Sale.IsThemedSaleActive"));
+		// A coin pack, the store answering unpaid: nothing; paid: the sale offer's coins, once.
+		int coins_before = coins;
+		UICamera.Click(Play.hud_button("CoinShopButton"));
+		Play.frames(2);
+		UICamera.Click(find("BuyPrimaryCurrencyOne"));
+		Play.frames(2);
+		Assert.Equal(StatusMessage.PURCHASED_CANCELLED_TEXT, text("StatusText"));
+		Assert.Equal(coins_before, coins);
+		buy_paid("BuyPrimaryCurrencyOne");
+		Assert.Equal(coins_before + 1000, coins);
+		// The player leaves: the sale's reminders name its theme.
+		Engine.Pause(true);
+		Assert.Equal("January Sale is almost over! SALE! on all purchases!", Assert.Single(LocalNotificationCenter.Scheduled, n => n.Id == "Sale Ending").Body);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
