@@ -45,9 +45,7 @@ public class FeatureTests
 		UICamera.Click(screen.Find("BuySpinsButton").gameObject);
 		Play.frames(2);
 		Assert.Equal(0, Play.amount(PlayerResourceType.SpinWheelSpins));
-		IAPPlatformEditor.StandInPurchaseSucceeds = true;
-		try { UICamera.Click(screen.Find("BuySpinsButton").gameObject); }
-		finally { IAPPlatformEditor.StandInPurchaseSucceeds = false; }
+		Play.click_paid(screen.Find("BuySpinsButton").gameObject);
 		Play.frames(2);
 		Assert.True(Play.amount(PlayerResourceType.SpinWheelSpins) > 0);
 		// A spin turns the wheel from where it stands, the first reward's slice (135°), onto its reward's, the second

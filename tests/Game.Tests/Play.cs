@@ -160,6 +160,14 @@ public static class Play
 		frames(2);
 	}
 
+	/// <summary>The player taps a button that buys from the store, the store answering paid (the test's own call on its stand-in).</summary>
+	public static void click_paid(GameObject button)
+	{
+		IAPPlatformEditor.StandInPurchaseSucceeds = true;
+		try { UICamera.Click(button); }
+		finally { IAPPlatformEditor.StandInPurchaseSucceeds = false; }
+	}
+
 	/// <summary>The player opens the debug menu, follows its lines and closes it.</summary>
 	public static void debug_menu(params string[] lines)
 	{

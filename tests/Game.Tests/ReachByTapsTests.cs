@@ -322,9 +322,8 @@ public class ReachByTapsTests
 		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
 		tap(Play.hud_button("CoinShopButton"));
 		tap(button("DialogShop", "CloseButton"));
-		IAPPlatformEditor.StandInPurchaseSucceeds = true;
-		try { tap(button("InternalInterstitialChestPackTwo", "BuyButton")); }
-		finally { IAPPlatformEditor.StandInPurchaseSucceeds = false; }
+		Play.click_paid(button("InternalInterstitialChestPackTwo", "BuyButton"));
+		Play.frames(30);
 		Assert.False(dialogs.is_dialog_open("InternalInterstitialChestPackTwo"));
 		Assert.Equal(coins - 1 + 1000, Play.amount(PlayerResourceType.PrimaryCurrency));
 		Assert.Equal(dollars + 50, Play.amount(PlayerResourceType.PremiumCurrency));

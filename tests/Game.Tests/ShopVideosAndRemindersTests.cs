@@ -64,15 +64,7 @@ public class ShopVideosAndRemindersTests
 		Assert.Equal(coins_before, coins);
 
 		// The store answers paid (this test's own call on the store stand-in): the product's dollars are granted.
-		IAPPlatformEditor.StandInPurchaseSucceeds = true;
-		try
-		{
-			UICamera.Click(find("BuyPremiumCurrencyTwo"));
-		}
-		finally
-		{
-			IAPPlatformEditor.StandInPurchaseSucceeds = false;
-		}
+		Play.click_paid(find("BuyPremiumCurrencyTwo"));
 		Play.frames(2);
 		Assert.Equal(dollars + 120, Play.amount(PlayerResourceType.PremiumCurrency));
 		Assert.Equal(coins_before, coins);
@@ -173,9 +165,7 @@ public class ShopVideosAndRemindersTests
 		// Bought there, the store answering paid (this test's own call on the store stand-in): its coins and dollars
 		// come once, and the pack ends.
 		coins_before = coins;
-		IAPPlatformEditor.StandInPurchaseSucceeds = true;
-		try { UICamera.Click(find("BuyButton")); }
-		finally { IAPPlatformEditor.StandInPurchaseSucceeds = false; }
+		Play.click_paid(find("BuyButton"));
 		Play.frames(2);
 		Assert.Equal(coins_before + 200, coins);
 		Assert.Equal(dollars + 20, Play.amount(PlayerResourceType.PremiumCurrency));
@@ -199,9 +189,7 @@ public class ShopVideosAndRemindersTests
 	/// <summary>The player taps the shop's product, the store answering paid (this test's own call), and closes the shop.</summary>
 	private static void buy_paid(string product)
 	{
-		IAPPlatformEditor.StandInPurchaseSucceeds = true;
-		try { UICamera.Click(find(product)); }
-		finally { IAPPlatformEditor.StandInPurchaseSucceeds = false; }
+		Play.click_paid(find(product));
 		UICamera.Click(Play.child(dialogs.get_dialog("ShopDialog").gameObject, "CloseButton"));
 		Play.frames(2);
 	}
@@ -265,11 +253,7 @@ public class ShopVideosAndRemindersTests
 		// only the starter packs show.
 		UICamera.Click(Play.hud_button("CoinShopButton"));
 		Play.frames(2);
-		IAPPlatformEditor.StandInPurchaseSucceeds = true;
-		try { UICamera.Click(find("BuyPremiumCurrencyOne")); }
-		finally { IAPPlatformEditor.StandInPurchaseSucceeds = false; }
-		UICamera.Click(Play.child(dialogs.get_dialog("ShopDialog").gameObject, "CloseButton"));
-		Play.frames(2);
+		buy_paid("BuyPremiumCurrencyOne");
 		// The player drops every coin; low on coins, the inventory pack's dialog may open at a check: closed.
 		Play.until(() =>
 		{
