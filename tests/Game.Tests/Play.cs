@@ -209,11 +209,11 @@ public static class Play
 		return MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(type);
 	}
 
-	/// <summary>The player closes the offer pack's dialog with its miss-out button, which takes taps after its wait.</summary>
-	public static void close_pack_dialog()
+	/// <summary>The player closes the offer pack's dialog (or its group dialog) with its miss-out button, which takes taps after its wait.</summary>
+	public static void close_pack_dialog(string dialog = "StarterPack")
 	{
 		frames(6 * 60);
-		UICamera.Click(MonoBehaviourSingleton<DialogManager>.Instance.get_dialog("StarterPack").transform.Find("CloseButton").gameObject);
+		UICamera.Click(MonoBehaviourSingleton<DialogManager>.Instance.get_dialog(dialog).transform.Find("CloseButton").gameObject);
 		frames(30);
 	}
 }

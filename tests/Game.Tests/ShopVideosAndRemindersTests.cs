@@ -32,6 +32,12 @@ public class ShopVideosAndRemindersTests
 		return Play.child(pack, "PrimaryCurrencyAmount").GetComponent<UILabel>().text + " " + Play.child(pack, "PremiumCurrencyAmount").GetComponent<UILabel>().text;
 	}
 
+	/// <summary>The texts of the labels under the object whose names hold the part given and that the player sees (widget enabled), in order.</summary>
+	private static string shown(GameObject root, string part)
+	{
+		return string.Join(" ", root.GetComponentsInChildren<UILabel>(true).Where(label => label.name.Contains(part) && label.enabled).Select(label => label.text));
+	}
+
 	[Fact]
 	public void the_shop_sells_its_products_refusing_an_unpaid_answer_and_granting_a_paid_one()
 	{
@@ -50,9 +56,9 @@ public class ShopVideosAndRemindersTests
 		Play.frames(2);
 		Assert.True(DialogShop.IsVisible);
 		Assert.Equal(1, opened);
-		// The products with their prices and amounts.
+		// The products with their prices, and their amounts on their buttons.
 		Assert.Equal("$0.99", text("Shop.PrimaryCurrency.One.Price"));
-		Assert.Equal("500", text("Shop.PrimaryCurrency.One.Value"));
+		Assert.Equal("500 1200 50 120 300", shown(dialogs.get_dialog("ShopDialog").gameObject, "Value"));
 		Assert.Equal("$4.99", text("Shop.PremiumCurrency.Three.Price"));
 		int coins_before = coins;
 		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
@@ -224,6 +230,8 @@ public class ShopVideosAndRemindersTests
 		int coins_before = coins;
 		UICamera.Click(Play.hud_button("CoinShopButton"));
 		Play.frames(2);
+		// The buttons show the sale's amounts instead of their own.
+		Assert.Equal("1000 2400 100 240 600", shown(dialogs.get_dialog("ShopDialog").gameObject, "Value"));
 		UICamera.Click(find("BuyPrimaryCurrencyOne"));
 		Play.frames(2);
 		Assert.Equal(StatusMessage.PURCHASED_CANCELLED_TEXT, text("StatusText"));
@@ -245,9 +253,9 @@ public class ShopVideosAndRemindersTests
 
 	public static object inventory_pack(string data)
 	{
-		// A player short of the starter pack's coin drops (an A/B value, raised here in the QA override file).
+		// A player short of the starter pack's coin drops, with group packs on (A/B values, set here in the QA override file).
 		System.IO.Directory.CreateDirectory(data);
-		System.IO.File.WriteAllText(System.IO.Path.Combine(data, ABVariableFileOverrides.FILE_NAME_DASHBOARD), "{\"OfferPacks.StarterPack01.CoinsDropped\": 1000}");
+		System.IO.File.WriteAllText(System.IO.Path.Combine(data, ABVariableFileOverrides.FILE_NAME_DASHBOARD), "{\"OfferPacks.StarterPack01.CoinsDropped\": 1000, \"OfferPacks.GroupPacksEnabled\": true}");
 		Play.start_to_machine(data);
 		// The player buys dollars in the shop, the store answering paid (this test's own call): past onboarding, where
 		// only the starter packs show.
@@ -257,15 +265,22 @@ public class ShopVideosAndRemindersTests
 		// The player drops every coin; low on coins, the inventory pack's dialog may open at a check: closed.
 		Play.until(() =>
 		{
-			if (dialogs.is_dialog_open("StarterPack")) Play.close_pack_dialog();
+			if (dialogs.is_dialog_open("StarterPackGroup")) Play.close_pack_dialog("StarterPackGroup");
 			Play.touch(drop_button);
 			Play.frames(10);
 			return coins == 0;
 		}, 120f, "every coin dropped");
 		// Out of coins, taps on the machine show the inventory pack, not the not-enough dialog.
-		Play.until(() => { Play.touch(drop_button); return dialogs.is_dialog_open("StarterPack"); }, 10f, "the pack out of coins");
+		Play.until(() => { Play.touch(drop_button); return dialogs.is_dialog_open("StarterPackGroup"); }, 10f, "the pack out of coins");
 		Assert.Equal("InventoryPack", MonoBehaviourSingleton<OfferPackManager>.Instance.CurrentPack.name);
 		Assert.False(MonoBehaviourSingleton<NotEnoughCurrencyDialogManager>.Instance.IsDialogOpen);
+		// Its group dialog, and then the shop's group object, show each position's coins or dollars: no -1, no 0.
+		Play.frames(2);
+		Assert.Equal("600 60", shown(dialogs.get_dialog("StarterPackGroup").gameObject, "CurrencyAmountPosition"));
+		Play.close_pack_dialog("StarterPackGroup");
+		UICamera.Click(Play.hud_button("CoinShopButton"));
+		Play.frames(2);
+		Assert.Equal("600 60", shown(dialogs.get_dialog("ShopDialog").transform.Find("SpecialOfferPacks").gameObject, "CurrencyAmountPosition"));
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
