@@ -210,13 +210,16 @@ public class MiniGameTests
 	}
 
 	[Fact]
-	public void a_spin_bought_on_the_jackpot_machine_spins_the_slot_machine_its_doubled_win_drops_onto_the_machine_and_the_lever_under_the_offer_buys_another() { FreshStart.run(typeof(MiniGameTests), nameof(jackpot_slot_machine), Play.new_data()); }
+	public void in_the_jackpot_edition_a_spin_bought_and_kept_is_offered_out_of_coins_and_spins_the_slot_machine_its_doubled_win_drops_onto_the_machine_and_the_lever_under_the_offer_buys_another() { MachineTests.as_edition("CoinDozerJackpot", nameof(jackpot_slot_machine), typeof(MiniGameTests)); }
 
 	public static object jackpot_slot_machine(string data)
 	{
+		// The Jackpot edition (the only one whose not-enough dialog offers the Jackpot slot machine's spins), a player past
+		// the free-coin videos (A/B value of the QA override file).
+		System.IO.Directory.CreateDirectory(data);
+		System.IO.File.WriteAllText(System.IO.Path.Combine(data, ABVariableFileOverrides.FILE_NAME_DASHBOARD), "{\"IncentivizedValues.Onboarding.NotEnoughPrimaryCurrencyOfferLimit\": 0}");
 		Play.start_to_machine(data);
-		MonoBehaviourSingleton<MachineProxy>.Instance.load_machine("Jackpot", "MSS");
-		Play.frames(30);
+		Assert.Equal("Jackpot", MachineProxy.CurrentMachineIdentifier);
 		JackpotSlotMachine slot_machine = MonoBehaviourSingleton<JackpotSlotMachine>.Instance;
 		JackpotCameraAnimation camera = MonoBehaviourSingleton<JackpotCameraAnimation>.Instance;
 		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
@@ -230,6 +233,17 @@ public class MiniGameTests
 		Assert.False(dialogs.is_dialog_open("BuySpin"));
 		Assert.True(camera.IsAnimating);
 		Play.until(() => camera.IsViewingSlotMachine && !camera.IsAnimating, 5f, "the camera at the slot machine");
+		// The player goes back to the machine with the spin kept (the spin button's prompt tapped away). Out of coins, a
+		// drop opens the not-enough dialog, which offers the slot machine: its tap closes the dialog and goes there again.
+		UICamera.Click(Object.FindObjectOfType<Lever>().transform.parent.Find("BackButton").gameObject);
+		Play.until(() => !camera.IsViewingSlotMachine && !camera.IsAnimating, 5f, "the camera back on the machine");
+		UICamera.Click(GameObject.Find("JackpotSpinButton").transform.Find("OkButton").gameObject);
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.remove_amount(PlayerResourceType.PrimaryCurrency, Play.amount(PlayerResourceType.PrimaryCurrency), PlayerResourceChangeType.Debug);
+		Play.touch(MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject);
+		Assert.Equal(NotEnoughCurrencyDialogManager.ButtonType.SlotCurrency, MonoBehaviourSingleton<NotEnoughCurrencyDialogManager>.Instance.ActiveButton);
+		UICamera.Click(Play.child(dialogs.get_dialog("NotEnoughCurrency").gameObject, "ButtonSlotCurrency"));
+		Play.until(() => camera.IsViewingSlotMachine && !camera.IsAnimating, 5f, "the camera at the slot machine");
+		Assert.Equal(0, dialogs.NumDialogs);
 		// The lever: the spin is spent and the reels spin to a new player's first result, three bells.
 		drag(Object.FindObjectOfType<Lever>().m_lever_button, 0.2f);
 		Assert.Equal(0, slot_machine.Spins);
@@ -258,8 +272,6 @@ public class MiniGameTests
 		UICamera.Click(GameObject.Find("DialogKeepSpinning").transform.Find("CloseButton").gameObject);
 		Assert.False(dialogs.is_dialog_open("KeepSpinning"));
 		Play.until(() => !camera.IsViewingSlotMachine && !camera.IsAnimating, 5f, "the camera back on the machine");
-		// The spin button's prompt, tapped away.
-		UICamera.Click(GameObject.Find("JackpotSpinButton").transform.Find("OkButton").gameObject);
 		Assert.Equal(1f, Time.timeScale);
 		Play.frames(30);
 		Assert.Equal(0, Debug.ExceptionCount);
