@@ -52,6 +52,15 @@ public class DebugMenuTests
 		Play.click_menu_line(list, "[Offer Packs]");
 		Assert.Single(lines(list), l => l.StartsWith("Current: "));
 		Play.click_menu_line(list, DebugMenuDisplay.BACK_SELECTION);
+		// [Price Point Info] lists the internal offers' price point groups; a group's page shows its rung and moves it.
+		Play.click_menu_line(list, "[Price Point Info]");
+		Assert.Equal(new[] { "Enabled: True", "BonusMode", "ChestPackOne", "ChestPackTwo", "OfflineRegenBoost", "PuzzleSpawn", "RarePrizeChest", DebugMenuDisplay.BACK_SELECTION }, lines(list));
+		Play.click_menu_line(list, "ChestPackTwo");
+		Assert.Equal("ChestPackTwo: index 1", lines(list)[0]);
+		Play.click_menu_line(list, "Move Group Down");
+		Assert.Equal("ChestPackTwo: index 0", lines(list)[0]);
+		Play.click_menu_line(list, DebugMenuDisplay.BACK_SELECTION);
+		Play.click_menu_line(list, DebugMenuDisplay.BACK_SELECTION);
 		Play.click_menu_line(list, DebugMenuDisplay.BACK_SELECTION);
 
 		UICamera.Click(button);

@@ -286,10 +286,15 @@ public class ReachByTapsTests
 
 	public static object shop_exit_offer(string data)
 	{
-		// The shop exit's internal waterfall and the offer's cooldown (ten minutes), named in the QA override file.
+		// The shop exit's internal waterfall, the offer's cooldown (ten minutes) and the dismissals that move its price
+		// down (one), named in the QA override file.
 		Directory.CreateDirectory(data);
-		File.WriteAllText(Path.Combine(data, ABVariableFileOverrides.FILE_NAME_DASHBOARD), "{\"InterstitialValues.ShopExitInterstitial.InternalWaterfall\": [\"ChestPackTwo\"], \"InterstitialValues.Internal.ChestPackTwoCooldown\": \"600,600\"}");
+		File.WriteAllText(Path.Combine(data, ABVariableFileOverrides.FILE_NAME_DASHBOARD), "{\"InterstitialValues.ShopExitInterstitial.InternalWaterfall\": [\"ChestPackTwo\"], \"InterstitialValues.Internal.ChestPackTwoCooldown\": \"600,600\", \"InterstitialValues.Internal.PricePointCooldown.FreeUser\": 1}");
 		Play.start_to_machine(data);
+		// The offers that the offer's Buy asks the store for, paid or not.
+		var sold = new List<string>();
+		ShopManager.on_offer_purchase_failed_event += sold.Add;
+		ShopManager.on_offer_purchase_successful_event += sold.Add;
 		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
 		GameObject drop = MachineProxy.CurrentMachine.GetComponentInChildren<CoinDropButton>().gameObject;
 		Play.touch(drop);
@@ -308,6 +313,7 @@ public class ReachByTapsTests
 		Play.frames(5 * 60);
 		tap(offer.Find("BackButton").gameObject);
 		Assert.False(dialogs.is_dialog_open("InternalInterstitialChestPackTwo"));
+		Assert.Equal(new[] { "offer.interstitial.chest.pack.two" }, sold);
 		// Play goes on; at the next shop exit the cooldown holds the offer back.
 		Play.touch(drop);
 		Assert.Equal(coins - 1, Play.amount(PlayerResourceType.PrimaryCurrency));
@@ -318,16 +324,25 @@ public class ReachByTapsTests
 		string[] page = debug_menu_page("ChestPackTwo", "[Plugins]", "[Interstitials]", "[Internal]", "[IAP]");
 		Assert.Equal(new[] { "BonusMode", "ChestPackOne", "ChestPackTwo", "OfflineRegenBoost", "PuzzleSpawn", "RarePrizeChest" }, page.Where(line => line.Contains(" Cooldown: ")).Select(line => line.Split(' ')[0]));
 		Assert.StartsWith("ChestPackTwo Cooldown: 00:09:", page[2]);
-		// Paid, the offer closes and its actions pay: coins, dozer dollars and a chest.
+		// Paid, the offer, dismissed once, sells its cheaper rung, closes and its actions pay: coins, dozer dollars and a chest.
 		int dollars = Play.amount(PlayerResourceType.PremiumCurrency);
 		tap(Play.hud_button("CoinShopButton"));
 		tap(button("DialogShop", "CloseButton"));
 		Play.click_paid(button("InternalInterstitialChestPackTwo", "BuyButton"));
 		Play.frames(30);
+		Assert.Equal("offer.interstitial.chest.pack.two.low", sold.Last());
 		Assert.False(dialogs.is_dialog_open("InternalInterstitialChestPackTwo"));
 		Assert.Equal(coins - 1 + 1000, Play.amount(PlayerResourceType.PrimaryCurrency));
 		Assert.Equal(dollars + 50, Play.amount(PlayerResourceType.PremiumCurrency));
 		Assert.NotNull(GameObject.Find("RewardedChestScreen"));
+		// After the purchase (its chest claimed), the next offer sells the rung one dearer.
+		Play.open_and_claim_chest("the offer's chest");
+		// The debug menu reopens at the page last shown: the offer's line ends its cooldown.
+		debug_menu_page("ChestPackTwo");
+		tap(Play.hud_button("CoinShopButton"));
+		tap(button("DialogShop", "CloseButton"));
+		tap(button("InternalInterstitialChestPackTwo", "BuyButton"));
+		Assert.Equal("offer.interstitial.chest.pack.two", sold.Last());
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
