@@ -537,7 +537,7 @@ public class CollectionFeatureTests
 	}
 
 	[Fact]
-	public void the_built_in_event_starts_at_its_level_with_the_daily_prize_its_screen_sells_another_and_a_prize_pays_its_points_its_start_tip_opens_its_screen_once_and_its_end_tip_the_claim_screen()
+	public void the_built_in_event_starts_at_its_level_with_the_daily_prize_its_screen_sells_another_and_a_prize_pays_its_points_its_start_tip_opens_its_screen_once_its_end_tip_the_claim_screen_and_with_nothing_to_claim_the_start_ends_it()
 	{
 		string data = Play.new_data();
 		FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal), data);
@@ -547,6 +547,32 @@ public class CollectionFeatureTests
 		// its end tip, whose OK opens the claim screen.
 		System.IO.File.WriteAllText(System.IO.Path.Combine(data, "GCDateTime.txt"), System.DateTime.UtcNow.AddHours(8).ToString("o"));
 		Assert.Contains("SeasonalObjectives", (List<string>)FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal_returning), data));
+		// A player who reached it and earned no points: after its end, the start ends it.
+		data = Play.new_data();
+		FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal_reached), data);
+		System.IO.File.WriteAllText(System.IO.Path.Combine(data, "GCDateTime.txt"), System.DateTime.UtcNow.AddHours(8).ToString("o"));
+		FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal_over), data);
+	}
+
+	/// <summary>A new player reaches the built-in event's level and leaves while it is on, with no points.</summary>
+	public static object seasonal_reached(string data)
+	{
+		Play.start_to_machine(data);
+		Play.reach_level(ABVariables.LIFE_CYCLE_EVENT_UNLOCK.Value);
+		Play.close_tutorials();
+		Play.until(() => SeasonalContentManager.Instance.CurrentPhase == EventContentManager.EventContentPhase.Active, 5f, "the event is on");
+		Engine.Quit();
+		return null;
+	}
+
+	/// <summary>The start after the event's end with nothing to claim finishes: the event is over and hidden.</summary>
+	public static object seasonal_over(string data)
+	{
+		Play.start_to_machine(data);
+		Assert.Equal(EventContentManager.EventContentPhase.Inactive, SeasonalContentManager.Instance.CurrentPhase);
+		Assert.False(((NamedValueBool)NamedValueRegistry.Root.get_named_value("SeasonalContent.IsVisible")).get_value());
+		Assert.Equal(0, Debug.ExceptionCount);
+		return null;
 	}
 
 	/// <summary>
