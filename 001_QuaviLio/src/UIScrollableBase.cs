@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A scrolling list of widgets, one per data entry (ISortable), made from one widget prefab under a grid in a
-/// scroll view. A rebuild makes the widgets at once but lays them out on the next frame: until then the list is
+/// A scrolling list of widgets, one per data entry (ISortable), made from one widget prefab (or held) under a grid in
+/// a scroll view. A rebuild makes the widgets at once but lays them out on the next frame: until then the list is
 /// dirty (DirtyCounter above zero) and a snap waits for the layout. ScrollIndex is the entry nearest the view's
 /// centre.
 /// </summary>
@@ -84,20 +84,36 @@ public class UIScrollableBase : MonoBehaviour
 
 	/// <summary>
 	/// Replaces the widgets with one per entry, each populated with its entry; the layout follows on the next frame.
+	/// Without a widget prefab the grid holds the widgets, each with its own identifier (inactive until populated, so
+	/// that its Awake registers it first): the entries go to them in order, and one left over is given null (it hides
+	/// itself).
 	/// </summary>
 	public void rebuild(ISortable[] data)
 	{
 		m_data = data;
 		foreach (WidgetScrollable widget in m_widgets)
 		{
-			if (widget != null)
+			if (widget != null && m_widget_prefab != null)
 			{
 				Destroy(widget.gameObject);
 			}
 		}
 		m_widgets.Clear();
 
-		if (data != null && m_widget_prefab != null && m_grid != null)
+		if (m_widget_prefab == null && m_grid != null)
+		{
+			WidgetScrollable[] widgets = m_grid.GetComponentsInChildren<WidgetScrollable>(true);
+			for (int i = 0; i < widgets.Length; i++)
+			{
+				bool has_entry = data != null && i < data.Length;
+				widgets[i].populate(has_entry ? data[i] : null);
+				if (has_entry)
+				{
+					m_widgets.Add(widgets[i]);
+				}
+			}
+		}
+		else if (data != null && m_widget_prefab != null && m_grid != null)
 		{
 			foreach (ISortable entry in data)
 			{

@@ -544,9 +544,9 @@ public class CollectionFeatureTests
 		// Its start tip comes once: not at the next machine load.
 		Assert.DoesNotContain("SeasonalObjectives", (List<string>)FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal_returning), data));
 		// After its end (its active hours, LifeCycleEvent.ActiveDuration), by the game's clock, with its points to claim:
-		// its end tip, whose OK opens the claim screen.
+		// its end tip, whose OK opens the claim screen; the player claims what the points reached, is paid, and the event ends.
 		System.IO.File.WriteAllText(System.IO.Path.Combine(data, "GCDateTime.txt"), System.DateTime.UtcNow.AddHours(8).ToString("o"));
-		Assert.Contains("SeasonalObjectives", (List<string>)FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal_returning), data));
+		Assert.Contains("SeasonalObjectives", (List<string>)FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal_claimed), data));
 		// A player who reached it and earned no points: after its end, the start ends it.
 		data = Play.new_data();
 		FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal_reached), data);
@@ -585,6 +585,33 @@ public class CollectionFeatureTests
 		DialogManager.on_dialog_opened_event += opened.Add;
 		Play.start_to_machine(data);
 		Assert.True(((NamedValueBool)NamedValueRegistry.Root.get_named_value("SeasonalContent.IsVisible")).get_value());
+		Assert.Equal(0, Debug.ExceptionCount);
+		return opened;
+	}
+
+	/// <summary>
+	/// After the end, from the HUD's button, the claim screen's first row (Tier 1, whose 10 points the player has):
+	/// its objective's claim, then its own. Each claim closes the screen and its reward drops once the dozer-full notice
+	/// is closed; with nothing left to claim, the event is over.
+	/// </summary>
+	public static object seasonal_claimed(string data)
+	{
+		object opened = seasonal_returning(data);
+		SeasonalContentObjectiveTier tier = SeasonalContentManager.Instance.CurrentSeasonalContent.Tiers[0];
+		foreach (string button in new[] { "ObjectiveClaimButton", "ClaimButton" })
+		{
+			bool of_tier = button == "ClaimButton";
+			RewardBase reward = of_tier ? tier.TierReward : tier.Objectives[0].Reward;
+			int coins = Play.amount(PlayerResourceType.PrimaryCurrency);
+			UICamera.Click(Play.hud_button("SeasonalButton"));
+			Play.frames(2);
+			UICamera.Click(dialogs().get_dialog("SeasonalObjectives").GetComponentInChildren<WidgetSeasonalContentObjectiveTier>().transform.Find(button).gameObject);
+			Play.until(() => dialogs().is_dialog_open("DozerFull"), 5f, "the dozer-full notice");
+			UICamera.Click(dialogs().get_dialog("DozerFull").transform.Find("CloseButton").gameObject);
+			Play.until(() => of_tier ? tier.HasBeenRewarded : tier.Objectives[0].HasBeenRewarded, 5f, "the reward dropped");
+			Assert.Equal(reward.get_reward_amount(0), Play.amount(PlayerResourceType.PrimaryCurrency) - coins);
+		}
+		Play.until(() => SeasonalContentManager.Instance.CurrentPhase == EventContentManager.EventContentPhase.Inactive, 5f, "the event over");
 		Assert.Equal(0, Debug.ExceptionCount);
 		return opened;
 	}
