@@ -545,22 +545,34 @@ public class CollectionFeatureTests
 		Assert.DoesNotContain("SeasonalObjectives", (List<string>)FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal_returning), data));
 		// After its end (its active hours, LifeCycleEvent.ActiveDuration), by the game's clock, with its points to claim:
 		// its end tip, whose OK opens the claim screen; the player claims what the points reached, is paid, and the event ends.
-		System.IO.File.WriteAllText(System.IO.Path.Combine(data, "GCDateTime.txt"), System.DateTime.UtcNow.AddHours(8).ToString("o"));
+		past_the_event(data);
 		Assert.Contains("SeasonalObjectives", (List<string>)FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal_claimed), data));
 		// A player who reached it and earned no points: after its end, the start ends it.
 		data = Play.new_data();
 		FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal_reached), data);
-		System.IO.File.WriteAllText(System.IO.Path.Combine(data, "GCDateTime.txt"), System.DateTime.UtcNow.AddHours(8).ToString("o"));
+		past_the_event(data);
 		FreshStart.run(typeof(CollectionFeatureTests), nameof(seasonal_over), data);
+	}
+
+	/// <summary>The game's clock (GCDateTime.txt) 8 hours on: past the built-in event's active hours.</summary>
+	private static void past_the_event(string data)
+	{
+		System.IO.File.WriteAllText(System.IO.Path.Combine(data, "GCDateTime.txt"), System.DateTime.UtcNow.AddHours(8).ToString("o"));
+	}
+
+	/// <summary>The player reaches the built-in event's level, the tips tapped away: the event is on.</summary>
+	private static void reach_the_event()
+	{
+		Play.reach_level(ABVariables.LIFE_CYCLE_EVENT_UNLOCK.Value);
+		Play.close_tutorials();
+		Play.until(() => SeasonalContentManager.Instance.CurrentPhase == EventContentManager.EventContentPhase.Active, 5f, "the event is on");
 	}
 
 	/// <summary>A new player reaches the built-in event's level and leaves while it is on, with no points.</summary>
 	public static object seasonal_reached(string data)
 	{
 		Play.start_to_machine(data);
-		Play.reach_level(ABVariables.LIFE_CYCLE_EVENT_UNLOCK.Value);
-		Play.close_tutorials();
-		Play.until(() => SeasonalContentManager.Instance.CurrentPhase == EventContentManager.EventContentPhase.Active, 5f, "the event is on");
+		reach_the_event();
 		Engine.Quit();
 		return null;
 	}
@@ -624,9 +636,7 @@ public class CollectionFeatureTests
 		SeasonalContentManager seasonal = SeasonalContentManager.Instance;
 		Assert.Null(seasonal.CurrentSeasonalContent);
 		// The built-in event comes with its level, and with it the day's prize.
-		Play.reach_level(ABVariables.LIFE_CYCLE_EVENT_UNLOCK.Value);
-		Play.close_tutorials();
-		Play.until(() => seasonal.CurrentPhase == EventContentManager.EventContentPhase.Active, 5f, "the event is on");
+		reach_the_event();
 		// The spin wheel's prompts (its level came before) wait for a spin: a video on its screen earns one.
 		Transform wheel = dialogs().get_dialog("SpinWheel").transform;
 		UICamera.Click(wheel.Find("WatchVideoButton").gameObject);
