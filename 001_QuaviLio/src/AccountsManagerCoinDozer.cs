@@ -33,8 +33,9 @@ public static class AccountsManagerCoinDozer
 			return;
 		}
 
-		// The listener is added again on every call that gets this far, so repeated logins add it
-		// more than once.
+		// The listener is removed before it is added, so repeated logins keep a single
+		// subscription.
+		AccountsManager.on_account_renew_token_finished_event -= on_accounts_manager_on_renew_token_finished_listener;
 		AccountsManager.on_account_renew_token_finished_event += on_accounts_manager_on_renew_token_finished_listener;
 		if (!AccountsManagerCoinDozer.Initialized)
 		{
@@ -73,9 +74,13 @@ public static class AccountsManagerCoinDozer
 	}
 
 	private static void leanplum_setup() {
-		// Adds another handler on every call. The conversion flag is saved once and reused
+		// Keeps a single handler across calls. The conversion flag is saved once and reused
 		// afterwards, so it stays fixed for this install.
-		DeviceUtilities.OnAdvertiserIDObtained += delegate (string id) {
+		DeviceUtilities.OnAdvertiserIDObtained -= on_advertiser_id_obtained;
+		DeviceUtilities.OnAdvertiserIDObtained += on_advertiser_id_obtained;
+	}
+
+	private static void on_advertiser_id_obtained(string id) {
 			// First check if there is already a saved value of the conversion status
 			bool is_new_leanplum_conversion = false;
 			if (SaveSystemHelper.has_key(GameSaveKeys.get_save_key(GameSaveKeys.Ids.LeanplumConvert)))
@@ -101,7 +106,6 @@ public static class AccountsManagerCoinDozer
 				ABTestManager.Instance.initialize(id, default_vars, AccountsManager.Instance.GCID);
 				Metrics.initialize(id, StateScript.IsNewPlayer);
 			}
-        };
 	}
 
 	private static void on_user_id_downloads_finished() {
