@@ -65,11 +65,11 @@ public class AdvertisingManager : MonoBehaviour
         if (result == OfferWallProviders.None)
         {
             var enabled_providers = new List<OfferWallProviders>();
-            // Tries every enum value from None up to 65535 and keeps the enabled ones. Because All
+            // Tries every enum value from None up to 65535 and keeps the enabled, non-deprecated ones. Because All
             // needs both configs enabled, it joins the pool only when both are on.
             for (var i = OfferWallProviders.None; (int) i < 65535; i++)
             {
-                if (ad_config.is_config_enabled(i))
+                if (ad_config.is_config_enabled(i) && !m_deprecated_advertisers.Contains(i))
                 {
                     enabled_providers.Add(i);
                 }
