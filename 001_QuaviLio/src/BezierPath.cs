@@ -349,9 +349,9 @@ public class BezierPath : MonoBehaviour
 		else if ( m_options.FaceNextPoint )
 		{
 			Vector3 scale = m_target.localScale;
-			// Flips the target horizontally by comparing the direction's x, scaled by the current
-			// width, with the position's x.
-			m_target.localScale = new Vector3( ( Mathf.Abs( scale.x ) * direction.x < position.x ) ? -1.0f : 1.0f, scale.y, scale.z );
+			// Flips the target horizontally by the sign of the direction's x, keeping the current
+			// width.
+			m_target.localScale = new Vector3( ( direction.x < 0.0f ) ? -Mathf.Abs( scale.x ) : Mathf.Abs( scale.x ), scale.y, scale.z );
 		}
 	}
 
