@@ -36,6 +36,12 @@ public class BlinkPulseOnEnable : MonoBehaviour
 	private void OnEnable()
 	{
 		m_start_time = Time.time;
+		m_is_pulsing = true;
+		m_last_interval = false;
+		if (!m_is_hidden)
+		{
+			set_visible(true);
+		}
 	}
 
 	public void disable()
@@ -105,6 +111,7 @@ public class BlinkPulseOnEnable : MonoBehaviour
 			if (total_duration >= m_duration || m_interval <= 0f)
 			{
 				m_is_pulsing = false;
+				set_visible(true);
 				return;
 			}
 
