@@ -81,7 +81,10 @@ public class BonusItemConfirmationDialog : MonoBehaviour
 			// report purchases to this dialog.
 			this.m_button.on_purchase_made_event -= this.bonus_item_purchased_listener;
 			this.m_button.on_watch_ad_event -= this.bonus_item_watch_ad_listener;
-			this.m_button_loader.unload();
+			if (this.m_button_loader != null)
+			{
+				this.m_button_loader.unload();
+			}
 		}
 
 		// Without a loader the dialog uses a button already among its children, and
