@@ -191,16 +191,14 @@ public class BonusItemSlideInButtonsManager : MonoBehaviourSingleton<BonusItemSl
 	public void hide_bonus_button_immediate(BonusTestTimer timer, string button_name)
 	{
 		BonusItemSlideInButton button = this.get_button_by_name(button_name);
-		if (button == null)
+		if (button != null)
 		{
-			return;
-		}
+			button.hide_immediate();
 
-		button.hide_immediate();
-
-		if (on_bonus_button_dismissed != null && !button.Active)
-		{
-			on_bonus_button_dismissed(button_name);
+			if (on_bonus_button_dismissed != null && !button.Active)
+			{
+				on_bonus_button_dismissed(button_name);
+			}
 		}
 
 		// wait and then indicate that the bonus item is done
