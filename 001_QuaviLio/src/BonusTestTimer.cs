@@ -140,7 +140,7 @@ public class BonusTestTimer : MonoBehaviour
     public void init()
     {
         // Subscribes to static and singleton events; calling init twice would attach every
-        // listener twice. OnDestroy detaches only the four slide-in button events.
+        // listener twice. OnDestroy detaches them all.
         m_show_conditionals = generate_show_conditionals();
         ToastCounter = 0;
         BonusItemSlideInButtonsManager.on_button_pressed_event += bonus_button_pressed_listener;
@@ -213,6 +213,12 @@ public class BonusTestTimer : MonoBehaviour
         BonusItemSlideInButtonsManager.on_purchase_made_event -= bonus_purchased_listener;
         BonusItemSlideInButtonsManager.on_confirmation_cancelled_event -= confirmation_cancelled_listener;
         BonusItemSlideInButtonsManager.on_ad_watch_event -= watch_ad_listener;
+        CollectionsManager.on_prize_guttered_event -= on_prize_guttered_listener;
+        Singleton<ItemCollector>.Instance.on_item_guttered_event -= on_item_guttered_listener;
+        Singleton<ItemCollector>.Instance.on_item_collected_event -= on_item_collected_listener;
+        ImpulseSaveDialog.on_dialog_resolved_event -= on_impulse_save_dialog_resolved_listener;
+        OfferPackBase.on_offer_awarded_event -= on_offer_awarded_listener;
+        HUDManager.on_menu_screen_changed_event -= on_menu_screen_enabled_changed_listener;
     }
 
     private void start_interval_timer()
