@@ -50,7 +50,9 @@ public class Clock
 		TimeInSeconds = 0f;
 		DeltaTime = 0f;
 		DeltaTimeMinClamp = 0f;
-		DeltaTimeMaxClamp = 0f;
+		// The same 1 second maximum that load() falls back to, so a clock without a save key
+		// still advances.
+		DeltaTimeMaxClamp = 1f;
 		TimeScale = 1f;
 		IsPaused = false;
 		m_save_key_base = save_key_base;
@@ -117,7 +119,7 @@ public class Clock
 			// Children receive the step already scaled by this clock, so scales multiply down the
 			// tree, e.g. 0.5 under 2 gives 1.
 			delta_seconds *= TimeScale;
-			Mathf.Clamp(delta_seconds, DeltaTimeMinClamp, DeltaTimeMaxClamp);
+			delta_seconds = Mathf.Clamp(delta_seconds, DeltaTimeMinClamp, DeltaTimeMaxClamp);
 			TimeInSeconds += delta_seconds;
 			DeltaTime = delta_seconds;
 			for (int i = 0; i < m_children.Count; i++)
