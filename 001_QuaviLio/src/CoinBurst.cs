@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -28,16 +29,19 @@ public class CoinBurst : Singleton<CoinBurst>
 		string coroutine_name = string.Format("{0}{1}", effect.GetType().Name, m_coroutine_counter);
 		m_coroutine_queue.Enqueue(coroutine_name);
 
-		CoroutineManager.Instance.start_coroutine(this, coroutine_name, internal_burst_spawn_coroutine(effect));
+		CoroutineManager.Instance.start_coroutine(this, coroutine_name, internal_burst_spawn_coroutine(effect, coroutine_name));
 	}
 
-	private IEnumerator internal_burst_spawn_coroutine(ICoinBurstEffect effect)
+	private IEnumerator internal_burst_spawn_coroutine(ICoinBurstEffect effect, string coroutine_name)
 	{
 		IEnumerator effect_routine = effect.burst_spawn_coroutine();
-		// The name leaves the queue when the coroutine first runs, so a burst already started is
-		// not stopped on machine close.
-		m_coroutine_queue.Dequeue();
-		return effect_routine;
+		while (effect_routine.MoveNext())
+		{
+			yield return effect_routine.Current;
+		}
+		// The burst's own name leaves the queue once it has finished, so the bursts still running
+		// are stopped on machine close.
+		m_coroutine_queue = new Queue<string>(m_coroutine_queue.Where(n => n != coroutine_name));
 	}
 
 	/// <summary>
