@@ -136,9 +136,9 @@ public class CoinDropSystem : MonoBehaviourSingleton<CoinDropSystem> {
   }
 
   private bool should_drop_gold_coin_w_box() {
-    // Range(0, 100) returns 0-99 and the comparison is inclusive, so a chance of 0 still succeeds
-    // 1 time in 100.
-    return (UnityEngine.Random.Range(0, 100) <= MachineProxy.CurrentMachine.BoxColliderDropChance);
+    // Range(0, 100) returns 0-99 and the comparison is exclusive, so a chance of N succeeds N times
+    // in 100.
+    return (UnityEngine.Random.Range(0, 100) < MachineProxy.CurrentMachine.BoxColliderDropChance);
   }
 
   private IEnumerator start_out_of_coins_temporary_status_coroutine() {
