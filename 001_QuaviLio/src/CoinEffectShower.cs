@@ -32,8 +32,7 @@ public class CoinEffectShower : Singleton<CoinEffectShower>
 	/// </summary>
 	uint m_coroutine_counter = 0;
 	/// <summary>
-	/// Holds the names of showers still running. A shower removes one entry when it ends, which is
-	/// not always its own name.
+	/// Holds the names of showers still running. A shower removes its own entry when it ends.
 	/// </summary>
 	Queue<string> m_coroutine_queue = new Queue<string>();
 
@@ -60,7 +59,7 @@ public class CoinEffectShower : Singleton<CoinEffectShower>
 		m_coroutine_counter++;
 		string coroutine_name = "coin_shower_coroutine" + m_coroutine_counter;
 		m_coroutine_queue.Enqueue(coroutine_name);
-		CoroutineManager.Instance.start_coroutine(this, coroutine_name, coin_shower_coroutine(specific_num_coins, callback, coins_remaining_or_less_at_which_to_call_it));
+		CoroutineManager.Instance.start_coroutine(this, coroutine_name, run_shower(coroutine_name, coin_shower_coroutine(specific_num_coins, callback, coins_remaining_or_less_at_which_to_call_it)));
 	}
 
 	/**
@@ -177,9 +176,19 @@ public class CoinEffectShower : Singleton<CoinEffectShower>
 				}
 			}
 		}
-		// Removes the oldest queued name, which may belong to a different shower when several
-		// overlap.
-		m_coroutine_queue.Dequeue();
+		// The shower's own queued name is removed by run_shower once this ends.
+	}
+
+	/// <summary>
+	/// Runs one shower and then removes its own name from the queue.
+	/// </summary>
+	private IEnumerator run_shower(string coroutine_name, IEnumerator shower)
+	{
+		while (shower.MoveNext())
+		{
+			yield return shower.Current;
+		}
+		m_coroutine_queue = new Queue<string>(m_coroutine_queue.Where(n => n != coroutine_name));
 	}
 
 	/// <summary>
