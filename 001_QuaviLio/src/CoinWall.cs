@@ -111,14 +111,15 @@ public class CoinWall : MonoBehaviour
 
 	public void raise()
 	{
+		WallState previous_state = m_state;
 		start_raise();
 		if (null != coin_wall_activated_event)
 		{
 			coin_wall_activated_event();
 		}
 
-		if (m_state != WallState.FullyLowered
-			&& m_state != WallState.Lowering
+		if (previous_state != WallState.FullyLowered
+			&& previous_state != WallState.Lowering
 			&& null != coin_walls_time_boosted_event)
 		{
 			coin_walls_time_boosted_event();
