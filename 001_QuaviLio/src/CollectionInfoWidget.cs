@@ -183,6 +183,11 @@ public class CollectionInfoWidget : MonoBehaviour, ICallbackProvider, INamedValu
         IncentiveRewardPrizelineSpawn.on_video_complete_event += on_video_complete_listener;
     }
 
+    private void OnDestroy()
+    {
+        IncentiveRewardPrizelineSpawn.on_video_complete_event -= on_video_complete_listener;
+    }
+
     /// <summary>
     /// This function will create a duplicate of the prefab source and add it to the spawn point. Then it will set the 
     /// values that are displayed on the offer buttons.
