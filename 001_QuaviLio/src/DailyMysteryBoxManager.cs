@@ -95,9 +95,9 @@ public class DailyMysteryBoxManager : MonoBehaviourSingleton<DailyMysteryBoxMana
     private void lock_mystery_box()
     {
         DateTime utcNow = DateTime.UtcNow;
-        // The next unlock is 60 seconds from now, even though HOURS_TO_OPEN says 24, and it is
-        // saved so it survives a restart.
-        m_unlock_time = utcNow.AddSeconds(60.0);
+        // The next unlock is HOURS_TO_OPEN hours from now, and it is saved so it survives a
+        // restart.
+        m_unlock_time = utcNow.AddHours(HOURS_TO_OPEN);
         TimeUtility.save_date_with_key("DailyMysteryBox::OpenTime", m_unlock_time);
         update_time_remaining();
         BoxOpened = false;
