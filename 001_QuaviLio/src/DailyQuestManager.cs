@@ -256,7 +256,7 @@ public class DailyQuestManager : MonoBehaviourSingleton<DailyQuestManager>, ICal
 
     /// <summary>
     /// The finish-now labels change only when the token count actually moves. This reads
-    /// m_current_quests, so it needs quests to exist before tokens change.
+    /// m_current_quests, and falls back to the default finish cost when no quests exist yet.
     /// </summary>
     private void on_player_resource_changed_listener(PlayerResourceType resource_type, int amount, int delta, PlayerResourceChangeType change_type, string metrics_source, string metrics_id)
     {
@@ -267,7 +267,7 @@ public class DailyQuestManager : MonoBehaviourSingleton<DailyQuestManager>, ICal
             for (int i = 0; i < QUEST_COUNT; i++)
             {
                 // The label switches to "Free!" as long as one or more tokens are held.
-                m_finish_now_cost[i].set_value(m_quest_tokens.get_value() > 0 ? "Free!" : (m_current_quests[i]).FinishCost.ToString());
+                m_finish_now_cost[i].set_value(m_quest_tokens.get_value() > 0 ? "Free!" : (m_current_quests == null ? ABVariables.DAILY_QUEST_FINISH_COST.Value.ToString() : (m_current_quests[i]).FinishCost.ToString()));
             }
         }
     }
