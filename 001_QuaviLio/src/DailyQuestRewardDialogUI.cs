@@ -97,6 +97,7 @@ public class DailyQuestRewardDialogUI : MonoBehaviour, ICallbackProvider, INamed
 
 		m_box_open_started = false;
 		m_box_opened.set_value(false);
+		m_tap_to_claim_enabled.set_value(false);
 		m_coin_reward_amount.set_value(num_coins);
 
 		for (int i = 0; i < MAX_NUM_POSSIBLE_REWARDS; ++i)
