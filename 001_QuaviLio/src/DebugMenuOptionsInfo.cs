@@ -361,7 +361,7 @@ public static class DebugMenuOptionsInfo
 			ABVariableFloat ab_float = base_variable as ABVariableFloat;
 			my_menu.insert(string.Format(ab_float.OverrideEnabled ? VARIABLE_VALUE_OVERRIDE_FORMAT : VARIABLE_VALUE_FORMAT,
 				(ab_float.OverrideEnabled ? COLOR_ACTIVE : string.Empty),
-				ab_float.Value.ToString("N0")));
+				ab_float.Value.ToString()));
 		}
 
 		DebugMenuDisplay.Instance.open_sub_menu(my_menu);
