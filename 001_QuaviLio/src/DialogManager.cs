@@ -25,10 +25,11 @@ public class DialogManager : MonoBehaviourSingleton<DialogManager>,
 	{
         get
         {
-            // Scans from the bottom of the list, so an active lower dialog is returned before any
-            // above it.
-            foreach( DialogBase dialog_base in m_dialog_list)
+            // Scans from the top of the list, so an active upper dialog is returned before any
+            // below it.
+            for (int i = m_dialog_list.Count - 1; i >= 0; --i)
             {
+                DialogBase dialog_base = m_dialog_list[i];
                 if (dialog_base.gameObject.activeInHierarchy)
                 { return dialog_base.Name; }
             }
