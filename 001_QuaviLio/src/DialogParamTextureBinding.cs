@@ -58,7 +58,7 @@ public class DialogParamTextureBinding : MonoBehaviour,
 				else
 				{
 					// Reached with no UITexture; m_material is null if there was no Renderer
-					// either, or after on_disable has destroyed it.
+					// either.
 					m_material.mainTexture = parameter_value as Texture;
 				}
 			}
@@ -76,7 +76,14 @@ public class DialogParamTextureBinding : MonoBehaviour,
 		}
 	}
 	void IDialogCallbacks.on_enable()
-	{}
+	{
+		// on_disable destroyed the material; a cached dialog that opens again needs a new one.
+		if (m_material == null && m_cached_renderer != null)
+		{
+			m_material = new Material(Shader.Find("Unlit/Transparent"));
+			m_cached_renderer.material = m_material;
+		}
+	}
 
 	void IDialogCallbacks.on_create()
 	{}
