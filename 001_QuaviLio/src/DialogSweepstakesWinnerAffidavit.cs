@@ -105,9 +105,9 @@ public class DialogSweepstakesWinnerAffidavit : MonoBehaviour, INamedValueProvid
     public void populate(CyleBex.Sweepstakes.SweepstakesResultInfo result)
     {
         // A fresh result takes the email and name last entered from SweepstakesManager. It passes
-        // EndDate as the claim deadline and ExpireDate as the drawing date, which is the reverse
-        // of the prior-win overload.
-        set_data(result.SweepstakeGUID, Singleton<SweepstakesManager>.Instance.LastEmail, Singleton<SweepstakesManager>.Instance.LastFullName, result.UserReward.Rewards, result.EndDate, result.ExpireDate);
+        // ExpireDate as the claim deadline and EndDate as the drawing date, matching the prior-win
+        // overload.
+        set_data(result.SweepstakeGUID, Singleton<SweepstakesManager>.Instance.LastEmail, Singleton<SweepstakesManager>.Instance.LastFullName, result.UserReward.Rewards, result.ExpireDate, result.EndDate);
     }
 
     public void populate(CyleBex.Sweepstakes.DrawnSweepstakeInfo prior_win)
