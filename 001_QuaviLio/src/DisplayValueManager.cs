@@ -109,8 +109,8 @@ public class DisplayValueManager : MonoBehaviourSingleton<DisplayValueManager>
 				m_display_coin_coroutine_info.m_target_value = amount;
 				if (!m_display_coin_coroutine_info.m_coroutine_running)
 				{
-					// Nothing in this class sets m_coroutine_running, so the check as shown never
-					// blocks a start.
+					// The coroutine sets m_coroutine_running while it runs, so this check blocks a
+					// second start.
 					StartCoroutine(property_increment_coroutine(m_display_coin_coroutine_info));
 				}
 				break;
@@ -119,6 +119,7 @@ public class DisplayValueManager : MonoBehaviourSingleton<DisplayValueManager>
 
 	private IEnumerator property_increment_coroutine(IncrementCoroutineInfo increment_info)
 	{
+		increment_info.m_coroutine_running = true;
 		// Mode is chosen from the gap at start; start_value is then captured for the lerp.
 		check_set_duration_fixed(increment_info);
 		float t = 0;
@@ -171,6 +172,7 @@ public class DisplayValueManager : MonoBehaviourSingleton<DisplayValueManager>
 			// that value is reached.
 			yield return new WaitForEndOfFrame();
 		}
+		increment_info.m_coroutine_running = false;
 	}
 
 	private bool check_set_duration_fixed(IncrementCoroutineInfo increment_info)
