@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -195,14 +196,14 @@ public class FTUESpawnManager : MonoBehaviourSingleton<FTUESpawnManager>
 		{
 			string type = array[i];
 			float result;
-			// float.TryParse uses the current culture, so the decimal separator in the script must
-			// match it.
-			if (!float.TryParse(array[i + 1], out result))
+			// Coordinates are parsed with the invariant culture, so the script always uses a point
+			// as the decimal separator.
+			if (!float.TryParse(array[i + 1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
 			{
 				return null;
 			}
 			float result2;
-			if (!float.TryParse(array[i + 2], out result2))
+			if (!float.TryParse(array[i + 2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result2))
 			{
 				return null;
 			}
