@@ -47,7 +47,7 @@ public class FXPoolManager : MonoBehaviourSingleton<FXPoolManager>
 		if (is_singular)
 		{
 			SingularParticleSystem singular_ps = null;
-			if (s_singular_fx_pool.TryGetValue(fx_prefab.name, out singular_ps))
+			if (s_singular_fx_pool.TryGetValue(fx_prefab.name, out singular_ps) && singular_ps.ParticleSystem != null)
 			{
 				singular_ps.RefCount++;
 			}
