@@ -21,6 +21,11 @@ public class FeaturePrerequisitePuzzleSystemUnlocked : FeaturePrerequisite
 		CoinDozerSessionManager.on_post_init_event += on_post_init_listener;
 	}
 
+	private void OnDestroy()
+	{
+		Progression.on_level_change_event -= on_level_change_listener;
+	}
+
 	private void on_post_init_listener()
 	{
 		init();
