@@ -49,4 +49,9 @@ public class FeaturePrerequisiteScratchOffUnlocked : FeaturePrerequisite
 			unlock_feature_if_all_prerequisites_met(base.gameObject);
 		}
 	}
+
+	private void OnDestroy()
+	{
+		Progression.on_level_change_event -= on_level_change_listener;
+	}
 }
