@@ -14,7 +14,7 @@ public class FeaturePrerequisiteUnlock : FeaturePrerequisite
 	{
 		get
 		{
-			return m_feature_lock.IsLocked;
+			return !m_feature_lock.IsLocked;
 		}
 	}
 
