@@ -459,7 +459,7 @@ public class FullMoonMode : MonoBehaviourSingleton<FullMoonMode>
 
 	private bool should_prize_convert()
 	{
-		return FullMoonStateIDs.Ending == m_current_state.get_state_name();
+		return FullMoonStateIDs.Inactive != m_current_state.get_state_name();
 	}
 
 	private GameObject get_coin_convert_target()
