@@ -30,12 +30,8 @@ public class GameCenterItemHandler:MonoBehaviourSingleton<GameCenterItemHandler>
 
     public void init(CoinManager coin_manager)
     {
-        // The saved count is loaded only on Android; other platforms start at 0 each session but
-        // still write the key on every collection.
-        if(Platforms.platform == Platform.ANDROID)
-        {   
-            m_game_center_objects_collected  = PlayerPrefs.GetInt(GAME_CENTER_OBJ_COLLECTED_SAVE_KEY, 0);
-        }
+        // The saved count is loaded on every platform and written on every collection.
+        m_game_center_objects_collected  = PlayerPrefs.GetInt(GAME_CENTER_OBJ_COLLECTED_SAVE_KEY, 0);
     
         m_coin_manager = coin_manager;
     }
@@ -46,8 +42,8 @@ public class GameCenterItemHandler:MonoBehaviourSingleton<GameCenterItemHandler>
     }
 
     /// <summary>
-    /// Count is bumped and saved before the delay, so a second object during the wait sees the new
-    /// total.
+    /// Count is bumped and saved before the delay; the milestone check is taken before the delay
+    /// too, so a second object during the wait does not hide it.
     /// </summary>
     private IEnumerator game_center_object_received_coroutine()
     {
@@ -56,10 +52,11 @@ public class GameCenterItemHandler:MonoBehaviourSingleton<GameCenterItemHandler>
 
         StatusMessage.show_message(m_game_center_objects_collected.ToString()+GAME_CENTER_REWARD_COLLECTED_MESSAGE, REWARD_MESSAGE_DURATION);
         MonoBehaviourSingleton<GameCenterScript>.Instance.updateCoinAchievements(m_game_center_objects_collected);
+        bool achievement_reached = game_center_coin_achievement_reached();
         yield return new WaitForSeconds(REWARD_MESSAGE_DURATION);
 
         // Exact match only: reaching 5 rewards, while 6 to 9 give nothing until 10.
-        if(game_center_coin_achievement_reached() == true){
+        if(achievement_reached == true){
             MonoBehaviourSingleton<Sound>.Instance.play_sfx(Sound.SoundFX.PrizeReceived);
             StatusMessage.show_message("Achievement Unlocked!", 3f);
             yield return new WaitForSeconds(ACHIEVEMENT_UNLOCKED_DURATION_A);
