@@ -150,7 +150,11 @@ public class HUDManager : MonoBehaviourSingleton<HUDManager>
 	//===========================================================================
 	private void on_machine_shutdown_listener(Machine machine)
 	{
-		ResourceLoader.get_loader_from_id(m_tap_here_indicator_simple_resource_id).unload();
+		ResourceLoader tap_here_indicator_loader = ResourceLoader.get_loader_from_id(m_tap_here_indicator_simple_resource_id);
+		if(tap_here_indicator_loader != null)
+		{
+			tap_here_indicator_loader.unload();
+		}
 		
 		Destroy(m_current_hud_top);
 	}	
