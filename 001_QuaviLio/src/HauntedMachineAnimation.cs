@@ -57,9 +57,8 @@ public class HauntedMachineAnimation : MonoBehaviourSingleton<HauntedMachineAnim
 					{ // Handles the strange case such as machine "wave1"'s renderer incorrectly referencing Cube0.
 						continue;
 					}
-					// A material shared by two renderers in the same effect would be added twice,
-					// and Dictionary.Add would throw.
-					shader_effect_data.m_materials_cached_values.Add(mat, mat.GetFloat(shader_effect_data.ShaderParameterName));
+					// A material shared by two renderers in the same effect is cached only once.
+					shader_effect_data.m_materials_cached_values[mat] = mat.GetFloat(shader_effect_data.ShaderParameterName);
 				}
 			}
 		}
@@ -181,10 +180,9 @@ public class HauntedMachineAnimation : MonoBehaviourSingleton<HauntedMachineAnim
 		{	
 			if (going_down)
 			{
-				// Each frame adds a lerp of start toward target by the frame's share of the
-				// duration, which is not a linear step. With start 0 and target 1, about
-				// 1/how_long is added per second until the value is clamped at the target.
-				current_value += Mathf.Lerp(starting_value, target_value, Time.deltaTime / how_long);
+				// Each frame adds the frame's share of the distance from start to target, a
+				// linear step, until the value is clamped at the target.
+				current_value += (target_value - starting_value) * Time.deltaTime / how_long;
 				if (current_value > target_value)
 				{
 					current_value = target_value;
@@ -192,7 +190,7 @@ public class HauntedMachineAnimation : MonoBehaviourSingleton<HauntedMachineAnim
 			}
 			else
 			{
-				current_value -= Mathf.Lerp(target_value, starting_value, Time.deltaTime / how_long);
+				current_value -= (starting_value - target_value) * Time.deltaTime / how_long;
 				if (current_value < target_value)
 				{
 					current_value = target_value;
