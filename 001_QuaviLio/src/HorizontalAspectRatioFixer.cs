@@ -38,16 +38,16 @@ public class HorizontalAspectRatioFixer : MonoBehaviour
 
 		if (m_scale_x)
 		{	
-	        // Example: target 1.777 on a 16:9 screen (about 1.777) gives a factor of about 3.16
+	        // Example: target 1.777 on a 16:9 screen (about 1.777) gives a factor of about 1
 	        // over the default scale. Inverse turns that into its reciprocal.
-	        new_scale_x = DefaultScale.x * m_target_aspect_ratio * current_aspect;
+	        new_scale_x = DefaultScale.x * (current_aspect / m_target_aspect_ratio);
 	        if (m_inverse && !MathHelper.is_zero(new_scale_x))
 	            new_scale_x = 1.0f / new_scale_x;
 		}
 
 		if (m_scale_y)
 		{
-	        new_scale_y = DefaultScale.y * m_target_aspect_ratio * current_aspect;
+	        new_scale_y = DefaultScale.y * (current_aspect / m_target_aspect_ratio);
 	        if (m_inverse && !MathHelper.is_zero(new_scale_y))
 	            new_scale_y = 1.0f / new_scale_y;
 		}
