@@ -310,7 +310,7 @@ public static class InputLogger
 			// Shifts every later step so its time is measured from the first step placed at 10
 			// seconds. Example: a first tap at 25s gives a reduction of 15, and a tap at 31s is
 			// stored as 16.
-			s_time_reduction = Mathf.Max (Time.realtimeSinceStartup - FIRST_STEP_START_TIME, 0.0f);
+			s_time_reduction = Time.realtimeSinceStartup - FIRST_STEP_START_TIME;
 			// The first step is always stored at 10 seconds, whatever the real time was.
 			data.time = FIRST_STEP_START_TIME;
 		}
