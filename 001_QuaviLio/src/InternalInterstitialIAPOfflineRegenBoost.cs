@@ -41,8 +41,8 @@ public class InternalInterstitialIAPOfflineRegenBoost : InternalInterstitialIAP
 
 		TimedBoostOfflineRegen boost = (TimedBoostOfflineRegen) BoostManager.get_timed_boost(BoostType.TimedBoostOfflineRegen);
 
-		int base_coin_limit_boost = boost.FactorRegenLimitIncrease;
-		int base_offline_regen_boost = boost.FactorRegenExtraCoinsOffline;
+		int base_coin_limit_boost = boost != null ? boost.FactorRegenLimitIncrease : 0;
+		int base_offline_regen_boost = boost != null ? boost.FactorRegenExtraCoinsOffline : 0;
 
 		// Stays 1 when no matching action exists, which shows the base boost values.
 		float multiplier = 1;
