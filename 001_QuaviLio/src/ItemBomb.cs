@@ -79,6 +79,7 @@ public class ItemBomb : Saveable
 		}
 		else
 		{
+			m_layer = 8;
 			m_cached_game_object.layer = 8;
 		}
 
