@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class ItemBurst : Singleton<ItemBurst>
@@ -30,16 +31,15 @@ public class ItemBurst : Singleton<ItemBurst>
 		// The counter makes each coroutine name unique, for example "SomeEffect3".
 		string coroutine_name = string.Format("{0}{1}", effect.GetType().Name, m_coroutine_counter);
 		m_coroutine_queue.Enqueue(coroutine_name);
-		CoroutineManager.Instance.start_coroutine(this, coroutine_name, internal_burst_spawn_coroutine(effect));
+		CoroutineManager.Instance.start_coroutine(this, coroutine_name, internal_burst_spawn_coroutine(effect, coroutine_name));
 	}
 
-	private IEnumerator internal_burst_spawn_coroutine(IItemBurstEffect effect)
+	private IEnumerator internal_burst_spawn_coroutine(IItemBurstEffect effect, string coroutine_name)
 	{
-		IEnumerator effect_coroutine = effect.burst_spawn_coroutine();
-		// This runs on the first step of the coroutine. Bursts that have started drop out of the
-		// queue, so machine close only stops bursts that were queued but not yet started.
-		m_coroutine_queue.Dequeue();
-		return effect_coroutine;
+		// The burst's own name leaves the queue once it has finished, so the bursts still running
+		// are stopped on machine close.
+		yield return effect.burst_spawn_coroutine();
+		m_coroutine_queue = new Queue<string>(m_coroutine_queue.Where(n => n != coroutine_name));
 	}
 
 	private void on_machine_close_listener()
