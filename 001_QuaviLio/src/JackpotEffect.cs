@@ -154,8 +154,8 @@ public class JackpotEffect : MonoBehaviourSingleton<JackpotEffect>
 
                 // A single coin is used only when more objects follow, a stack of 2 or more was
                 // placed within the last 3 slots, and the rest still fits at 4 or less per object.
-                // For example, 10 left over 3 objects gives 9/2 = 4, so it qualifies.
-                if (obj_remaining_primary > 1 && i - last_index_of_primary_currency_of_size_2_or_greater < INDEX_BETWEEN_STACKS && (remaining_currency - 1) / (obj_remaining_primary - 1) <= PRIMARY_CURRENCY_HIGHEST_STACK_VALUE)
+                // For example, 9 left over 3 objects gives 8 <= 2 * 4, so it qualifies.
+                if (obj_remaining_primary > 1 && i - last_index_of_primary_currency_of_size_2_or_greater < INDEX_BETWEEN_STACKS && (remaining_currency - 1) <= PRIMARY_CURRENCY_HIGHEST_STACK_VALUE * (obj_remaining_primary - 1))
                 {
                     rewards[i] = new ItemCollectableID(m_primary_currency_coin_id);
                     remaining_currency--;
