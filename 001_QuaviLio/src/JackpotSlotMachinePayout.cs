@@ -202,9 +202,8 @@ public class JackpotSlotMachinePayout : MonoBehaviour, IWeightedObject
 			return;
 		}
 		
-		// Weight is read through the getter, so saving while in free spins mode stores zero for
-		// excluded payouts.
-		SaveSystemHelper.set_float(string.Format(WEIGHT_SAVE_KEY, m_save_key), Weight);
+		// The stored weight is saved directly, so free spins mode exclusions do not affect it.
+		SaveSystemHelper.set_float(string.Format(WEIGHT_SAVE_KEY, m_save_key), m_weight);
 		SaveSystemHelper.set_float(string.Format(DEFAULT_WEIGHT_SAVE_KEY, m_save_key), DefaultWeight);
 	}
 
