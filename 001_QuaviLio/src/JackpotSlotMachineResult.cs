@@ -98,12 +98,17 @@ public class JackpotSlotMachineResult
 		// index 2 is written.
 		SaveSystemHelper.set_enum(string.Format(PAYOUT_QUEUE_SAVE_KEY_BASE, save_id, ICON_0_SAVE_KEY), Icons[0]);
 
-		// Single-icon results write no Icon1 or Icon2 keys, which is what load uses to tell them
-		// apart.
+		// Single-icon results write no Icon1 or Icon2 keys (keys left by an earlier result in this
+		// slot are deleted), which is what load uses to tell them apart.
 		if(Icons.Length > 1)
 		{
 			SaveSystemHelper.set_enum(string.Format(PAYOUT_QUEUE_SAVE_KEY_BASE, save_id, ICON_1_SAVE_KEY), Icons[1]);
 			SaveSystemHelper.set_enum(string.Format(PAYOUT_QUEUE_SAVE_KEY_BASE, save_id, ICON_2_SAVE_KEY), Icons[2]);
+		}
+		else
+		{
+			SaveSystemHelper.delete_key(string.Format(PAYOUT_QUEUE_SAVE_KEY_BASE, save_id, ICON_1_SAVE_KEY));
+			SaveSystemHelper.delete_key(string.Format(PAYOUT_QUEUE_SAVE_KEY_BASE, save_id, ICON_2_SAVE_KEY));
 		}
 	}
 
