@@ -35,11 +35,16 @@ public class JackpotTutorialManager : MonoBehaviourSingleton<JackpotTutorialMana
 			return;
 		}
 
-		// The flag is only set on click, so each plaque play before that schedules another pop-up.
+		// The flag is only set on click; a delayed call that finds a pop-up already up, or the flag
+		// set by then, shows no second one.
 		if ( SaveSystemHelper.load_bool( JACKPOT_PLAQUE_TUTORIAL_SAVE_KEY ) == false )
 		{
 			GameHelper.wait_to_call( this, delegate()
 			{
+				if ( m_jackpot_letter_tutorial != null || SaveSystemHelper.load_bool( JACKPOT_PLAQUE_TUTORIAL_SAVE_KEY ) )
+				{
+					return;
+				}
 				Time.timeScale = 0f;
 				m_jackpot_letter_tutorial = MonoBehaviourSingleton<ResourceManager>.Instance.create( m_jackpot_letter_tutorial_resource_id, transform );
 			}, m_jackpot_letter_tutorial_delay );
