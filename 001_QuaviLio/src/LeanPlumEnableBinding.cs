@@ -34,9 +34,12 @@ public class LeanplumEnableBinding : LeanplumBoolBinding
     {
         bool at_least_one_target = false;
 
-        // Unlike the other lists, this list does not skip null entries.
+        // Like the other lists, this list skips null entries.
         for (int i = 0; i < m_behaviors_to_enable.Length; ++i)
         {
+            if (m_behaviors_to_enable[i] == null)
+                continue;
+            
             m_behaviors_to_enable[i].enabled = enabled_status;
             at_least_one_target = true;
         }
