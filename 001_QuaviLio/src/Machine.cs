@@ -630,6 +630,8 @@ public abstract class Machine : MonoBehaviour
         CoinBonusSystem.on_spawn_special_event -= on_spawn_special_listener;
         CoinBonusSystem.on_silver_bonus_event -= on_silver_bonus_listener;
 
+        Progression.on_level_change_event -= on_level_changed_listener;
+
         if (s_timed_boost_bonus_mode != null)
         {
             s_timed_boost_bonus_mode.on_boost_active_changed_event -= on_boost_active_changed_listener;
