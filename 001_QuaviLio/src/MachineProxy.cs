@@ -57,8 +57,8 @@ public class MachineProxy : MonoBehaviourSingleton<MachineProxy>
         string next_machine_id = null;
         foreach (MachineInfoData machine in MachineInfo.Instance.MachineInfoData)
         {
-            // Assumes a current machine exists; with none loaded this dereference throws.
-            if (m_current_machine.Identifier == machine.MachineID)
+            // With no machine loaded, the first entry is chosen.
+            if (m_current_machine != null && m_current_machine.Identifier == machine.MachineID)
             {
                 continue;
             }
