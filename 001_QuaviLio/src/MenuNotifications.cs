@@ -285,9 +285,10 @@ public class MenuNotifications : MonoBehaviourSingleton<MenuNotifications>
 		m_is_puzzle_system_unlocked_notification_visible.set_value(!MonoBehaviourSingleton<PuzzleManager>.Instance.IsPuzzleSystemLocked && !PuzzleManagerUI.HasEverOpenedPuzzleScreen);
 		m_prize_puzzle_notification_counter.set_value(m_is_puzzle_system_unlocked_notification_visible.get_value() ? 1 : 0);
 
-		// At start this checks only that quests are completed. The event handlers also require
-		// that rewards are not yet claimed.
-		m_is_daily_quest_notification_visible.set_value(MonoBehaviourSingleton<DailyQuestManager>.Instance.AreQuestsCompleted);
+		// At start this checks that quests are completed and that rewards are not yet claimed,
+		// the same as the event handlers.
+		m_is_daily_quest_notification_visible.set_value(MonoBehaviourSingleton<DailyQuestManager>.Instance.AreQuestsCompleted &&
+														!MonoBehaviourSingleton<DailyQuestManager>.Instance.AreRewardsClaimed);
 
 		refresh_menu_button_notification_counter();
 	}
