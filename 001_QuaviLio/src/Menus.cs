@@ -104,6 +104,7 @@ public class Menus : MonoBehaviourSingleton<Menus> {
 
 	void on_interstitial_quit_cancelled_listener() {
 		IsCurrentlyQuitting = false;
+		DarkShade = false;
 	}
 
 	public void show_first_player_interaction() {
