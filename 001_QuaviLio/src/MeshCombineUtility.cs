@@ -20,6 +20,9 @@ public static class MeshCombineUtility
 	/// </summary>
 	public static Mesh CombineMeshes(MeshInstanceData[] meshes, bool generate_strips)
 	{
+		// GetTriangles gives triangle lists, not strips, and SetTriangles takes a list, so the
+		// meshes are always joined as lists: strip bridges would break the list.
+		generate_strips = false;
 		int vertex_count = 0;
 		int index_count = 0;
 		int triangle_strip_count = 0;      
