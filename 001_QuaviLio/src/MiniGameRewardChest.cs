@@ -79,6 +79,11 @@ public class MiniGameRewardChest : RewardBase
 		// guaranteed and 3 total, two draws follow.
 		for (int i = m_current_rewards.Count; i < m_num_rewards; i++)
 		{
+			if (possible_spawns.Count == 0)
+			{
+				break;
+			}
+
 			ChestReward possible_spawn = WeightedObjectHelper.get_random_weighted_entry(possible_spawns);
 			possible_spawn.generate_new_reward();
 
@@ -87,7 +92,7 @@ public class MiniGameRewardChest : RewardBase
 			if (possible_spawn.ExclusiveSpawn)
 			{
 				// Exclusive entries are removed once drawn, so they cannot repeat. If exclusives
-				// exhaust the pool before the count is met, the helper is handed an empty list.
+				// exhaust the pool before the count is met, the loop stops early.
 				possible_spawns.Remove(possible_spawn);
 			}
 		}
