@@ -29,6 +29,11 @@ public class NGUIInputBlocker : MonoBehaviour
         Menus.on_before_screen_change_event += on_before_screen_change_listener;
     }
 
+    void OnDestroy()
+    {
+        Menus.on_before_screen_change_event -= on_before_screen_change_listener;
+    }
+
     void Update()
     {
         if (m_collider != (UnityEngine.Object)null) {
