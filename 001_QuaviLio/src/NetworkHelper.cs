@@ -321,11 +321,14 @@ public static class NetworkHelper
 	private static IEnumerator poll_data_coroutine()
 	{
 		// Polling occurs over a fixed time interval...
-		while (s_ntp_data == null)
+		while (s_ntp_data == null && s_in_progress)
 		{
 			yield return new WaitForSeconds(POLL_RATE);
 		}
-		parse_ntp_data();
+		if (s_ntp_data != null)
+		{
+			parse_ntp_data();
+		}
         if (on_date_set_event != null)
         {
             on_date_set_event(s_network_date, s_online);
