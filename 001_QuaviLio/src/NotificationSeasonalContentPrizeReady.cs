@@ -38,10 +38,10 @@ public class NotificationSeasonalContentPrizeReady : Notification
 	public override Hashtable CustomData => null;
 
 	/// <summary>
-	/// Not during the active phase, and only if the reset falls before the event end and is still
+	/// Only during the active phase, and only if the reset falls before the event end and is still
 	/// in the future.
 	/// </summary>
-	public override bool Schedulable => SeasonalContentManager.Instance.CurrentPhase != EventContentManager.EventContentPhase.Active && SeasonalContentManager.Instance.NextSpawnResetDate < SeasonalContentManager.Instance.EndDate && FireTime > DateTime.Now;
+	public override bool Schedulable => SeasonalContentManager.Instance.CurrentPhase == EventContentManager.EventContentPhase.Active && SeasonalContentManager.Instance.NextSpawnResetDate < SeasonalContentManager.Instance.EndDate && FireTime > DateTime.Now;
 
 	public override string ChannelId => "Special Event Notifications";
 
