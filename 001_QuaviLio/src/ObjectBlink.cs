@@ -60,7 +60,6 @@ public class ObjectBlink : MonoBehaviour
 	{
 		// Stops every pattern, including blink coroutines that are still waiting.
 		StopAllCoroutines();
-		m_objects_starting_phase = new bool[m_blinking_objects.Length];
 		for (int i = 0; i < m_blinking_objects.Length; i++)
 		{
 			m_blinking_objects[i].SetActive(m_objects_starting_phase[i]);
