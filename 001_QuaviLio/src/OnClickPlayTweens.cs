@@ -94,7 +94,12 @@ public class OnClickPlayTweens : OnClickBase
                 m_auto_reverse_timer.force_expiration_of_one_shot_timer();
             }
 
-            m_displaying_tweens = false;
+            if (m_displaying_tweens)
+            {
+                m_displaying_tweens = false;
+
+                TweenHelper.play_tweens(m_tweens, false);
+            }
         }
     }
 
