@@ -510,7 +510,7 @@ public class OriginalMachine : Machine {
             } else {
                 CoinConverter.convert_random_coin_to_specific_special(get_random_special_coin_prefab(), true, CoinConverter.SpecialCoinSpawnType.Normal);
             }
-        } else if (special_drop_type_counter != TRINKET_DROP_INTERVAL - 1 || s_collections_manager.spawn_random_prize_within_limits(Identifier, CollectionsManager.PrizeSpawnType.Normal) != null) {
+        } else if (special_drop_type_counter != TRINKET_DROP_INTERVAL - 1 || s_collections_manager.spawn_random_prize_within_limits(Identifier, CollectionsManager.PrizeSpawnType.Normal) == null) {
             CoinConverter.convert_random_coin_to_specific_special(get_coin_prefab_from_type("Silver"), true, CoinConverter.SpecialCoinSpawnType.Normal);
         }
         
