@@ -100,9 +100,9 @@ public class Plow : MonoBehaviour
     {
         this.m_cached_rigidbody = this.GetComponent<Rigidbody>();
         this.m_cached_transform = this.transform;
-        // Only the z value is rewritten each step, so x and y stay at the starting local position
+        // Only the z value is rewritten each step, so x and y stay at the starting world position
         // and are passed to MovePosition as world values.
-        this.m_new_position = m_cached_transform.localPosition;
+        this.m_new_position = m_cached_transform.position;
 
         this.m_current_speed = this.m_speed;
 
