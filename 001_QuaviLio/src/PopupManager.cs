@@ -310,8 +310,10 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 			}
 			if ((UnityEngine.Object)component != (UnityEngine.Object)null)
 			{
-				// A cached instance is shown many times, so these subscriptions are added again on
-				// every display.
+				// A cached instance is shown many times, so earlier subscriptions are removed before
+				// they are added again on every display.
+				component.on_popup_complete_event -= popup_complete_listener;
+				component.on_popup_default_animation_done_event -= popup_animation_done_listener;
 				component.on_popup_complete_event += popup_complete_listener;
 				component.on_popup_default_animation_done_event += popup_animation_done_listener;
 			}
