@@ -494,6 +494,9 @@ IDialogCallbacks
 		m_piece_uncollected_icon_texture = null;
 		m_impulse_spawn_piece_index = -1;
 
+		m_should_show_prize_spawn_impulse_dialog = false;
+		MonoBehaviourSingleton<HardwareButtonInputManager>.Instance.on_hardware_back_button_up_event -= open_puzzle_spawn_impulse_dialog;
+
 		MonoBehaviourSingleton<ResourceManager>.Instance.unload_unused_assets_next_frame();
 	}
 
