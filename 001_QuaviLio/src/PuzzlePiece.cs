@@ -73,6 +73,7 @@ public class PuzzlePiece : MonoBehaviour
             return;
 
         NumCollected = 0;
+        m_is_collected.set_value(false);
     }
 
     void Start()
