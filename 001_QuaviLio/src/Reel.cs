@@ -157,9 +157,9 @@ public class Reel : MonoBehaviour
             float current_x = start_x;
             while (time_sum < 1)
             {
-                // The step is divided by deltaTime, so it grows as the frame rate rises. The loop
+                // The step is scaled by deltaTime, so the reel makes one full turn per second. The loop
                 // wraps it back into 0..360.
-                current_x = current_x - (360.0f / Time.deltaTime);
+                current_x = current_x - (360.0f * Time.deltaTime);
                 if (current_x < 0.0f)
                 {
                     current_x = current_x + 360f;
