@@ -49,8 +49,7 @@ public class ResourceID
 	public string BackupRecoveryExtension { get { return m_backup_recovery_extension; } }
 
 	/// <summary>
-	/// The asset bundle type is not copied, so a copy made here keeps the Invalid default and
-	/// always loads through Resources.
+	/// Copies every field, including the asset bundle type, so the copy loads through the same path.
 	/// </summary>
 	public void copy(ResourceID resource_id)
 	{
@@ -58,6 +57,7 @@ public class ResourceID
 		this.m_preload_count = resource_id.m_preload_count;
 		this.m_backup_recovery_path = resource_id.m_backup_recovery_path;
 		this.m_backup_recovery_extension = resource_id.m_backup_recovery_extension;
+		this.m_asset_bundle_type = resource_id.m_asset_bundle_type;
 	}
 
 	public override bool Equals(object obj) 
