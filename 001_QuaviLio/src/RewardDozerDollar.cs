@@ -47,7 +47,7 @@ public class RewardDozerDollar : RewardBase
 		// With an id set, the A/B array replaces the per-level table; a null or empty array yields
 		// 1, and out-of-range levels clamp as in the base.
 		ABVariableArrayInt int_array = ABVariables.find(m_leanplum_id) as ABVariableArrayInt;
-		int [] level_rewards = int_array.Value;
+		int [] level_rewards = int_array != null ? int_array.Value : null;
 		if ( level_rewards == null || level_rewards.Length == 0 ) 
 		{
 			return 1;
