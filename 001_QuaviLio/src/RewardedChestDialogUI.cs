@@ -108,6 +108,8 @@ public class RewardedChestDialogUI : MonoBehaviour, ICallbackProvider, INamedVal
         // clicks once this is set.
         m_box_open_started = false;
         m_box_opened.set_value(false);
+        m_tap_to_claim_enabled.set_value(false);
+        m_chest_animation_clip.set_value(m_chest_idle_animation.name);
 
 		// Enable coin reward
 		m_coin_reward_amount.set_value(num_coins);
