@@ -233,6 +233,7 @@ public class RewardedChestManager : MonoBehaviourSingleton<RewardedChestManager>
 		GameObject current_chest_set;
 		if (!m_machine_reward_sets.TryGetValue(machine.MachineNameEnum, out current_chest_set))
 		{
+			m_rewarded_chests = new List<Chest>();
 			return;
 		}
 
@@ -685,16 +686,18 @@ public class RewardedChestManager : MonoBehaviourSingleton<RewardedChestManager>
 
 		RewardInfo reward_info;
 		m_current_rewards.TryGetValue(chest_identifier, out reward_info);
-		// If no rewards could be generated, m_reward_in_progress stays true and further chests
-		// keep being queued.
+		// If no rewards could be generated, the next queued chest is shown or the hidden state is
+		// restored.
 		if (reward_info.Rewards == null || reward_info.Rewards.Count == 0)
 		{
+			abort_rewarded_chest();
 			return;
 		}
 
 		Chest current_chest = get_chest(source, chest_type);
 		if (current_chest == null)
 		{
+			abort_rewarded_chest();
 			return;
 		}
 
@@ -710,6 +713,33 @@ public class RewardedChestManager : MonoBehaviourSingleton<RewardedChestManager>
 
 		m_reward_dialog = MonoBehaviourSingleton<DialogManager>.Instance.open_from_id(m_reward_screen_id).GetComponent<RewardedChestDialogUI>();
 		m_reward_dialog.set_values(reward_info.NumCoins, reward_info.NumSeasonalCoins, reward_info.Rewards, current_chest);
+	}
+
+	/**
+	 Ends a chest that could not be shown, moving on to the next queued chest or restoring the machine and HUD
+	 **/
+	private void abort_rewarded_chest()
+	{
+		m_reward_in_progress = false;
+		if (m_queued_chests.Count != 0)
+		{
+			ChestIdentifierInfo identifier_info = m_queued_chests.Dequeue();
+			internal_show_rewarded_chest(identifier_info.Source, identifier_info.ChestType, true);
+			return;
+		}
+
+		if (m_turned_off_hud)
+		{
+			MachineProxy.CurrentMachine.activate_flush_surface(false);
+			MonoBehaviourSingleton<AdSystemCoinDozer>.Instance.enable_banner(false);
+			MachineProxy.CurrentMachine.pause(false, false, SAVE_KEY_PREFIX);
+			Menus.IsScreenLocked = false;
+			MonoBehaviourSingleton<RateUsSystem>.Instance.IsEnabled = true;
+			MonoBehaviourSingleton<ShakeSystem>.Instance.ShakeEnabled = true;
+			MonoBehaviourSingleton<HUDManager>.Instance.show_hud();
+			MonoBehaviourSingleton<PopupManager>.Instance.enable_popups(false);
+			m_turned_off_hud = false;
+		}
 	}
 
 	/**
@@ -916,6 +946,7 @@ public class RewardedChestManager : MonoBehaviourSingleton<RewardedChestManager>
 		List<SaveableRewardInfo> rewards = new List<SaveableRewardInfo>(m_pending_rewards);
 
 		ItemCollectable item = null;
+		int basic_coins_left = coin_amount;
 		if (coin_amount > 0)
 		{
 			GameObject basic_coin = MachineProxy.CurrentMachine.get_default_coin_prefab();
@@ -927,13 +958,15 @@ public class RewardedChestManager : MonoBehaviourSingleton<RewardedChestManager>
 					item = (Coin.spawn(basic_coin, MachineProxy.CurrentMachine.get_random_transform().position, Quaternion.Euler(MathHelper.VECTOR3_ZERO), Coin.CoinSpawnType.DailyQuestReward)).GetComponent<ItemCollectable>();
 					item.GetComponent<Rigidbody>().AddForce(m_item_spawn_force);
 					m_pending_basic_coin_reward_amount--;
+					basic_coins_left--;
 				}
 			}
 		}
-		// Set to zero even when no coin prefab was found, so those coins are given up rather than
-		// kept pending.
-		m_pending_basic_coin_reward_amount = 0;
+		// Coins of this run that were not spawned, for example when no coin prefab was found, are
+		// given up rather than kept pending.
+		m_pending_basic_coin_reward_amount -= basic_coins_left;
 
+		int seasonal_coins_left = seasonal_coin_amount;
 		if(SeasonalContentManager.Instance.IsPhaseActive && seasonal_coin_amount > 0 && MachineProxy.CurrentMachine.Identifier != "Casino")
 		{
 			GameObject seasonal_coin = MachineProxy.CurrentMachine.get_coin_prefab_from_type("Seasonal");
@@ -946,12 +979,13 @@ public class RewardedChestManager : MonoBehaviourSingleton<RewardedChestManager>
 					item = (Coin.spawn(seasonal_coin, MachineProxy.CurrentMachine.get_random_transform().position, Quaternion.Euler(MathHelper.VECTOR3_ZERO), Coin.CoinSpawnType.DailyQuestReward)).GetComponent<ItemCollectable>();
 					item.GetComponent<Rigidbody>().AddForce(m_item_spawn_force);
 					m_pending_seasonal_coin_reward_amount--;
+					seasonal_coins_left--;
 				}
 			}
 		}
 		// Seasonal coins that are skipped because no phase is active, on Casino or with no prefab
 		// are also cleared here and not carried over.
-		m_pending_seasonal_coin_reward_amount = 0;
+		m_pending_seasonal_coin_reward_amount -= seasonal_coins_left;
 
 		// The delay is read once per run, so changes made by update_time_between_spawns during
 		// spawning apply only to the next run.
