@@ -55,15 +55,15 @@ public class RotatingObjectReceiver : MonoBehaviour
 		// before the first frame are included.
 		if (!m_initial_rotation_set)
 		{
-			m_rotation = get_translated_vector(base.transform.localEulerAngles);
+			m_rotation = base.transform.localEulerAngles;
 			m_initial_rotation_set = true;
 		}
 		if (m_enabled)
 		{
-			// The shared rotation is added to the captured start. Both are in remapped axes, and
-			// the sum is remapped again before applying.
-			Vector3 eulers = m_rotation + RotatingObjectsManager.CurrentRotation;
-			base.transform.rotation = Quaternion.Euler(get_translated_vector(eulers));
+			// The shared rotation is remapped and then added to the captured start, which is
+			// kept in the object's own axes.
+			Vector3 eulers = m_rotation + get_translated_vector(RotatingObjectsManager.CurrentRotation);
+			base.transform.rotation = Quaternion.Euler(eulers);
 		}
 	}
 
