@@ -299,11 +299,12 @@ public static class SaveSystemHelper
     return SaveSystem.has_key(key_name);
   }
   /// <summary>
-  /// Only SaveSystem is touched here.
+  /// Removes the key from SaveSystem and any legacy PlayerPrefs copy.
   /// </summary>
   public static void delete_key(string key_name)
   {
     SaveSystem.delete_key(key_name);
+    PlayerPrefs.DeleteKey(key_name);
   }
   public static void set_int(string key_name, int save_value)
   {
