@@ -1422,6 +1422,7 @@ public class ScratchOffManager : MonoBehaviourSingleton<ScratchOffManager>, ICal
 		// Opening the chest ends the cycle. The completion count advances, which moves the
 		// scripted round types forward, and all progress and double points are cleared.
 		TotalTimesCompleted++;
+		TimesPlayedCurrentGame = 0;
 		CurrentPointsEarned = 0;
 		CurrentPointsEarnedDisplay = 0;
 		CurrentPointsTowardsNextTier = 0;
