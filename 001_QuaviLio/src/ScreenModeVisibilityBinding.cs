@@ -15,9 +15,14 @@ public class ScreenModeVisibilityBinding : MonoBehaviour
 
     private void Awake()
     {
-        // There is no matching unsubscribe, so the visibility only changes from the next screen
-        // change onward.
+        // The subscription lasts until this object is destroyed, so the visibility only changes from
+        // the next screen change onward.
         Menus.on_after_screen_change_event += on_screen_change_listener;
+    }
+
+    private void OnDestroy()
+    {
+        Menus.on_after_screen_change_event -= on_screen_change_listener;
     }
 
     private void on_screen_change_listener(ScreenType old_screen, ScreenType new_screen, bool screen_was_forced_to_changed)
