@@ -164,11 +164,18 @@ public class SeasonalContentRewardHunt : SeasonalContentBase, INamedValueProvide
 		// Unpack the index list
 		string[] index_list = m_saved_index_list.Split(',');
 
+		// A board saved with a different reward count cannot be played back, so deal a fresh one.
+		if (index_list.Length != m_randomized_indexes.Count + 1 || m_saved_reveal_state.Length != m_reward_type_active_index.Count)
+		{
+			setup_random_game();
+			return;
+		}
+
 		// Unpack the random indexes from the save state
 		for (int i = 0; i < m_randomized_indexes.Count; ++i)
 		{
-			// Expects at least as many entries as rewards. The trailing comma adds an empty last
-			// entry, which is never read. If the reward count grew since the save, this throws.
+			// Expects one entry per reward. The trailing comma adds an empty last
+			// entry, which is never read. A count mismatch was handled above.
 			m_randomized_indexes[i] = int.Parse(index_list[i]);
 		}
 
