@@ -43,9 +43,8 @@ public abstract class ShopProductCurrencyBase : ShopProductBase
     {
         get
         {
-            // The offer is looked up once and cached for good. A later change to OfferName is not
-            // picked up once the cache is filled.
-            if (m_iap_offer == null)
+            // The offer is cached, and looked up again whenever OfferName no longer matches it.
+            if (m_iap_offer == null || m_iap_offer.Name != OfferName)
                 m_iap_offer = IAPManager.Instance.get_offer_by_name(OfferName);
 
             // A missing offer is logged only outside the editor, and on every access while it
@@ -60,7 +59,7 @@ public abstract class ShopProductCurrencyBase : ShopProductBase
     {
         get
         {
-            if (m_sale_iap_offer == null)
+            if (m_sale_iap_offer == null || m_sale_iap_offer.Name != SaleOfferName)
                 m_sale_iap_offer = IAPManager.Instance.get_offer_by_name(SaleOfferName);
 
             if (!Application.isEditor && m_sale_iap_offer == null)
@@ -73,7 +72,7 @@ public abstract class ShopProductCurrencyBase : ShopProductBase
     {
         get
         {
-            if (m_discount1_iap_offer == null)
+            if (m_discount1_iap_offer == null || m_discount1_iap_offer.Name != Discount1OfferName)
                 m_discount1_iap_offer = IAPManager.Instance.get_offer_by_name(Discount1OfferName);
 
             if (!Application.isEditor && m_discount1_iap_offer == null)
@@ -86,7 +85,7 @@ public abstract class ShopProductCurrencyBase : ShopProductBase
     {
         get
         {
-            if (m_discount2_iap_offer == null)
+            if (m_discount2_iap_offer == null || m_discount2_iap_offer.Name != Discount2OfferName)
                 m_discount2_iap_offer = IAPManager.Instance.get_offer_by_name(Discount2OfferName);
 
             if (!Application.isEditor && m_discount2_iap_offer == null)
