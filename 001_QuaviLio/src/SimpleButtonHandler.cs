@@ -15,13 +15,14 @@ public class SimpleButtonHandler : MonoBehaviour
 	/// </summary>
 	[SerializeField] private float	m_max_button_click_distance_nsc = 0.025f;
 
-	void Start()
+	void OnEnable()
 	{
 		InputManager.OnTouchResultEvent += on_input_manager_touched_event_listener;
 	}
 
 	void OnDisable()
 	{
+		InputManager.OnTouchResultEvent -= on_input_manager_touched_event_listener;
 	}
 
 	/// <summary>This function is a listener for the InputManager's OnTouchResultEvent.</summary>
