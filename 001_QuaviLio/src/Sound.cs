@@ -961,10 +961,9 @@ public class Sound: MonoBehaviourSingleton<Sound>
         {
             GameHelper.wait_to_call(this, () => 
             {
-                // The delayed call passes the already-combined volume as the scale, so the master
-                // volume is applied a second time. Example: master 0.7 and scale 1 give 0.49 after
-                // a delay.
-                play_sfx_looping(sound_to_play, 0f, volume, stop_all);
+                // The delayed call passes the original scale, so the master volume is applied
+                // once when it runs.
+                play_sfx_looping(sound_to_play, 0f, volume_scale, stop_all);
             }, delay);
 
             return;
@@ -1018,17 +1017,17 @@ public class Sound: MonoBehaviourSingleton<Sound>
         }
         else
         {
-            StartCoroutine(fade_out_coroutine(s_audio_source));
+            StartCoroutine(fade_out_shared_source_coroutine());
             foreach (Utility.Pair<AudioSource, SoundFX> audio_channel in s_audio_channels)
             {
-                StartCoroutine(fade_out_coroutine(audio_channel.First));
+                StartCoroutine(fade_out_channel_coroutine(audio_channel));
             }
         }
     }
 
     /// <summary>
     /// Stops the first channel holding this sound. With fade_out, every matching channel is faded
-    /// instead, and their tags stay set until reused.
+    /// instead, and their tags are cleared when the fade ends.
     /// </summary>
     public void stop_sfx_looping(SoundFX sound_to_stop, bool fade_out = false)
     {
@@ -1045,7 +1044,7 @@ public class Sound: MonoBehaviourSingleton<Sound>
                 }
                 else
                 {
-                    StartCoroutine(fade_out_coroutine(audio_channel.First));
+                    StartCoroutine(fade_out_channel_coroutine(audio_channel));
                 }
             }
         }
@@ -1086,6 +1085,18 @@ public class Sound: MonoBehaviourSingleton<Sound>
         source.volume = 0f;
         source.Stop();
         source.clip = null;
+    }
+
+    private IEnumerator fade_out_shared_source_coroutine()
+    {
+        yield return StartCoroutine(fade_out_coroutine(s_audio_source));
+        s_audio_source.volume = m_volume;
+    }
+
+    private IEnumerator fade_out_channel_coroutine(Utility.Pair<AudioSource, SoundFX> audio_channel)
+    {
+        yield return StartCoroutine(fade_out_coroutine(audio_channel.First));
+        audio_channel.Second = SoundFX.None;
     }
 
     /// <summary>
@@ -1329,11 +1340,12 @@ public class Sound: MonoBehaviourSingleton<Sound>
             return;
         }
 
-        // Lifting only goes on from Ducked, Ducking or FadingOut. A music that was never ducked is
+        // Lifting only goes on from Ducked or Ducking. A music that was never ducked is
         // not raised.
         switch (m_music_state)
         {
             case MusicState.Stopped:
+            case MusicState.FadingOut:
             case MusicState.Playing:
             case MusicState.Paused:
             case MusicState.FadingIn:
