@@ -73,10 +73,22 @@ public class SpinWheel : MonoBehaviour
 	{
 		if (m_current_reward == null)
 		{
+			finish_spin();
 			return;
 		}
 
 		StartCoroutine(spin_coroutine());
+	}
+
+	private void finish_spin()
+	{
+		IsBusy = false;
+		play_idle();
+
+		if (on_spin_finished_event != null)
+		{
+			on_spin_finished_event();
+		}
 	}
 
 	public void not_enough_spins()
@@ -243,17 +255,9 @@ public class SpinWheel : MonoBehaviour
             }, flyoff_duration * m_fireworks_duration_factor);
 		}
 		
-		// The only place IsBusy is cleared. It waits for the flyoff, so a new spin cannot start
+		// IsBusy is cleared here only after the flyoff, so a new spin cannot start
 		// while the prize is still in flight.
-		GameHelper.wait_to_call(this, () => {
-			IsBusy = false;
-			play_idle();
-
-			if (on_spin_finished_event != null)
-			{
-				on_spin_finished_event();
-			}
-		}, flyoff_duration);
+		GameHelper.wait_to_call(this, finish_spin, flyoff_duration);
 	}
 
 	private void on_player_resource_changed_listener(PlayerResourceType resource_type, int amount, int delta, PlayerResourceChangeType change_type, string metrics_source, string metrics_id)
