@@ -54,7 +54,8 @@ public class SpinWheelReward : MonoBehaviour, IWeightedObject
 	public void init()
 	{
 		// An unknown or missing type gives Invalid, which logs an error and leaves m_reward null,
-		// so the lines after the type checks would then fail.
+		// so init returns before the lines after the type checks, with a weight of 0 so that the
+		// slice is never drawn.
 		m_reward_type = convert_to_reward_type(ABVariables.get_string(string.Format("FortuneWheel.Rewards.{0}.Type", m_leanplum_id), null));
 
 		if (m_reward_type == RewardType.PrimaryCurrency)
@@ -90,6 +91,8 @@ public class SpinWheelReward : MonoBehaviour, IWeightedObject
 		else
 		{
 			Zenmetor.DebugHelper.LogError(string.Format("Could not read reward type for reward {0}", m_reward_type));
+			m_weight = 0f;
+			return;
 		}
 
 		// A single-entry array, so the amount is the same at every level.
