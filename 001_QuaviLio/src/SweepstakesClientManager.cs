@@ -932,13 +932,13 @@ public class SweepstakesClientManager : MonoBehaviourSingleton<SweepstakesClient
             {
                 Sweepstake sweepstake = active_sweepstakes[i];
 
-                if (string.IsNullOrEmpty(sweepstake.Type))
+                if (string.IsNullOrEmpty(sweepstake.Type) || !Enum.IsDefined(typeof(SweepstakesUIType), sweepstake.Type))
                 {
                     continue;
                 }
 
-                // Enum.Parse throws if the server sends a type with no matching SweepstakesUIType
-                // name; empty types are skipped above.
+                // Empty types and types with no matching SweepstakesUIType name are skipped above,
+                // so Enum.Parse does not throw.
                 SweepstakeUIData data = get_ui_data_by_type((SweepstakesUIType)Enum.Parse(typeof(SweepstakesUIType), sweepstake.Type));
 
                 if (data != null)
