@@ -64,6 +64,7 @@ public class ToastLevelUp : ToastBase {
     public override void dismiss() {
         // Dismissing early still grants the reward; the flag then resets so the next showing can
         // fire again.
+        StopAllCoroutines();
         award();
         m_has_fired_reward_event = false;
 
