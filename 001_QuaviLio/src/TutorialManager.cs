@@ -274,6 +274,10 @@ public class TutorialManager : MonoBehaviourSingleton<TutorialManager>, ICallbac
         {
             dismiss_current_tutorial();
         }
+        else
+        {
+            m_current_tutorial = null;
+        }
     }
 
     public bool get_has_been_shown(TutorialPrompt tutorial)
