@@ -250,14 +250,22 @@ public class TutorialSection : MonoBehaviour
 
         if (m_tutorial_objects[m_current_tutorial_index].m_pause_while_active)
         {
-            // Time.timeScale is not restored here. It is only brought back through
-            // resume_default_game_speed when the section deactivates.
+            // Time.timeScale is brought back through resume_default_game_speed when a tutorial
+            // that does not pause activates, or when the section deactivates.
             Time.timeScale = 0.0f;
+        }
+        else
+        {
+            GameSpeed.resume_default_game_speed();
         }
 
         if (m_tutorial_objects[m_current_tutorial_index].m_disable_scrolling_while_active)
         {
             ScrollingPanel.IsScrollingDisabled = true;
+        }
+        else
+        {
+            ScrollingPanel.IsScrollingDisabled = false;
         }
 
         // This is assigned on every activation, so a tutorial that does not set the flag turns the
