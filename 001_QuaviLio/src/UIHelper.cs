@@ -49,9 +49,10 @@ public static class UIHelper
 		{
 			UITweener tween = tweens[i];
 			if (tween == null) continue;
-			if (tween.delay + tween.duration > return_value.delay + return_value.duration)
+			if (return_value == null || tween.delay + tween.duration > return_value.delay + return_value.duration)
 				return_value = tween;
 		}
+		if (return_value == null) return 0.0f;
 		return return_value.delay + return_value.duration;
 	} // get_tween_duration()
 	
