@@ -91,18 +91,29 @@ public class ValueAnchoredUIObjectBinding : ValueBindingBase
 
 			// Objects are compared by name, and the instantiated clone's name differs from the
 			// prefab's, so a matching name mostly means the default object itself is kept.
-			// Otherwise the old object is destroyed before the new one is made.
+			// Otherwise the old object is destroyed (the default object only hidden) before the new
+			// one is shown.
 			if (m_current_game_object != null)
 			{
 				if (new_game_object != null && new_game_object.name == m_current_game_object.name)
 				{
 					return;
 				}
-				GameObject.Destroy(m_current_game_object);
+				if (m_current_game_object == m_default_game_object)
+					m_default_game_object.SetActive(false);
+				else
+					GameObject.Destroy(m_current_game_object);
 			}
 
 			if (new_game_object == null)
 				return;
+
+			if (new_game_object == m_default_game_object)
+			{
+				m_default_game_object.SetActive(true);
+				m_current_game_object = m_default_game_object;
+				return;
+			}
 
 			var tmp_go = GameObject.Instantiate(new_game_object) as GameObject;
 			if (tmp_go != null)
