@@ -69,7 +69,7 @@ public class ValueSpriteFillCountingBinding : ValueFloatBinding
             }
 
             m_starting_value = m_current_value;
-            m_target_value = value;
+            m_target_value = Mathf.Clamp(value, m_min_value, m_max_value);
 
             apply_counting();
         }
