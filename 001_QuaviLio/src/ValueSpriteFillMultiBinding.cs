@@ -228,6 +228,7 @@ public class ValueSpriteFillMultiBinding : ValueBindingBase
 				// curve does not end at 1.
 				m_current_value = m_target_value;
 				set_fill();
+				break;
 			}
 			// Each step waits m_time_between_updates; e.g. 3 s at 0.04 s takes about 75 steps.
 			yield return new WaitForSeconds(m_time_between_updates);
@@ -315,7 +316,7 @@ public class ValueSpriteFillMultiBinding : ValueBindingBase
 			}
 		}
 
-		if ( !string.IsNullOrEmpty( m_named_value_min ) && m_value_min == null )
+		if ( !string.IsNullOrEmpty( m_named_value_min ) && m_value_min == null && m_value_progress != null )
 		{
 			m_value_min = m_value_registry.get_named_value( m_named_value_min ) as NamedValueFloat;
 
@@ -323,8 +324,7 @@ public class ValueSpriteFillMultiBinding : ValueBindingBase
 			{
 				// cache our value here
 				m_min = m_value_min.Value;
-				// m_value_progress is used here without a check, so the progress value has to be
-				// found first.
+				// The min is looked up only after the progress value is found, since it is read here.
 				TargetValue = m_value_progress.Value;
 
 				m_value_min.on_changed_event    += on_value_changed_listener;
@@ -332,7 +332,7 @@ public class ValueSpriteFillMultiBinding : ValueBindingBase
 			}
 		}
 
-		if ( !string.IsNullOrEmpty( m_named_value_max ) && m_value_max == null )
+		if ( !string.IsNullOrEmpty( m_named_value_max ) && m_value_max == null && m_value_progress != null )
 		{
 			m_value_max = m_value_registry.get_named_value( m_named_value_max ) as NamedValueFloat;
 
