@@ -150,7 +150,7 @@ public class WeightedRandomSelector
 
 			}
 
-			if (chosen_item == "Wall" && CoinWallCoinCountThresholdMet)
+			if (chosen_item == "Wall" && entry.Key == chosen_item && CoinWallCoinCountThresholdMet)
 			{
 				var initialWeight = ABVariables.get_float($"{"CoinWeights"}.{chosen_item}.{"Initial"}");
 				if (item.Weight > initialWeight)
