@@ -71,9 +71,8 @@ public class WheelCounter : MonoBehaviour {
 			// to the target.
 			float digits_per_second = 1f / m_seconds_per_digit;
 			float change = Time.deltaTime * digits_per_second * direction;
-			// Only a positive change can pass this check, so a downward spin always steps and can
-			// overshoot below the target before reversing.
-			if (change > (Mathf.Abs(m_current_value - m_target_value))) {
+			// The size of the change is compared, so a spin in either direction stops on the target.
+			if (m_seconds_per_digit == 0f || Mathf.Abs(change) > (Mathf.Abs(m_current_value - m_target_value))) {
 				m_current_value = m_target_value;
 				done = true;
 			} else {
