@@ -233,9 +233,9 @@ public class WidgetCollectionsPrizeLine : WidgetScrollable, ICallbackProvider, I
 	}
 
 	/// <summary>
-	/// Only the listeners added in populate and Awake are removed here, and only when a collection
-	/// was bound. Anything not unhooked keeps this destroyed widget referenced by the static
-	/// events.
+	/// The listeners added in populate are removed here only when a collection was bound; those
+	/// added in Awake are always removed. Anything not unhooked keeps this destroyed widget
+	/// referenced by the static events.
 	/// </summary>
 	void OnDestroy()
 	{
@@ -246,9 +246,12 @@ public class WidgetCollectionsPrizeLine : WidgetScrollable, ICallbackProvider, I
 			Collection.on_collection_unlocked -= on_collection_unlocked_listener;
 			Collection.on_prize_bonus_level_changed_event -= on_prize_bonus_level_changed_listener;
 			Collection.on_prize_sold_event -= on_prize_sold_listener;
-
-			on_prize_selected_event -= on_prize_selected_listener;
+			Collection.on_update_tier_event -= on_update_tier_listener;
+			Collection.on_prizeline_offer_changed_event -= on_prizeline_offer_changed_listener;
 		}
+
+		on_prize_selected_event -= on_prize_selected_listener;
+		CollectionsManagerDialog.on_prizeline_screen_closed -= on_prizeline_screen_closed_listener;
 	}
 	
 	private void on_upgrade_button_clicked(int index_in, GameObject object_in)
