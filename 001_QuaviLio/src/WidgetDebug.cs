@@ -460,12 +460,12 @@ public abstract class WidgetDebug : MonoBehaviourSingleton<WidgetDebug>
 		if(!m_popup_list.isOpen)
 			return;
 
-		// Whatever the menu's own interval, an open list is repopulated at least once every
-		// DELAY_BETWEEN_REFRESH seconds.
+		// An open list whose menu has its own interval, other than a repeat-click menu, is
+		// repopulated at least once every DELAY_BETWEEN_REFRESH seconds.
 		if(Time.time - m_time_of_last_refresh > DELAY_BETWEEN_REFRESH)
 		{
 			m_time_of_last_refresh = Time.time;
-			if(m_current_menu != null)
+			if(m_current_menu != null && m_current_menu.AutoRefreshInterval > 0 && !m_current_menu.CanClickRepeat)
 			{
 				refresh_menu();
 			}
