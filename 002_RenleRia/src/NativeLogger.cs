@@ -25,7 +25,7 @@ public class DefaultLogger {
 	}
 	
 	public static void log_msg(LogLevel level, object message, UnityEngine.Object context = null) {		
-		if((level < s_log_level) || (level == LogLevel.LogNone) || (s_log_level == LogLevel.LogNone)) {
+		if((level > s_log_level) || (level == LogLevel.LogNone) || (s_log_level == LogLevel.LogNone)) {
 			return;
 		}
 		
