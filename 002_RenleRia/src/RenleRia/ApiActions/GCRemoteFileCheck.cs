@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using UnityEngine;
 using RenleRia.ApiActions.Internal;
 using RenleRia.Net;
@@ -143,10 +144,15 @@ public class GCRemoteFileCheck : GCBaseAction {
             DebugManager.log(LogLevel.LogDebug, "Modified Header:"+mod_str);
 
             //parse it into a DateTime object
-            DateTime remote = Convert.ToDateTime(mod_str);
-            
-            //Get m_remote_mod_time from Date
-            m_remote_mod_time = DateTimeUtils.get_timestamp_from_epoch_double(remote);
+            DateTime remote;
+            if(DateTime.TryParse(mod_str, CultureInfo.InvariantCulture, DateTimeStyles.None, out remote)) {
+                //Get m_remote_mod_time from Date
+                m_remote_mod_time = DateTimeUtils.get_timestamp_from_epoch_double(remote);
+            } else {
+                // Unreadable header, consider the two files to be the same
+                m_local_mod_time = 0;
+                m_remote_mod_time = 0;
+            }
         }
 
         DebugManager.log(LogLevel.LogDebug, "Queueing callback");
