@@ -71,6 +71,7 @@ namespace RenleRia.ApiActions.Internal {
       }
 
       // Append the query parameters here 
+      m_query.Remove(KEY_KEY);
       foreach (DictionaryEntry entry in m_query) {
         final_body[entry.Value] = entry.Value;
       }
