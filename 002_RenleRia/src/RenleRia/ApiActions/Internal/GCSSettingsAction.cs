@@ -15,6 +15,8 @@ namespace RenleRia.ApiActions.Internal
 
         // Path to append to the server url for the settings request
         private const String CONFIG_PATH = "/game";
+
+        private bool m_config_path_appended = false;
 		
 		public GCSSettingsAction ()
 		{
@@ -26,10 +28,13 @@ namespace RenleRia.ApiActions.Internal
             Hashtable ht = new Hashtable();
             ht.Add(TIMESTAMP_KEY, DateTimeUtils.get_epoch_utc_timestamp());
             // The request body becomes {"config": {"timestamp": <current epoch UTC>}}.
-            m_body.Add(CONFIG_KEY, ht);
+            m_body[CONFIG_KEY] = ht;
 
-            // Each call appends "/game" again, so this must run only once per instance.
-            m_server_url += CONFIG_PATH;
+            // "/game" is appended only once per instance, even when the action reruns.
+            if (!m_config_path_appended) {
+                m_server_url += CONFIG_PATH;
+                m_config_path_appended = true;
+            }
             DebugManager.log(LogLevel.LogDebug, "Settings URL:"+m_server_url);
 		}
 
