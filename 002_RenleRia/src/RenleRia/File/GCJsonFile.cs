@@ -49,6 +49,7 @@ namespace RenleRia.File
 				m_settings = (Hashtable)JSONUtility.decode_json(decoded_data_str);
 				if(null == m_settings) {
 					DebugManager.log(LogLevel.LogError, "Failed to decode json data into objects.", null);
+					m_settings = new Hashtable();
 					return false;
 				}
 			}
@@ -271,6 +272,7 @@ namespace RenleRia.File
 			}
 
 			if (m_settings.ContainsKey(key)) {
+				m_dirty = true;
 				m_settings.Remove(key);
 			}
 		}
