@@ -148,7 +148,7 @@ namespace RenleRia
 				return;
 			}
 			
-			foreach(KeyValuePair<Action<string,object>, Observer> kvp in s_observers[obj][key])
+			foreach(KeyValuePair<Action<string,object>, Observer> kvp in new List<KeyValuePair<Action<string,object>, Observer>>(s_observers[obj][key]))
 			{
 				if(kvp.Value.m_notification_type == NotificationTypes.WillChange)
 				{
@@ -172,7 +172,7 @@ namespace RenleRia
 				return;
 			}
 			
-			foreach(KeyValuePair<Action<string,object>, Observer> kvp in s_observers[obj][key])
+			foreach(KeyValuePair<Action<string,object>, Observer> kvp in new List<KeyValuePair<Action<string,object>, Observer>>(s_observers[obj][key]))
 			{
 				if(kvp.Value.m_notification_type == NotificationTypes.DidChange)
 				{
