@@ -667,8 +667,8 @@ namespace RenleRia.Leaderboards
 							if ( individual_score.ContainsKey ( SCORE_DAILY_KEY ) )
 							{
 								DebugManager.log ( LogLevel.LogDebug, "Parsing daily" );
-								// Daily scores are appended to the board's existing list rather
-								// than replacing it; an empty entry is counted as 0.
+								// Daily scores replace the board's existing list; an empty
+								// entry is counted as 0.
 								List<int> daily_list = board.DailyScores;
 								ArrayList daily_scores = individual_score [ SCORE_DAILY_KEY ] as ArrayList;
 								if ( daily_scores == null )
@@ -678,6 +678,7 @@ namespace RenleRia.Leaderboards
 									// value already parsed for this entry stays applied.
 									continue;
 								}
+								daily_list.Clear ( );
 								for ( int k = 0; k < daily_scores.Count; k++ )
 								{
 									string s_score = daily_scores [ k ] as string;
