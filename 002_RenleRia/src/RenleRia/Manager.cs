@@ -298,7 +298,13 @@ namespace RenleRia
 				yield return new WaitForFixedUpdate();
 				current_start = Time.time;
 
-				for(int x = 0; x < m_waiting_queue.Count;x++)
+				List<GCBaseAction> waiting;
+				lock(m_waiting_lock)
+				{
+					waiting = new List<GCBaseAction>(m_waiting_queue);
+				}
+
+				for(int x = 0; x < waiting.Count;x++)
 				{
 					if(current_start + max_run_time < Time.time)
 					{
@@ -306,34 +312,59 @@ namespace RenleRia
 						current_start = Time.time;
 					}
 
-					GCBaseAction baction = m_waiting_queue[x];
+					GCBaseAction baction = waiting[x];
 					
 					act = baction.rerun_action();
 					
 					if(act == ACTION_RERUNNING)
 					{
-						m_waiting_queue.Remove(baction);
-						m_running_queue.Add(baction);
+						lock(m_waiting_lock)
+						{
+							m_waiting_queue.Remove(baction);
+						}
+						add_request_to_running(baction);
 					}
 					else if(act == ACTION_FINISHED)
 					{
-						m_waiting_queue.Remove(baction);
+						lock(m_waiting_lock)
+						{
+							m_waiting_queue.Remove(baction);
+						}
 					}
 				}
 
-				lock(m_callback_lock)
+				while(true)
 				{
-					while(m_callbacks.Count != 0)
+					Action handler = null;
+					bool has_handler = false;
+					lock(m_callback_lock)
 					{
-						if(current_start + max_run_time < Time.time)
+						if(m_callbacks.Count != 0)
 						{
-							yield return new WaitForFixedUpdate();
-							current_start = Time.time;
+							handler = m_callbacks.Dequeue();
+							has_handler = true;
 						}
+					}
 
-						Action handler = m_callbacks.Dequeue();
+					if(!has_handler)
+					{
+						break;
+					}
+
+					if(current_start + max_run_time < Time.time)
+					{
+						yield return new WaitForFixedUpdate();
+						current_start = Time.time;
+					}
+
+					try
+					{
 						handler();
-				}
+					}
+					catch(Exception e)
+					{
+						Debug.LogException(e);
+					}
 				}
 
 				this.m_server_settings.run_update();
