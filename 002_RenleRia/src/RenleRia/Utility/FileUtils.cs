@@ -78,6 +78,7 @@ namespace RenleRia.Utility
 					{
 						// move old back to the right place if the new file is bad 
 						File.Move(moved_file,path_to_file);
+						return false;
 					}
 					else
 					{
