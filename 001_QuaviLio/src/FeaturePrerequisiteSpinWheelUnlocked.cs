@@ -44,4 +44,9 @@ public class FeaturePrerequisiteSpinWheelUnlocked : FeaturePrerequisite
 			unlock_feature_if_all_prerequisites_met(base.gameObject);
 		}
 	}
+
+	private void OnDestroy()
+	{
+		Progression.on_level_change_event -= on_level_change_listener;
+	}
 }

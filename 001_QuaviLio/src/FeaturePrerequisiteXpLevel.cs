@@ -73,4 +73,9 @@ public class FeaturePrerequisiteXpLevel : FeaturePrerequisite
 			unlock_feature_if_all_prerequisites_met(base.gameObject);
 		}
 	}
+
+	private void OnDestroy()
+	{
+		Progression.on_level_change_event -= on_level_change_listener;
+	}
 }
