@@ -529,8 +529,11 @@ public class RewardedChestManager : MonoBehaviourSingleton<RewardedChestManager>
 		// and one guaranteed entry, two rolls are made here.
 		for (int i = temp_reward_list.Count; i < current_chest.NumRewards; i++)
 		{
-			// If every available reward was exclusive and has been used up, remaining_rewards is
-			// empty when this draws.
+			// If every available reward was exclusive and has been used up, the loop stops early.
+			if (remaining_rewards.Count == 0)
+			{
+				break;
+			}
 			var current_reward = WeightedObjectHelper.get_random_weighted_entry(remaining_rewards);
 			current_reward.generate_new_reward();
 			temp_reward_list.Add(new SaveableRewardInfo(current_reward.Reward, current_reward.NumToSpawn, current_reward.DisplayOrderPriority, saved_data_header));
