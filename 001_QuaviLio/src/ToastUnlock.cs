@@ -86,6 +86,8 @@ public class ToastUnlock : ToastBase {
     }
 
     public override void dismiss() {
+        // Stops the delayed alert, which would otherwise fire again after the flag is reset.
+        StopAllCoroutines();
         // Must run before the removal below, since the event reports CurrentPendingSystem.
         fire_display_alert();
         m_has_fired_displayed_event = false;
