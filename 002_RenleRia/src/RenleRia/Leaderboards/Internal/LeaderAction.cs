@@ -51,6 +51,7 @@ namespace RenleRia.Leaderboards.Internal
 		protected UserScore[] m_scores;
 		protected ScoreAction m_action = ScoreAction.None;
 		protected int m_board_type = 0;
+		private bool m_route_appended = false;
 		#endregion
 
 		public LeaderAction ( ) : base ( ) { }
@@ -106,9 +107,12 @@ namespace RenleRia.Leaderboards.Internal
 				return;
 			}
 
-			// Appended on every call, so running prep twice on one action would add the route
-			// twice.
-			m_server_url += ROUTE_PATH;
+			// The route is appended only once per action, even when it reruns.
+			if ( !m_route_appended )
+			{
+				m_server_url += ROUTE_PATH;
+				m_route_appended = true;
+			}
 
 			Hashtable score_data = new Hashtable ( );
 			score_data.Add ( ACTION_KEY, get_action_string ( ) );
@@ -132,7 +136,7 @@ namespace RenleRia.Leaderboards.Internal
 					break;
 			}
 
-			m_body.Add ( SCORE_KEY, score_data );
+			m_body [ SCORE_KEY ] = score_data;
 		}
 
 
