@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /* ============================================================================================================================================ */
@@ -497,7 +498,7 @@ public class IAPOfferActionTimedBoost : IAPOfferActionConsumable
 		// unparseable one fails initialization.
 		if(strings.Length >= 3){
 			float multiplier;
-			if (!float.TryParse(strings[2], out multiplier))
+			if (!float.TryParse(strings[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out multiplier))
 			{
 				return false;
 			}

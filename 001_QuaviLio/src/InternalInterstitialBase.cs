@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 /// <summary>
 /// Base for promo popups gated by open dialogs, tutorials and a per-identifier cooldown picked at
@@ -210,7 +211,7 @@ public abstract class InternalInterstitialBase : InternalInterstitial
         float min = 0;
         float max = 0;
 
-        if (!float.TryParse(parsed_range[0], out min) || !float.TryParse(parsed_range[1], out max))
+        if (!float.TryParse(parsed_range[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out min) || !float.TryParse(parsed_range[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out max))
         {
             return;
         }
