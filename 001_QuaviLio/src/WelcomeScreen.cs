@@ -69,6 +69,11 @@ public class WelcomeScreen : MonoBehaviour {
 		// Hook up events
 		InputManager.OnTouchResultEvent += on_touched_event_listener;
 	}
+
+	void OnDestroy()
+	{
+		InputManager.OnTouchResultEvent -= on_touched_event_listener;
+	}
 	
 	/// <summary>
 	/// Calls to this are stripped outside the editor, so it cannot guard player builds.
