@@ -169,6 +169,15 @@ public class ServerJobTests : IDisposable
 			boards.get_score((scores, error) => { if (error == RenleRia.Errors.GCErrorCodes.NoErr) read = scores; }, 1, users, true);
 			return false;
 		}, 30f, "the scores on the server");
+		// The board asked of the server once more gives the same seven days, not the days again.
+		Assert.Equal(7, read[0].daily_scores.Length);
+		RenleRia.Leaderboards.UserScore[] again = null;
+		RenleRia.Leaderboards.UserScore[] mine = new RenleRia.Leaderboards.UserScore[1];
+		mine[0].user_id = AccountsManager.Instance.GCID;
+		mine[0].user_type = "gc";
+		boards.get_score((scores, error) => { if (error == RenleRia.Errors.GCErrorCodes.NoErr) again = scores; }, 1, mine, true);
+		wait(() => again != null, 30f, "the scores read again");
+		Assert.Equal(7, again[0].daily_scores.Length);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return read[0].score + " " + read[0].lifetime_score + " " + read[1].score;
 	}
