@@ -366,6 +366,8 @@ public class ServerJobTests : IDisposable
 		Assert.Equal(result.UserReward.TierIdentifier, NamedValueRegistry.Root.get_named_value_data_as_string("SweepstakesResults.RewardTierName"));
 		click("ClaimPrizeButton");
 		Play.frames(2);
+		// The winner's form shows the day of the drawing, not that of the claim's expiry a week later.
+		Assert.Equal(result.EndDate.ToShortDateString(), NamedValueRegistry.Root.get_named_value_data_as_string("Sweepstakes.WinnerAffidavit.DrawingDate"));
 
 		// The winner's form refuses a wrong email, then takes the player's: a verification email is sent.
 		GameObject form = GameObject.Find("DialogSweepstakesWinnerAffidavit");
