@@ -221,12 +221,16 @@ public class MachineTests
 		System.Func<bool> active = () => ((NamedValueBool)NamedValueRegistry.Root.get_named_value("FullMoonMode.IsModeActive")).get_value();
 		System.Func<float> remaining = () => moon.FullMoonModeTimeRemaining;
 		Assert.False(active());
+		// A common prize on the field when the full moon comes is turned into its line's rare prize (it reports the rare one's ids).
+		ItemTypePrize prize = MonoBehaviourSingleton<CollectionsManager>.Instance.spawn_specific_prize("Trinkets", 0).GetComponent<ItemTypePrize>();
+		Assert.Equal(Rarity.Common, prize.Rarity);
 		// The full moon time comes from the debug menu's machine page (the only giver of full moon time in the game).
 		Play.debug_menu("[Machine]", "[Full Moon]", "+30 Seconds Full Moon");
 		Play.until(active, 10f, "full moon on");
 		float start = remaining();
 		Play.frames(5 * 60);
 		Assert.InRange(remaining(), start - 6f, start - 4f);
+		Assert.Equal("Trinket4", prize.ItemId);
 		// The HUD's full moon button opens its dialog: its bar shows the dialog's fill value, its more-time button buys
 		// (as the code stands, no time at no cost), its Close closes it.
 		bool bought = false;
