@@ -291,6 +291,21 @@ public class CollectionFeatureTests
 		Play.frames(120);
 		Assert.Equal(dollars, Play.amount(PlayerResourceType.PremiumCurrency));
 		Assert.DoesNotContain(on_field<Coin>(), coin => coin.GroupId == "Giant");
+		// Two showers at once, the shorter started last: the giant coin shower boost (from the tester's debug menu), then a
+		// coin shower. Once the short one has ended, the HUD's machine button (at its level, the dialogs of the refused
+		// purchase closed) changes the machine, which stops the other: no shower coin falls on the next machine.
+		UICamera.Click(dialogs().get_dialog("NotEnoughCurrency").transform.Find("CloseButton").gameObject);
+		Play.frames(30);
+		UICamera.Click(dialogs().get_dialog("BonusItemConfirmation").transform.Find("CancelButton").gameObject);
+		ReachByTapsTests.reach_unlock_level();
+		MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PremiumCurrency, 10, PlayerResourceChangeType.Debug);
+		Play.debug_menu("[Effects]", "[Instant Boosts]", "GiantCoinShower", "Trigger");
+		buy_from_hud("CoinShower");
+		Play.frames(90);
+		UICamera.Click(Play.hud_button("MachineButton"));
+		Assert.NotEqual("RedBrick", MachineProxy.CurrentMachineIdentifier);
+		Play.frames(180);
+		Assert.DoesNotContain(on_field<Coin>(), coin => coin.SpawnType == Coin.CoinSpawnType.ShowerEffect);
 		Assert.Equal(0, Debug.ExceptionCount);
 		return null;
 	}
