@@ -35,6 +35,9 @@ public class ScratchOffTests
 
 	public static object scratch_off(string data)
 	{
+		// The QA override file scripts the second cycle's round types: its first ticket lucky, the later ones standard.
+		System.IO.Directory.CreateDirectory(data);
+		System.IO.File.WriteAllText(System.IO.Path.Combine(data, "ABVariables.json"), "{ \"ScratchOff.InitialScoreValues.1\": [\"Lucky\", \"Standard\", \"Standard\", \"Standard\", \"Standard\", \"Standard\", \"Standard\"] }");
 		Play.start_to_machine(data);
 		ScratchOffManager game = MonoBehaviourSingleton<ScratchOffManager>.Instance;
 		DialogManager dialogs = MonoBehaviourSingleton<DialogManager>.Instance;
@@ -101,6 +104,8 @@ public class ScratchOffTests
 		Play.until(() => named_bool("ScratchOff.ScratchFieldActive"), 20f, "the fields to tap again");
 		foreach (ScratchOffField field in fields().Take(3)) Play.touch(field.gameObject);
 		Assert.Equal(fields().Take(3).Sum(field => field.FieldValue), game.CurrentPointsEarned);
+		// The cycle's first ticket is its scripted lucky one: the fields show the lucky values (50s).
+		Assert.Equal(new[] { 50, 50, 50 }, fields().Take(3).Select(field => field.FieldValue));
 		Play.until(() => named_bool("ScratchOff.ShowInfoWidgetButtons"), 60f, "the replay options");
 		Assert.True(GameObject.Find("KeepPlayingButton") != null);
 		Assert.Equal(0, Debug.ExceptionCount);
