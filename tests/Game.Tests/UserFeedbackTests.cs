@@ -1,10 +1,10 @@
 using Xunit;
 
 /// <summary>
-/// Members added to classes that were already in the repo: the email shape check the sweepstakes
-/// claim and affidavit dialogs make before sending a winner's address.
+/// UserFeedback's email shape check, which the sweepstakes claim and affidavit dialogs make before
+/// sending a winner's address.
 /// </summary>
-public class ExistingClassMemberTests : EngineTestBase
+public class UserFeedbackTests : EngineTestBase
 {
 	[Fact]
 	public void email_check_accepts_an_address_and_rejects_the_placeholder_and_malformed_text()

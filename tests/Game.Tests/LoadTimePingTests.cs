@@ -2,12 +2,12 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Joins from their start: the load-time ping.
+/// The ping that Main sends while loading, from the start.
 /// </summary>
-public class JoinTests
+public class LoadTimePingTests
 {
 	[Fact]
-	public void the_load_time_ping_finishes() { Assert.Equal("finished", (string)FreshStart.run(typeof(JoinTests), nameof(ping_at_load), Play.new_data())); }
+	public void the_load_time_ping_finishes() { Assert.Equal("finished", (string)FreshStart.run(typeof(LoadTimePingTests), nameof(ping_at_load), Play.new_data())); }
 
 	public static object ping_at_load(string data)
 	{

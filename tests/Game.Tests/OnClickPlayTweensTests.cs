@@ -3,9 +3,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Defaults that the first-commit callers leave out and that behaviour rests on.
+/// OnClickPlayTweens: where a click starts its tweens and which way they play.
 /// </summary>
-public class MendTests : EngineTestBase
+public class OnClickPlayTweensTests : EngineTestBase
 {
 	/// <summary>A click opens the tweens forward from their start; the next click plays them back.</summary>
 	[Fact]
