@@ -68,7 +68,7 @@ public class MachineHaunted : Machine
   /// When more coins than this are on the board and no Red coin is on the field, spawn_special
   /// forces a Red coin instead of a random special.
   /// </summary>
-  private const int COIN_TOTAL_THRESHOLD_FOR_GIANT_COIN = 60;//if we have more than this amount of coins on the field, spawn a red coin
+  private const int COIN_TOTAL_THRESHOLD_FOR_RED_COIN = 60;//if we have more than this amount of coins on the field, spawn a red coin
   /// <summary>
   /// Save key for the special spawn counter, so the three-spawn prize cycle carries over between
   /// sessions.
@@ -490,7 +490,7 @@ public class MachineHaunted : Machine
         GameObject coin_to_spawn = null; //to spawn silver or non-silver
         if (random_specials_can_spawn) //non-silver coin can spawn
         {
-          int COIN_TOTAL_THRESHOLD = COIN_TOTAL_THRESHOLD_FOR_GIANT_COIN; //if we have more than this amount of coins on the field, spawn a red coin
+          int COIN_TOTAL_THRESHOLD = COIN_TOTAL_THRESHOLD_FOR_RED_COIN; //if we have more than this amount of coins on the field, spawn a red coin
 
           // Uses > so that exactly 60 coins does not force a Red coin; only one forced Red may be
           // on the field.

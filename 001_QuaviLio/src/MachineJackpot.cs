@@ -6,7 +6,7 @@ public class MachineJackpot : Machine
 {
 	private const int MAX_NON_SILVER_SPECIAL_COINS_IN_PLAY = 4;
 	private const int TRINKET_DROP_INTERVAL = 3; // every third special coin drop
-	private const int COIN_TOTAL_THRESHOLD_FOR_GIANT_COIN = 60;
+	private const int COIN_TOTAL_THRESHOLD_FOR_RED_COIN = 60;
 	private const string SPECIAL_DROP_COUNTER_SAVE_KEY = "special_drop_counter";
 
 	#region Serialized Member Variables
@@ -481,7 +481,7 @@ public class MachineJackpot : Machine
 				if(can_drop_more_special_coins)
 				{
 					// Check if there are too many coins sitting on the board ... to avoid overflow.
-					int threshold = COIN_TOTAL_THRESHOLD_FOR_GIANT_COIN;
+					int threshold = COIN_TOTAL_THRESHOLD_FOR_RED_COIN;
 					// With more than 60 coins on the board, a red coin is forced, but only when
 					// none is on the field. Otherwise the normal weighted pick is used.
 					if(MonoBehaviourSingleton<ItemStorage>.Instance.NumCoinsOnBoard > threshold)

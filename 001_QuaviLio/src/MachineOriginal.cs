@@ -95,7 +95,7 @@ public class MachineOriginal : Machine
 
   private const int MAX_NON_SILVER_SPECIAL_COINS_IN_PLAY = 4;
   private const int TRINKET_DROP_INTERVAL = 3;
-  private const int COIN_TOTAL_THRESHOLD_FOR_GIANT_COIN = 60;
+  private const int COIN_TOTAL_THRESHOLD_FOR_RED_COIN = 60;
   private const string SPECIAL_DROP_COUNTER_SAVE_KEY = "special_drop_counter";
   private NamedValueBool m_can_change_machines;
 
@@ -461,7 +461,7 @@ public class MachineOriginal : Machine
         if (num3 != 0)
         {
           // If more than 60 coins are on the board and no red coin is on the field, a red coin is
-          // forced instead of a random one. This is the COIN_TOTAL_THRESHOLD_FOR_GIANT_COIN value.
+          // forced instead of a random one. This is the COIN_TOTAL_THRESHOLD_FOR_RED_COIN value.
           if (MonoBehaviourSingleton<ItemStorage>.Instance.NumCoinsOnBoard > 60 && num2 <= 0)
             coinPrefab = this.m_red_coin_prefab.gameObject;
           else

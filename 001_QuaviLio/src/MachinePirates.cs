@@ -67,7 +67,7 @@ public class MachinePirates : Machine
   private static bool m_has_original_ftue_been_activated;
   private const int MAX_NON_SILVER_SPECIAL_COINS_IN_PLAY = 4;
   private const int TRINKET_DROP_INTERVAL = 3;
-  private const int COIN_TOTAL_THRESHOLD_FOR_GIANT_COIN = 60;
+  private const int COIN_TOTAL_THRESHOLD_FOR_RED_COIN = 60;
   private const string SPECIAL_DROP_COUNTER_SAVE_KEY = "special_drop_counter";
 
   public MachinePirates()

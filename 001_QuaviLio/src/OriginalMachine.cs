@@ -21,8 +21,8 @@ public class OriginalMachine : Machine {
     /// Coins on the board must exceed this on iPad before a red coin is forced instead of a random
     /// special.
     /// </summary>
-    private const int COIN_TOTAL_THRESHOLD_FOR_GIANT_COIN_IPAD = 70;
-    private const int COIN_TOTAL_THRESHOLD_FOR_GIANT_COIN = 60;
+    private const int COIN_TOTAL_THRESHOLD_FOR_RED_COIN_IPAD = 70;
+    private const int COIN_TOTAL_THRESHOLD_FOR_RED_COIN = 60;
     /// <summary>
     /// PlayerPrefs key, so the drop cycle position survives restarts and is shared by every machine
     /// using this class.
@@ -498,14 +498,14 @@ public class OriginalMachine : Machine {
         // Special coins need both room on the field and a non-prize turn.
         if (can_spawn_special && special_drop_type_counter != TRINKET_DROP_INTERVAL - 1) {
             int coins_on_field = Machine.s_item_storage.NumCoinsOnBoard;
-            int coin_threshold_for_giant_coin = 0;
+            int coin_threshold_for_red_coin = 0;
             if (Platforms.platform == Platform.IPAD) {
-                coin_threshold_for_giant_coin = COIN_TOTAL_THRESHOLD_FOR_GIANT_COIN_IPAD;
+                coin_threshold_for_red_coin = COIN_TOTAL_THRESHOLD_FOR_RED_COIN_IPAD;
             } else {
-                coin_threshold_for_giant_coin = COIN_TOTAL_THRESHOLD_FOR_GIANT_COIN;
+                coin_threshold_for_red_coin = COIN_TOTAL_THRESHOLD_FOR_RED_COIN;
             }
             // A red coin is forced only when the board is crowded and none is already in play.
-            if (coins_on_field > coin_threshold_for_giant_coin && num_red_coins <= 0) {
+            if (coins_on_field > coin_threshold_for_red_coin && num_red_coins <= 0) {
                 CoinConverter.convert_random_coin_to_specific_special(m_red_coin_prefab.gameObject, true, CoinConverter.SpecialCoinSpawnType.Normal);
             } else {
                 CoinConverter.convert_random_coin_to_specific_special(get_random_special_coin_prefab(), true, CoinConverter.SpecialCoinSpawnType.Normal);
