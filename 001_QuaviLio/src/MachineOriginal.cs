@@ -304,13 +304,13 @@ public class MachineOriginal : Machine
     // The XP entry's weight scales with the number of unlocked XP coin types. With 3 types
     // unlocked, its weight triples.
     RandomCoinSelector.set_bonus_multiplier(this.m_xp_15_prefab.GroupId, (float) availableXpCoinTypes.Count);
-    string str = RandomCoinSelector.choose_item(update_weights);
-    if (str == this.m_xp_15_prefab.GroupId)
+    string coin_group_id = RandomCoinSelector.choose_item(update_weights);
+    if (coin_group_id == this.m_xp_15_prefab.GroupId)
     {
       Coin randomCoinFromList = Machine.get_random_coin_from_list(availableXpCoinTypes);
       return !((UnityEngine.Object) randomCoinFromList != (UnityEngine.Object) null) ? (UnityEngine.GameObject) null : randomCoinFromList.gameObject;
     }
-    return this.get_coin_prefab_from_type(str, (string) null);
+    return this.get_coin_prefab_from_type(coin_group_id, (string) null);
   }
 
   public override UnityEngine.GameObject get_coin_prefab_from_type(string group_id, string item_id = null)
@@ -414,34 +414,34 @@ public class MachineOriginal : Machine
 
   public override void spawn_special()
   {
-    int num1 = 0;
-    int num2 = 0;
+    int num_special_coins_on_field = 0;
+    int num_red_coins_on_field = 0;
     foreach (ItemCollectable itemCollectable in MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField)
     {
       if (itemCollectable.SystemId == "Coin")
       {
         if (itemCollectable.GroupId != "Basic" && itemCollectable.GroupId != "Silver" && itemCollectable.GroupId != "Seasonal")
         {
-          ++num1;
+          ++num_special_coins_on_field;
         }
         if (itemCollectable.GroupId == "Red")
         {
-          ++num2;
+          ++num_red_coins_on_field;
         }
       }
     }
     // Counts the non-basic, non-silver, non-seasonal coins on the field against 4 times the
-    // bonus-mode factor. At the cap, num3 is 0, and any random special spawn is replaced by a
-    // silver coin. With a factor of 1, the fourth such coin blocks more; with a factor of 2, the
-    // cap becomes 8.
-    int num3 = (double) num1 >= 4.0 * (double) Machine.s_timed_boost_bonus_mode.ActiveFactorMaxSpecialCoinsOnField ? 0 : 1;
+    // bonus-mode factor. At the cap, random_specials_can_spawn is false, and any random special
+    // spawn is replaced by a silver coin. With a factor of 1, the fourth such coin blocks more;
+    // with a factor of 2, the cap becomes 8.
+    bool random_specials_can_spawn = !((double) num_special_coins_on_field >= 4.0 * (double) Machine.s_timed_boost_bonus_mode.ActiveFactorMaxSpecialCoinsOnField);
     // The save-tracked drop counter cycles 0, 1, 2. It defaults to 2, so a fresh save tries a
     // prize on the very first special drop.
-    int int1 = SaveSystemHelper.get_int("special_drop_counter", 2);
+    int special_drop_counter = SaveSystemHelper.get_int("special_drop_counter", 2);
     UnityEngine.GameObject prize = (UnityEngine.GameObject) null;
     // A prize is attempted only on every third call, when the counter reads 2. If the prize spawn
     // returns null, this call falls through to the tutorial or special-coin path instead.
-    if (int1 == 2)
+    if (special_drop_counter == 2)
     {
       prize = MonoBehaviourSingleton<CollectionsManager>.Instance.spawn_random_prize_within_limits(this.Identifier, CollectionsManager.PrizeSpawnType.Normal);
     }
@@ -458,11 +458,11 @@ public class MachineOriginal : Machine
       else
       {
         UnityEngine.GameObject coinPrefab = (UnityEngine.GameObject) null;
-        if (num3 != 0)
+        if (random_specials_can_spawn)
         {
           // If more than 60 coins are on the board and no red coin is on the field, a red coin is
           // forced instead of a random one. This is the COIN_TOTAL_THRESHOLD_FOR_RED_COIN value.
-          if (MonoBehaviourSingleton<ItemStorage>.Instance.NumCoinsOnBoard > 60 && num2 <= 0)
+          if (MonoBehaviourSingleton<ItemStorage>.Instance.NumCoinsOnBoard > 60 && num_red_coins_on_field <= 0)
             coinPrefab = this.m_red_coin_prefab.gameObject;
           else
             coinPrefab = this.get_random_special_coin_prefab(true);
@@ -475,7 +475,7 @@ public class MachineOriginal : Machine
     // The counter advances on every call, whatever was spawned, and wraps modulo 3
     // (TRINKET_DROP_INTERVAL). For example, 2 becomes 3, which wraps to 0, and the next prize
     // attempt comes two calls later.
-    int num4 = int1 + 1;
+    int num4 = special_drop_counter + 1;
     int int2 = num4 % 3;
     SaveSystemHelper.set_int("special_drop_counter", int2);
   }
