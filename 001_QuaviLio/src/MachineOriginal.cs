@@ -475,9 +475,7 @@ public class MachineOriginal : Machine
     // The counter advances on every call, whatever was spawned, and wraps modulo 3
     // (TRINKET_DROP_INTERVAL). For example, 2 becomes 3, which wraps to 0, and the next prize
     // attempt comes two calls later.
-    int num4 = special_drop_counter + 1;
-    int int2 = num4 % 3;
-    SaveSystemHelper.set_int("special_drop_counter", int2);
+    SaveSystemHelper.set_int("special_drop_counter", (special_drop_counter + 1) % 3);
   }
 
   public override Coin handle_basic_coin_landing_conversion(Coin landed_coin)
