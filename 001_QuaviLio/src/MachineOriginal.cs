@@ -434,14 +434,14 @@ public class MachineOriginal : Machine
     // bonus-mode factor. At the cap, random_specials_can_spawn is false, and any random special
     // spawn is replaced by a silver coin. With a factor of 1, the fourth such coin blocks more;
     // with a factor of 2, the cap becomes 8.
-    bool random_specials_can_spawn = !((double) num_special_coins_on_field >= 4.0 * (double) Machine.s_timed_boost_bonus_mode.ActiveFactorMaxSpecialCoinsOnField);
+    bool random_specials_can_spawn = !((double) num_special_coins_on_field >= (double) MAX_NON_SILVER_SPECIAL_COINS_IN_PLAY * (double) Machine.s_timed_boost_bonus_mode.ActiveFactorMaxSpecialCoinsOnField);
     // The save-tracked drop counter cycles 0, 1, 2. It defaults to 2, so a fresh save tries a
     // prize on the very first special drop.
-    int special_drop_counter = SaveSystemHelper.get_int("special_drop_counter", 2);
+    int special_drop_counter = SaveSystemHelper.get_int(SPECIAL_DROP_COUNTER_SAVE_KEY, TRINKET_DROP_INTERVAL - 1);
     UnityEngine.GameObject prize = (UnityEngine.GameObject) null;
     // A prize is attempted only on every third call, when the counter reads 2. If the prize spawn
     // returns null, this call falls through to the tutorial or special-coin path instead.
-    if (special_drop_counter == 2)
+    if (special_drop_counter == TRINKET_DROP_INTERVAL - 1)
     {
       prize = MonoBehaviourSingleton<CollectionsManager>.Instance.spawn_random_prize_within_limits(this.Identifier, CollectionsManager.PrizeSpawnType.Normal);
     }
@@ -460,9 +460,9 @@ public class MachineOriginal : Machine
         UnityEngine.GameObject coinPrefab = (UnityEngine.GameObject) null;
         if (random_specials_can_spawn)
         {
-          // If more than 60 coins are on the board and no red coin is on the field, a red coin is
-          // forced instead of a random one. This is the COIN_TOTAL_THRESHOLD_FOR_RED_COIN value.
-          if (MonoBehaviourSingleton<ItemStorage>.Instance.NumCoinsOnBoard > 60 && num_red_coins_on_field <= 0)
+          // If more than COIN_TOTAL_THRESHOLD_FOR_RED_COIN (60) coins are on the board and no red
+          // coin is on the field, a red coin is forced instead of a random one.
+          if (MonoBehaviourSingleton<ItemStorage>.Instance.NumCoinsOnBoard > COIN_TOTAL_THRESHOLD_FOR_RED_COIN && num_red_coins_on_field <= 0)
             coinPrefab = this.m_red_coin_prefab.gameObject;
           else
             coinPrefab = this.get_random_special_coin_prefab(true);
@@ -475,7 +475,7 @@ public class MachineOriginal : Machine
     // The counter advances on every call, whatever was spawned, and wraps modulo 3
     // (TRINKET_DROP_INTERVAL). For example, 2 becomes 3, which wraps to 0, and the next prize
     // attempt comes two calls later.
-    SaveSystemHelper.set_int("special_drop_counter", (special_drop_counter + 1) % 3);
+    SaveSystemHelper.set_int(SPECIAL_DROP_COUNTER_SAVE_KEY, (special_drop_counter + 1) % TRINKET_DROP_INTERVAL);
   }
 
   public override Coin handle_basic_coin_landing_conversion(Coin landed_coin)
