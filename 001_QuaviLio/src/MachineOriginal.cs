@@ -283,9 +283,9 @@ public class MachineOriginal : Machine
     }
     // This can be null if the list is empty, and callers then receive a null prefab.
     Coin randomCoinFromList = Machine.get_random_coin_from_list(coinList);
-    if ((UnityEngine.Object) randomCoinFromList == (UnityEngine.Object) null)
+    if (randomCoinFromList == null)
     {
-      return (UnityEngine.GameObject) null;
+      return null;
     }
     return randomCoinFromList.gameObject;
   }
@@ -303,21 +303,21 @@ public class MachineOriginal : Machine
     RandomCoinSelector.enable_item(this.m_instant_boost_frost_coin_prefab.GroupId, FeaturePrerequisite.are_feature_prerequisites_met(this.m_instant_boost_frost_coin_prefab.gameObject));
     // The XP entry's weight scales with the number of unlocked XP coin types. With 3 types
     // unlocked, its weight triples.
-    RandomCoinSelector.set_bonus_multiplier(this.m_xp_15_prefab.GroupId, (float) availableXpCoinTypes.Count);
+    RandomCoinSelector.set_bonus_multiplier(this.m_xp_15_prefab.GroupId, availableXpCoinTypes.Count);
     string coin_group_id = RandomCoinSelector.choose_item(update_weights);
     if (coin_group_id == this.m_xp_15_prefab.GroupId)
     {
       Coin randomCoinFromList = Machine.get_random_coin_from_list(availableXpCoinTypes);
-      return !((UnityEngine.Object) randomCoinFromList != (UnityEngine.Object) null) ? (UnityEngine.GameObject) null : randomCoinFromList.gameObject;
+      return !(randomCoinFromList != null) ? null : randomCoinFromList.gameObject;
     }
-    return this.get_coin_prefab_from_type(coin_group_id, (string) null);
+    return this.get_coin_prefab_from_type(coin_group_id);
   }
 
   public override UnityEngine.GameObject get_coin_prefab_from_type(string group_id, string item_id = null)
   {
-    if (CollectionExtensions.is_null_or_empty<Coin>((ICollection<Coin>) this.m_coin_list))
+    if (this.m_coin_list.is_null_or_empty())
     {
-      return (UnityEngine.GameObject) null;
+      return null;
     }
     switch (group_id)
     {
@@ -368,7 +368,7 @@ public class MachineOriginal : Machine
     // Basic coins are matched by group only; any item id passed in is ignored.
     if (group_id == "Basic")
     {
-      item_id = (string) null;
+      item_id = null;
     }
     int count = this.m_coin_list.Count;
     for (int index = 0; index < count; ++index)
@@ -380,7 +380,7 @@ public class MachineOriginal : Machine
         return coin.gameObject;
       }
     }
-    return (UnityEngine.GameObject) null;
+    return null;
   }
 
   private List<Coin> get_available_xp_coin_types()
@@ -404,7 +404,7 @@ public class MachineOriginal : Machine
 
   protected override void on_silver_bonus_listener()
   {
-    CoinConverter.convert_random_coin_to_specific_special(this.get_coin_prefab_from_type("Silver", (string) null), true, Coin.CoinSpawnType.Normal);
+    CoinConverter.convert_random_coin_to_specific_special(this.get_coin_prefab_from_type("Silver"), true, Coin.CoinSpawnType.Normal);
   }
 
   protected override void on_spawn_special_listener()
@@ -438,26 +438,26 @@ public class MachineOriginal : Machine
     // The save-tracked drop counter cycles 0, 1, 2. It defaults to 2, so a fresh save tries a
     // prize on the very first special drop.
     int special_drop_counter = SaveSystemHelper.get_int(SPECIAL_DROP_COUNTER_SAVE_KEY, TRINKET_DROP_INTERVAL - 1);
-    UnityEngine.GameObject prize = (UnityEngine.GameObject) null;
+    UnityEngine.GameObject prize = null;
     // A prize is attempted only on every third call, when the counter reads 2. If the prize spawn
     // returns null, this call falls through to the tutorial or special-coin path instead.
     if (special_drop_counter == TRINKET_DROP_INTERVAL - 1)
     {
       prize = MonoBehaviourSingleton<CollectionsManager>.Instance.spawn_random_prize_within_limits(this.Identifier, CollectionsManager.PrizeSpawnType.Normal);
     }
-    if ((UnityEngine.Object) prize == (UnityEngine.Object) null)
+    if (prize == null)
     {
       // The index is read before get_next_coin, so the conversion is tagged with the tutorial coin
       // being consumed now, not the one after it.
       int currentCoinIndex = MonoBehaviourSingleton<FTUESpawnManager>.Instance.CurrentCoinIndex;
       FTUECoinSpawn nextCoin = MonoBehaviourSingleton<FTUESpawnManager>.Instance.get_next_coin();
-      if (nextCoin != null && (UnityEngine.Object) nextCoin.Coin != (UnityEngine.Object) null)
+      if (nextCoin != null && nextCoin.Coin != null)
       {
         CoinConverter.convert_closest_coin_to_specific_special(nextCoin.SpawnPoint, nextCoin.Coin, true, Coin.CoinSpawnType.FTUE, currentCoinIndex);
       }
       else
       {
-        UnityEngine.GameObject coinPrefab = (UnityEngine.GameObject) null;
+        UnityEngine.GameObject coinPrefab = null;
         if (random_specials_can_spawn)
         {
           // If more than COIN_TOTAL_THRESHOLD_FOR_RED_COIN (60) coins are on the board and no red
@@ -468,7 +468,7 @@ public class MachineOriginal : Machine
             coinPrefab = this.get_random_special_coin_prefab(true);
         }
         else
-          coinPrefab = this.get_coin_prefab_from_type("Silver", (string) null);
+          coinPrefab = this.get_coin_prefab_from_type("Silver");
         CoinConverter.convert_random_coin_to_specific_special(coinPrefab, true, Coin.CoinSpawnType.Normal);
       }
     }
@@ -483,7 +483,7 @@ public class MachineOriginal : Machine
     Coin coin = landed_coin;
     if (this.can_change_basic_to_silver_on_landing())
     {
-      coin = CoinConverter.convert_coin_to_special(landed_coin, this.get_coin_prefab_from_type("Silver", (string) null), true, Coin.CoinSpawnType.SilverBonus, -1);
+      coin = CoinConverter.convert_coin_to_special(landed_coin, this.get_coin_prefab_from_type("Silver"), true, Coin.CoinSpawnType.SilverBonus, -1);
     }
     return coin;
   }
