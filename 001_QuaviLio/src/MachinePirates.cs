@@ -215,13 +215,13 @@ public class MachinePirates : Machine
     // The XP entry's weight equals the number of unlocked XP types. With 0 types, the entry is
     // disabled on the line above.
     RandomCoinSelector.set_bonus_multiplier(this.m_xp_15_prefab.GroupId, (float) availableXpCoinTypes.Count);
-    string str = RandomCoinSelector.choose_item(update_weights);
-    if (str == this.m_xp_15_prefab.GroupId)
+    string coin_group_id = RandomCoinSelector.choose_item(update_weights);
+    if (coin_group_id == this.m_xp_15_prefab.GroupId)
     {
       Coin randomCoinFromList = Machine.get_random_coin_from_list(availableXpCoinTypes);
       return !((UnityEngine.Object) randomCoinFromList != (UnityEngine.Object) null) ? (UnityEngine.GameObject) null : randomCoinFromList.gameObject;
     }
-    return this.get_coin_prefab_from_type(str, (string) null);
+    return this.get_coin_prefab_from_type(coin_group_id, (string) null);
   }
 
   public override UnityEngine.GameObject get_coin_prefab_from_type(string group_id, string item_id = null)
@@ -321,8 +321,8 @@ public class MachinePirates : Machine
 
   public override void spawn_special()
   {
-    int num1 = 0;
-    int num2 = 0;
+    int num_special_coins_on_field = 0;
+    int num_red_coins_on_field = 0;
     foreach (ItemCollectable itemCollectable in MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField)
     {
       if (itemCollectable.SystemId == "Coin")
@@ -331,22 +331,22 @@ public class MachinePirates : Machine
         // times the bonus-mode factor forces a silver coin instead of a random special.
         if (itemCollectable.GroupId != "Basic" && itemCollectable.GroupId != "Silver")
         {
-          ++num1;
+          ++num_special_coins_on_field;
         }
         if (itemCollectable.GroupId == "Red")
         {
-          ++num2;
+          ++num_red_coins_on_field;
         }
       }
     }
-    int num3 = (double) num1 >= 4.0 * (double) Machine.s_timed_boost_bonus_mode.ActiveFactorMaxSpecialCoinsOnField ? 0 : 1;
+    bool random_specials_can_spawn = !((double) num_special_coins_on_field >= 4.0 * (double) Machine.s_timed_boost_bonus_mode.ActiveFactorMaxSpecialCoinsOnField);
     // The drop counter defaults to 2, so the first special drop on a fresh save tries a prize. The
     // key name matches the classic machine's, so both machines share one counter.
-    int int1 = SaveSystemHelper.get_int("special_drop_counter", 2);
+    int special_drop_counter = SaveSystemHelper.get_int("special_drop_counter", 2);
     UnityEngine.GameObject prize = (UnityEngine.GameObject) null;
     // A prize is tried on every third call; if none spawns, this call falls through to the
     // tutorial coin or special-coin spawn.
-    if (int1 == 2)
+    if (special_drop_counter == 2)
     {
       prize = MonoBehaviourSingleton<CollectionsManager>.Instance.spawn_random_prize_within_limits(this.Identifier, CollectionsManager.PrizeSpawnType.Normal);
     }
@@ -361,11 +361,11 @@ public class MachinePirates : Machine
       else
       {
         UnityEngine.GameObject coinPrefab = (UnityEngine.GameObject) null;
-        if (num3 != 0)
+        if (random_specials_can_spawn)
         {
           // With more than 60 coins on the board and no red coin on the field, a red coin is
           // spawned.
-          if (MonoBehaviourSingleton<ItemStorage>.Instance.NumCoinsOnBoard > 60 && num2 <= 0)
+          if (MonoBehaviourSingleton<ItemStorage>.Instance.NumCoinsOnBoard > 60 && num_red_coins_on_field <= 0)
             coinPrefab = this.m_red_coin_prefab.gameObject;
           else
             coinPrefab = this.get_random_special_coin_prefab(true);
@@ -377,7 +377,7 @@ public class MachinePirates : Machine
     }
     // The counter advances every call, whatever spawned, and cycles 0, 1, 2. For example, 2
     // becomes 3, which wraps to 0.
-    int num4 = int1 + 1;
+    int num4 = special_drop_counter + 1;
     int int2 = num4 % 3;
     SaveSystemHelper.set_int("special_drop_counter", int2);
   }
