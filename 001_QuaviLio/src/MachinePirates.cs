@@ -377,9 +377,7 @@ public class MachinePirates : Machine
     }
     // The counter advances every call, whatever spawned, and cycles 0, 1, 2. For example, 2
     // becomes 3, which wraps to 0.
-    int num4 = special_drop_counter + 1;
-    int int2 = num4 % 3;
-    SaveSystemHelper.set_int("special_drop_counter", int2);
+    SaveSystemHelper.set_int("special_drop_counter", (special_drop_counter + 1) % 3);
   }
 
   public override Coin handle_basic_coin_landing_conversion(Coin landed_coin)
