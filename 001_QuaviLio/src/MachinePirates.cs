@@ -339,14 +339,14 @@ public class MachinePirates : Machine
         }
       }
     }
-    bool random_specials_can_spawn = !((double) num_special_coins_on_field >= 4.0 * (double) Machine.s_timed_boost_bonus_mode.ActiveFactorMaxSpecialCoinsOnField);
+    bool random_specials_can_spawn = !((double) num_special_coins_on_field >= (double) MAX_NON_SILVER_SPECIAL_COINS_IN_PLAY * (double) Machine.s_timed_boost_bonus_mode.ActiveFactorMaxSpecialCoinsOnField);
     // The drop counter defaults to 2, so the first special drop on a fresh save tries a prize. The
     // key name matches the classic machine's, so both machines share one counter.
-    int special_drop_counter = SaveSystemHelper.get_int("special_drop_counter", 2);
+    int special_drop_counter = SaveSystemHelper.get_int(SPECIAL_DROP_COUNTER_SAVE_KEY, TRINKET_DROP_INTERVAL - 1);
     UnityEngine.GameObject prize = (UnityEngine.GameObject) null;
     // A prize is tried on every third call; if none spawns, this call falls through to the
     // tutorial coin or special-coin spawn.
-    if (special_drop_counter == 2)
+    if (special_drop_counter == TRINKET_DROP_INTERVAL - 1)
     {
       prize = MonoBehaviourSingleton<CollectionsManager>.Instance.spawn_random_prize_within_limits(this.Identifier, CollectionsManager.PrizeSpawnType.Normal);
     }
@@ -363,9 +363,9 @@ public class MachinePirates : Machine
         UnityEngine.GameObject coinPrefab = (UnityEngine.GameObject) null;
         if (random_specials_can_spawn)
         {
-          // With more than 60 coins on the board and no red coin on the field, a red coin is
-          // spawned.
-          if (MonoBehaviourSingleton<ItemStorage>.Instance.NumCoinsOnBoard > 60 && num_red_coins_on_field <= 0)
+          // With more than COIN_TOTAL_THRESHOLD_FOR_RED_COIN (60) coins on the board and no red coin
+          // on the field, a red coin is spawned.
+          if (MonoBehaviourSingleton<ItemStorage>.Instance.NumCoinsOnBoard > COIN_TOTAL_THRESHOLD_FOR_RED_COIN && num_red_coins_on_field <= 0)
             coinPrefab = this.m_red_coin_prefab.gameObject;
           else
             coinPrefab = this.get_random_special_coin_prefab(true);
@@ -377,7 +377,7 @@ public class MachinePirates : Machine
     }
     // The counter advances every call, whatever spawned, and cycles 0, 1, 2. For example, 2
     // becomes 3, which wraps to 0.
-    SaveSystemHelper.set_int("special_drop_counter", (special_drop_counter + 1) % 3);
+    SaveSystemHelper.set_int(SPECIAL_DROP_COUNTER_SAVE_KEY, (special_drop_counter + 1) % TRINKET_DROP_INTERVAL);
   }
 
   public override Coin handle_basic_coin_landing_conversion(Coin landed_coin)
