@@ -196,9 +196,9 @@ public class MachinePirates : Machine
       coinList.Add(this.m_dozer_dollar_coin_prefab);
     }
     Coin randomCoinFromList = Machine.get_random_coin_from_list(coinList);
-    if ((UnityEngine.Object) randomCoinFromList == (UnityEngine.Object) null)
+    if (randomCoinFromList == null)
     {
-      return (UnityEngine.GameObject) null;
+      return null;
     }
     return randomCoinFromList.gameObject;
   }
@@ -214,21 +214,21 @@ public class MachinePirates : Machine
     RandomCoinSelector.enable_item(this.m_xp_15_prefab.GroupId, availableXpCoinTypes.Count > 0);
     // The XP entry's weight equals the number of unlocked XP types. With 0 types, the entry is
     // disabled on the line above.
-    RandomCoinSelector.set_bonus_multiplier(this.m_xp_15_prefab.GroupId, (float) availableXpCoinTypes.Count);
+    RandomCoinSelector.set_bonus_multiplier(this.m_xp_15_prefab.GroupId, availableXpCoinTypes.Count);
     string coin_group_id = RandomCoinSelector.choose_item(update_weights);
     if (coin_group_id == this.m_xp_15_prefab.GroupId)
     {
       Coin randomCoinFromList = Machine.get_random_coin_from_list(availableXpCoinTypes);
-      return !((UnityEngine.Object) randomCoinFromList != (UnityEngine.Object) null) ? (UnityEngine.GameObject) null : randomCoinFromList.gameObject;
+      return !(randomCoinFromList != null) ? null : randomCoinFromList.gameObject;
     }
-    return this.get_coin_prefab_from_type(coin_group_id, (string) null);
+    return this.get_coin_prefab_from_type(coin_group_id);
   }
 
   public override UnityEngine.GameObject get_coin_prefab_from_type(string group_id, string item_id = null)
   {
-    if (CollectionExtensions.is_null_or_empty<Coin>((ICollection<Coin>) this.m_coin_list))
+    if (this.m_coin_list.is_null_or_empty())
     {
-      return (UnityEngine.GameObject) null;
+      return null;
     }
     // Colour aliases and XP ids map to group/item pairs. For example, "XP125" becomes the XP group
     // with item "125".
@@ -278,7 +278,7 @@ public class MachinePirates : Machine
     }
     if (group_id == "Basic")
     {
-      item_id = (string) null;
+      item_id = null;
     }
     int count = this.m_coin_list.Count;
     for (int index = 0; index < count; ++index)
@@ -289,7 +289,7 @@ public class MachinePirates : Machine
         return coin.gameObject;
       }
     }
-    return (UnityEngine.GameObject) null;
+    return null;
   }
 
   private List<Coin> get_available_xp_coin_types()
@@ -311,7 +311,7 @@ public class MachinePirates : Machine
 
   protected override void on_silver_bonus_listener()
   {
-    CoinConverter.convert_random_coin_to_specific_special(this.get_coin_prefab_from_type("Silver", (string) null), true, Coin.CoinSpawnType.Normal);
+    CoinConverter.convert_random_coin_to_specific_special(this.get_coin_prefab_from_type("Silver"), true, Coin.CoinSpawnType.Normal);
   }
 
   protected override void on_spawn_special_listener()
@@ -343,24 +343,24 @@ public class MachinePirates : Machine
     // The drop counter defaults to 2, so the first special drop on a fresh save tries a prize. The
     // key name matches the classic machine's, so both machines share one counter.
     int special_drop_counter = SaveSystemHelper.get_int(SPECIAL_DROP_COUNTER_SAVE_KEY, TRINKET_DROP_INTERVAL - 1);
-    UnityEngine.GameObject prize = (UnityEngine.GameObject) null;
+    UnityEngine.GameObject prize = null;
     // A prize is tried on every third call; if none spawns, this call falls through to the
     // tutorial coin or special-coin spawn.
     if (special_drop_counter == TRINKET_DROP_INTERVAL - 1)
     {
       prize = MonoBehaviourSingleton<CollectionsManager>.Instance.spawn_random_prize_within_limits(this.Identifier, CollectionsManager.PrizeSpawnType.Normal);
     }
-    if ((UnityEngine.Object) prize == (UnityEngine.Object) null)
+    if (prize == null)
     {
       int currentCoinIndex = MonoBehaviourSingleton<FTUESpawnManager>.Instance.CurrentCoinIndex;
       FTUECoinSpawn nextCoin = MonoBehaviourSingleton<FTUESpawnManager>.Instance.get_next_coin();
-      if (nextCoin != null && (UnityEngine.Object) nextCoin.Coin != (UnityEngine.Object) null)
+      if (nextCoin != null && nextCoin.Coin != null)
       {
         CoinConverter.convert_closest_coin_to_specific_special(nextCoin.SpawnPoint, nextCoin.Coin, true, Coin.CoinSpawnType.FTUE, currentCoinIndex);
       }
       else
       {
-        UnityEngine.GameObject coinPrefab = (UnityEngine.GameObject) null;
+        UnityEngine.GameObject coinPrefab = null;
         if (random_specials_can_spawn)
         {
           // With more than COIN_TOTAL_THRESHOLD_FOR_RED_COIN (60) coins on the board and no red coin
@@ -371,7 +371,7 @@ public class MachinePirates : Machine
             coinPrefab = this.get_random_special_coin_prefab(true);
         }
         else
-          coinPrefab = this.get_coin_prefab_from_type("Silver", (string) null);
+          coinPrefab = this.get_coin_prefab_from_type("Silver");
         CoinConverter.convert_random_coin_to_specific_special(coinPrefab, true, Coin.CoinSpawnType.Normal);
       }
     }
@@ -387,7 +387,7 @@ public class MachinePirates : Machine
     // The classic machine goes through can_change_basic_to_silver_on_landing instead.
     if (MonoBehaviourSingleton<BonusSystem>.Instance.ChanceToChangeBasicToSilverOnLanding.get_random_chance(1f))
     {
-      coin = CoinConverter.convert_coin_to_special(landed_coin, this.get_coin_prefab_from_type("Silver", (string) null), true, Coin.CoinSpawnType.SilverBonus, -1);
+      coin = CoinConverter.convert_coin_to_special(landed_coin, this.get_coin_prefab_from_type("Silver"), true, Coin.CoinSpawnType.SilverBonus, -1);
     }
     return coin;
   }
