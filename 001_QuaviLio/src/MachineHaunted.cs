@@ -456,12 +456,12 @@ public class MachineHaunted : Machine
     bool random_specials_can_spawn = (num_special_coins_on_field < (MAX_NON_SILVER_SPECIAL_COINS_IN_PLAY * s_timed_boost_bonus_mode.ActiveFactorMaxSpecialCoinsOnField));
 
     // Defaults to 2 when nothing is saved, so the first special spawn of a new save tries a prize.
-    int special_drop_counter = SaveSystemHelper.get_int(SPECIAL_DROP_COUNTER_SAVE_KEY, 2);
+    int special_drop_counter = SaveSystemHelper.get_int(SPECIAL_DROP_COUNTER_SAVE_KEY, TRINKET_DROP_INTERVAL - 1);
 
     GameObject spawned_prize = null;
 
     //Trinkets get the first chance to spawn, on every 3rd spawn.
-    if (special_drop_counter == 2)
+    if (special_drop_counter == TRINKET_DROP_INTERVAL - 1)
     {
       spawned_prize = MonoBehaviourSingleton<CollectionsManager>.Instance.spawn_random_prize_within_limits(Identifier);
     }
