@@ -381,26 +381,26 @@ public class MachineCasino : Machine {
   }
 
   public override void spawn_special() {
-    int num_non_silver_copin = 0;
+    int num_non_silver_coins = 0;
 
     for (ItemCollectable item = MonoBehaviourSingleton<ItemStorage>.Instance.get_item_by_index(0, "Coin"); item != null; item = MonoBehaviourSingleton<ItemStorage>.Instance.get_next_item(item, "Coin")) {
       // Basic coins and every silver chip stack share exempt group ids, so only the rarer specials
       // count towards the cap.
       if (item.GroupId != "Basic" && item.GroupId != m_silver_4_prefab.GroupId) {
-        num_non_silver_copin++;
+        num_non_silver_coins++;
       }
     }
 
     // if we are still allowed to spawn, try to spawn a premium currency or an xp coin
-    bool allow_spawn = (num_non_silver_copin < MAX_NON_SILVER_SPECIAL_COINS_IN_PLAY * Machine.s_timed_boost_bonus_mode.ActiveFactorMaxSpecialCoinsOnField);
+    bool allow_spawn = (num_non_silver_coins < MAX_NON_SILVER_SPECIAL_COINS_IN_PLAY * Machine.s_timed_boost_bonus_mode.ActiveFactorMaxSpecialCoinsOnField);
     // The counter persists across sessions and defaults to TRINKET_DROP_INTERVAL - 1, so the very
     // first special spawn on a fresh save tries a prize drop straight away.
-    int drop_chip_interval = SaveSystemHelper.get_int(SPECIAL_DROP_COUNTER_SAVE_KEY, TRINKET_DROP_INTERVAL - 1);
+    int special_drop_counter = SaveSystemHelper.get_int(SPECIAL_DROP_COUNTER_SAVE_KEY, TRINKET_DROP_INTERVAL - 1);
 
     GameObject prefab = null;
     // With an interval of 3 the counter cycles 2, 0, 1, 2, so a prize is attempted on every third
     // special spawn; the other two spawns go straight to a special coin.
-    if (drop_chip_interval == TRINKET_DROP_INTERVAL - 1) {
+    if (special_drop_counter == TRINKET_DROP_INTERVAL - 1) {
       prefab = MonoBehaviourSingleton<CollectionsManager>.Instance.spawn_random_prize_within_limits(this.Identifier);
     }
 
@@ -408,22 +408,22 @@ public class MachineCasino : Machine {
     // the cap, so a prize and a special coin never both come from one call.
     if (prefab == null && allow_spawn) {
       int current_coin_index = MonoBehaviourSingleton<FTUESpawnManager>.Instance.CurrentCoinIndex;
-      FTUECoinSpawn coin_lock = MonoBehaviourSingleton<FTUESpawnManager>.Instance.get_next_coin();
+      FTUECoinSpawn ftue_coin = MonoBehaviourSingleton<FTUESpawnManager>.Instance.get_next_coin();
 
       // Scripted first-time coins take priority over random picks and are placed nearest their set
       // spawn point; the coin index is read before get_next_coin so the conversion is tagged with
       // the index it was scripted for.
-      if (coin_lock != null && coin_lock.Coin != null) {
-        CoinConverter.convert_closest_coin_to_specific_special(coin_lock.SpawnPoint, coin_lock.Coin, true, Coin.CoinSpawnType.FTUE, current_coin_index);
+      if (ftue_coin != null && ftue_coin.Coin != null) {
+        CoinConverter.convert_closest_coin_to_specific_special(ftue_coin.SpawnPoint, ftue_coin.Coin, true, Coin.CoinSpawnType.FTUE, current_coin_index);
       } else {
         CoinConverter.convert_random_coin_to_specific_special(this.get_random_special_coin_prefab(true), true, Coin.CoinSpawnType.Normal);
       }
     }
 
     // update the spawn drop counter
-    drop_chip_interval = drop_chip_interval + 1;
-    drop_chip_interval = drop_chip_interval % TRINKET_DROP_INTERVAL;
-    SaveSystemHelper.set_int(SPECIAL_DROP_COUNTER_SAVE_KEY, drop_chip_interval);
+    special_drop_counter = special_drop_counter + 1;
+    special_drop_counter = special_drop_counter % TRINKET_DROP_INTERVAL;
+    SaveSystemHelper.set_int(SPECIAL_DROP_COUNTER_SAVE_KEY, special_drop_counter);
   }
 
   public override Coin handle_basic_coin_landing_conversion(Coin landed_coin) {
