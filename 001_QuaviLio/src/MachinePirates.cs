@@ -67,7 +67,7 @@ public class MachinePirates : Machine
   private static bool m_has_original_ftue_been_activated;
   private const int MAX_NON_SILVER_SPECIAL_COINS_IN_PLAY = 4;
   private const int TRINKET_DROP_INTERVAL = 3;
-  private const int COIN_TOTAL_THRESHOLD_FOR_GIANT_COIN = 60;
+  private const int COIN_TOTAL_THRESHOLD_FOR_RED_COIN = 60;
   private const string SPECIAL_DROP_COUNTER_SAVE_KEY = "special_drop_counter";
 
   public MachinePirates()
@@ -196,9 +196,9 @@ public class MachinePirates : Machine
       coinList.Add(this.m_dozer_dollar_coin_prefab);
     }
     Coin randomCoinFromList = Machine.get_random_coin_from_list(coinList);
-    if ((UnityEngine.Object) randomCoinFromList == (UnityEngine.Object) null)
+    if (randomCoinFromList == null)
     {
-      return (UnityEngine.GameObject) null;
+      return null;
     }
     return randomCoinFromList.gameObject;
   }
@@ -214,21 +214,21 @@ public class MachinePirates : Machine
     RandomCoinSelector.enable_item(this.m_xp_15_prefab.GroupId, availableXpCoinTypes.Count > 0);
     // The XP entry's weight equals the number of unlocked XP types. With 0 types, the entry is
     // disabled on the line above.
-    RandomCoinSelector.set_bonus_multiplier(this.m_xp_15_prefab.GroupId, (float) availableXpCoinTypes.Count);
-    string str = RandomCoinSelector.choose_item(update_weights);
-    if (str == this.m_xp_15_prefab.GroupId)
+    RandomCoinSelector.set_bonus_multiplier(this.m_xp_15_prefab.GroupId, availableXpCoinTypes.Count);
+    string coin_group_id = RandomCoinSelector.choose_item(update_weights);
+    if (coin_group_id == this.m_xp_15_prefab.GroupId)
     {
       Coin randomCoinFromList = Machine.get_random_coin_from_list(availableXpCoinTypes);
-      return !((UnityEngine.Object) randomCoinFromList != (UnityEngine.Object) null) ? (UnityEngine.GameObject) null : randomCoinFromList.gameObject;
+      return !(randomCoinFromList != null) ? null : randomCoinFromList.gameObject;
     }
-    return this.get_coin_prefab_from_type(str, (string) null);
+    return this.get_coin_prefab_from_type(coin_group_id);
   }
 
   public override UnityEngine.GameObject get_coin_prefab_from_type(string group_id, string item_id = null)
   {
-    if (CollectionExtensions.is_null_or_empty<Coin>((ICollection<Coin>) this.m_coin_list))
+    if (this.m_coin_list.is_null_or_empty())
     {
-      return (UnityEngine.GameObject) null;
+      return null;
     }
     // Colour aliases and XP ids map to group/item pairs. For example, "XP125" becomes the XP group
     // with item "125".
@@ -278,7 +278,7 @@ public class MachinePirates : Machine
     }
     if (group_id == "Basic")
     {
-      item_id = (string) null;
+      item_id = null;
     }
     int count = this.m_coin_list.Count;
     for (int index = 0; index < count; ++index)
@@ -289,7 +289,7 @@ public class MachinePirates : Machine
         return coin.gameObject;
       }
     }
-    return (UnityEngine.GameObject) null;
+    return null;
   }
 
   private List<Coin> get_available_xp_coin_types()
@@ -311,7 +311,7 @@ public class MachinePirates : Machine
 
   protected override void on_silver_bonus_listener()
   {
-    CoinConverter.convert_random_coin_to_specific_special(this.get_coin_prefab_from_type("Silver", (string) null), true, Coin.CoinSpawnType.Normal);
+    CoinConverter.convert_random_coin_to_specific_special(this.get_coin_prefab_from_type("Silver"), true, Coin.CoinSpawnType.Normal);
   }
 
   protected override void on_spawn_special_listener()
@@ -321,8 +321,8 @@ public class MachinePirates : Machine
 
   public override void spawn_special()
   {
-    int num1 = 0;
-    int num2 = 0;
+    int num_special_coins_on_field = 0;
+    int num_red_coins_on_field = 0;
     foreach (ItemCollectable itemCollectable in MonoBehaviourSingleton<ItemStorage>.Instance.CollectablesOnField)
     {
       if (itemCollectable.SystemId == "Coin")
@@ -331,55 +331,53 @@ public class MachinePirates : Machine
         // times the bonus-mode factor forces a silver coin instead of a random special.
         if (itemCollectable.GroupId != "Basic" && itemCollectable.GroupId != "Silver")
         {
-          ++num1;
+          ++num_special_coins_on_field;
         }
         if (itemCollectable.GroupId == "Red")
         {
-          ++num2;
+          ++num_red_coins_on_field;
         }
       }
     }
-    int num3 = (double) num1 >= 4.0 * (double) Machine.s_timed_boost_bonus_mode.ActiveFactorMaxSpecialCoinsOnField ? 0 : 1;
+    bool random_specials_can_spawn = !((double) num_special_coins_on_field >= (double) MAX_NON_SILVER_SPECIAL_COINS_IN_PLAY * (double) Machine.s_timed_boost_bonus_mode.ActiveFactorMaxSpecialCoinsOnField);
     // The drop counter defaults to 2, so the first special drop on a fresh save tries a prize. The
     // key name matches the classic machine's, so both machines share one counter.
-    int int1 = SaveSystemHelper.get_int("special_drop_counter", 2);
-    UnityEngine.GameObject prize = (UnityEngine.GameObject) null;
+    int special_drop_counter = SaveSystemHelper.get_int(SPECIAL_DROP_COUNTER_SAVE_KEY, TRINKET_DROP_INTERVAL - 1);
+    UnityEngine.GameObject prize = null;
     // A prize is tried on every third call; if none spawns, this call falls through to the
     // tutorial coin or special-coin spawn.
-    if (int1 == 2)
+    if (special_drop_counter == TRINKET_DROP_INTERVAL - 1)
     {
       prize = MonoBehaviourSingleton<CollectionsManager>.Instance.spawn_random_prize_within_limits(this.Identifier, CollectionsManager.PrizeSpawnType.Normal);
     }
-    if ((UnityEngine.Object) prize == (UnityEngine.Object) null)
+    if (prize == null)
     {
       int currentCoinIndex = MonoBehaviourSingleton<FTUESpawnManager>.Instance.CurrentCoinIndex;
       FTUECoinSpawn nextCoin = MonoBehaviourSingleton<FTUESpawnManager>.Instance.get_next_coin();
-      if (nextCoin != null && (UnityEngine.Object) nextCoin.Coin != (UnityEngine.Object) null)
+      if (nextCoin != null && nextCoin.Coin != null)
       {
         CoinConverter.convert_closest_coin_to_specific_special(nextCoin.SpawnPoint, nextCoin.Coin, true, Coin.CoinSpawnType.FTUE, currentCoinIndex);
       }
       else
       {
-        UnityEngine.GameObject coinPrefab = (UnityEngine.GameObject) null;
-        if (num3 != 0)
+        UnityEngine.GameObject coinPrefab = null;
+        if (random_specials_can_spawn)
         {
-          // With more than 60 coins on the board and no red coin on the field, a red coin is
-          // spawned.
-          if (MonoBehaviourSingleton<ItemStorage>.Instance.NumCoinsOnBoard > 60 && num2 <= 0)
+          // With more than COIN_TOTAL_THRESHOLD_FOR_RED_COIN (60) coins on the board and no red coin
+          // on the field, a red coin is spawned.
+          if (MonoBehaviourSingleton<ItemStorage>.Instance.NumCoinsOnBoard > COIN_TOTAL_THRESHOLD_FOR_RED_COIN && num_red_coins_on_field <= 0)
             coinPrefab = this.m_red_coin_prefab.gameObject;
           else
             coinPrefab = this.get_random_special_coin_prefab(true);
         }
         else
-          coinPrefab = this.get_coin_prefab_from_type("Silver", (string) null);
+          coinPrefab = this.get_coin_prefab_from_type("Silver");
         CoinConverter.convert_random_coin_to_specific_special(coinPrefab, true, Coin.CoinSpawnType.Normal);
       }
     }
     // The counter advances every call, whatever spawned, and cycles 0, 1, 2. For example, 2
     // becomes 3, which wraps to 0.
-    int num4 = int1 + 1;
-    int int2 = num4 % 3;
-    SaveSystemHelper.set_int("special_drop_counter", int2);
+    SaveSystemHelper.set_int(SPECIAL_DROP_COUNTER_SAVE_KEY, (special_drop_counter + 1) % TRINKET_DROP_INTERVAL);
   }
 
   public override Coin handle_basic_coin_landing_conversion(Coin landed_coin)
@@ -389,7 +387,7 @@ public class MachinePirates : Machine
     // The classic machine goes through can_change_basic_to_silver_on_landing instead.
     if (MonoBehaviourSingleton<BonusSystem>.Instance.ChanceToChangeBasicToSilverOnLanding.get_random_chance(1f))
     {
-      coin = CoinConverter.convert_coin_to_special(landed_coin, this.get_coin_prefab_from_type("Silver", (string) null), true, Coin.CoinSpawnType.SilverBonus, -1);
+      coin = CoinConverter.convert_coin_to_special(landed_coin, this.get_coin_prefab_from_type("Silver"), true, Coin.CoinSpawnType.SilverBonus, -1);
     }
     return coin;
   }
