@@ -36,7 +36,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 	/// Nesting count for disable_popups; popups come back only when every disable has been matched
 	/// by an enable, or on a forced enable.
 	/// </summary>
-	private int s_disable_counter;
+	private int m_disable_counter;
 
 	private Stack<GameObject>[] m_popup_stacks;
 
@@ -111,13 +111,13 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 	{
 		if (force_enable)
 		{
-			s_disable_counter = 0;
+			m_disable_counter = 0;
 		}
-		else if (s_disable_counter > 0)
+		else if (m_disable_counter > 0)
 		{
-			s_disable_counter--;
+			m_disable_counter--;
 		}
-		m_popups_enabled = (s_disable_counter == 0);
+		m_popups_enabled = (m_disable_counter == 0);
 	}
 
 	/// <summary>
@@ -126,8 +126,8 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 	/// </summary>
 	public void disable_popups()
 	{
-		s_disable_counter++;
-		if (s_disable_counter > 1)
+		m_disable_counter++;
+		if (m_disable_counter > 1)
 		{
 			return;
 		}
