@@ -166,16 +166,16 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 		}
 		// Path example: style "Generic" and id "LevelUp" give "Popups/Generic/LevelUp".
 		string path = "Popups/" + style + "/" + popup_id;
-		GameObject gameObject = null;
+		GameObject popup_prefab = null;
 		if (m_cached_popups.ContainsKey(popup_id))
 		{
-			gameObject = m_cached_popups[popup_id].gameObject;
+			popup_prefab = m_cached_popups[popup_id].gameObject;
 		}
 		else
 		{
-			gameObject = MonoBehaviourSingleton<ResourceManager>.Instance.load_prefab(path);
+			popup_prefab = MonoBehaviourSingleton<ResourceManager>.Instance.load_prefab(path);
 		}
-		if ((UnityEngine.Object)gameObject == (UnityEngine.Object)null)
+		if ((UnityEngine.Object)popup_prefab == (UnityEngine.Object)null)
 		{
 			return null;
 		}
@@ -185,15 +185,15 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 			{
 				continue;
 			}
-			Popup component = gameObject.GetComponent<Popup>();
+			Popup popup = popup_prefab.GetComponent<Popup>();
 			if (override_current)
 			{
 				if ((UnityEngine.Object)m_current_popups[i] != (UnityEngine.Object)null)
 				{
-					Popup component2 = m_current_popups[i].GetComponent<Popup>();
+					Popup current_popup = m_current_popups[i].GetComponent<Popup>();
 					// On equal priority the new popup wins; only a strictly higher current
 					// priority keeps it.
-					if (component.OverridePriority < component2.OverridePriority)
+					if (popup.OverridePriority < current_popup.OverridePriority)
 					{
 						return null;
 					}
@@ -201,17 +201,17 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 				// Overriding drops everything queued at this location, not just the current popup.
 				m_popup_stacks[i].Clear();
 			}
-			if ((UnityEngine.Object)component != (UnityEngine.Object)null && component.CooldownTime > 0f)
+			if ((UnityEngine.Object)popup != (UnityEngine.Object)null && popup.CooldownTime > 0f)
 			{
 				// Cooldown starts when the request is accepted, including when it is only queued.
-				m_display_times[popup_id] = Time.time + component.CooldownTime;
+				m_display_times[popup_id] = Time.time + popup.CooldownTime;
 			}
 			if (override_current || (UnityEngine.Object)m_current_popups[i] == (UnityEngine.Object)null)
 			{
-				return display_popup(location, gameObject);
+				return display_popup(location, popup_prefab);
 			}
 			// Queue is a stack, so the most recently queued popup shows next.
-			m_popup_stacks[i].Push(gameObject);
+			m_popup_stacks[i].Push(popup_prefab);
 			return null;
 		}
 		return null;
