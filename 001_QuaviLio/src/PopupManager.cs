@@ -239,19 +239,19 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 			}
 			// Captures how far the outgoing popup's first playing animation had got so the
 			// incoming one can continue from the same time.
-			float num = 0f;
+			float animation_time = 0f;
 			if ((UnityEngine.Object)m_current_popups[i] != (UnityEngine.Object)null)
 			{
-				Animation componentInChildren = m_current_popups[i].GetComponentInChildren<Animation>();
-				if ((UnityEngine.Object)componentInChildren != (UnityEngine.Object)null && componentInChildren.isPlaying)
+				Animation outgoing_animation = m_current_popups[i].GetComponentInChildren<Animation>();
+				if ((UnityEngine.Object)outgoing_animation != (UnityEngine.Object)null && outgoing_animation.isPlaying)
 				{
-					IEnumerator enumerator = componentInChildren.GetEnumerator();
+					IEnumerator enumerator = outgoing_animation.GetEnumerator();
 					try
 					{
 						if (enumerator.MoveNext())
 						{
-							AnimationState animationState = (AnimationState)enumerator.Current;
-							num = animationState.time;
+							AnimationState state = (AnimationState)enumerator.Current;
+							animation_time = state.time;
 						}
 					}
 					finally
@@ -271,8 +271,8 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 			string popupId = popup.GetComponent<Popup>().PopupId;
 			if (!m_cached_popups.ContainsKey(popupId))
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(popup);
-				m_cached_popups[popupId] = gameObject.GetComponent<Popup>();
+				GameObject popup_instance = UnityEngine.Object.Instantiate(popup);
+				m_cached_popups[popupId] = popup_instance.GetComponent<Popup>();
 			}
 			m_current_popups[i] = m_cached_popups[popupId].gameObject;
 			m_current_popups[i].SetActive(true);
@@ -286,16 +286,16 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 			m_current_popups[i].transform.localScale = localScale;
 			if (!component.AlwaysAnimateFromBeginning)
 			{
-				Animation componentInChildren2 = m_current_popups[i].GetComponentInChildren<Animation>();
-				if ((UnityEngine.Object)componentInChildren2 != (UnityEngine.Object)null)
+				Animation incoming_animation = m_current_popups[i].GetComponentInChildren<Animation>();
+				if ((UnityEngine.Object)incoming_animation != (UnityEngine.Object)null)
 				{
-					IEnumerator enumerator2 = componentInChildren2.GetEnumerator();
+					IEnumerator enumerator2 = incoming_animation.GetEnumerator();
 					try
 					{
 						while (enumerator2.MoveNext())
 						{
-							AnimationState animationState2 = (AnimationState)enumerator2.Current;
-							animationState2.time = num;
+							AnimationState state = (AnimationState)enumerator2.Current;
+							state.time = animation_time;
 						}
 					}
 					finally
