@@ -68,7 +68,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 			GameObject[] current_popups = m_current_popups;
 			foreach (GameObject gameObject in current_popups)
 			{
-				if ((UnityEngine.Object)gameObject != (UnityEngine.Object)null && gameObject.activeSelf)
+				if (gameObject != null && gameObject.activeSelf)
 				{
 					return true;
 				}
@@ -137,7 +137,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 			for (int i = 0; i < m_popup_location_data.Length; i++)
 			{
 				m_popup_stacks[i].Clear();
-				if ((UnityEngine.Object)m_current_popups[i] != (UnityEngine.Object)null)
+				if (m_current_popups[i] != null)
 				{
 					m_current_popups[i].SetActive(false);
 					m_current_popups[i] = null;
@@ -175,7 +175,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 		{
 			popup_prefab = MonoBehaviourSingleton<ResourceManager>.Instance.load_prefab(path);
 		}
-		if ((UnityEngine.Object)popup_prefab == (UnityEngine.Object)null)
+		if (popup_prefab == null)
 		{
 			return null;
 		}
@@ -188,7 +188,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 			Popup popup = popup_prefab.GetComponent<Popup>();
 			if (override_current)
 			{
-				if ((UnityEngine.Object)m_current_popups[i] != (UnityEngine.Object)null)
+				if (m_current_popups[i] != null)
 				{
 					Popup current_popup = m_current_popups[i].GetComponent<Popup>();
 					// On equal priority the new popup wins; only a strictly higher current
@@ -201,12 +201,12 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 				// Overriding drops everything queued at this location, not just the current popup.
 				m_popup_stacks[i].Clear();
 			}
-			if ((UnityEngine.Object)popup != (UnityEngine.Object)null && popup.CooldownTime > 0f)
+			if (popup != null && popup.CooldownTime > 0f)
 			{
 				// Cooldown starts when the request is accepted, including when it is only queued.
 				m_display_times[popup_id] = Time.time + popup.CooldownTime;
 			}
-			if (override_current || (UnityEngine.Object)m_current_popups[i] == (UnityEngine.Object)null)
+			if (override_current || m_current_popups[i] == null)
 			{
 				return display_popup(location, popup_prefab);
 			}
@@ -227,7 +227,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 		{
 			return null;
 		}
-		if ((UnityEngine.Object)popup == (UnityEngine.Object)null)
+		if (popup == null)
 		{
 			return null;
 		}
@@ -240,10 +240,10 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 			// Captures how far the outgoing popup's first playing animation had got so the
 			// incoming one can continue from the same time.
 			float animation_time = 0f;
-			if ((UnityEngine.Object)m_current_popups[i] != (UnityEngine.Object)null)
+			if (m_current_popups[i] != null)
 			{
 				Animation outgoing_animation = m_current_popups[i].GetComponentInChildren<Animation>();
-				if ((UnityEngine.Object)outgoing_animation != (UnityEngine.Object)null && outgoing_animation.isPlaying)
+				if (outgoing_animation != null && outgoing_animation.isPlaying)
 				{
 					IEnumerator enumerator = outgoing_animation.GetEnumerator();
 					try
@@ -264,7 +264,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 					}
 				}
 			}
-			if ((UnityEngine.Object)m_current_popups[i] != (UnityEngine.Object)null)
+			if (m_current_popups[i] != null)
 			{
 				m_current_popups[i].SetActive(false);
 			}
@@ -287,7 +287,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 			if (!component.AlwaysAnimateFromBeginning)
 			{
 				Animation incoming_animation = m_current_popups[i].GetComponentInChildren<Animation>();
-				if ((UnityEngine.Object)incoming_animation != (UnityEngine.Object)null)
+				if (incoming_animation != null)
 				{
 					IEnumerator enumerator2 = incoming_animation.GetEnumerator();
 					try
@@ -308,7 +308,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 					}
 				}
 			}
-			if ((UnityEngine.Object)component != (UnityEngine.Object)null)
+			if (component != null)
 			{
 				// A cached instance is shown many times, so earlier subscriptions are removed before
 				// they are added again on every display.
@@ -338,7 +338,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 	{
 		for (int i = 0; i < m_popup_location_data.Length; i++)
 		{
-			if ((UnityEngine.Object)m_current_popups[i] != (UnityEngine.Object)null)
+			if (m_current_popups[i] != null)
 			{
 				Popup component = m_current_popups[i].GetComponent<Popup>();
 				if (component.PopupId == popup_id)
