@@ -151,7 +151,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 	/// Returns the shown instance, or null when popups are disabled, the id is cooling down, the
 	/// prefab is missing, a higher-priority popup holds the spot, or the request was queued.
 	/// </summary>
-	public GameObject request_popup(bool override_current, PopupLocations location, string popup_id, string style = "Generic")
+	public GameObject request_popup(bool override_current, PopupLocations location, string popup_id, string style = GENERIC_STYLE)
 	{
 		if (!PopupsEnabled)
 		{
@@ -165,7 +165,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 			return null;
 		}
 		// Path example: style "Generic" and id "LevelUp" give "Popups/Generic/LevelUp".
-		string path = "Popups/" + style + "/" + popup_id;
+		string path = BASE_RESOURCE_ADDRESS + style + "/" + popup_id;
 		GameObject popup_prefab = null;
 		if (m_cached_popups.ContainsKey(popup_id))
 		{
