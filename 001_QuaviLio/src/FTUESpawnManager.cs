@@ -150,36 +150,35 @@ public class FTUESpawnManager : MonoBehaviourSingleton<FTUESpawnManager>
 	{
 		// Format: comma-separated "collection.item" pairs. For example, "c1.a,c2.b" gives two
 		// prizes.
-		string[] array = ABVariables.FTUE_PRIZE_SCRIPT.Value.Split(',');
-		List<ItemTypePrize> list = new List<ItemTypePrize>(array.Length);
-		string[] array2 = array;
-		foreach (string text in array2)
+		string[] entries = ABVariables.FTUE_PRIZE_SCRIPT.Value.Split(',');
+		List<ItemTypePrize> prizes = new List<ItemTypePrize>(entries.Length);
+		foreach (string entry in entries)
 		{
-			string[] array3 = text.Split('.');
-			if (array3.Length != 2)
+			string[] id_parts = entry.Split('.');
+			if (id_parts.Length != 2)
 			{
 				// Any malformed or unresolved entry discards the whole script (null), so no
 				// partial list is ever used.
 				return null;
 			}
-			Collection collection = MonoBehaviourSingleton<CollectionsManager>.Instance.find_collection_by_identifier(array3[0]);
+			Collection collection = MonoBehaviourSingleton<CollectionsManager>.Instance.find_collection_by_identifier(id_parts[0]);
 			if (collection == null)
 			{
 				return null;
 			}
-			GameObject prefab_by_item_id = collection.get_prefab_by_item_id(array3[1]);
-			if (prefab_by_item_id == null)
+			GameObject prize_prefab = collection.get_prefab_by_item_id(id_parts[1]);
+			if (prize_prefab == null)
 			{
 				return null;
 			}
-			ItemTypePrize component = prefab_by_item_id.GetComponent<ItemTypePrize>();
-			if (component == null)
+			ItemTypePrize prize = prize_prefab.GetComponent<ItemTypePrize>();
+			if (prize == null)
 			{
 				return null;
 			}
-			list.Add(component);
+			prizes.Add(prize);
 		}
-		return list;
+		return prizes;
 	}
 
 	private List<FTUECoinSpawn> get_coin_list()
