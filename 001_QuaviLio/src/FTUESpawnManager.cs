@@ -183,42 +183,42 @@ public class FTUESpawnManager : MonoBehaviourSingleton<FTUESpawnManager>
 
 	private List<FTUECoinSpawn> get_coin_list()
 	{
-		List<FTUECoinSpawn> list = new List<FTUECoinSpawn>();
-		string[] array = ABVariables.FTUE_SPECIAL_COIN_SCRIPT.Value.Split(',');
+		List<FTUECoinSpawn> coin_spawns = new List<FTUECoinSpawn>();
+		string[] entries = ABVariables.FTUE_SPECIAL_COIN_SCRIPT.Value.Split(',');
 		// Entries come in triples of type, x and z. For example, "gold,0.1,-0.2" gives one coin at
 		// (0.1, 0, -0.2). A count not divisible by 3 rejects the whole script.
-		if (array.Length % 3 != 0)
+		if (entries.Length % 3 != 0)
 		{
 			return null;
 		}
-		for (int i = 0; i < array.Length; i += 3)
+		for (int i = 0; i < entries.Length; i += 3)
 		{
-			string type = array[i];
-			float result;
+			string type = entries[i];
+			float x;
 			// Coordinates are parsed with the invariant culture, so the script always uses a point
 			// as the decimal separator.
-			if (!float.TryParse(array[i + 1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
+			if (!float.TryParse(entries[i + 1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x))
 			{
 				return null;
 			}
-			float result2;
-			if (!float.TryParse(array[i + 2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result2))
+			float z;
+			if (!float.TryParse(entries[i + 2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out z))
 			{
 				return null;
 			}
-			GameObject coin_prefab_from_type = MachineProxy.CurrentMachine.get_coin_prefab_from_type(type);
-			if (coin_prefab_from_type == null)
+			GameObject coin_prefab = MachineProxy.CurrentMachine.get_coin_prefab_from_type(type);
+			if (coin_prefab == null)
 			{
 				return null;
 			}
-			Coin component = coin_prefab_from_type.GetComponent<Coin>();
-			if (component == null)
+			Coin coin = coin_prefab.GetComponent<Coin>();
+			if (coin == null)
 			{
 				return null;
 			}
-			list.Add(new FTUECoinSpawn(component, new Vector3(result, 0f, result2)));
+			coin_spawns.Add(new FTUECoinSpawn(coin, new Vector3(x, 0f, z)));
 		}
-		return list;
+		return coin_spawns;
 	}
 
 	public ItemTypePrize get_next_prize()
