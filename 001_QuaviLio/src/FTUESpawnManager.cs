@@ -119,8 +119,8 @@ public class FTUESpawnManager : MonoBehaviourSingleton<FTUESpawnManager>
 		CollectionsManager.on_prize_spawned_event += on_prize_spawned_listener;
 		// Indices are restored from the save, so a player who has finished the script does not see
 		// it again. Relaunching resumes where they stopped.
-		m_next_prize_index = SaveSystemHelper.get_int("FTUESpawnManager.PrizeIndexKey", 0);
-		m_next_coin_index = SaveSystemHelper.get_int("FTUESpawnManager.CoinIndexKey", 0);
+		m_next_prize_index = SaveSystemHelper.get_int(FTUE_SPAWN_PRIZE_INDEX_SAVE_KEY, 0);
+		m_next_coin_index = SaveSystemHelper.get_int(FTUE_SPAWN_COIN_INDEX_SAVE_KEY, 0);
 		StopwatchHelper.Stop();
 	}
 
@@ -251,8 +251,8 @@ public class FTUESpawnManager : MonoBehaviourSingleton<FTUESpawnManager>
 	/// </summary>
 	private void save()
 	{
-		SaveSystemHelper.set_int("FTUESpawnManager.CoinIndexKey", m_next_coin_index);
-		SaveSystemHelper.set_int("FTUESpawnManager.PrizeIndexKey", m_next_prize_index);
+		SaveSystemHelper.set_int(FTUE_SPAWN_COIN_INDEX_SAVE_KEY, m_next_coin_index);
+		SaveSystemHelper.set_int(FTUE_SPAWN_PRIZE_INDEX_SAVE_KEY, m_next_prize_index);
 	}
 
 	private void on_before_save_listener()
