@@ -105,116 +105,116 @@ public class RigidBodySetting
 		{
 		case SettingType.Mass:
 		{
-			float result3 = 0f;
+			float mass = 0f;
 			try
 			{
 				// float.Parse uses the current culture, so a value written in one locale can fail
 				// to parse in another.
-				result3 = float.Parse(setting.Value);
+				mass = float.Parse(setting.Value);
 			}
 			catch (Exception)
 			{
 				break;
 			}
-			rigid_body.mass = result3;
+			rigid_body.mass = mass;
 			break;
 		}
 		case SettingType.Drag:
 		{
-			float result4 = 0f;
+			float drag = 0f;
 			try
 			{
-				result4 = float.Parse(setting.Value);
+				drag = float.Parse(setting.Value);
 			}
 			catch (Exception)
 			{
 				break;
 			}
-			rigid_body.drag = result4;
+			rigid_body.drag = drag;
 			break;
 		}
 		case SettingType.AngularDrag:
 		{
-			float result7 = 0f;
+			float angular_drag = 0f;
 			try
 			{
-				result7 = float.Parse(setting.Value);
+				angular_drag = float.Parse(setting.Value);
 			}
 			catch (Exception)
 			{
 				break;
 			}
-			rigid_body.angularDrag = result7;
+			rigid_body.angularDrag = angular_drag;
 			break;
 		}
 		case SettingType.UseGravity:
 		{
-			bool result6 = true;
+			bool use_gravity = true;
 			try
 			{
-				result6 = bool.Parse(setting.Value);
+				use_gravity = bool.Parse(setting.Value);
 			}
 			catch (Exception)
 			{
 				break;
 			}
-			rigid_body.useGravity = result6;
+			rigid_body.useGravity = use_gravity;
 			break;
 		}
 		case SettingType.IsKinematic:
 		{
-			bool result5 = false;
+			bool is_kinematic = false;
 			try
 			{
-				result5 = bool.Parse(setting.Value);
+				is_kinematic = bool.Parse(setting.Value);
 			}
 			catch (Exception)
 			{
 				break;
 			}
-			rigid_body.isKinematic = result5;
+			rigid_body.isKinematic = is_kinematic;
 			break;
 		}
 		case SettingType.Interpolate:
 		{
-			RigidbodyInterpolation result9 = RigidbodyInterpolation.None;
+			RigidbodyInterpolation interpolation = RigidbodyInterpolation.None;
 			try
 			{
-				result9 = (RigidbodyInterpolation)Enum.Parse(typeof(RigidbodyInterpolation), setting.Value);
+				interpolation = (RigidbodyInterpolation)Enum.Parse(typeof(RigidbodyInterpolation), setting.Value);
 			}
 			catch (Exception)
 			{
 				break;
 			}
-			rigid_body.interpolation = result9;
+			rigid_body.interpolation = interpolation;
 			break;
 		}
 		case SettingType.CollisionDetection:
 		{
-			CollisionDetectionMode result10 = CollisionDetectionMode.Discrete;
+			CollisionDetectionMode collision_detection_mode = CollisionDetectionMode.Discrete;
 			try
 			{
-				result10 = (CollisionDetectionMode)Enum.Parse(typeof(CollisionDetectionMode), setting.Value);
+				collision_detection_mode = (CollisionDetectionMode)Enum.Parse(typeof(CollisionDetectionMode), setting.Value);
 			}
 			catch (Exception)
 			{
 				break;
 			}
-			rigid_body.collisionDetectionMode = result10;
+			rigid_body.collisionDetectionMode = collision_detection_mode;
 			break;
 		}
 		case SettingType.Constraints:
 		{
-			RigidbodyConstraints result8 = RigidbodyConstraints.None;
+			RigidbodyConstraints constraints = RigidbodyConstraints.None;
 			try
 			{
-				result8 = (RigidbodyConstraints)Enum.Parse(typeof(RigidbodyConstraints), setting.Value);
+				constraints = (RigidbodyConstraints)Enum.Parse(typeof(RigidbodyConstraints), setting.Value);
 			}
 			catch (Exception)
 			{
 				break;
 			}
-			rigid_body.constraints = result8;
+			rigid_body.constraints = constraints;
 			break;
 		}
 		}
