@@ -55,50 +55,50 @@ public class FeaturePrerequisiteValueBinding : FeaturePrerequisite, INamedValueC
 	{
 		// This stays false when no value could be resolved, because of an empty name or a missing
 		// entry. With m_invert set, an unresolved value therefore reads as met.
-		bool flag = false;
+		bool is_met = false;
 		if (m_trigger_value_bool != null)
 		{
-			flag = m_trigger_value_bool.get_value();
+			is_met = m_trigger_value_bool.get_value();
 		}
 		else
 		{
-			bool flag2 = false;
-			float num = 0f;
+			bool has_numeric_value = false;
+			float numeric_value = 0f;
 			if (m_trigger_value_float != null)
 			{
-				num = m_trigger_value_float.get_value();
-				flag2 = true;
+				numeric_value = m_trigger_value_float.get_value();
+				has_numeric_value = true;
 			}
 			else if (m_trigger_value_int != null)
 			{
 				// Ints are widened to float for the comparison. For example, an int of 5 with
 				// reference 5 and EqualToReference gives true.
-				num = m_trigger_value_int.get_value();
-				flag2 = true;
+				numeric_value = m_trigger_value_int.get_value();
+				has_numeric_value = true;
 			}
-			if (flag2)
+			if (has_numeric_value)
 			{
 				switch (m_reference_check_type)
 				{
 				case ReferenceCheckType.EqualToReference:
 					// Exact float equality, so a float value of 4.9999 does not equal a reference
 					// of 5.
-					flag = num == m_reference_value;
+					is_met = numeric_value == m_reference_value;
 					break;
 				case ReferenceCheckType.LessThanReference:
-					flag = num < m_reference_value;
+					is_met = numeric_value < m_reference_value;
 					break;
 				case ReferenceCheckType.GreaterThanReference:
-					flag = num > m_reference_value;
+					is_met = numeric_value > m_reference_value;
 					break;
 				}
 			}
 		}
 		if (m_invert)
 		{
-			flag = !flag;
+			is_met = !is_met;
 		}
-		return flag;
+		return is_met;
 	}
 
 	private void determine_value_type()
