@@ -148,26 +148,26 @@ public class NotificationDay : Notification
 		{
 			return;
 		}
-		bool flag = false;
+		bool rewards_dozer_dollar = false;
 		if (custom_data["rewards_dozer_dollar"] is bool)
 		{
-			flag = (bool)custom_data["rewards_dozer_dollar"];
+			rewards_dozer_dollar = (bool)custom_data["rewards_dozer_dollar"];
 		}
-		string text = custom_data["FireTime"] as string;
-		if (string.IsNullOrEmpty(text))
+		string fire_time_text = custom_data["FireTime"] as string;
+		if (string.IsNullOrEmpty(fire_time_text))
 		{
 			return;
 		}
-		DateTime result;
-		if (!DateTime.TryParse(text, out result))
+		DateTime fire_time;
+		if (!DateTime.TryParse(fire_time_text, out fire_time))
 		{
 			return;
 		}
 		// Example: fired at 12:00 and opened at 12:45 gives 45 minutes, within the 60-minute
 		// window, so it pays; opened at 13:05 it does not.
-		TimeSpan timeSpan = DateTime.Now - result;
+		TimeSpan time_since_fire = DateTime.Now - fire_time;
 		// The base handling still runs whether or not a reward was granted.
-		if (timeSpan <= TIME_WITHIN_WHICH_TO_REWARD_DOZER_DOLLAR && flag)
+		if (time_since_fire <= TIME_WITHIN_WHICH_TO_REWARD_DOZER_DOLLAR && rewards_dozer_dollar)
 		{
 			MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PremiumCurrency, ABVariables.DOZER_DOLLAR_EARN_NOTIFICATIONS.Value, PlayerResourceChangeType.Notification, Name, MetricId);
 		}
