@@ -90,8 +90,8 @@ public class NotificationDay : Notification
 			Hashtable hashtable = new Hashtable();
 			// Round-trip format, so process_notification can parse it back with no loss of
 			// precision.
-			hashtable.Add("FireTime", FireTime.ToString("o"));
-			hashtable.Add("rewards_dozer_dollar", m_random_alert_variations[m_selected_alert_variation_index].m_does_reward_dozer_dollar);
+			hashtable.Add(PARAM_FIRE_TIME, FireTime.ToString("o"));
+			hashtable.Add(PARAM_REWARDS_DOZER_DOLLAR, m_random_alert_variations[m_selected_alert_variation_index].m_does_reward_dozer_dollar);
 			return hashtable;
 		}
 	}
@@ -149,11 +149,11 @@ public class NotificationDay : Notification
 			return;
 		}
 		bool rewards_dozer_dollar = false;
-		if (custom_data["rewards_dozer_dollar"] is bool)
+		if (custom_data[PARAM_REWARDS_DOZER_DOLLAR] is bool)
 		{
-			rewards_dozer_dollar = (bool)custom_data["rewards_dozer_dollar"];
+			rewards_dozer_dollar = (bool)custom_data[PARAM_REWARDS_DOZER_DOLLAR];
 		}
-		string fire_time_text = custom_data["FireTime"] as string;
+		string fire_time_text = custom_data[PARAM_FIRE_TIME] as string;
 		if (string.IsNullOrEmpty(fire_time_text))
 		{
 			return;
