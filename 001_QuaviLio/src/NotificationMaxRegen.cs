@@ -23,13 +23,13 @@ public class NotificationMaxRegen : Notification
 
 	private string m_selected_alert_body_text = string.Empty;
 
-	public override string Name => "Max Regen";
+	public override string Name => NOTIFICATION_NAME;
 
 	public override DateTime FireTime => MonoBehaviourSingleton<RegenManager>.Instance.time_to_max_regen_offline().Add(ADDITIONAL_SECONDS_TO_DELAY_FIRE_TIME);
 
 	public override string AlertTypeId => Name;
 
-	public override string AlertActionText => "Play!";
+	public override string AlertActionText => NOTIFICATION_ALERT_ACTION_TEXT;
 
 	public override string AlertBodyText => m_selected_alert_body_text;
 
@@ -44,7 +44,7 @@ public class NotificationMaxRegen : Notification
 		get
 		{
 			Hashtable hashtable = new Hashtable();
-			hashtable.Add("FireTime", FireTime.ToString("o"));
+			hashtable.Add(PARAM_FIRE_TIME, FireTime.ToString("o"));
 			return hashtable;
 		}
 	}
