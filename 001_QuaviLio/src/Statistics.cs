@@ -783,7 +783,7 @@ public static class Statistics
         // Zero and negative deltas take the spent template. The negative sign is already part of
         // the number, so a change of -20 reads "-20 on ..." and a change of +20 reads "+20 from
         // ...".
-        string str2 = string.Format((delta <= 0) ? PREMIUM_CURRENCY_TEMPLATE_SPENT : PREMIUM_CURRENCY_TEMPLATE_EARNED, new object[] { delta, type, MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(PlayerResourceType.PremiumCurrency), DateTime.Now });
+        string history_entry = string.Format((delta <= 0) ? PREMIUM_CURRENCY_TEMPLATE_SPENT : PREMIUM_CURRENCY_TEMPLATE_EARNED, new object[] { delta, type, MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(PlayerResourceType.PremiumCurrency), DateTime.Now });
         // Slot 99 is the last slot. From here on, every new entry shifts the array left by one,
         // dropping the oldest entry, and writes into slot 99. The index stays at 99.
         if (s_currency_premium_history_index == 99)
@@ -793,13 +793,13 @@ public static class Statistics
             // 99 empty for the new entry. The old array is replaced, not changed in place.
             Array.Copy(PremiumCurrencyHistory, 1, historyArray, 0, 99);
             PremiumCurrencyHistory = historyArray;
-            PremiumCurrencyHistory[s_currency_premium_history_index] = str2;
+            PremiumCurrencyHistory[s_currency_premium_history_index] = history_entry;
         }
         else
         {
             // Below the last slot, entries are appended and the index moves forward. The index is
             // only ever set by load and by this method.
-            PremiumCurrencyHistory[s_currency_premium_history_index++] = str2;
+            PremiumCurrencyHistory[s_currency_premium_history_index++] = history_entry;
         }
     }
 
