@@ -779,19 +779,19 @@ public static class Statistics
     {
         // The history buffer holds 100 entries, slots 0 to 99. The clamp keeps the index in range
         // even if load filled more slots than expected.
-        s_currency_premium_history_index = UnityEngine.Mathf.Clamp(s_currency_premium_history_index, 0, 99);
+        s_currency_premium_history_index = UnityEngine.Mathf.Clamp(s_currency_premium_history_index, 0, MAX_NUM_HISTORY - 1);
         // Zero and negative deltas take the spent template. The negative sign is already part of
         // the number, so a change of -20 reads "-20 on ..." and a change of +20 reads "+20 from
         // ...".
         string history_entry = string.Format((delta <= 0) ? PREMIUM_CURRENCY_TEMPLATE_SPENT : PREMIUM_CURRENCY_TEMPLATE_EARNED, new object[] { delta, type, MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(PlayerResourceType.PremiumCurrency), DateTime.Now });
         // Slot 99 is the last slot. From here on, every new entry shifts the array left by one,
         // dropping the oldest entry, and writes into slot 99. The index stays at 99.
-        if (s_currency_premium_history_index == 99)
+        if (s_currency_premium_history_index == MAX_NUM_HISTORY - 1)
         {
             string[] historyArray = new string[MAX_NUM_HISTORY];
             // This copies entries 1 to 99 into positions 0 to 98 of a new array. That leaves slot
             // 99 empty for the new entry. The old array is replaced, not changed in place.
-            Array.Copy(PremiumCurrencyHistory, 1, historyArray, 0, 99);
+            Array.Copy(PremiumCurrencyHistory, 1, historyArray, 0, MAX_NUM_HISTORY - 1);
             PremiumCurrencyHistory = historyArray;
             PremiumCurrencyHistory[s_currency_premium_history_index] = history_entry;
         }
