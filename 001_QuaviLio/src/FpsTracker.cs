@@ -127,10 +127,10 @@ public class FpsTracker : MonoBehaviourSingleton<FpsTracker>
 		{
 			// Dividing by timeScale recovers real time. For example, deltaTime 0.01 at timeScale
 			// 0.5 counts as 0.02 s.
-			float num = UnityEngine.Time.deltaTime / UnityEngine.Time.timeScale;
-			m_time_remaining -= num;
-			m_time_accumulator += num;
-			m_sample_rate_accumulator += num;
+			float real_delta_time = UnityEngine.Time.deltaTime / UnityEngine.Time.timeScale;
+			m_time_remaining -= real_delta_time;
+			m_time_accumulator += real_delta_time;
+			m_sample_rate_accumulator += real_delta_time;
 			m_frames++;
 			if (m_time_remaining <= 0f)
 			{
@@ -167,8 +167,8 @@ public class FpsTracker : MonoBehaviourSingleton<FpsTracker>
 					{
 						// m_num_fps_updates is at least 1 here, because it was just incremented in
 						// this window.
-						float num2 = (float)m_fps_accumulator / (float)m_num_fps_updates;
-						this.on_fps_sample_event(FPS, m_min_fps, Mathf.RoundToInt(num2), m_max_fps);
+						float average_fps = (float)m_fps_accumulator / (float)m_num_fps_updates;
+						this.on_fps_sample_event(FPS, m_min_fps, Mathf.RoundToInt(average_fps), m_max_fps);
 					}
 					m_fps_accumulator = 0;
 					m_num_fps_updates = 0;
