@@ -17,7 +17,7 @@ public class FpsTracker : MonoBehaviourSingleton<FpsTracker>
 
 	private const float FPS_UPDATE_INTERVAL = 0.5f;
 
-	private float m_time_remaining = 0.5f;
+	private float m_time_remaining = FPS_UPDATE_INTERVAL;
 
 	private float m_time_accumulator;
 
@@ -110,7 +110,7 @@ public class FpsTracker : MonoBehaviourSingleton<FpsTracker>
 	private void Awake()
 	{
 		MonoBehaviourSingleton<FpsTracker>.Instance = this;
-		m_time_remaining = 0.5f;
+		m_time_remaining = FPS_UPDATE_INTERVAL;
 	}
 
 	private void Start()
@@ -155,7 +155,7 @@ public class FpsTracker : MonoBehaviourSingleton<FpsTracker>
 				{
 					FPSLevel = FpsLevel.High;
 				}
-				m_time_remaining = 0.5f;
+				m_time_remaining = FPS_UPDATE_INTERVAL;
 				m_time_accumulator = 0f;
 				m_frames = 0;
 				// Checked only at the end of a window, so samples land on window boundaries, for
