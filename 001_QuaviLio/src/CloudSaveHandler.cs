@@ -352,30 +352,30 @@ public static class CloudSaveHandler
 	private static bool parse_data(string data)
 	{
 		CloudSaveHandler.clear_cloud_data();
-		byte[] data2 = null;
+		byte[] save_bytes = null;
 		try
 		{
-			data2 = Convert.FromBase64String(data);
+			save_bytes = Convert.FromBase64String(data);
 		}
 		catch (Exception)
 		{
 			return false;
 		}
-		if (data2 == null)
+		if (save_bytes == null)
 		{
 			return false;
 		}
-		if (data2.Length == 0)
+		if (save_bytes.Length == 0)
 		{
 			return false;
 		}
-		if (!SaveStateExporter.load_game_state_from_data(data2, out CloudSaveHandler.s_dictionary_int, out CloudSaveHandler.s_dictionary_float, out CloudSaveHandler.s_dictionary_double, out CloudSaveHandler.s_dictionary_string))
+		if (!SaveStateExporter.load_game_state_from_data(save_bytes, out CloudSaveHandler.s_dictionary_int, out CloudSaveHandler.s_dictionary_float, out CloudSaveHandler.s_dictionary_double, out CloudSaveHandler.s_dictionary_string))
 		{
 			CloudSaveHandler.clear_cloud_data();
 			return false;
 		}
-		double num;
-		if (!CloudSaveHandler.s_dictionary_double.TryGetValue("TimeManager::PlayTimeSeconds", out num))
+		double play_time_seconds;
+		if (!CloudSaveHandler.s_dictionary_double.TryGetValue("TimeManager::PlayTimeSeconds", out play_time_seconds))
 		{
 			CloudSaveHandler.clear_cloud_data();
 			return false;
@@ -384,7 +384,7 @@ public static class CloudSaveHandler
 		// A missing XP key reads as 0, which never blocks auto-post in the XP check.
 		CloudSaveHandler.CloudDataPlayerXP = (CloudSaveHandler.s_dictionary_int.ContainsKey(save_key) ? CloudSaveHandler.s_dictionary_int[save_key] : 0);
 		CloudSaveHandler.CloudDataVersion = ((!CloudSaveHandler.s_dictionary_float.ContainsKey("Main.AppVersion")) ? 0f : CloudSaveHandler.s_dictionary_float["Main.AppVersion"]);
-		CloudSaveHandler.CloudDataSecondsInGame = num;
+		CloudSaveHandler.CloudDataSecondsInGame = play_time_seconds;
 		// A save written by a newer app version is kept for display but rejected. It also turns
 		// auto-post off, so this older build cannot overwrite it.
 		if (CloudSaveHandler.CloudDataVersion > AppInfo.Instance.Version)
