@@ -237,7 +237,7 @@ public static class CloudSaveHandler
 		{
 			CloudSaveHandler.s_forced_post_timer.reset();
 		}
-		GCCloudSaveManager.post_state("CloudSaveCoinDozer", text);
+		GCCloudSaveManager.post_state(SAVE_TYPE, text);
 	}
 
 	public static void fetch_new_cloud_data()
@@ -305,7 +305,7 @@ public static class CloudSaveHandler
 		IAPManager.on_purchase_successful_event += CloudSaveHandler.on_purchase_successful_listener;
 		// The heartbeat length comes from ABVariables.CLOUD_SAVE_AUTO_POST_HEARTBEAT, in seconds.
 		// HeartbeatTimeRemaining falls back to that value until this timer exists.
-		CloudSaveHandler.s_forced_post_timer = CyleBex.TimerManager.add_stopwatch_timer("CloudSaveHander.ForcePostTime", TimeSpan.FromSeconds((double)ABVariables.CLOUD_SAVE_AUTO_POST_HEARTBEAT.Value), default(TimeSpan), false, true, false);
+		CloudSaveHandler.s_forced_post_timer = CyleBex.TimerManager.add_stopwatch_timer(FORCED_SAVE_TIMER_IDENTIFIER, TimeSpan.FromSeconds((double)ABVariables.CLOUD_SAVE_AUTO_POST_HEARTBEAT.Value), default(TimeSpan), false, true, false);
 		StopwatchHelper.Stop(string.Empty);
 	}
 
@@ -439,11 +439,11 @@ public static class CloudSaveHandler
 		{
 			return;
 		}
-		int count = GCCloudSaveManager.get_available_save_states("CloudSaveCoinDozer").Count;
+		int count = GCCloudSaveManager.get_available_save_states(SAVE_TYPE).Count;
 		CloudSaveHandler.IsHeaderUsable = (count > 0);
 		if (CloudSaveHandler.IsHeaderUsable)
 		{
-			GCCloudSaveManager.load_latest_save_state("CloudSaveCoinDozer");
+			GCCloudSaveManager.load_latest_save_state(SAVE_TYPE);
 		}
 		else
 		{
@@ -473,7 +473,7 @@ public static class CloudSaveHandler
 
 	public static void on_save_state_load_success_listener(CloudSaveInfo save_info, string data)
 	{
-		if (save_info.SaveType != "CloudSaveCoinDozer")
+		if (save_info.SaveType != SAVE_TYPE)
 		{
 			CloudSaveHandler.on_save_state_load_failed_listener("Save Type Invalid.");
 			return;
