@@ -119,12 +119,12 @@ public class OfferWallManager
     {
         if (NetworkStateManager.isConnected)
         {
-            foreach (IOfferWall provider2 in m_offer_wall_providers)
+            foreach (IOfferWall offer_wall in m_offer_wall_providers)
             {
-                if (provider2.get_provider() == provider)
+                if (offer_wall.get_provider() == provider)
                 {
                     m_offer_wall_showing = true;
-                    provider2.show_offerwall();
+                    offer_wall.show_offerwall();
                     break;
                 }
             }
