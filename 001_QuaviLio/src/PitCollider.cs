@@ -66,14 +66,14 @@ public class PitCollider : MonoBehaviour
 		if (m_progression.CurrentLevel > REDUCED_PRIZE_LOSS_PIT_COLLIDER_MAX_PLAYER_LEVEL)
 		{
 			float new_x_position = NORMAL_PIT_COLLIDER_BASE_POSITION_X;
-			float num = m_bonus_system.NumBonusesUnlocked;
+			float counted_bonuses = m_bonus_system.NumBonusesUnlocked;
 			if (Utility.get_performance_level() == 3)
 			{
-				++num;
+				++counted_bonuses;
 			}
 			// Example: 3 bonuses on performance level 3 gives 0.08 - 0.012*4 = 0.032; with 7 or
 			// more counted bonuses the result clamps to 0.
-			new_x_position -= NORMAL_PIT_COLLIDER_POSITION_X_MULTIPLIER * num;
+			new_x_position -= NORMAL_PIT_COLLIDER_POSITION_X_MULTIPLIER * counted_bonuses;
 
 			new_x_position = Mathf.Clamp(new_x_position, 0.0f, NORMAL_PIT_COLLIDER_MAX_POSITION_X);
 
