@@ -38,8 +38,8 @@ public class PulsateBehavior : MonoBehaviour
 		{
 			// A triangle wave that is 1 at the start and end of each interval and 0 midway. With
 			// interval 1.75 and time 0.875, the result is 0, giving the minimum height.
-			float num = Mathf.Abs((Time.time % m_pulse_interval / m_pulse_interval - 0.5f) * 2f);
-			TransformUtil.set_y_pos(m_transform, m_min_amplitude + (m_max_amplitude - m_min_amplitude) * num);
+			float pulse_factor = Mathf.Abs((Time.time % m_pulse_interval / m_pulse_interval - 0.5f) * 2f);
+			TransformUtil.set_y_pos(m_transform, m_min_amplitude + (m_max_amplitude - m_min_amplitude) * pulse_factor);
 		}
 	}
 }
