@@ -22,11 +22,11 @@ public class PuzzleBoardScaleHeight : MonoBehaviour
 		float scale_factor = screen_ratio / m_base_aspect_ratio;
 		// Rounded to whole pixels before it is halved and the banner height is taken off.
 		float adjust_screen_y = Mathf.RoundToInt(m_base_height * scale_factor);
-		float tmp_height = adjust_screen_y * 0.5f - m_banner_height + m_bg_offset_y;
-		float tmp_height2 = m_bg_height * 0.5f;
+		float available_half_height = adjust_screen_y * 0.5f - m_banner_height + m_bg_offset_y;
+		float half_bg_height = m_bg_height * 0.5f;
 		// Compares the half-height that is available with half of the background's height. The x
 		// and z scales are left unchanged.
-		float fin_scale = tmp_height / tmp_height2;
+		float fin_scale = available_half_height / half_bg_height;
 
 		Transform tmp_trans = transform;
 		Vector3 scale_vec = tmp_trans.localScale;
