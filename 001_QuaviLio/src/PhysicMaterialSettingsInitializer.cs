@@ -35,13 +35,13 @@ public class PhysicMaterialSettingsInitializer : MonoBehaviourSingleton<PhysicMa
 			}
 			// Gathers every distribution named by any entry so the set as a whole can be checked
 			// for overlaps or gaps by Config.
-			List<Config.DistributionType> list = new List<Config.DistributionType>();
+			List<Config.DistributionType> affected_distributions = new List<Config.DistributionType>();
 			ConfigDistributionPhysicMaterialSetting[] settings_for_distributions = m_settings_for_distributions;
-			foreach (ConfigDistributionPhysicMaterialSetting configDistributionPhysicMaterialSetting in settings_for_distributions)
+			foreach (ConfigDistributionPhysicMaterialSetting setting in settings_for_distributions)
 			{
-				list.AddRange(configDistributionPhysicMaterialSetting.AffectedDistributions);
+				affected_distributions.AddRange(setting.AffectedDistributions);
 			}
-			if (!Config.validity_check_distribution(list))
+			if (!Config.validity_check_distribution(affected_distributions))
 			{
 				Debug.LogError("list_of_types failed validity checks for " + m_physic_material.name);
 			}
@@ -53,14 +53,14 @@ public class PhysicMaterialSettingsInitializer : MonoBehaviourSingleton<PhysicMa
 		/// </summary>
 		public void apply_setting(Config.DistributionType distribution)
 		{
-			ConfigDistributionPhysicMaterialSetting configDistributionPhysicMaterialSetting = get_setting_from_distribution_type(m_settings_for_distributions, distribution);
-			if (configDistributionPhysicMaterialSetting != null)
+			ConfigDistributionPhysicMaterialSetting setting = get_setting_from_distribution_type(m_settings_for_distributions, distribution);
+			if (setting != null)
 			{
-				m_physic_material.dynamicFriction = configDistributionPhysicMaterialSetting.Data.DynamicFriction;
-				m_physic_material.staticFriction = configDistributionPhysicMaterialSetting.Data.StaticFriction;
-				m_physic_material.bounciness = configDistributionPhysicMaterialSetting.Data.Bounciness;
-				m_physic_material.frictionCombine = configDistributionPhysicMaterialSetting.Data.FrictionCombine;
-				m_physic_material.bounceCombine = configDistributionPhysicMaterialSetting.Data.BounceCombine;
+				m_physic_material.dynamicFriction = setting.Data.DynamicFriction;
+				m_physic_material.staticFriction = setting.Data.StaticFriction;
+				m_physic_material.bounciness = setting.Data.Bounciness;
+				m_physic_material.frictionCombine = setting.Data.FrictionCombine;
+				m_physic_material.bounceCombine = setting.Data.BounceCombine;
 			}
 		}
 
