@@ -39,10 +39,10 @@ public class RegenManagerUI : MonoBehaviourSingleton<RegenManagerUI>
 		PlayerResource.on_player_resource_changed_event += on_player_resource_changed_listener;
 		RegenManager.on_regen_timer_update_event += update_regen_timer;
 		DialogManager.on_dialog_opened_event += on_dialog_opened_listener;
-		TimedBoostOfflineRegen timedBoostOfflineRegen = (TimedBoostOfflineRegen)BoostManager.get_timed_boost(BoostType.TimedBoostOfflineRegen);
-		if ((UnityEngine.Object)timedBoostOfflineRegen != (UnityEngine.Object)null)
+		TimedBoostOfflineRegen offline_regen_boost = (TimedBoostOfflineRegen)BoostManager.get_timed_boost(BoostType.TimedBoostOfflineRegen);
+		if ((UnityEngine.Object)offline_regen_boost != (UnityEngine.Object)null)
 		{
-			timedBoostOfflineRegen.on_boost_active_changed_event += on_boost_active_changed_listener;
+			offline_regen_boost.on_boost_active_changed_event += on_boost_active_changed_listener;
 		}
 		update_offline_time_to_regen_info();
 		StopwatchHelper.Stop(string.Empty);
@@ -86,8 +86,8 @@ public class RegenManagerUI : MonoBehaviourSingleton<RegenManagerUI>
 			return;
 		}
 		int regened_coins = 0;
-		DateTime dateTime = MonoBehaviourSingleton<RegenManager>.Instance.time_to_max_regen_offline(out regened_coins);
-		m_expected_regen_time_text.set_value("You will have\n" + (MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(PlayerResourceType.PrimaryCurrency) + regened_coins) + " Coins\nat " + dateTime.ToString("h:mm tt"));
+		DateTime max_regen_time = MonoBehaviourSingleton<RegenManager>.Instance.time_to_max_regen_offline(out regened_coins);
+		m_expected_regen_time_text.set_value("You will have\n" + (MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(PlayerResourceType.PrimaryCurrency) + regened_coins) + " Coins\nat " + max_regen_time.ToString("h:mm tt"));
 	}
 
 	/// <summary>
