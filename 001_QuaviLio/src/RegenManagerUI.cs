@@ -40,7 +40,7 @@ public class RegenManagerUI : MonoBehaviourSingleton<RegenManagerUI>
 		RegenManager.on_regen_timer_update_event += update_regen_timer;
 		DialogManager.on_dialog_opened_event += on_dialog_opened_listener;
 		TimedBoostOfflineRegen offline_regen_boost = (TimedBoostOfflineRegen)BoostManager.get_timed_boost(BoostType.TimedBoostOfflineRegen);
-		if ((UnityEngine.Object)offline_regen_boost != (UnityEngine.Object)null)
+		if (offline_regen_boost != null)
 		{
 			offline_regen_boost.on_boost_active_changed_event += on_boost_active_changed_listener;
 		}
