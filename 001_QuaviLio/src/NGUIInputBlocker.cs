@@ -20,7 +20,7 @@ public class NGUIInputBlocker : MonoBehaviour
     #region engine functions
     void Awake()
     {
-        if (s_instance == (UnityEngine.Object)null) {
+        if (s_instance == null) {
             s_instance = this;
         } else {
             return;
@@ -36,7 +36,7 @@ public class NGUIInputBlocker : MonoBehaviour
 
     void Update()
     {
-        if (m_collider != (UnityEngine.Object)null) {
+        if (m_collider != null) {
             // The blocker collider is on only while NGUI hovers an object on the UI layer. While
             // it is on, accelerometer shake is off so touches on menus don't shake the board.
             bool is_enabled = UICamera.hoveredObject && UICamera.hoveredObject.layer == NGUI_LAYER;
