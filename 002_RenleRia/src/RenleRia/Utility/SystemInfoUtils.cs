@@ -69,7 +69,7 @@ namespace RenleRia.Utility{
 			// Declared first so the delegate can remove itself inside its own body.
 			Action<string,object> finish_speed_test = null;
 			
-			finish_speed_test = delegate(string message,object arg2) {
+			finish_speed_test = delegate(string message,object speed) {
 				// The observer is removed on the first message, even when the message or argument
 				// type is rejected below. The notifier runs at most once.
 				KVOCentral.remove_observer(Manager.Instance.AttachedGameObject,SPEED_TEST_DONE,finish_speed_test);
@@ -79,11 +79,11 @@ namespace RenleRia.Utility{
 					DebugManager.log(LogLevel.LogError,"get_network_speed delegate called with a different message than expecting.");	
 					return;
 				}
-				if (arg2.GetType() != typeof(double)){
+				if (speed.GetType() != typeof(double)){
 					DebugManager.log(LogLevel.LogError,"Type of object passed in for get_network_speed delegate was not a double.");
 					return;
 				}
-				notifier((double) arg2);
+				notifier((double) speed);
 				return;
 			};
 				
