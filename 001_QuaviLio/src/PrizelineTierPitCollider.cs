@@ -25,7 +25,7 @@ public class PrizelineTierPitCollider : MonoBehaviour
 	}
 
 	// Whenever the Prize Bonus level changes, we want to update the collider to be positioned at the appropriate spot
-	private void on_prize_bonus_level_changed_listener(string arg1, int arg2, int arg3)
+	private void on_prize_bonus_level_changed_listener(string prize_line_identifier, int bonus_level_before, int bonus_level_now)
 	{
 		update_position();
 	}
