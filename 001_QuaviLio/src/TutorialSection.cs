@@ -312,13 +312,13 @@ public class TutorialSection : MonoBehaviour
         activate_tutorial_in_section();
     }
 
-    private void coin_collected_event_listener(Coin arg1, int arg2, bool arg3)
+    private void coin_collected_event_listener(Coin coin, int coins_earned, bool rescued_from_gutter)
     {
         CoinManager.on_coin_collected_event -= coin_collected_event_listener;
         activate_tutorial_in_section();
     }
 
-    private void prize_collected_event_listener(ItemCollectable arg1, int arg2, bool arg3)
+    private void prize_collected_event_listener(ItemCollectable prize, int xp_earned, bool rescued_from_gutter)
     {
         CollectionsManager.on_prize_collected_event -= prize_collected_event_listener;
         activate_tutorial_in_section();
