@@ -237,7 +237,7 @@ public static class CloudSaveHandler
 		{
 			CloudSaveHandler.s_forced_post_timer.reset();
 		}
-		GCCloudSaveManager.post_state("CloudSaveCoinDozer", text);
+		GCCloudSaveManager.post_state(SAVE_TYPE, text);
 	}
 
 	public static void fetch_new_cloud_data()
@@ -305,7 +305,7 @@ public static class CloudSaveHandler
 		IAPManager.on_purchase_successful_event += CloudSaveHandler.on_purchase_successful_listener;
 		// The heartbeat length comes from ABVariables.CLOUD_SAVE_AUTO_POST_HEARTBEAT, in seconds.
 		// HeartbeatTimeRemaining falls back to that value until this timer exists.
-		CloudSaveHandler.s_forced_post_timer = CyleBex.TimerManager.add_stopwatch_timer("CloudSaveHander.ForcePostTime", TimeSpan.FromSeconds((double)ABVariables.CLOUD_SAVE_AUTO_POST_HEARTBEAT.Value), default(TimeSpan), false, true, false);
+		CloudSaveHandler.s_forced_post_timer = CyleBex.TimerManager.add_stopwatch_timer(FORCED_SAVE_TIMER_IDENTIFIER, TimeSpan.FromSeconds((double)ABVariables.CLOUD_SAVE_AUTO_POST_HEARTBEAT.Value), default(TimeSpan), false, true, false);
 		StopwatchHelper.Stop(string.Empty);
 	}
 
@@ -352,30 +352,30 @@ public static class CloudSaveHandler
 	private static bool parse_data(string data)
 	{
 		CloudSaveHandler.clear_cloud_data();
-		byte[] data2 = null;
+		byte[] save_bytes = null;
 		try
 		{
-			data2 = Convert.FromBase64String(data);
+			save_bytes = Convert.FromBase64String(data);
 		}
 		catch (Exception)
 		{
 			return false;
 		}
-		if (data2 == null)
+		if (save_bytes == null)
 		{
 			return false;
 		}
-		if (data2.Length == 0)
+		if (save_bytes.Length == 0)
 		{
 			return false;
 		}
-		if (!SaveStateExporter.load_game_state_from_data(data2, out CloudSaveHandler.s_dictionary_int, out CloudSaveHandler.s_dictionary_float, out CloudSaveHandler.s_dictionary_double, out CloudSaveHandler.s_dictionary_string))
+		if (!SaveStateExporter.load_game_state_from_data(save_bytes, out CloudSaveHandler.s_dictionary_int, out CloudSaveHandler.s_dictionary_float, out CloudSaveHandler.s_dictionary_double, out CloudSaveHandler.s_dictionary_string))
 		{
 			CloudSaveHandler.clear_cloud_data();
 			return false;
 		}
-		double num;
-		if (!CloudSaveHandler.s_dictionary_double.TryGetValue("TimeManager::PlayTimeSeconds", out num))
+		double play_time_seconds;
+		if (!CloudSaveHandler.s_dictionary_double.TryGetValue("TimeManager::PlayTimeSeconds", out play_time_seconds))
 		{
 			CloudSaveHandler.clear_cloud_data();
 			return false;
@@ -384,7 +384,7 @@ public static class CloudSaveHandler
 		// A missing XP key reads as 0, which never blocks auto-post in the XP check.
 		CloudSaveHandler.CloudDataPlayerXP = (CloudSaveHandler.s_dictionary_int.ContainsKey(save_key) ? CloudSaveHandler.s_dictionary_int[save_key] : 0);
 		CloudSaveHandler.CloudDataVersion = ((!CloudSaveHandler.s_dictionary_float.ContainsKey("Main.AppVersion")) ? 0f : CloudSaveHandler.s_dictionary_float["Main.AppVersion"]);
-		CloudSaveHandler.CloudDataSecondsInGame = num;
+		CloudSaveHandler.CloudDataSecondsInGame = play_time_seconds;
 		// A save written by a newer app version is kept for display but rejected. It also turns
 		// auto-post off, so this older build cannot overwrite it.
 		if (CloudSaveHandler.CloudDataVersion > AppInfo.Instance.Version)
@@ -439,11 +439,11 @@ public static class CloudSaveHandler
 		{
 			return;
 		}
-		int count = GCCloudSaveManager.get_available_save_states("CloudSaveCoinDozer").Count;
+		int count = GCCloudSaveManager.get_available_save_states(SAVE_TYPE).Count;
 		CloudSaveHandler.IsHeaderUsable = (count > 0);
 		if (CloudSaveHandler.IsHeaderUsable)
 		{
-			GCCloudSaveManager.load_latest_save_state("CloudSaveCoinDozer");
+			GCCloudSaveManager.load_latest_save_state(SAVE_TYPE);
 		}
 		else
 		{
@@ -473,7 +473,7 @@ public static class CloudSaveHandler
 
 	public static void on_save_state_load_success_listener(CloudSaveInfo save_info, string data)
 	{
-		if (save_info.SaveType != "CloudSaveCoinDozer")
+		if (save_info.SaveType != SAVE_TYPE)
 		{
 			CloudSaveHandler.on_save_state_load_failed_listener("Save Type Invalid.");
 			return;

@@ -119,8 +119,8 @@ public class FTUESpawnManager : MonoBehaviourSingleton<FTUESpawnManager>
 		CollectionsManager.on_prize_spawned_event += on_prize_spawned_listener;
 		// Indices are restored from the save, so a player who has finished the script does not see
 		// it again. Relaunching resumes where they stopped.
-		m_next_prize_index = SaveSystemHelper.get_int("FTUESpawnManager.PrizeIndexKey", 0);
-		m_next_coin_index = SaveSystemHelper.get_int("FTUESpawnManager.CoinIndexKey", 0);
+		m_next_prize_index = SaveSystemHelper.get_int(FTUE_SPAWN_PRIZE_INDEX_SAVE_KEY, 0);
+		m_next_coin_index = SaveSystemHelper.get_int(FTUE_SPAWN_COIN_INDEX_SAVE_KEY, 0);
 		StopwatchHelper.Stop();
 	}
 
@@ -150,76 +150,75 @@ public class FTUESpawnManager : MonoBehaviourSingleton<FTUESpawnManager>
 	{
 		// Format: comma-separated "collection.item" pairs. For example, "c1.a,c2.b" gives two
 		// prizes.
-		string[] array = ABVariables.FTUE_PRIZE_SCRIPT.Value.Split(',');
-		List<ItemTypePrize> list = new List<ItemTypePrize>(array.Length);
-		string[] array2 = array;
-		foreach (string text in array2)
+		string[] entries = ABVariables.FTUE_PRIZE_SCRIPT.Value.Split(',');
+		List<ItemTypePrize> prizes = new List<ItemTypePrize>(entries.Length);
+		foreach (string entry in entries)
 		{
-			string[] array3 = text.Split('.');
-			if (array3.Length != 2)
+			string[] id_parts = entry.Split('.');
+			if (id_parts.Length != 2)
 			{
 				// Any malformed or unresolved entry discards the whole script (null), so no
 				// partial list is ever used.
 				return null;
 			}
-			Collection collection = MonoBehaviourSingleton<CollectionsManager>.Instance.find_collection_by_identifier(array3[0]);
+			Collection collection = MonoBehaviourSingleton<CollectionsManager>.Instance.find_collection_by_identifier(id_parts[0]);
 			if (collection == null)
 			{
 				return null;
 			}
-			GameObject prefab_by_item_id = collection.get_prefab_by_item_id(array3[1]);
-			if (prefab_by_item_id == null)
+			GameObject prize_prefab = collection.get_prefab_by_item_id(id_parts[1]);
+			if (prize_prefab == null)
 			{
 				return null;
 			}
-			ItemTypePrize component = prefab_by_item_id.GetComponent<ItemTypePrize>();
-			if (component == null)
+			ItemTypePrize prize = prize_prefab.GetComponent<ItemTypePrize>();
+			if (prize == null)
 			{
 				return null;
 			}
-			list.Add(component);
+			prizes.Add(prize);
 		}
-		return list;
+		return prizes;
 	}
 
 	private List<FTUECoinSpawn> get_coin_list()
 	{
-		List<FTUECoinSpawn> list = new List<FTUECoinSpawn>();
-		string[] array = ABVariables.FTUE_SPECIAL_COIN_SCRIPT.Value.Split(',');
+		List<FTUECoinSpawn> coin_spawns = new List<FTUECoinSpawn>();
+		string[] entries = ABVariables.FTUE_SPECIAL_COIN_SCRIPT.Value.Split(',');
 		// Entries come in triples of type, x and z. For example, "gold,0.1,-0.2" gives one coin at
 		// (0.1, 0, -0.2). A count not divisible by 3 rejects the whole script.
-		if (array.Length % 3 != 0)
+		if (entries.Length % 3 != 0)
 		{
 			return null;
 		}
-		for (int i = 0; i < array.Length; i += 3)
+		for (int i = 0; i < entries.Length; i += 3)
 		{
-			string type = array[i];
-			float result;
+			string type = entries[i];
+			float x;
 			// Coordinates are parsed with the invariant culture, so the script always uses a point
 			// as the decimal separator.
-			if (!float.TryParse(array[i + 1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
+			if (!float.TryParse(entries[i + 1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x))
 			{
 				return null;
 			}
-			float result2;
-			if (!float.TryParse(array[i + 2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result2))
+			float z;
+			if (!float.TryParse(entries[i + 2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out z))
 			{
 				return null;
 			}
-			GameObject coin_prefab_from_type = MachineProxy.CurrentMachine.get_coin_prefab_from_type(type);
-			if (coin_prefab_from_type == null)
+			GameObject coin_prefab = MachineProxy.CurrentMachine.get_coin_prefab_from_type(type);
+			if (coin_prefab == null)
 			{
 				return null;
 			}
-			Coin component = coin_prefab_from_type.GetComponent<Coin>();
-			if (component == null)
+			Coin coin = coin_prefab.GetComponent<Coin>();
+			if (coin == null)
 			{
 				return null;
 			}
-			list.Add(new FTUECoinSpawn(component, new Vector3(result, 0f, result2)));
+			coin_spawns.Add(new FTUECoinSpawn(coin, new Vector3(x, 0f, z)));
 		}
-		return list;
+		return coin_spawns;
 	}
 
 	public ItemTypePrize get_next_prize()
@@ -252,8 +251,8 @@ public class FTUESpawnManager : MonoBehaviourSingleton<FTUESpawnManager>
 	/// </summary>
 	private void save()
 	{
-		SaveSystemHelper.set_int("FTUESpawnManager.CoinIndexKey", m_next_coin_index);
-		SaveSystemHelper.set_int("FTUESpawnManager.PrizeIndexKey", m_next_prize_index);
+		SaveSystemHelper.set_int(FTUE_SPAWN_COIN_INDEX_SAVE_KEY, m_next_coin_index);
+		SaveSystemHelper.set_int(FTUE_SPAWN_PRIZE_INDEX_SAVE_KEY, m_next_prize_index);
 	}
 
 	private void on_before_save_listener()

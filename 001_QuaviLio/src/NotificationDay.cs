@@ -90,8 +90,8 @@ public class NotificationDay : Notification
 			Hashtable hashtable = new Hashtable();
 			// Round-trip format, so process_notification can parse it back with no loss of
 			// precision.
-			hashtable.Add("FireTime", FireTime.ToString("o"));
-			hashtable.Add("rewards_dozer_dollar", m_random_alert_variations[m_selected_alert_variation_index].m_does_reward_dozer_dollar);
+			hashtable.Add(PARAM_FIRE_TIME, FireTime.ToString("o"));
+			hashtable.Add(PARAM_REWARDS_DOZER_DOLLAR, m_random_alert_variations[m_selected_alert_variation_index].m_does_reward_dozer_dollar);
 			return hashtable;
 		}
 	}
@@ -148,26 +148,26 @@ public class NotificationDay : Notification
 		{
 			return;
 		}
-		bool flag = false;
-		if (custom_data["rewards_dozer_dollar"] is bool)
+		bool rewards_dozer_dollar = false;
+		if (custom_data[PARAM_REWARDS_DOZER_DOLLAR] is bool)
 		{
-			flag = (bool)custom_data["rewards_dozer_dollar"];
+			rewards_dozer_dollar = (bool)custom_data[PARAM_REWARDS_DOZER_DOLLAR];
 		}
-		string text = custom_data["FireTime"] as string;
-		if (string.IsNullOrEmpty(text))
+		string fire_time_text = custom_data[PARAM_FIRE_TIME] as string;
+		if (string.IsNullOrEmpty(fire_time_text))
 		{
 			return;
 		}
-		DateTime result;
-		if (!DateTime.TryParse(text, out result))
+		DateTime fire_time;
+		if (!DateTime.TryParse(fire_time_text, out fire_time))
 		{
 			return;
 		}
 		// Example: fired at 12:00 and opened at 12:45 gives 45 minutes, within the 60-minute
 		// window, so it pays; opened at 13:05 it does not.
-		TimeSpan timeSpan = DateTime.Now - result;
+		TimeSpan time_since_fire = DateTime.Now - fire_time;
 		// The base handling still runs whether or not a reward was granted.
-		if (timeSpan <= TIME_WITHIN_WHICH_TO_REWARD_DOZER_DOLLAR && flag)
+		if (time_since_fire <= TIME_WITHIN_WHICH_TO_REWARD_DOZER_DOLLAR && rewards_dozer_dollar)
 		{
 			MonoBehaviourSingleton<PlayerResourceManager>.Instance.add_amount(PlayerResourceType.PremiumCurrency, ABVariables.DOZER_DOLLAR_EARN_NOTIFICATIONS.Value, PlayerResourceChangeType.Notification, Name, MetricId);
 		}

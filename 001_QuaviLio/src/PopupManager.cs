@@ -36,7 +36,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 	/// Nesting count for disable_popups; popups come back only when every disable has been matched
 	/// by an enable, or on a forced enable.
 	/// </summary>
-	private int s_disable_counter;
+	private int m_disable_counter;
 
 	private Stack<GameObject>[] m_popup_stacks;
 
@@ -68,7 +68,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 			GameObject[] current_popups = m_current_popups;
 			foreach (GameObject gameObject in current_popups)
 			{
-				if ((UnityEngine.Object)gameObject != (UnityEngine.Object)null && gameObject.activeSelf)
+				if (gameObject != null && gameObject.activeSelf)
 				{
 					return true;
 				}
@@ -111,13 +111,13 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 	{
 		if (force_enable)
 		{
-			s_disable_counter = 0;
+			m_disable_counter = 0;
 		}
-		else if (s_disable_counter > 0)
+		else if (m_disable_counter > 0)
 		{
-			s_disable_counter--;
+			m_disable_counter--;
 		}
-		m_popups_enabled = (s_disable_counter == 0);
+		m_popups_enabled = (m_disable_counter == 0);
 	}
 
 	/// <summary>
@@ -126,8 +126,8 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 	/// </summary>
 	public void disable_popups()
 	{
-		s_disable_counter++;
-		if (s_disable_counter > 1)
+		m_disable_counter++;
+		if (m_disable_counter > 1)
 		{
 			return;
 		}
@@ -137,7 +137,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 			for (int i = 0; i < m_popup_location_data.Length; i++)
 			{
 				m_popup_stacks[i].Clear();
-				if ((UnityEngine.Object)m_current_popups[i] != (UnityEngine.Object)null)
+				if (m_current_popups[i] != null)
 				{
 					m_current_popups[i].SetActive(false);
 					m_current_popups[i] = null;
@@ -151,7 +151,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 	/// Returns the shown instance, or null when popups are disabled, the id is cooling down, the
 	/// prefab is missing, a higher-priority popup holds the spot, or the request was queued.
 	/// </summary>
-	public GameObject request_popup(bool override_current, PopupLocations location, string popup_id, string style = "Generic")
+	public GameObject request_popup(bool override_current, PopupLocations location, string popup_id, string style = GENERIC_STYLE)
 	{
 		if (!PopupsEnabled)
 		{
@@ -165,17 +165,17 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 			return null;
 		}
 		// Path example: style "Generic" and id "LevelUp" give "Popups/Generic/LevelUp".
-		string path = "Popups/" + style + "/" + popup_id;
-		GameObject gameObject = null;
+		string path = BASE_RESOURCE_ADDRESS + style + "/" + popup_id;
+		GameObject popup_prefab = null;
 		if (m_cached_popups.ContainsKey(popup_id))
 		{
-			gameObject = m_cached_popups[popup_id].gameObject;
+			popup_prefab = m_cached_popups[popup_id].gameObject;
 		}
 		else
 		{
-			gameObject = MonoBehaviourSingleton<ResourceManager>.Instance.load_prefab(path);
+			popup_prefab = MonoBehaviourSingleton<ResourceManager>.Instance.load_prefab(path);
 		}
-		if ((UnityEngine.Object)gameObject == (UnityEngine.Object)null)
+		if (popup_prefab == null)
 		{
 			return null;
 		}
@@ -185,15 +185,15 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 			{
 				continue;
 			}
-			Popup component = gameObject.GetComponent<Popup>();
+			Popup popup = popup_prefab.GetComponent<Popup>();
 			if (override_current)
 			{
-				if ((UnityEngine.Object)m_current_popups[i] != (UnityEngine.Object)null)
+				if (m_current_popups[i] != null)
 				{
-					Popup component2 = m_current_popups[i].GetComponent<Popup>();
+					Popup current_popup = m_current_popups[i].GetComponent<Popup>();
 					// On equal priority the new popup wins; only a strictly higher current
 					// priority keeps it.
-					if (component.OverridePriority < component2.OverridePriority)
+					if (popup.OverridePriority < current_popup.OverridePriority)
 					{
 						return null;
 					}
@@ -201,17 +201,17 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 				// Overriding drops everything queued at this location, not just the current popup.
 				m_popup_stacks[i].Clear();
 			}
-			if ((UnityEngine.Object)component != (UnityEngine.Object)null && component.CooldownTime > 0f)
+			if (popup != null && popup.CooldownTime > 0f)
 			{
 				// Cooldown starts when the request is accepted, including when it is only queued.
-				m_display_times[popup_id] = Time.time + component.CooldownTime;
+				m_display_times[popup_id] = Time.time + popup.CooldownTime;
 			}
-			if (override_current || (UnityEngine.Object)m_current_popups[i] == (UnityEngine.Object)null)
+			if (override_current || m_current_popups[i] == null)
 			{
-				return display_popup(location, gameObject);
+				return display_popup(location, popup_prefab);
 			}
 			// Queue is a stack, so the most recently queued popup shows next.
-			m_popup_stacks[i].Push(gameObject);
+			m_popup_stacks[i].Push(popup_prefab);
 			return null;
 		}
 		return null;
@@ -227,7 +227,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 		{
 			return null;
 		}
-		if ((UnityEngine.Object)popup == (UnityEngine.Object)null)
+		if (popup == null)
 		{
 			return null;
 		}
@@ -239,19 +239,19 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 			}
 			// Captures how far the outgoing popup's first playing animation had got so the
 			// incoming one can continue from the same time.
-			float num = 0f;
-			if ((UnityEngine.Object)m_current_popups[i] != (UnityEngine.Object)null)
+			float animation_time = 0f;
+			if (m_current_popups[i] != null)
 			{
-				Animation componentInChildren = m_current_popups[i].GetComponentInChildren<Animation>();
-				if ((UnityEngine.Object)componentInChildren != (UnityEngine.Object)null && componentInChildren.isPlaying)
+				Animation outgoing_animation = m_current_popups[i].GetComponentInChildren<Animation>();
+				if (outgoing_animation != null && outgoing_animation.isPlaying)
 				{
-					IEnumerator enumerator = componentInChildren.GetEnumerator();
+					IEnumerator enumerator = outgoing_animation.GetEnumerator();
 					try
 					{
 						if (enumerator.MoveNext())
 						{
-							AnimationState animationState = (AnimationState)enumerator.Current;
-							num = animationState.time;
+							AnimationState state = (AnimationState)enumerator.Current;
+							animation_time = state.time;
 						}
 					}
 					finally
@@ -264,15 +264,15 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 					}
 				}
 			}
-			if ((UnityEngine.Object)m_current_popups[i] != (UnityEngine.Object)null)
+			if (m_current_popups[i] != null)
 			{
 				m_current_popups[i].SetActive(false);
 			}
 			string popupId = popup.GetComponent<Popup>().PopupId;
 			if (!m_cached_popups.ContainsKey(popupId))
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(popup);
-				m_cached_popups[popupId] = gameObject.GetComponent<Popup>();
+				GameObject popup_instance = UnityEngine.Object.Instantiate(popup);
+				m_cached_popups[popupId] = popup_instance.GetComponent<Popup>();
 			}
 			m_current_popups[i] = m_cached_popups[popupId].gameObject;
 			m_current_popups[i].SetActive(true);
@@ -286,16 +286,16 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 			m_current_popups[i].transform.localScale = localScale;
 			if (!component.AlwaysAnimateFromBeginning)
 			{
-				Animation componentInChildren2 = m_current_popups[i].GetComponentInChildren<Animation>();
-				if ((UnityEngine.Object)componentInChildren2 != (UnityEngine.Object)null)
+				Animation incoming_animation = m_current_popups[i].GetComponentInChildren<Animation>();
+				if (incoming_animation != null)
 				{
-					IEnumerator enumerator2 = componentInChildren2.GetEnumerator();
+					IEnumerator enumerator2 = incoming_animation.GetEnumerator();
 					try
 					{
 						while (enumerator2.MoveNext())
 						{
-							AnimationState animationState2 = (AnimationState)enumerator2.Current;
-							animationState2.time = num;
+							AnimationState state = (AnimationState)enumerator2.Current;
+							state.time = animation_time;
 						}
 					}
 					finally
@@ -308,7 +308,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 					}
 				}
 			}
-			if ((UnityEngine.Object)component != (UnityEngine.Object)null)
+			if (component != null)
 			{
 				// A cached instance is shown many times, so earlier subscriptions are removed before
 				// they are added again on every display.
@@ -338,7 +338,7 @@ public class PopupManager : MonoBehaviourSingleton<PopupManager>
 	{
 		for (int i = 0; i < m_popup_location_data.Length; i++)
 		{
-			if ((UnityEngine.Object)m_current_popups[i] != (UnityEngine.Object)null)
+			if (m_current_popups[i] != null)
 			{
 				Popup component = m_current_popups[i].GetComponent<Popup>();
 				if (component.PopupId == popup_id)
