@@ -100,7 +100,7 @@ public class DailyQuestManager : MonoBehaviourSingleton<DailyQuestManager>, ICal
             }
 
             // All three quests count as complete only when the stored count equals exactly 3.
-            return m_num_quests_completed.get_value() == 3;
+            return m_num_quests_completed.get_value() == QUEST_COUNT;
         }
     }
 
@@ -746,7 +746,7 @@ public class DailyQuestManager : MonoBehaviourSingleton<DailyQuestManager>, ICal
     public void update_quest_values()
     {
         m_quest_tokens.set_value(MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(PlayerResourceType.QuestTokens));
-        for (int x = 0; x < 3; x++)
+        for (int x = 0; x < QUEST_COUNT; x++)
         {
             update_quest_values(x);
             this.m_quest_description[x].set_value(m_current_quests[x].Description);
@@ -767,7 +767,7 @@ public class DailyQuestManager : MonoBehaviourSingleton<DailyQuestManager>, ICal
         m_finish_now_cost[index].set_value(m_quest_tokens.get_value() > 0 ? "Free!" : (quest?.FinishCost).ToString());
 
         int num_quests_completed = 0;
-        for (int x = 0; x < 3; x++)
+        for (int x = 0; x < QUEST_COUNT; x++)
         {
             if (m_current_quests[x].IsComplete)
             {
@@ -778,7 +778,7 @@ public class DailyQuestManager : MonoBehaviourSingleton<DailyQuestManager>, ICal
         // Rewards are generated only once: on the change from fewer than 3 completed quests to 3,
         // and only if none are held yet. The count is stored after this check so the test sees the
         // old value.
-        if (m_num_quests_completed.get_value() < 3 && num_quests_completed == 3 && !AreRewardsGenerated)
+        if (m_num_quests_completed.get_value() < QUEST_COUNT && num_quests_completed == QUEST_COUNT && !AreRewardsGenerated)
         {
             MonoBehaviourSingleton<RewardedChestManager>.Instance.generate_rewards(RewardedChestSource.DailyQuest, REWARD_TIER_KEY + this.ActiveTier.ToString(), false);
         }
