@@ -640,7 +640,7 @@ public class ScratchOffManager : MonoBehaviourSingleton<ScratchOffManager>, ICal
 		// The first three values always go to the three fields the player reveals, in tap order,
 		// whichever fields are tapped. The total counts each of them twice under double points.
 		// Each value list must therefore hold at least three entries.
-		for (int index = 0; index < 3; index++)
+		for (int index = 0; index < FIELD_REVEAL_LIMIT; index++)
 		{
 			values = values + field_values[index] + " ";
 			m_current_point_values_queue.Enqueue(field_values[index]);
@@ -650,7 +650,7 @@ public class ScratchOffManager : MonoBehaviourSingleton<ScratchOffManager>, ICal
 		// The remaining values are queued in a random order for the fields left unrevealed. There
 		// must be at least as many of them as unrevealed fields, or end_game_sequence dequeues
 		// from an empty queue.
-		field_values.RemoveRange(0, 3);
+		field_values.RemoveRange(0, FIELD_REVEAL_LIMIT);
 		int i = field_values.Count;
 
 		while (i > 0)
