@@ -43,8 +43,8 @@ public class CoinEffectSilverBurst : Singleton<CoinEffectSilverBurst>
 		for (int i = 0; (long)i < (long)m_bonus_system.SilverBurst.Value; i++)
 		{
 			GameObject silver_coin_prefab = MachineProxy.CurrentMachine.get_coin_prefab_from_type("Silver", null);
-			CoinConverter.convert_random_coin_to_specific_special(silver_coin_prefab, i < 3, Coin.CoinSpawnType.BurstEffect);
-			yield return new WaitForSeconds(0.2f);
+			CoinConverter.convert_random_coin_to_specific_special(silver_coin_prefab, i < NUM_OF_SPARKLE_SILVER_COINS_FROM_LEVEL_BONUS, Coin.CoinSpawnType.BurstEffect);
+			yield return new WaitForSeconds(TIME_BETWEEN_SILVER_COIN_SPAWNS_FROM_SILVER_BURST);
 		}
 		// Dequeues the oldest name, not this run's own; with equal burst lengths runs finish in
 		// start order, so the queue keeps matching the running coroutines.
