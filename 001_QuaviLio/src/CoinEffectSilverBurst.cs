@@ -40,7 +40,7 @@ public class CoinEffectSilverBurst : Singleton<CoinEffectSilverBurst>
 	/// </summary>
 	private IEnumerator silver_burst_spawn_coroutine()
 	{
-		for (int i = 0; (long)i < (long)m_bonus_system.SilverBurst.Value; i++)
+		for (int i = 0; i < m_bonus_system.SilverBurst.Value; i++)
 		{
 			GameObject silver_coin_prefab = MachineProxy.CurrentMachine.get_coin_prefab_from_type("Silver", null);
 			CoinConverter.convert_random_coin_to_specific_special(silver_coin_prefab, i < NUM_OF_SPARKLE_SILVER_COINS_FROM_LEVEL_BONUS, Coin.CoinSpawnType.BurstEffect);
