@@ -14,7 +14,7 @@ public class ProgressionUI : MonoBehaviourSingleton<ProgressionUI>
 	/// </summary>
 	public void on_level_change_listener(int current_level, int previous_level)
 	{
-		MonoBehaviourSingleton<PopupManager>.Instance.request_popup(override_current: false, PopupManager.PopupLocations.Center, "LevelUp");
+		MonoBehaviourSingleton<PopupManager>.Instance.request_popup(override_current: false, PopupManager.PopupLocations.Center, LEVEL_UP_POPUP);
 	}
 
 	private void Awake()
