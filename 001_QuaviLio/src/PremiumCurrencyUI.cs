@@ -130,7 +130,7 @@ public class PremiumCurrencyUI : MonoBehaviourSingleton<PremiumCurrencyUI>
 		}
 		if (!string.IsNullOrEmpty(text))
 		{
-			StatusMessage.show_message(text, 5f, false, false);
+			StatusMessage.show_message(text, CURRENCY_ADDED_MESSAGE_DURATION, false, false);
 			MonoBehaviourSingleton<Sound>.Instance.play_sfx(Sound.SoundFX.Sell, 0f, 1f, false, false, 1f);
 		}
 		MonoBehaviourSingleton<Sound>.Instance.play_sfx(Sound.SoundFX.PrizeReceived, 0f, 1f, false, false, 1f);
