@@ -91,23 +91,23 @@ public class Clock
 		{
 			return;
 		}
-		SaveSystemHelper.set_float(m_save_key_base + "_TIME", TimeInSeconds);
-		SaveSystemHelper.set_float(m_save_key_base + "_MIN", DeltaTimeMinClamp);
-		SaveSystemHelper.set_float(m_save_key_base + "_MAX", DeltaTimeMaxClamp);
-		SaveSystemHelper.set_float(m_save_key_base + "_SCALE", TimeScale);
-		SaveSystemHelper.set_int(m_save_key_base + "_PAUSED", IsPaused ? 1 : 0);
+		SaveSystemHelper.set_float(m_save_key_base + TIME_SAVE_KEY_SUFFIX, TimeInSeconds);
+		SaveSystemHelper.set_float(m_save_key_base + MIN_CLAMP_SAVE_KEY_SUFFIX, DeltaTimeMinClamp);
+		SaveSystemHelper.set_float(m_save_key_base + MAX_CLAMP_SAVE_KEY_SUFFIX, DeltaTimeMaxClamp);
+		SaveSystemHelper.set_float(m_save_key_base + TIME_SCALE_SAVE_KEY_SUFFIX, TimeScale);
+		SaveSystemHelper.set_int(m_save_key_base + PAUSED_SAVE_KEY_SUFFIX, IsPaused ? 1 : 0);
 	}
 
 	public void load()
 	{
 		if (!string.IsNullOrEmpty(m_save_key_base))
 		{
-			TimeInSeconds = SaveSystemHelper.get_float(m_save_key_base + "_TIME", 0f);
-			DeltaTimeMinClamp = SaveSystemHelper.get_float(m_save_key_base + "_MIN", 0f);
+			TimeInSeconds = SaveSystemHelper.get_float(m_save_key_base + TIME_SAVE_KEY_SUFFIX, 0f);
+			DeltaTimeMinClamp = SaveSystemHelper.get_float(m_save_key_base + MIN_CLAMP_SAVE_KEY_SUFFIX, 0f);
 			// With no saved value, the maximum clamp falls back to 1 second.
-			DeltaTimeMaxClamp = SaveSystemHelper.get_float(m_save_key_base + "_MAX", 1f);
-			TimeScale = SaveSystemHelper.get_float(m_save_key_base + "_SCALE", 1f);
-			IsPaused = SaveSystemHelper.get_int(m_save_key_base + "_PAUSED", 0) == 1;
+			DeltaTimeMaxClamp = SaveSystemHelper.get_float(m_save_key_base + MAX_CLAMP_SAVE_KEY_SUFFIX, 1f);
+			TimeScale = SaveSystemHelper.get_float(m_save_key_base + TIME_SCALE_SAVE_KEY_SUFFIX, 1f);
+			IsPaused = SaveSystemHelper.get_int(m_save_key_base + PAUSED_SAVE_KEY_SUFFIX, 0) == 1;
 		}
 	}
 
