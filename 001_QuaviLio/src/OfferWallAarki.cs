@@ -34,12 +34,12 @@ public class OfferWallAarki : IOfferWall
 
     void IOfferWall.restore_point_data()
     {
-        s_aarki_balance = PlayerPrefs.GetInt("AARKI_BALANCE");
+        s_aarki_balance = PlayerPrefs.GetInt(AARKI_BALANCE_SAVE_KEY);
     }
 
     void IOfferWall.save_point_data()
     {
-        PlayerPrefs.SetInt("AARKI_BALANCE", s_aarki_balance);
+        PlayerPrefs.SetInt(AARKI_BALANCE_SAVE_KEY, s_aarki_balance);
     }
 
     void IOfferWall.action_complete(string action_id)
