@@ -316,7 +316,7 @@ public class DialogWelcomeBack : MonoBehaviour,
     StopwatchHelper.Start(string.Empty);
     // New players are marked as having seen the new menu, so that content is not shown to them.
     if (StateScript.IsNewPlayer)
-      SaveSystemHelper.save_bool("WelcomeBack.HasShownNewMenu", true);
+      SaveSystemHelper.save_bool(WELCOME_BACK_HAS_SHOWN_NEW_MENU_SAVE_KEY, true);
     StopwatchHelper.Stop(string.Empty);
   }
 
