@@ -34,22 +34,22 @@ public class RichTextFormat : IFormatProvider, ICustomFormatter
 		{
 			return string.Format("{0}", arg);
 		}
-		if (format.StartsWith("C="))
+		if (format.StartsWith(COLOR_CODE))
 		{
-			format = format.Substring("C=".Length);
+			format = format.Substring(COLOR_CODE.Length);
 			// The prefix is already stripped, so a length above 9 means a '#' plus more than 8 hex
 			// digits. For example, #FF00FF00 has length 9 and is allowed.
 			if (format.StartsWith("#") && format.Length > 9)
 			{
-				throw new FormatException($"'{"C=" + format}' can have no more than 8 hex digits.");
+				throw new FormatException($"'{COLOR_CODE + format}' can have no more than 8 hex digits.");
 			}
 			return string.Format("<color={0}>{1}</color>", format, arg);
 		}
-		if (format == "B")
+		if (format == BOLD_CODE)
 		{
 			return string.Format("<b>{0}</b>", arg);
 		}
-		if (format == "I")
+		if (format == ITALICS_CODE)
 		{
 			return string.Format("<i>{0}</i>", arg);
 		}
