@@ -49,7 +49,7 @@ public static class DebugMenuOptionsGameSystems
 	{
 		DebugMenuFunction menu = new DebugMenuFunction(coin_economy_menu);
 		menu.insert(string.Format("Coin Value: {0}", Coin.BasicCoinValue));
-		menu.insert("-----");
+		menu.insert(SEPARATOR);
 		menu.insert("Set Value: 1", () => Coin.BasicCoinValue = 1);
 		menu.insert("Set Value: 2", () => Coin.BasicCoinValue = 2);
 		menu.insert("Set Value: 3", () => Coin.BasicCoinValue = 3);
@@ -416,7 +416,7 @@ public static class DebugMenuOptionsGameSystems
             return;
         }
 
-        menu.insert("-----");
+        menu.insert(SEPARATOR);
 
         menu.insert("Skip FTUE Score values", () => { });
         menu.insert("Skip FTUE Chest Rewards", () => { });
@@ -1042,7 +1042,7 @@ public static class DebugMenuOptionsGameSystems
         menu.insert("MaxEntries: " + sweepstake.MaxEntries);
         if (use_server)
         {
-            menu.insert("-----");
+            menu.insert(SEPARATOR);
             // This uses the first available-entry award size, or 10 when the list is null or
             // empty.
             int entries_to_award = sweepstake.AvailableEntries != null && sweepstake.AvailableEntries.Count > 0 ? sweepstake.AvailableEntries[0].NumEntriesAwarded : 10;
