@@ -47,8 +47,8 @@ namespace RenleRia.Leaderboards
 		private const string UPDATE_BOARD_INTERVAL = "Leader.BoardUpdateInterval";
 
 		/// <summary>
-		/// Success flags the server may send as strings; only SUCCESS_FALSE is compared when
-		/// handling put acknowledgements.
+		/// Success flags the server may send as strings; only SUCCESS_FALSE is compared, when
+		/// handling fetched scores and put acknowledgements.
 		/// </summary>
 		private const string SUCCESS_TRUE = "1";
 		private const string SUCCESS_FALSE = "0";
@@ -619,7 +619,7 @@ namespace RenleRia.Leaderboards
 					string success = user_score [ SUCCESS_KEY ].ToString ( ).ToLower ( );
 					// Compared in lower case, so "False", "false" and "0" all mark a user as not
 					// found on the server.
-					if ( success == "false" || success == "0" )
+					if ( success == "false" || success == SUCCESS_FALSE )
 					{
 						DebugManager.log ( LogLevel.LogDebug, "Success is false for user:" + user_id + " type:" + user_type );
 						continue;
