@@ -170,9 +170,9 @@ public class CollectionInfoWidget : MonoBehaviour, ICallbackProvider, INamedValu
         m_prizeline_spawn_video_decoy_cost = NamedValueRegistry.Root.set_int("CollectionInfoWidgetUI.PrizelineSpawnVideoDecoyCost", 0);
         m_can_afford_prizeline_spawn = NamedValueRegistry.Root.set_bool("CollectionInfoWidgetUI.CanAffordPrizelineSpawn", false);
 
-        m_prize_trinket = NamedValueRegistry.Root.set_object("CollectionInfoWidgetUI.PrizeTrinket", (GameObject)null);
-        m_prize_spawn_offer_1 = NamedValueRegistry.Root.set_object("CollectionInfoWidgetUI.PrizeSpawnOffer1", (GameObject)null);
-        m_prize_spawn_offer_2 = NamedValueRegistry.Root.set_object("CollectionInfoWidgetUI.PrizeSpawnOffer2", (GameObject)null);
+        m_prize_trinket = NamedValueRegistry.Root.set_object("CollectionInfoWidgetUI.PrizeTrinket", null);
+        m_prize_spawn_offer_1 = NamedValueRegistry.Root.set_object("CollectionInfoWidgetUI.PrizeSpawnOffer1", null);
+        m_prize_spawn_offer_2 = NamedValueRegistry.Root.set_object("CollectionInfoWidgetUI.PrizeSpawnOffer2", null);
     }
 
     // Use this for initialization
