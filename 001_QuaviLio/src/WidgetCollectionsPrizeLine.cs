@@ -206,7 +206,7 @@ public class WidgetCollectionsPrizeLine : WidgetScrollable, ICallbackProvider, I
 			m_prize_counts[j] = NamedValueRegistry.Root.set_int(prefix + "PrizeCount" + j,0);
 			m_prizes_needed[j] = NamedValueRegistry.Root.set_int(prefix + "PrizesNeeded" + j,0);
 			m_prize_rarity[j] = NamedValueRegistry.Root.set_int(prefix + "PrizeRarity" + j,0);
-			m_prize_objects[j] = NamedValueRegistry.Root.set_object(prefix + "PrizeObject" + j, (GameObject)null);
+			m_prize_objects[j] = NamedValueRegistry.Root.set_object(prefix + "PrizeObject" + j, null);
 			m_prize_reqs_met[j] = NamedValueRegistry.Root.set_bool(prefix + "PrizeReqsMet" + j,false);
 		}
 		m_current_selection = NamedValueRegistry.Root.set_int(prefix + "CurrentSelection", 0);
