@@ -366,9 +366,9 @@ public class SeasonalContentManager : EventContentManager, ICallbackProvider, IN
 
         m_show_pre_loaded_event         = NamedValueRegistry.Root.set_bool("Seasonalcontent.ShowPreloadedEvent", false);
         m_objective_screen_title        = NamedValueRegistry.Root.set_string("SeasonalContent.ObjectiveScreenTitle", "Seasonal Prizes");
-        m_seasonal_atlas                = NamedValueRegistry.Root.set_object("SeasonalContent.SeasonalAtlas", (GameObject)null);
+        m_seasonal_atlas                = NamedValueRegistry.Root.set_object("SeasonalContent.SeasonalAtlas", null);
         m_seasonal_prize_sprite_name    = NamedValueRegistry.Root.set_string("SeasonalContent.SeasonalPrizeSprite", string.Empty);
-        m_seasonal_prize_object         = NamedValueRegistry.Root.set_object("SeasonalContent.SeasonalPrizeObject", (GameObject)null);
+        m_seasonal_prize_object         = NamedValueRegistry.Root.set_object("SeasonalContent.SeasonalPrizeObject", null);
         m_seasonal_coin_sprite_name     = NamedValueRegistry.Root.set_string("SeasonalContent.SeasonalCoinSprite", string.Empty);
         m_seasonal_prize_name           = NamedValueRegistry.Root.set_string("SeasonalContent.SeasonalPrizeName", string.Empty);
         m_seasonal_holiday_name         = NamedValueRegistry.Root.set_string("SeasonalContent.SeasonalHolidayName", string.Empty);
