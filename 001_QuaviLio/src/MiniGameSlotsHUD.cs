@@ -47,7 +47,7 @@ public class MiniGameSlotsHUD : MonoBehaviour, ICallbackRegistry
         if (m_reward_icons.Length == 0) {
         } else {
             for (int i = 0; i < m_reward_icons.Length; i++) {
-                if (m_reward_icons[i].m_reward_icon_gameobject == (GameObject)null) {
+                if (m_reward_icons[i].m_reward_icon_gameobject == null) {
                 }
             }
         }
