@@ -21,7 +21,7 @@ public class OnClickOpenDialog : OnClickBase, IDialogCallbacks {
 	[System.Diagnostics.Conditional("UNITY_EDITOR")]
 	private void validity_checks()
 	{
-		if (m_dialog_prefab == (GameObject)null) {
+		if (m_dialog_prefab == null) {
 			if (m_on_click_resource_id == null || !m_on_click_resource_id.IsValid) {
 				if (m_parameter == DialogParamType.Invalid) {
 					Debug.LogError("Either m_dialog_prefab, m_on_click_resource_id, or m_parameter needs to be set up!", this);
@@ -34,7 +34,7 @@ public class OnClickOpenDialog : OnClickBase, IDialogCallbacks {
 	#region public functions
 	public void OnClick()
 	{
-		if (m_dialog_prefab != (GameObject)null) {
+		if (m_dialog_prefab != null) {
 			MonoBehaviourSingleton<DialogManager>.Instance.open_from_prefab(m_dialog_prefab, m_cached_param_list);
 		} else if (m_on_click_resource_id != null && m_on_click_resource_id.IsValid) {
 			MonoBehaviourSingleton<DialogManager>.Instance.open_from_id(m_on_click_resource_id, m_cached_param_list);
@@ -49,7 +49,7 @@ public class OnClickOpenDialog : OnClickBase, IDialogCallbacks {
 		// Cache out the parameters
 		m_cached_param_list = new Dictionary<DialogParamType, object>(param_list);
 
-		if (m_dialog_prefab == (GameObject)null) {
+		if (m_dialog_prefab == null) {
 			if (m_on_click_resource_id == null || !m_on_click_resource_id.IsValid) {
 				if (param_list.TryGetValue(m_parameter, out param_object)) {
 					if (param_object is GameObject) {
