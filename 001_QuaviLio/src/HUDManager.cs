@@ -176,7 +176,7 @@ public class HUDManager : MonoBehaviourSingleton<HUDManager>
 	//===========================================================================
 	private void on_post_machine_set_listener(Machine machine, string load_type)
 	{
-		// SM-2285: Moving this here instead. Since the loads for the buttons are staggered.
+		// Moving this here instead. Since the loads for the buttons are staggered.
 		MonoBehaviourSingleton<BonusItemSlideInButtonsManager>.Instance.load_bonus_buttons();
 		
 		ResourceLoader tap_here_indicator_loader = ResourceLoader.get_loader_from_id(m_tap_here_indicator_simple_resource_id);
