@@ -15,7 +15,7 @@ public class HUDJackpot : MonoBehaviour
         // layout, so nothing is registered when it is absent.
         GameObject current_hud_gameobject = m_hud_layout_loader.Loader.load();
         
-        // SM-2179: The HUD might not be available due to a conditional segment, so just return.
+        // The HUD might not be available due to a conditional segment, so just return.
         if (current_hud_gameobject == null)
             return;
         
