@@ -31,7 +31,7 @@ public class HUDVanilla : MonoBehaviour
         // stays null.
         m_current_hud = m_hud_layout_new_menu_and_dual_toast_loader.load();
         
-        // SM-2179: The HUD might not be available due to a conditional segment, so just return.
+        // The HUD might not be available due to a conditional segment, so just return.
         if (m_current_hud == null)
             return;
 
