@@ -124,7 +124,7 @@ public class AdMobScript : MonoBehaviour
     //destorying the ad and recreating it within quick time will lead to error 0 in AdMob
     //usually when the player quickly bounces on the main menu and exits
     //so wait a moment before you show it
-    //LAO-1735, you used to get this by flipping and the bug would cause a reinstall
+    //you used to get this by flipping and the bug would cause a reinstall
     private IEnumerator init_admob_coroutine()
     {
         // Guards against overlapping runs when connection events arrive close together.
