@@ -277,7 +277,10 @@ public class PuzzleBoardSet : MonoBehaviour {
     }
 
     /// <summary>
-    /// FB-55163: PLAT-4712 Board Set Failsafes
+    /// Board set failsafes for a save from before per-board spawn counters. Walking the boards that
+    /// have a spawn counter in order, it unlocks each whose feature prerequisites are met, until
+    /// it gives the old global counter to the first unlocked, incomplete one without a spawn timer
+    /// or reaches a board whose own counter is already saved.
     /// </summary>
     public void patch_save_data_after_load() {
         // At most one board receives the old global counter: the first eligible one in list order.
