@@ -408,8 +408,8 @@ public class Progression : MonoBehaviourSingleton<Progression>
     private int debug_calc_xp_to_reach_level_version_1(int level)
     {
         // This treats level 1 as 0 XP and level 2 as 40, then adds up to three linear steps of 60
-        // before applying the version 1 growth. The 2 below is level 2 (not VERSION_2), so the
-        // linear steps start with level 3 and the growth with level 6.
+        // before applying the version 1 growth. The 2 below is level 2, so the linear steps start
+        // with level 3 and the growth with level 6.
         int extra_levels_of_xp_to_add = Mathf.Max(0, Mathf.Min(level - 2, MAX_LEVEL_FOR_LINEAR_XP));
         int extra_levels_of_xp_factor = Mathf.Max(0, level - MAX_LEVEL_FOR_LINEAR_XP - 2);
 
