@@ -234,36 +234,36 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 		JackpotSlotMachineIcon.WeightType = JackpotSlotMachineWeightType.FreeSpinsSequence;
 		// Only queued results typed FreeSpins are consumed here. Ordinary queued spins are left
 		// for spin().
-		int num = this.m_queued_spins.FindIndex((JackpotSlotMachineResult x) => x.ResultType == JackpotSlotMachineResultType.FreeSpins);
+		int queued_spin_index = this.m_queued_spins.FindIndex((JackpotSlotMachineResult x) => x.ResultType == JackpotSlotMachineResultType.FreeSpins);
 		this.FinalIcons = null;
-		bool flag;
-		if (winning_payout == null && num >= 0) {
-			winning_payout = this.get_payout(this.m_queued_spins[num].Icons);
-			this.FinalIcons = this.m_queued_spins[num].Icons;
-			flag = (winning_payout != null);
-			this.m_queued_spins.RemoveAt(num);
+		bool is_win;
+		if (winning_payout == null && queued_spin_index >= 0) {
+			winning_payout = this.get_payout(this.m_queued_spins[queued_spin_index].Icons);
+			this.FinalIcons = this.m_queued_spins[queued_spin_index].Icons;
+			is_win = (winning_payout != null);
+			this.m_queued_spins.RemoveAt(queued_spin_index);
 		} else {
 			// With no explicit payout, the outcome uses the calibrated chance rather than the
 			// desired chance. This keeps the observed rate near its target.
-			flag = ((!(winning_payout != null)) ? GameHelper.chance_check(this.LastWinPercentageCalibration, string.Empty) : true);
+			is_win = ((!(winning_payout != null)) ? GameHelper.chance_check(this.LastWinPercentageCalibration, string.Empty) : true);
 		}
-		JackpotSlotMachine.EndTypeData random_weighted_entry = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachine.EndTypeData>(this.m_spin_end_type_weights);
-		if (flag) {
+		JackpotSlotMachine.EndTypeData end_type_data = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachine.EndTypeData>(this.m_spin_end_type_weights);
+		if (is_win) {
 			if (winning_payout == null) {
 				winning_payout = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachinePayout>(this.Payouts);
 			}
 			this.WinningsPrimaryCurrency += winning_payout.PrimaryCurrency;
 			this.WinningsPremiumCurrency += winning_payout.PremiumCurrency;
 			if (this.FinalIcons == null) {
-				this.FinalIcons = winning_payout.generate_payout_icons(random_weighted_entry.EndType != SlotMachineAnimationEndType.Default);
+				this.FinalIcons = winning_payout.generate_payout_icons(end_type_data.EndType != SlotMachineAnimationEndType.Default);
 			}
 		} else if (this.FinalIcons == null) {
 			this.FinalIcons = this.generate_losing_payout_icons();
 		}
-		JackpotSlotMachineIcon[,] spin_icons = this.generate_spin_icons(this.FinalIcons, random_weighted_entry);
-		MonoBehaviourSingleton<JackpotMachineAnimation>.Instance.spin(spin_icons, random_weighted_entry.EndType);
+		JackpotSlotMachineIcon[,] spin_icons = this.generate_spin_icons(this.FinalIcons, end_type_data);
+		MonoBehaviourSingleton<JackpotMachineAnimation>.Instance.spin(spin_icons, end_type_data.EndType);
 		if (JackpotSlotMachine.on_spin_result != null) {
-			JackpotSlotMachine.on_spin_result(flag, true, winning_payout, random_weighted_entry.EndType);
+			JackpotSlotMachine.on_spin_result(is_win, true, winning_payout, end_type_data.EndType);
 		}
 	}
 
