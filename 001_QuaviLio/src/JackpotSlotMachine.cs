@@ -294,30 +294,30 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 	{
 		JackpotSlotMachinePayout.WeightType = JackpotSlotMachineWeightType.Default;
 		JackpotSlotMachineIcon.WeightType = JackpotSlotMachineWeightType.Default;
-		int num = this.m_queued_spins.FindIndex((JackpotSlotMachineResult x) => x.ResultType == JackpotSlotMachineResultType.Spin);
+		int queued_spin_index = this.m_queued_spins.FindIndex((JackpotSlotMachineResult x) => x.ResultType == JackpotSlotMachineResultType.Spin);
 		this.FinalIcons = null;
-		bool flag;
+		bool is_win;
 		if (UnityEngine.Debug.isDebugBuild && this.m_debug_force_loss) {
-			flag = false;
+			is_win = false;
 			this.m_debug_force_loss = false;
-		} else if (winning_payout == null && num >= 0) {
-			JackpotSlotMachineIconType[] icons = this.m_queued_spins[num].Icons;
+		} else if (winning_payout == null && queued_spin_index >= 0) {
+			JackpotSlotMachineIconType[] icons = this.m_queued_spins[queued_spin_index].Icons;
 			winning_payout = this.get_payout(icons);
 			this.FinalIcons = icons;
 			// A queued result containing a free-spins icon is never treated as a win, even when it
 			// matches a payout. Its free-spins icons only feed the meter below.
-			flag = (winning_payout != null && !icons.Contains(JackpotSlotMachineIconType.FreeSpins));
-			this.m_queued_spins.RemoveAt(num);
+			is_win = (winning_payout != null && !icons.Contains(JackpotSlotMachineIconType.FreeSpins));
+			this.m_queued_spins.RemoveAt(queued_spin_index);
 			this.add_free_spins_points(Array.FindAll<JackpotSlotMachineIconType>(this.FinalIcons, (JackpotSlotMachineIconType x) => x == JackpotSlotMachineIconType.FreeSpins).Length);
 			// Double-or-nothing results queued ahead of the consumed spin are removed. They were
 			// scripted for earlier rounds and would otherwise be played back out of order.
-			for (int i = num - 1; i >= 0; i--) {
+			for (int i = queued_spin_index - 1; i >= 0; i--) {
 				if (this.m_queued_spins[i].ResultType == JackpotSlotMachineResultType.DoubleOrNothing) {
 					this.m_queued_spins.RemoveAt(i);
 				}
 			}
 		} else {
-			flag = ((!(winning_payout != null)) ? GameHelper.chance_check(this.LastWinPercentageCalibration, string.Empty) : true);
+			is_win = ((!(winning_payout != null)) ? GameHelper.chance_check(this.LastWinPercentageCalibration, string.Empty) : true);
 		}
 		JackpotSlotMachine.EndTypeData endTypeData = null;
 		if (end_type == SlotMachineAnimationEndType.Invalid) {
@@ -333,17 +333,17 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 		}
 		this.WinningsPrimaryCurrency = 0;
 		this.WinningsPremiumCurrency = 0;
-		if (flag) {
+		if (is_win) {
 			if (winning_payout == null) {
 				winning_payout = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachinePayout>(this.Payouts);
 			}
 			this.WinningsPrimaryCurrency = winning_payout.PrimaryCurrency;
 			this.WinningsPremiumCurrency = winning_payout.PremiumCurrency;
-			JackpotSlotMachinePayoutItems jackpotSlotMachinePayoutItems = winning_payout as JackpotSlotMachinePayoutItems;
-			if (jackpotSlotMachinePayoutItems != null) {
+			JackpotSlotMachinePayoutItems payout_items = winning_payout as JackpotSlotMachinePayoutItems;
+			if (payout_items != null) {
 				// Item rewards are appended and never cleared in spin(), so WinningsItems can
 				// build up across spins until the consumer clears it.
-				foreach (ItemCollectable current in jackpotSlotMachinePayoutItems.RewardObjects) {
+				foreach (ItemCollectable current in payout_items.RewardObjects) {
 					if (current != null) {
 						this.WinningsItems.Add(current.ItemCollectableID);
 					}
@@ -368,31 +368,31 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 		}
 		// Only spins that did not come from the scripted queue update the statistics, so forced
 		// results never skew the calibration.
-		if (num < 0) {
+		if (queued_spin_index < 0) {
 			this.SpinCount++;
-			int num2 = this.SpinCount % this.RecalibrationFrequency;
-			if (num2 == 0) {
-				num2 = this.RecalibrationFrequency;
+			int window_count = this.SpinCount % this.RecalibrationFrequency;
+			if (window_count == 0) {
+				window_count = this.RecalibrationFrequency;
 			}
-			// Running average over a window of RecalibrationFrequency spins: num2 cycles 1..10, so
+			// Running average over a window of RecalibrationFrequency spins: window_count cycles 1..10, so
 			// on the first spin of each window the old value gets weight 0 and is replaced. With
-			// num2 = 3, WinPercentage 0.5 and a win, the result is (0.5 * 2 + 1) / 3 = 0.667.
-			this.WinPercentage = (this.WinPercentage * (float)(num2 - 1) + ((!flag) ? 0f : 1f)) / (float)num2;
-			if (flag) {
+			// window_count = 3, WinPercentage 0.5 and a win, the result is (0.5 * 2 + 1) / 3 = 0.667.
+			this.WinPercentage = (this.WinPercentage * (float)(window_count - 1) + ((!is_win) ? 0f : 1f)) / (float)window_count;
+			if (is_win) {
 				this.WinningSpinCount++;
-				num2 = this.WinningSpinCount % this.RecalibrationFrequency;
-				if (num2 == 0) {
-					num2 = this.RecalibrationFrequency;
+				window_count = this.WinningSpinCount % this.RecalibrationFrequency;
+				if (window_count == 0) {
+					window_count = this.RecalibrationFrequency;
 				}
 				// This uses the same windowed-average scheme as WinPercentage, but counted over
 				// winning spins only.
-				this.WinValueAverage = (this.WinValueAverage * (float)(num2 - 1) + winning_payout.WinValue) / (float)num2;
+				this.WinValueAverage = (this.WinValueAverage * (float)(window_count - 1) + winning_payout.WinValue) / (float)window_count;
 			}
-			this.update_value_recalibration(flag);
+			this.update_value_recalibration(is_win);
 		}
 		this.m_last_payout = winning_payout;
 		if (JackpotSlotMachine.on_spin_result != null) {
-			JackpotSlotMachine.on_spin_result(flag, false, winning_payout, endTypeData.EndType);
+			JackpotSlotMachine.on_spin_result(is_win, false, winning_payout, endTypeData.EndType);
 		}
 	}
 
@@ -663,7 +663,7 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 			this.LastWinPercentageCalibration = this.DesiredWinPercentage - this.WinPercentage + this.LastWinPercentageCalibration;
 			this.LastWinPercentageCalibration = Mathf.Clamp(this.LastWinPercentageCalibration, this.m_win_percentage_min, this.m_win_percentage_max);
 			// The window restarts here, and the average in spin() also restarts on the next spin
-			// because num2 becomes 1.
+			// because window_count becomes 1.
 			this.WinPercentage = 0f;
 		}
 		if (winning_spin_count_changed && this.WinningSpinCount != 0 && this.WinningSpinCount % this.RecalibrationFrequency == 0) {
