@@ -553,17 +553,17 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 		this.m_double_or_nothing_results_index = 0;
 		this.m_double_or_nothing_results.Clear();
 		for (int i = 0; i < 4; i++) {
-			bool item;
-			int num = Mathf.FloorToInt(2f);
+			bool won;
+			int max_per_outcome = Mathf.FloorToInt(2f);
 			// The cap of 2 is half of the 4 results.
-			if (this.m_double_or_nothing_results.FindAll((bool x) => x == true).Count >= num) {
-				item = false;
-			} else if (this.m_double_or_nothing_results.FindAll((bool x) => !x).Count >= num) {
-				item = true;
+			if (this.m_double_or_nothing_results.FindAll((bool x) => x == true).Count >= max_per_outcome) {
+				won = false;
+			} else if (this.m_double_or_nothing_results.FindAll((bool x) => !x).Count >= max_per_outcome) {
+				won = true;
 			} else {
-				item = GameHelper.chance_check(0.5f, string.Empty);
+				won = GameHelper.chance_check(0.5f, string.Empty);
 			}
-			this.m_double_or_nothing_results.Add(item);
+			this.m_double_or_nothing_results.Add(won);
 		}
 	}
 
@@ -673,17 +673,17 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 			this.LastWinValueModifier = (this.DesiredWinValueAverage - this.WinValueAverage) * 0.01f;
 			this.WinValueAverage = 0f;
 			for (int i = 0; i < this.Payouts.Length; i++) {
-				JackpotSlotMachinePayout jackpotSlotMachinePayout = this.Payouts[i];
+				JackpotSlotMachinePayout payout = this.Payouts[i];
 				// Payouts whose weight is not dynamic keep their configured weight.
-				if (!jackpotSlotMachinePayout.IsWeightDynamic) {
+				if (!payout.IsWeightDynamic) {
 					continue;
 				}
 				// Payouts at or above the desired value move the opposite way from those below it,
 				// which pulls the average toward the target.
-				if (jackpotSlotMachinePayout.WinValue >= this.DesiredWinValueAverage) {
-					jackpotSlotMachinePayout.Weight *= 1f + this.LastWinValueModifier;
+				if (payout.WinValue >= this.DesiredWinValueAverage) {
+					payout.Weight *= 1f + this.LastWinValueModifier;
 				} else {
-					jackpotSlotMachinePayout.Weight *= 1f - this.LastWinValueModifier;
+					payout.Weight *= 1f - this.LastWinValueModifier;
 				}
 			}
 		}
@@ -733,9 +733,9 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 	private JackpotSlotMachinePayout get_payout(JackpotSlotMachineIconType[] icons)
 	{
 		JackpotSlotMachinePayout result;
-		foreach (JackpotSlotMachinePayout jackpotSlotMachinePayout in this.Payouts) {
-			if (jackpotSlotMachinePayout.is_equal(icons)) {
-				result = jackpotSlotMachinePayout;
+		foreach (JackpotSlotMachinePayout payout in this.Payouts) {
+			if (payout.is_equal(icons)) {
+				result = payout;
 				return result;
 			}
 		}
@@ -749,20 +749,20 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 	/// </summary>
 	private JackpotSlotMachineIconType[] generate_losing_payout_icons()
 	{
-		JackpotSlotMachineIconType[] array = new JackpotSlotMachineIconType[3];
-		bool flag = false;
+		JackpotSlotMachineIconType[] icons = new JackpotSlotMachineIconType[3];
+		bool is_losing = false;
 		do {
-			array[0] = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachineIcon>(this.m_icons).IconType;
-			array[1] = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachineIcon>(this.m_icons).IconType;
-			array[2] = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachineIcon>(this.m_icons).IconType;
-			flag = true;
-			foreach (JackpotSlotMachinePayout jackpotSlotMachinePayout in this.Payouts) {
-				if (jackpotSlotMachinePayout.is_equal(array)) {
-					flag = false;
+			icons[0] = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachineIcon>(this.m_icons).IconType;
+			icons[1] = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachineIcon>(this.m_icons).IconType;
+			icons[2] = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachineIcon>(this.m_icons).IconType;
+			is_losing = true;
+			foreach (JackpotSlotMachinePayout payout in this.Payouts) {
+				if (payout.is_equal(icons)) {
+					is_losing = false;
 				}
 			}
-		} while (!flag);
-		return array;
+		} while (!is_losing);
+		return icons;
 	}
 
 	/// <summary>
@@ -771,20 +771,20 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 	/// </summary>
 	private JackpotSlotMachineIcon[,] generate_spin_icons(JackpotSlotMachineIconType[] final_icons, JackpotSlotMachine.EndTypeData end_type_data)
 	{
-		JackpotSlotMachineIcon[,] array = new JackpotSlotMachineIcon[3, 30];
-		for (int i = 0; i < array.GetLength(0); i++) {
-			for (int j = 2; j < array.GetLength(1); j++) {
-				array[i, j] = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachineIcon>(this.m_icons);
+		JackpotSlotMachineIcon[,] spin_icons = new JackpotSlotMachineIcon[3, 30];
+		for (int i = 0; i < spin_icons.GetLength(0); i++) {
+			for (int j = 2; j < spin_icons.GetLength(1); j++) {
+				spin_icons[i, j] = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachineIcon>(this.m_icons);
 			}
 		}
 		if (final_icons != null) {
 			for (int k = 0; k < 3; k++) {
 				// FirstOrDefault yields null when no child icon has this type.
 				JackpotSlotMachineIcon jackpotSlotMachineIcon = this.m_icons.FirstOrDefault((JackpotSlotMachineIcon x) => x.IconType == final_icons[k]);
-				array[end_type_data.FinalIconColumns[k], end_type_data.FinalIconRows[k]] = jackpotSlotMachineIcon;
+				spin_icons[end_type_data.FinalIconColumns[k], end_type_data.FinalIconRows[k]] = jackpotSlotMachineIcon;
 			}
 		}
-		return array;
+		return spin_icons;
 	}
 
 	private void on_main_screen_to_slot_machine_listener()
