@@ -245,7 +245,7 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 		} else {
 			// With no explicit payout, the outcome uses the calibrated chance rather than the
 			// desired chance. This keeps the observed rate near its target.
-			is_win = ((!(winning_payout != null)) ? GameHelper.chance_check(this.LastWinPercentageCalibration, string.Empty) : true);
+			is_win = ((winning_payout == null) ? GameHelper.chance_check(this.LastWinPercentageCalibration, string.Empty) : true);
 		}
 		JackpotSlotMachine.EndTypeData end_type_data = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachine.EndTypeData>(this.m_spin_end_type_weights);
 		if (is_win) {
@@ -317,7 +317,7 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 				}
 			}
 		} else {
-			is_win = ((!(winning_payout != null)) ? GameHelper.chance_check(this.LastWinPercentageCalibration, string.Empty) : true);
+			is_win = ((winning_payout == null) ? GameHelper.chance_check(this.LastWinPercentageCalibration, string.Empty) : true);
 		}
 		JackpotSlotMachine.EndTypeData endTypeData = null;
 		if (end_type == SlotMachineAnimationEndType.Invalid) {
@@ -377,7 +377,7 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 			// Running average over a window of RecalibrationFrequency spins: window_count cycles 1..10, so
 			// on the first spin of each window the old value gets weight 0 and is replaced. With
 			// window_count = 3, WinPercentage 0.5 and a win, the result is (0.5 * 2 + 1) / 3 = 0.667.
-			this.WinPercentage = (this.WinPercentage * (float)(window_count - 1) + ((!is_win) ? 0f : 1f)) / (float)window_count;
+			this.WinPercentage = (this.WinPercentage * (float)(window_count - 1) + (is_win ? 1f : 0f)) / (float)window_count;
 			if (is_win) {
 				this.WinningSpinCount++;
 				window_count = this.WinningSpinCount % this.RecalibrationFrequency;
