@@ -181,9 +181,9 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 		this.m_spins_named_value = NamedValueRegistry.Root.set_int("JackpotSlotMachine.Spins", 0);
 		this.load();
 		MonoBehaviourSingleton<JackpotMachineAnimation>.Instance.set_default_icons(this.m_slot_default_primary, this.m_slot_default_secondary);
-		JackpotCameraAnimation.on_main_screen_to_slot_machine_event += new System.Action(this.on_main_screen_to_slot_machine_listener);
-		JackpotCameraAnimation.on_slot_machine_to_main_screen_event += new System.Action(this.on_slot_machine_to_main_screen_listener);
-		Main.on_before_save_event += new System.Action(this.on_before_save_listener);
+		JackpotCameraAnimation.on_main_screen_to_slot_machine_event += this.on_main_screen_to_slot_machine_listener;
+		JackpotCameraAnimation.on_slot_machine_to_main_screen_event += this.on_slot_machine_to_main_screen_listener;
+		Main.on_before_save_event += this.on_before_save_listener;
 	}
 
 	/// <summary>
@@ -193,9 +193,9 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 	public void shutdown()
 	{
 		this.save();
-		JackpotCameraAnimation.on_main_screen_to_slot_machine_event -= new System.Action(this.on_main_screen_to_slot_machine_listener);
-		JackpotCameraAnimation.on_slot_machine_to_main_screen_event -= new System.Action(this.on_slot_machine_to_main_screen_listener);
-		Main.on_before_save_event -= new System.Action(this.on_before_save_listener);
+		JackpotCameraAnimation.on_main_screen_to_slot_machine_event -= this.on_main_screen_to_slot_machine_listener;
+		JackpotCameraAnimation.on_slot_machine_to_main_screen_event -= this.on_slot_machine_to_main_screen_listener;
+		Main.on_before_save_event -= this.on_before_save_listener;
 	}
 
 	public void add_spins(int num_spins)
@@ -791,7 +791,7 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 	{
 		MachineProxy.CurrentMachine.Plow.disable();
 		this.m_moved_into_slot_machine = true;
-		Plow.on_plow_fully_retracted_event += new System.Action<Plow>(this.on_plow_fully_retracted_listener);
+		Plow.on_plow_fully_retracted_event += this.on_plow_fully_retracted_listener;
 	}
 
 	private void on_slot_machine_to_main_screen_listener()
@@ -809,7 +809,7 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 	{
 		// This is a one-shot handler. The machine pauses only if the player is still in the slot
 		// machine when the plow finishes retracting.
-		Plow.on_plow_fully_retracted_event -= new System.Action<Plow>(this.on_plow_fully_retracted_listener);
+		Plow.on_plow_fully_retracted_event -= this.on_plow_fully_retracted_listener;
 		if (this.m_moved_into_slot_machine) {
 			MachineProxy.CurrentMachine.pause(true, false, "JackpotSlotMachine");
 			this.m_called_machine_pause = true;
