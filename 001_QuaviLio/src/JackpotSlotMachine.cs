@@ -732,15 +732,12 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 
 	private JackpotSlotMachinePayout get_payout(JackpotSlotMachineIconType[] icons)
 	{
-		JackpotSlotMachinePayout result;
 		foreach (JackpotSlotMachinePayout payout in this.Payouts) {
 			if (payout.is_equal(icons)) {
-				result = payout;
-				return result;
+				return payout;
 			}
 		}
-		result = null;
-		return result;
+		return null;
 	}
 
 	/// <summary>
