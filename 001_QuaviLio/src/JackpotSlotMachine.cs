@@ -576,27 +576,27 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 		if (StateScript.IsNewPlayer) {
 			this.m_queued_spins.AddRange(this.m_default_queued_payouts);
 		} else {
-			int count = SaveSystemHelper.get_int("SlotMachine::NumQueuedPayouts", 0);
+			int count = SaveSystemHelper.get_int(NUM_QUEUED_PAYOUTS_SAVE_KEY, 0);
 			for (int i = 0; i < count; i++) {
 				this.m_queued_spins.Add(new JackpotSlotMachineResult(i.ToString()));
 			}
 		}
-		this.Spins = SaveSystemHelper.get_int("SlotMachine::Spins", 0);
-		this.FreeSpinsPoints = SaveSystemHelper.get_int("SlotMachine::FreeSpinsPoints", 0);
+		this.Spins = SaveSystemHelper.get_int(SPINS_SAVE_KEY, 0);
+		this.FreeSpinsPoints = SaveSystemHelper.get_int(FREE_SPINS_POINTS_SAVE_KEY, 0);
 		this.FreeSpinsPointsPrevious = this.FreeSpinsPoints;
 		// RecalibrationFrequency must be nonzero because spin() takes a modulo by it.
 		this.RecalibrationFrequency = Mathf.FloorToInt(10f);
 		this.DesiredWinValueAverage = 10f;
 		this.FreeSpinsPointsMax = 50;
-		this.DoubleOrNothingSpinCount = SaveSystemHelper.get_int("SlotMachine::DoubleOrNothingSpinCount", 0);
-		this.SpinCount = SaveSystemHelper.get_int("SlotMachine::SpinCount", 0);
-		this.WinningSpinCount = SaveSystemHelper.get_int("SlotMachine::WinningSpinCount", 0);
+		this.DoubleOrNothingSpinCount = SaveSystemHelper.get_int(DOUBLE_OR_NOTHING_SPIN_COUNT_SAVE_KEY, 0);
+		this.SpinCount = SaveSystemHelper.get_int(SPIN_COUNT_SAVE_KEY, 0);
+		this.WinningSpinCount = SaveSystemHelper.get_int(WINNING_SPIN_COUNT_SAVE_KEY, 0);
 		// Missing keys default to the desired targets, so a fresh save starts at equilibrium.
-		this.WinPercentage = SaveSystemHelper.get_float("SlotMachine::WinPercentage", this.DesiredWinPercentage);
-		this.LastWinPercentageCalibration = SaveSystemHelper.get_float("SlotMachine::LastWinPercentageCalibration", this.DesiredWinPercentage);
-		this.WinValueAverage = SaveSystemHelper.get_float("SlotMachine::WinValueAverage", this.DesiredWinValueAverage);
-		this.DesiredWinValueAverage = SaveSystemHelper.get_float("SlotMachine::DesiredValueAverage", this.DesiredWinValueAverage);
-		this.LastWinValueModifier = SaveSystemHelper.get_float("SlotMachine::LastWinValueModifier", 0f);
+		this.WinPercentage = SaveSystemHelper.get_float(WIN_PERCENTAGE_SAVE_KEY, this.DesiredWinPercentage);
+		this.LastWinPercentageCalibration = SaveSystemHelper.get_float(LAST_WIN_PERCENTAGE_SAVE_KEY, this.DesiredWinPercentage);
+		this.WinValueAverage = SaveSystemHelper.get_float(WIN_VALUE_AVERAGE_SAVE_KEY, this.DesiredWinValueAverage);
+		this.DesiredWinValueAverage = SaveSystemHelper.get_float(DESIRED_VALUE_AVERAGE_SAVE_KEY, this.DesiredWinValueAverage);
+		this.LastWinValueModifier = SaveSystemHelper.get_float(LAST_WIN_VALUE_MODIFIER_SAVE_KEY, 0f);
 		Array.ForEach<JackpotSlotMachinePayout>(this.Payouts, delegate(JackpotSlotMachinePayout x) {
 			x.load();
 		});
@@ -615,10 +615,10 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 		}
 		// The block of 4 double-or-nothing results is only restored when the index key exists.
 		// Otherwise a fresh block is rolled, so the list always holds 4 entries for save().
-		if (SaveSystemHelper.has_key("SlotMachine::DoubleOrNothingResults::Index")) {
-			this.m_double_or_nothing_results_index = SaveSystemHelper.get_int("SlotMachine::DoubleOrNothingResults::Index", 0);
+		if (SaveSystemHelper.has_key(DOUBLE_OR_NOTHING_RESULTS_INDEX_SAVE_KEY)) {
+			this.m_double_or_nothing_results_index = SaveSystemHelper.get_int(DOUBLE_OR_NOTHING_RESULTS_INDEX_SAVE_KEY, 0);
 			for (int k = 0; k < 4; k++) {
-				this.m_double_or_nothing_results.Add(SaveSystemHelper.load_bool(string.Format("SlotMachine::DoubleOrNothingResults::Array{0}", k.ToString()), false));
+				this.m_double_or_nothing_results.Add(SaveSystemHelper.load_bool(string.Format(DOUBLE_OR_NOTHING_RESULTS_ARRAY_SAVE_KEY, k.ToString()), false));
 			}
 		} else {
 			this.reset_double_or_nothing_results();
@@ -629,28 +629,28 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 	{
 		// Queued results are saved by position, matching how load() recreates them from index
 		// strings.
-		SaveSystemHelper.set_int("SlotMachine::NumQueuedPayouts", this.m_queued_spins.Count);
+		SaveSystemHelper.set_int(NUM_QUEUED_PAYOUTS_SAVE_KEY, this.m_queued_spins.Count);
 		for (int i = 0; i < this.m_queued_spins.Count; i++) {
 			this.m_queued_spins[i].save(i.ToString());
 		}
-		SaveSystemHelper.set_int("SlotMachine::Spins", this.Spins);
-		SaveSystemHelper.set_int("SlotMachine::FreeSpinsPoints", this.FreeSpinsPoints);
-		SaveSystemHelper.set_int("SlotMachine::DoubleOrNothingSpinCount", this.DoubleOrNothingSpinCount);
-		SaveSystemHelper.set_int("SlotMachine::SpinCount", this.SpinCount);
-		SaveSystemHelper.set_int("SlotMachine::WinningSpinCount", this.WinningSpinCount);
-		SaveSystemHelper.set_float("SlotMachine::WinPercentage", this.WinPercentage);
-		SaveSystemHelper.set_float("SlotMachine::LastWinPercentageCalibration", this.LastWinPercentageCalibration);
-		SaveSystemHelper.set_float("SlotMachine::WinValueAverage", this.WinValueAverage);
-		SaveSystemHelper.set_float("SlotMachine::DesiredValueAverage", this.DesiredWinValueAverage);
-		SaveSystemHelper.set_float("SlotMachine::LastWinValueModifier", this.LastWinValueModifier);
+		SaveSystemHelper.set_int(SPINS_SAVE_KEY, this.Spins);
+		SaveSystemHelper.set_int(FREE_SPINS_POINTS_SAVE_KEY, this.FreeSpinsPoints);
+		SaveSystemHelper.set_int(DOUBLE_OR_NOTHING_SPIN_COUNT_SAVE_KEY, this.DoubleOrNothingSpinCount);
+		SaveSystemHelper.set_int(SPIN_COUNT_SAVE_KEY, this.SpinCount);
+		SaveSystemHelper.set_int(WINNING_SPIN_COUNT_SAVE_KEY, this.WinningSpinCount);
+		SaveSystemHelper.set_float(WIN_PERCENTAGE_SAVE_KEY, this.WinPercentage);
+		SaveSystemHelper.set_float(LAST_WIN_PERCENTAGE_SAVE_KEY, this.LastWinPercentageCalibration);
+		SaveSystemHelper.set_float(WIN_VALUE_AVERAGE_SAVE_KEY, this.WinValueAverage);
+		SaveSystemHelper.set_float(DESIRED_VALUE_AVERAGE_SAVE_KEY, this.DesiredWinValueAverage);
+		SaveSystemHelper.set_float(LAST_WIN_VALUE_MODIFIER_SAVE_KEY, this.LastWinValueModifier);
 		Array.ForEach<JackpotSlotMachinePayout>(this.Payouts, delegate(JackpotSlotMachinePayout x) {
 			x.save();
 		});
-		SaveSystemHelper.set_int("SlotMachine::DoubleOrNothingResults::Index", this.m_double_or_nothing_results_index);
+		SaveSystemHelper.set_int(DOUBLE_OR_NOTHING_RESULTS_INDEX_SAVE_KEY, this.m_double_or_nothing_results_index);
 		// This assumes the results list holds exactly 4 entries, which load() and the reset
 		// guarantee.
 		for (int j = 0; j < 4; j++) {
-			SaveSystemHelper.save_bool(string.Format("SlotMachine::DoubleOrNothingResults::Array{0}", j.ToString()), this.m_double_or_nothing_results[j]);
+			SaveSystemHelper.save_bool(string.Format(DOUBLE_OR_NOTHING_RESULTS_ARRAY_SAVE_KEY, j.ToString()), this.m_double_or_nothing_results[j]);
 		}
 	}
 
