@@ -552,7 +552,7 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 	{
 		this.m_double_or_nothing_results_index = 0;
 		this.m_double_or_nothing_results.Clear();
-		for (int i = 0; i < 4; i++) {
+		for (int i = 0; i < DOUBLE_OR_NOTHING_RESULTS_COUNT; i++) {
 			bool won;
 			int max_per_outcome = Mathf.FloorToInt(2f);
 			// The cap of 2 is half of the 4 results.
@@ -561,7 +561,7 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 			} else if (this.m_double_or_nothing_results.FindAll((bool x) => !x).Count >= max_per_outcome) {
 				won = true;
 			} else {
-				won = GameHelper.chance_check(0.5f, string.Empty);
+				won = GameHelper.chance_check(DOUBLE_OR_NOTHING_CHANCE, string.Empty);
 			}
 			this.m_double_or_nothing_results.Add(won);
 		}
@@ -617,7 +617,7 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 		// Otherwise a fresh block is rolled, so the list always holds 4 entries for save().
 		if (SaveSystemHelper.has_key(DOUBLE_OR_NOTHING_RESULTS_INDEX_SAVE_KEY)) {
 			this.m_double_or_nothing_results_index = SaveSystemHelper.get_int(DOUBLE_OR_NOTHING_RESULTS_INDEX_SAVE_KEY, 0);
-			for (int k = 0; k < 4; k++) {
+			for (int k = 0; k < DOUBLE_OR_NOTHING_RESULTS_COUNT; k++) {
 				this.m_double_or_nothing_results.Add(SaveSystemHelper.load_bool(string.Format(DOUBLE_OR_NOTHING_RESULTS_ARRAY_SAVE_KEY, k.ToString()), false));
 			}
 		} else {
@@ -649,7 +649,7 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 		SaveSystemHelper.set_int(DOUBLE_OR_NOTHING_RESULTS_INDEX_SAVE_KEY, this.m_double_or_nothing_results_index);
 		// This assumes the results list holds exactly 4 entries, which load() and the reset
 		// guarantee.
-		for (int j = 0; j < 4; j++) {
+		for (int j = 0; j < DOUBLE_OR_NOTHING_RESULTS_COUNT; j++) {
 			SaveSystemHelper.save_bool(string.Format(DOUBLE_OR_NOTHING_RESULTS_ARRAY_SAVE_KEY, j.ToString()), this.m_double_or_nothing_results[j]);
 		}
 	}
@@ -670,7 +670,7 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 			// The modifier is the gap between desired and observed average win value, scaled by
 			// 0.01. Desired 10 and observed 6 give +0.04, so high-value payouts gain 4% weight and
 			// low-value payouts lose 4%.
-			this.LastWinValueModifier = (this.DesiredWinValueAverage - this.WinValueAverage) * 0.01f;
+			this.LastWinValueModifier = (this.DesiredWinValueAverage - this.WinValueAverage) * WIN_VALUE_WEIGHT_MODIFIER_CONVERSION_FACTOR;
 			this.WinValueAverage = 0f;
 			for (int i = 0; i < this.Payouts.Length; i++) {
 				JackpotSlotMachinePayout payout = this.Payouts[i];
