@@ -95,7 +95,7 @@ public class JackpotMachineAnimation : MonoBehaviourSingleton<JackpotMachineAnim
 	/// One row counter per reel column; spin resets each to 1 and every icon reset callback
 	/// pre-increments it, so the first icon swapped in reads row 2 of the icon table.
 	/// </summary>
-	private int[] m_current_rows = new int[3];
+	private int[] m_current_rows = new int[SLOT_MACHINE_ICONS_COLUMNS];
 
 	private Dictionary<AnimationClip, Animation> m_animation_table = new Dictionary<AnimationClip, Animation>();
 
@@ -603,16 +603,16 @@ public class JackpotMachineAnimation : MonoBehaviourSingleton<JackpotMachineAnim
 	{
 		// Primary and secondary icons trade both sprites and positions, so the one on display
 		// stays in front while the other is ready to scroll in.
-		Sprite[] temp = new Sprite[3];
+		Sprite[] temp = new Sprite[SLOT_MACHINE_ICONS_COLUMNS];
 		
-		Vector3[] temp_positions = new Vector3[3] 
+		Vector3[] temp_positions = new Vector3[SLOT_MACHINE_ICONS_COLUMNS] 
 		{
 			m_primary_reel_icons[0].transform.position,
 			m_primary_reel_icons[1].transform.position,
 			m_primary_reel_icons[2].transform.position
 		};
 
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < SLOT_MACHINE_ICONS_COLUMNS; i++)
 		{
 			temp[i] = m_primary_reel_icons[i].sprite;
 
