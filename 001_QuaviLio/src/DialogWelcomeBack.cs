@@ -161,13 +161,13 @@ public class DialogWelcomeBack : MonoBehaviour,
   public void register_callbacks(bool for_validation = false)
   {
     // Callback names are looked up by string from UI setup, so they must match exactly.
-    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_help_button_click", (CallbackRegistryDelegate) ((index, button) => on_help_button_click_listener(index, button)));
-    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_close_click", (CallbackRegistryDelegate) ((force_close, button) => on_close_click_listener(force_close, button)));
-    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_add_coins_watch_video", (CallbackRegistryDelegate) ((index, button) => on_add_coins_watch_video_listener(index, button)));
-    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_spawn_crafting_event_keys_watch_video", (CallbackRegistryDelegate) ((index, button) => on_spawn_crafting_event_keys_watch_video_listener(index, button)));
-    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_purchase_offer_pack_listener", (CallbackRegistryDelegate) ((index, button) => on_purchase_offer_pack_listener(index, button)));
-    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_spin_wheel_video", (CallbackRegistryDelegate) ((index, button) => on_spin_wheel_video_listener(index, button)));
-    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_sweepstakes_offer", (CallbackRegistryDelegate) ((index, button) => on_sweepstakes_offer_listener(index, button)));
+    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_help_button_click", (index, button) => on_help_button_click_listener(index, button));
+    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_close_click", (force_close, button) => on_close_click_listener(force_close, button));
+    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_add_coins_watch_video", (index, button) => on_add_coins_watch_video_listener(index, button));
+    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_spawn_crafting_event_keys_watch_video", (index, button) => on_spawn_crafting_event_keys_watch_video_listener(index, button));
+    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_purchase_offer_pack_listener", (index, button) => on_purchase_offer_pack_listener(index, button));
+    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_spin_wheel_video", (index, button) => on_spin_wheel_video_listener(index, button));
+    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_sweepstakes_offer", (index, button) => on_sweepstakes_offer_listener(index, button));
   }
 
   private void Start()
