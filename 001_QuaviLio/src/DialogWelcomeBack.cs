@@ -218,7 +218,7 @@ public class DialogWelcomeBack : MonoBehaviour,
     });
     crafting_event_conditions.Add("Event Active", () => (CraftingEventManager.Instance.IsContentReadyForActiveDateRange ? 0 : 1) == 0 ? new bool?() : new bool?(false));
     crafting_event_conditions.Add("Event FTUE Shown", () => (CraftingEventManager.Instance.HasShownEventTutorial ? 0 : 1) == 0 ? new bool?() : new bool?(false));
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.CraftingEvent, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_CRAFTING_EVENT).Value, crafting_event_conditions, (Action) null));
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.CraftingEvent, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_CRAFTING_EVENT).Value, crafting_event_conditions));
     Dictionary<string, Func<bool?>> seasonal_content_conditions = new Dictionary<string, Func<bool?>>();
     seasonal_content_conditions.Add("Seasonal Event Welcome Display Active", () => (SeasonalContentManager.Instance.ShowSeasonalContentWelcomeBackImage ? 0 : 1) == 0 ? new bool?() : new bool?(false));
     DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.SeasonalContent, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_SEASONAL_CONTENT).Value, seasonal_content_conditions));
@@ -237,10 +237,10 @@ public class DialogWelcomeBack : MonoBehaviour,
     DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.FortuneWheelVideo, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_SPIN_WHEEL_VIDEO).Value, spin_wheel_video_conditions));
     Dictionary<string, Func<bool?>> add_coins_video_conditions = new Dictionary<string, Func<bool?>>();
     add_coins_video_conditions.Add("Incent Placement Available", () => (MonoBehaviourSingleton<IncentivizedInfo>.Instance.placement_available(IncentVideoPlacement.WelcomeBack) ? 0 : 1) == 0 ? new bool?() : new bool?(false));
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.PrimaryCurrencyVideo, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_ADD_COINS_VIDEO).Value, add_coins_video_conditions, (Action) null));
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.PrimaryCurrencyVideo, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_ADD_COINS_VIDEO).Value, add_coins_video_conditions));
     Dictionary<string, Func<bool?>> primary_offerwall_conditions = new Dictionary<string, Func<bool?>>();
     primary_offerwall_conditions.Add("Primary Offerwall Or Video Available", () => (MonoBehaviourSingleton<OfferWallManagerCoinDozer>.Instance.IsFreePrimaryAvailable ? 0 : 1) == 0 ? new bool?() : new bool?(false));
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.PrimaryCurrencyOfferwall, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_TJ_OFFERWALL).Value, primary_offerwall_conditions, (Action) null));
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.PrimaryCurrencyOfferwall, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_TJ_OFFERWALL).Value, primary_offerwall_conditions));
     Dictionary<string, Func<bool?>> premium_offerwall_conditions = new Dictionary<string, Func<bool?>>();
     premium_offerwall_conditions.Add("Premium Offerwall Or Video Available", () => (MonoBehaviourSingleton<OfferWallManagerCoinDozer>.Instance.IsFreePremiumAvailable ? 0 : 1) == 0 ? new bool?() : new bool?(false));
     DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.PremiumCurrencyOfferwall, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_IS_OFFERWALL).Value, premium_offerwall_conditions));
