@@ -119,7 +119,7 @@ public class DialogWelcomeBack : MonoBehaviour,
         else
           process = false;
       }
-      if (!(s_dialog != null))
+      if (s_dialog == null)
         return;
       s_dialog.update_active_item((int) current_item);
     }
@@ -129,7 +129,7 @@ public class DialogWelcomeBack : MonoBehaviour,
   [Conditional("DEBUG")]
   public static void debug_skip_dismiss_timer()
   {
-    if (!(s_dialog != null))
+    if (s_dialog == null)
       return;
     // The loading timer is expired before closing so that close is not held back by the loading
     // gate.
@@ -139,7 +139,7 @@ public class DialogWelcomeBack : MonoBehaviour,
 
   public static void update_max_regen_status()
   {
-    if (!(s_dialog != null))
+    if (s_dialog == null)
       return;
     // "At max regen" means no regenerated coins are waiting and the held primary currency has
     // reached the regen limit. Start applies the same test.
@@ -411,7 +411,7 @@ public class DialogWelcomeBack : MonoBehaviour,
 
   private void try_to_spawn_new_prizeline()
   {
-    if (!(DialogWelcomeBack.s_new_prize_line != null))
+    if (DialogWelcomeBack.s_new_prize_line == null)
       return;
     if (DialogWelcomeBack.s_new_prize_line.FeaturedNewPrize != null)
       MonoBehaviourSingleton<CollectionsManager>.Instance.spawn_specific_prize(DialogWelcomeBack.s_new_prize_line.FeaturedNewPrize.GroupId, DialogWelcomeBack.s_new_prize_line.FeaturedNewPrize.ItemId, CollectionsManager.PrizeSpawnType.FeaturedNewPrizeLine, false);
