@@ -184,10 +184,10 @@ public class DialogWelcomeBack : MonoBehaviour,
     this.m_is_at_max_regen.set_value(MonoBehaviourSingleton<RegenManagerUI>.Instance.CoinRegenAmount == 0 && MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(PlayerResourceType.PrimaryCurrency) >= MonoBehaviourSingleton<RegenManager>.Instance.RegenLimit);
     // Each subscription here is removed in OnDestroy with the same delegate target. Any new one
     // needs a matching removal there.
-    IncentiveRewardWelcomeDialogCraftingEventKey.on_video_complete_event += new Action(this.on_crafting_event_key_video_complete);
-    IncentiveRewardAddCoinsVideo.on_video_complete_event += new Action(this.on_add_coins_video_complete_listener);
-    IncentiveRewardSpinWheel.on_video_complete_event += new Action(this.on_spin_wheel_video_complete_listener);
-    SessionManager.OnApplicationResumeEvent += new Action<bool>(this.on_application_resume_listener);
+    IncentiveRewardWelcomeDialogCraftingEventKey.on_video_complete_event += this.on_crafting_event_key_video_complete;
+    IncentiveRewardAddCoinsVideo.on_video_complete_event += this.on_add_coins_video_complete_listener;
+    IncentiveRewardSpinWheel.on_video_complete_event += this.on_spin_wheel_video_complete_listener;
+    SessionManager.OnApplicationResumeEvent += this.on_application_resume_listener;
     this.m_auto_close_help_timer = new Timer();
     this.m_loading_timer = new Timer();
     // This runs before the displayed event fires, so listeners receive the item chosen by
@@ -301,10 +301,10 @@ public class DialogWelcomeBack : MonoBehaviour,
     DialogWelcomeBack.s_dialog = (DialogWelcomeBack) null;
     // The "WelcomeBack" tag must match whatever pause call uses the same key.
     MachineProxy.CurrentMachine.pause(false, false, "WelcomeBack");
-    IncentiveRewardWelcomeDialogCraftingEventKey.on_video_complete_event -= new Action(this.on_crafting_event_key_video_complete);
-    IncentiveRewardAddCoinsVideo.on_video_complete_event -= new Action(this.on_add_coins_video_complete_listener);
-    IncentiveRewardSpinWheel.on_video_complete_event -= new Action(this.on_spin_wheel_video_complete_listener);
-    SessionManager.OnApplicationResumeEvent -= new Action<bool>(this.on_application_resume_listener);
+    IncentiveRewardWelcomeDialogCraftingEventKey.on_video_complete_event -= this.on_crafting_event_key_video_complete;
+    IncentiveRewardAddCoinsVideo.on_video_complete_event -= this.on_add_coins_video_complete_listener;
+    IncentiveRewardSpinWheel.on_video_complete_event -= this.on_spin_wheel_video_complete_listener;
+    SessionManager.OnApplicationResumeEvent -= this.on_application_resume_listener;
     Menus.set_screen(ScreenType.Main, false);
     if (DialogWelcomeBack.on_welcome_back_dismissed_event == null)
       return;
