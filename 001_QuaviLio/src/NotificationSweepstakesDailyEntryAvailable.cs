@@ -66,17 +66,17 @@ public class NotificationSweepstakesDailyEntryAvailable : Notification
 					list.Add($"{grand_prize_amount} Dozer Dollars? Enter daily for YOUR chance to WIN!");
 				}
 			}
-			int grand_prize_amount2 = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_grand_prize_amount(SweepstakesUIType.weekly);
-			if (grand_prize_amount2 > 0)
+			int weekly_grand_prize_amount = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_grand_prize_amount(SweepstakesUIType.weekly);
+			if (weekly_grand_prize_amount > 0)
 			{
-				string grand_prize_type2 = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_grand_prize_type(SweepstakesUIType.weekly);
-				if (grand_prize_type2 == "AmazonGiftCard")
+				string weekly_grand_prize_type = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_grand_prize_type(SweepstakesUIType.weekly);
+				if (weekly_grand_prize_type == "AmazonGiftCard")
 				{
-					list.Add($"${grand_prize_amount2} gift card? Enter daily for YOUR chance to WIN!");
+					list.Add($"${weekly_grand_prize_amount} gift card? Enter daily for YOUR chance to WIN!");
 				}
-				else if (grand_prize_type2 == "PremiumCurrency")
+				else if (weekly_grand_prize_type == "PremiumCurrency")
 				{
-					list.Add($"{grand_prize_amount2} Dozer Dollars? Enter daily for YOUR chance to WIN!");
+					list.Add($"{weekly_grand_prize_amount} Dozer Dollars? Enter daily for YOUR chance to WIN!");
 				}
 			}
 			return list.get_random_entry();
