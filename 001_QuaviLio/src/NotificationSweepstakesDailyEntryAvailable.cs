@@ -47,10 +47,10 @@ public class NotificationSweepstakesDailyEntryAvailable : Notification
 			{
 				return string.Empty;
 			}
-			List<string> list = new List<string>();
+			List<string> body_texts = new List<string>();
 			// Two generic texts always exist, so the random pick never draws from an empty list.
-			list.Add(string.Format($"Over {sweepstake_by_type.TotalWinners} Winners Daily! Enter for YOUR chance to WIN!"));
-			list.Add("It’s YOUR lucky DAY! Enter and claim YOUR chance to WIN!");
+			body_texts.Add(string.Format($"Over {sweepstake_by_type.TotalWinners} Winners Daily! Enter for YOUR chance to WIN!"));
+			body_texts.Add("It’s YOUR lucky DAY! Enter and claim YOUR chance to WIN!");
 			int grand_prize_amount = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_grand_prize_amount(SweepstakesUIType.daily);
 			// Prize texts are added only for a positive amount and a known prize type; the weekly
 			// prize is advertised too.
@@ -59,11 +59,11 @@ public class NotificationSweepstakesDailyEntryAvailable : Notification
 				string grand_prize_type = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_grand_prize_type(SweepstakesUIType.daily);
 				if (grand_prize_type == "AmazonGiftCard")
 				{
-					list.Add($"${grand_prize_amount} gift card? Enter daily for YOUR chance to WIN!");
+					body_texts.Add($"${grand_prize_amount} gift card? Enter daily for YOUR chance to WIN!");
 				}
 				else if (grand_prize_type == "PremiumCurrency")
 				{
-					list.Add($"{grand_prize_amount} Dozer Dollars? Enter daily for YOUR chance to WIN!");
+					body_texts.Add($"{grand_prize_amount} Dozer Dollars? Enter daily for YOUR chance to WIN!");
 				}
 			}
 			int weekly_grand_prize_amount = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_grand_prize_amount(SweepstakesUIType.weekly);
@@ -72,14 +72,14 @@ public class NotificationSweepstakesDailyEntryAvailable : Notification
 				string weekly_grand_prize_type = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_grand_prize_type(SweepstakesUIType.weekly);
 				if (weekly_grand_prize_type == "AmazonGiftCard")
 				{
-					list.Add($"${weekly_grand_prize_amount} gift card? Enter daily for YOUR chance to WIN!");
+					body_texts.Add($"${weekly_grand_prize_amount} gift card? Enter daily for YOUR chance to WIN!");
 				}
 				else if (weekly_grand_prize_type == "PremiumCurrency")
 				{
-					list.Add($"{weekly_grand_prize_amount} Dozer Dollars? Enter daily for YOUR chance to WIN!");
+					body_texts.Add($"{weekly_grand_prize_amount} Dozer Dollars? Enter daily for YOUR chance to WIN!");
 				}
 			}
-			return list.get_random_entry();
+			return body_texts.get_random_entry();
 		}
 	}
 
