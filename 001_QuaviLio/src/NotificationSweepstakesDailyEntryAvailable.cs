@@ -18,11 +18,11 @@ public class NotificationSweepstakesDailyEntryAvailable : Notification
 	{
 		get
 		{
-			Sweepstake sweepstake_by_type = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_sweepstake_by_type(SweepstakesUIType.daily);
-			if (sweepstake_by_type != null)
+			Sweepstake daily_sweepstake = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_sweepstake_by_type(SweepstakesUIType.daily);
+			if (daily_sweepstake != null)
 			{
 				// An out-of-range index yields a default entry, which fails IsValidObject.
-				EntryInfo entryInfo = sweepstake_by_type.AvailableEntries.value_or_default(m_entry_index);
+				EntryInfo entryInfo = daily_sweepstake.AvailableEntries.value_or_default(m_entry_index);
 				if (entryInfo.IsValidObject)
 				{
 					// The entry start is converted to local time because local notifications are
@@ -42,14 +42,14 @@ public class NotificationSweepstakesDailyEntryAvailable : Notification
 	{
 		get
 		{
-			Sweepstake sweepstake_by_type = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_sweepstake_by_type(SweepstakesUIType.daily);
-			if (sweepstake_by_type == null)
+			Sweepstake daily_sweepstake = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_sweepstake_by_type(SweepstakesUIType.daily);
+			if (daily_sweepstake == null)
 			{
 				return string.Empty;
 			}
 			List<string> body_texts = new List<string>();
 			// Two generic texts always exist, so the random pick never draws from an empty list.
-			body_texts.Add(string.Format($"Over {sweepstake_by_type.TotalWinners} Winners Daily! Enter for YOUR chance to WIN!"));
+			body_texts.Add(string.Format($"Over {daily_sweepstake.TotalWinners} Winners Daily! Enter for YOUR chance to WIN!"));
 			body_texts.Add("It’s YOUR lucky DAY! Enter and claim YOUR chance to WIN!");
 			int grand_prize_amount = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_grand_prize_amount(SweepstakesUIType.daily);
 			// Prize texts are added only for a positive amount and a known prize type; the weekly
@@ -99,12 +99,12 @@ public class NotificationSweepstakesDailyEntryAvailable : Notification
 			{
 				return false;
 			}
-			Sweepstake sweepstake_by_type = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_sweepstake_by_type(SweepstakesUIType.daily);
-			if (sweepstake_by_type == null)
+			Sweepstake daily_sweepstake = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_sweepstake_by_type(SweepstakesUIType.daily);
+			if (daily_sweepstake == null)
 			{
 				return false;
 			}
-			EntryInfo entryInfo = sweepstake_by_type.AvailableEntries.value_or_default(m_entry_index);
+			EntryInfo entryInfo = daily_sweepstake.AvailableEntries.value_or_default(m_entry_index);
 			// Compared against projected network time rather than the device clock, so a changed
 			// device clock does not affect the check.
 			return entryInfo.IsValidObject && entryInfo.StartDate > NetworkTime.ProjectedDate;
