@@ -19,19 +19,19 @@ public class NotificationSpinWheel : Notification
 				// that case.
 				return DateTime.MaxValue;
 			}
-			DateTime dateTime = DateTime.MinValue;
+			DateTime placement_cap_reset_date = DateTime.MinValue;
 			if (placement.FrequencyCapEnabled && placement.FrequencyCapTimesShown >= placement.FrequencyCap)
 			{
-				dateTime = placement.FrequencyCapResetDate;
+				placement_cap_reset_date = placement.FrequencyCapResetDate;
 			}
-			DateTime dateTime2 = DateTime.MinValue;
+			DateTime global_cap_reset_date = DateTime.MinValue;
 			if (placement.GlobalFrequencyCapEnabled && MonoBehaviourSingleton<IncentivizedInfo>.Instance.GlobalFrequencyCapTimesShown >= MonoBehaviourSingleton<IncentivizedInfo>.Instance.GlobalFrequencyCap)
 			{
-				dateTime2 = MonoBehaviourSingleton<IncentivizedInfo>.Instance.GlobalFrequencyCapResetDate;
+				global_cap_reset_date = MonoBehaviourSingleton<IncentivizedInfo>.Instance.GlobalFrequencyCapResetDate;
 			}
 			// Both caps must have reset, so the later of the two reset dates wins; an uncapped
 			// side stays at MinValue and loses.
-			return (!(dateTime > dateTime2)) ? dateTime2 : dateTime;
+			return (!(placement_cap_reset_date > global_cap_reset_date)) ? global_cap_reset_date : placement_cap_reset_date;
 		}
 	}
 
