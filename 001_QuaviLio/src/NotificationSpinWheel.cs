@@ -31,7 +31,7 @@ public class NotificationSpinWheel : Notification
 			}
 			// Both caps must have reset, so the later of the two reset dates wins; an uncapped
 			// side stays at MinValue and loses.
-			return (!(placement_cap_reset_date > global_cap_reset_date)) ? global_cap_reset_date : placement_cap_reset_date;
+			return placement_cap_reset_date > global_cap_reset_date ? placement_cap_reset_date : global_cap_reset_date;
 		}
 	}
 
