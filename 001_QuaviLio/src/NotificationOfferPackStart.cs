@@ -21,7 +21,7 @@ public class NotificationOfferPackStart : Notification
 		{
 			OfferPackBase offerPackBase = MonoBehaviourSingleton<OfferPackManager>.Instance.find_offer_pack_by_leanplum_id(m_offer_name_leanplum_id);
 			// A missing pack yields the default date, which Schedulable rejects as past.
-			return (!(offerPackBase != null)) ? default(DateTime) : offerPackBase.NextActivationDate;
+			return (offerPackBase == null) ? default(DateTime) : offerPackBase.NextActivationDate;
 		}
 	}
 
