@@ -29,7 +29,7 @@ public class NotificationSeasonalContentClaimsPending : Notification
 	{
 		get
 		{
-			string text = (!(SeasonalContentManager.Instance.CurrentSeasonalContent != null)) ? "Event is Over! Claim Prizes Now!" : string.Format("{0} is Over! Claim Prizes Now!", SeasonalContentManager.Instance.CurrentSeasonalContent.HolidayName);
+			string text = (SeasonalContentManager.Instance.CurrentSeasonalContent == null) ? "Event is Over! Claim Prizes Now!" : string.Format("{0} is Over! Claim Prizes Now!", SeasonalContentManager.Instance.CurrentSeasonalContent.HolidayName);
 			if (Platforms.IsiOS)
 			{
 				return convert_string_for_ios(text);
