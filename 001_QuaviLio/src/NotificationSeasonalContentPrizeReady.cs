@@ -20,7 +20,7 @@ public class NotificationSeasonalContentPrizeReady : Notification
 	{
 		get
 		{
-			string text = (!(SeasonalContentManager.Instance.CurrentSeasonalContent != null)) ? "Seasonal Prize ready to drop!" : SeasonalContentManager.Instance.CurrentSeasonalContent.PrizeSpawnText;
+			string text = (SeasonalContentManager.Instance.CurrentSeasonalContent == null) ? "Seasonal Prize ready to drop!" : SeasonalContentManager.Instance.CurrentSeasonalContent.PrizeSpawnText;
 			if (Platforms.IsiOS)
 			{
 				return convert_string_for_ios(text);
