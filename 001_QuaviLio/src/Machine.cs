@@ -189,7 +189,7 @@ public abstract class Machine : MonoBehaviour
     /// 5 - 2 = 3 means more than 3 non-premium special spawns are needed. A modifier of 6 would
     /// still require more than 1.
     /// </summary>
-    protected bool CanSpawnPremiumCurrencyCoin { get { int cool_down = ((ABVariable<int>)ABVariables.PREMIUM_COIN_COOLDOWN).Value - BonusSystem.Instance.PremiumCoinSpawnModifier.Value; cool_down = (cool_down < 1) ? 1 : cool_down; return (s_premium_coin_cooldown > cool_down); } }
+    protected bool CanSpawnPremiumCurrencyCoin { get { int cool_down = ABVariables.PREMIUM_COIN_COOLDOWN.Value - BonusSystem.Instance.PremiumCoinSpawnModifier.Value; cool_down = (cool_down < 1) ? 1 : cool_down; return (s_premium_coin_cooldown > cool_down); } }
 
     /// <summary>
     /// Percent chance that rises with coins on the board: below 50 gives 30, 50-54 gives 60, 55-59
@@ -215,7 +215,7 @@ public abstract class Machine : MonoBehaviour
                 chance = 60f;
             }
 
-            chance += ((ABVariable<float>)ABVariables.GAME_BALANCE_BOX_COLLIDER_CHANCE_MODIFIER).Value;
+            chance += ABVariables.GAME_BALANCE_BOX_COLLIDER_CHANCE_MODIFIER.Value;
             chance = Mathf.Clamp(chance, 0, 100);
 
             return chance;
@@ -246,7 +246,7 @@ public abstract class Machine : MonoBehaviour
     {
         // Setting this property to true builds the weighted selector, so this must run before
         // save_machine_info. Otherwise the save path reaches a null selector.
-        SpecialCoinRubberBandingEnabled = ((ABVariable<bool>)ABVariables.SPECIAL_COIN_RUBBERBANDING_ENABLED).Value;
+        SpecialCoinRubberBandingEnabled = ABVariables.SPECIAL_COIN_RUBBERBANDING_ENABLED.Value;
 
         m_auto_coin_dropper = GetComponentInChildren<AutoCoinDropper>();
         if (m_auto_coin_dropper == null)
@@ -383,9 +383,9 @@ public abstract class Machine : MonoBehaviour
     {
         if (RandomCoinSelector == null)
         {
-            var fraction = ((ABVariable<float>)ABVariables.COIN_WEIGHT_REDUCTION_FACTOR).Value;
-            var percent = ((ABVariable<float>)ABVariables.COIN_WEIGHT_INCREASE_PERCENT).Value;
-            var constant = ((ABVariable<float>)ABVariables.COIN_WEIGHT_INCREASE_CONSTANT).Value;
+            var fraction = ABVariables.COIN_WEIGHT_REDUCTION_FACTOR.Value;
+            var percent = ABVariables.COIN_WEIGHT_INCREASE_PERCENT.Value;
+            var constant = ABVariables.COIN_WEIGHT_INCREASE_CONSTANT.Value;
 
             RandomCoinSelector = new WeightedRandomSelector(fraction, percent, constant);
 
@@ -544,7 +544,7 @@ public abstract class Machine : MonoBehaviour
         {
             // The highlight is on once the player reaches the A/B unlock level and the "Casino"
             // machine has never been entered.
-            on_machine_highlight_updated_event(Progression.Instance.CurrentLevel >= ((ABVariable<int>)ABVariables.CHIP_DOZER_UNLOCK_LEVEL).Value && !has_machine_been_entered("Casino"));
+            on_machine_highlight_updated_event(Progression.Instance.CurrentLevel >= ABVariables.CHIP_DOZER_UNLOCK_LEVEL.Value && !has_machine_been_entered("Casino"));
         }
     }
 
@@ -1005,7 +1005,7 @@ public abstract class Machine : MonoBehaviour
                 // the list falls back to set 0.
                 if (index == STARTING_LAYOUT_UNASSIGNED)
                 {
-                    index = ((ABVariable<int>)ABVariables.STARTING_LAYOUT_INDEX).Value;
+                    index = ABVariables.STARTING_LAYOUT_INDEX.Value;
                 }
                 
                 if (VariableLayoutDataSets != null && VariableLayoutDataSets.Count > 0)
