@@ -270,7 +270,7 @@ public class Loading : MonoBehaviour {
 	private void gdpr_verification() {
 		// With the prompt enabled, this only subscribes and waits. The scene loads once the
 		// consent event reports acceptance.
-		if (((ABVariable<bool>)ABVariables.GDPR_PROMPT_ENABLED).Value) {
+		if (ABVariables.GDPR_PROMPT_ENABLED.Value) {
 			TermsOfServiceManager.OnGDPRPermissionObtained += on_gdpr_prompt_resolved;
 		}
 		
@@ -308,18 +308,18 @@ public class Loading : MonoBehaviour {
 
 		// s_static_seasonal_content_themes is copied from the inspector array in Awake, because
 		// this static handler has no instance to read from.
-		if (!((ABVariable<bool>)ABVariables.SEASONAL_CONTENT_ENABLED).Value || s_static_seasonal_content_themes == null){
+		if (!ABVariables.SEASONAL_CONTENT_ENABLED.Value || s_static_seasonal_content_themes == null){
 			return;
 		}
-		int seasonal_content_detail = ((ABVariable<int>)ABVariables.SEASONAL_CONTENT_DETAILS_THEME).Value;
+		int seasonal_content_detail = ABVariables.SEASONAL_CONTENT_DETAILS_THEME.Value;
 		DateTime seasonal_content_start;
 		// If parsing fails, the date stays at DateTime.MinValue. An unparsable end date therefore
 		// never lets the date range match.
-		if(!DateTime.TryParse(((ABVariable<string>)ABVariables.SEASONAL_CONTENT_DETAILS_START_DATE).Value, out seasonal_content_start)){
+		if(!DateTime.TryParse(ABVariables.SEASONAL_CONTENT_DETAILS_START_DATE.Value, out seasonal_content_start)){
 		}
 
 		DateTime seasonal_content_end;
-		if(!DateTime.TryParse(((ABVariable<string>)ABVariables.SEASONAL_CONTENT_DETAILS_END_DATE).Value, out seasonal_content_end)){
+		if(!DateTime.TryParse(ABVariables.SEASONAL_CONTENT_DETAILS_END_DATE.Value, out seasonal_content_end)){
 		}
 
 		// A theme index of -1 turns seasonal art off. An index past the end of the array is also
