@@ -28,7 +28,7 @@ public class RealTimePredictionModel : MonoBehaviour
 
             // Split on commas only with no trimming, so entries with a space before or after the
             // name never match.
-            String[] models_to_activate = ((ABVariable<string>)ABVariables.REAL_TIME_PREDICTION_MODELS_TO_ACTIVATE).Value.Split(',');
+            String[] models_to_activate = ABVariables.REAL_TIME_PREDICTION_MODELS_TO_ACTIVATE.Value.Split(',');
             for (int i = 0; i < models_to_activate.Length; i++)
             {
                 if (models_to_activate[i] == Identifier)
