@@ -100,7 +100,7 @@ public class PremiumCurrencyUI : MonoBehaviourSingleton<PremiumCurrencyUI>
 	{
 		int amount = MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(PlayerResourceType.PremiumCurrency);
 		// Example: threshold 10 and balance 10 qualifies, balance 11 does not.
-		bool arg = amount <= ((ABVariable<int>)ABVariables.FREE_PREMIUM_CURRENCY_HIGHLIGHT_THRESHOLD).Value && MonoBehaviourSingleton<OfferWallManagerCoinDozer>.Instance.IsFreePremiumAvailable;
+		bool arg = amount <= ABVariables.FREE_PREMIUM_CURRENCY_HIGHLIGHT_THRESHOLD.Value && MonoBehaviourSingleton<OfferWallManagerCoinDozer>.Instance.IsFreePremiumAvailable;
 		m_is_free_premium_currency_highlight_visible.set_value(arg && !Menus.FreePremiumCurrencyButtonClickedThisSession);
 		if (PremiumCurrencyUI.on_free_premium_currency_button_highlight_updated_event != null)
 		{
