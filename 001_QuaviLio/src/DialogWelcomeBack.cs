@@ -174,7 +174,7 @@ public class DialogWelcomeBack : MonoBehaviour,
   {
     // The reward amount comes from the AB variable. It is shown in the UI and later granted in
     // on_add_coins_video_complete_listener.
-    this.m_add_coins_video_reward_amt = ((ABVariable<int>) ABVariables.WELCOME_BACK_ADD_COINS_VIDEO_REWARD_AMT).Value;
+    this.m_add_coins_video_reward_amt = ABVariables.WELCOME_BACK_ADD_COINS_VIDEO_REWARD_AMT.Value;
     this.register_named_values();
     this.register_callbacks();
     this.m_add_coins_incentive_amt.set_value(this.m_add_coins_video_reward_amt);
@@ -218,38 +218,38 @@ public class DialogWelcomeBack : MonoBehaviour,
     });
     crafting_event_conditions.Add("Event Active", () => CraftingEventManager.Instance.IsContentReadyForActiveDateRange ? (bool?) null : false);
     crafting_event_conditions.Add("Event FTUE Shown", () => CraftingEventManager.Instance.HasShownEventTutorial ? (bool?) null : false);
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.CraftingEvent, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_CRAFTING_EVENT).Value, crafting_event_conditions));
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.CraftingEvent, ABVariables.WELCOME_BACK_PRIORITY_CRAFTING_EVENT.Value, crafting_event_conditions));
     Dictionary<string, Func<bool?>> seasonal_content_conditions = new Dictionary<string, Func<bool?>>();
     seasonal_content_conditions.Add("Seasonal Event Welcome Display Active", () => SeasonalContentManager.Instance.ShowSeasonalContentWelcomeBackImage ? (bool?) null : false);
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.SeasonalContent, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_SEASONAL_CONTENT).Value, seasonal_content_conditions));
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.SeasonalContent, ABVariables.WELCOME_BACK_PRIORITY_SEASONAL_CONTENT.Value, seasonal_content_conditions));
     Dictionary<string, Func<bool?>> new_prize_line_conditions = new Dictionary<string, Func<bool?>>();
     new_prize_line_conditions.Add("CollectionsManagerUI: New Prizeline Available", () => MonoBehaviourSingleton<CollectionsManagerUI>.Instance.IsNewPrizeLineAvailable ? (bool?) null : false);
     // A missing new prize line or an unavailable one yields false. Only an available one passes.
     // s_new_prize_line is filled by set_new_prize_line_object before the priorities are evaluated.
     new_prize_line_conditions.Add("Collection: New Prizeline Available", () => DialogWelcomeBack.s_new_prize_line != null && DialogWelcomeBack.s_new_prize_line.IsAvailable ? (bool?) null : false);
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.NewPrizelineContent, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_NEW_PRIZE_CONTENT).Value, new_prize_line_conditions));
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.NewPrizelineContent, ABVariables.WELCOME_BACK_PRIORITY_NEW_PRIZE_CONTENT.Value, new_prize_line_conditions));
     Dictionary<string, Func<bool?>> special_packs_conditions = new Dictionary<string, Func<bool?>>();
     special_packs_conditions.Add("Offerpack Available", () => MonoBehaviourSingleton<ShopManager>.Instance.IsOfferPackAvailable ? (bool?) null : false);
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.SpecialPacks, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_SPECIAL_PACKS).Value, special_packs_conditions));
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.SpecialPacks, ABVariables.WELCOME_BACK_PRIORITY_SPECIAL_PACKS.Value, special_packs_conditions));
     Dictionary<string, Func<bool?>> spin_wheel_video_conditions = new Dictionary<string, Func<bool?>>();
     spin_wheel_video_conditions.Add("Fortune Wheel Unlocked", () => MonoBehaviourSingleton<SpinWheelManager>.Instance.IsUnlocked ? (bool?) null : false);
     spin_wheel_video_conditions.Add("Incent Placement Available", () => MonoBehaviourSingleton<IncentivizedInfo>.Instance.placement_available(IncentVideoPlacement.SpinWheel) ? (bool?) null : false);
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.FortuneWheelVideo, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_SPIN_WHEEL_VIDEO).Value, spin_wheel_video_conditions));
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.FortuneWheelVideo, ABVariables.WELCOME_BACK_PRIORITY_SPIN_WHEEL_VIDEO.Value, spin_wheel_video_conditions));
     Dictionary<string, Func<bool?>> add_coins_video_conditions = new Dictionary<string, Func<bool?>>();
     add_coins_video_conditions.Add("Incent Placement Available", () => MonoBehaviourSingleton<IncentivizedInfo>.Instance.placement_available(IncentVideoPlacement.WelcomeBack) ? (bool?) null : false);
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.PrimaryCurrencyVideo, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_ADD_COINS_VIDEO).Value, add_coins_video_conditions));
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.PrimaryCurrencyVideo, ABVariables.WELCOME_BACK_PRIORITY_ADD_COINS_VIDEO.Value, add_coins_video_conditions));
     Dictionary<string, Func<bool?>> primary_offerwall_conditions = new Dictionary<string, Func<bool?>>();
     primary_offerwall_conditions.Add("Primary Offerwall Or Video Available", () => MonoBehaviourSingleton<OfferWallManagerCoinDozer>.Instance.IsFreePrimaryAvailable ? (bool?) null : false);
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.PrimaryCurrencyOfferwall, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_TJ_OFFERWALL).Value, primary_offerwall_conditions));
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.PrimaryCurrencyOfferwall, ABVariables.WELCOME_BACK_PRIORITY_TJ_OFFERWALL.Value, primary_offerwall_conditions));
     Dictionary<string, Func<bool?>> premium_offerwall_conditions = new Dictionary<string, Func<bool?>>();
     premium_offerwall_conditions.Add("Premium Offerwall Or Video Available", () => MonoBehaviourSingleton<OfferWallManagerCoinDozer>.Instance.IsFreePremiumAvailable ? (bool?) null : false);
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.PremiumCurrencyOfferwall, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_IS_OFFERWALL).Value, premium_offerwall_conditions));
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.PremiumCurrencyOfferwall, ABVariables.WELCOME_BACK_PRIORITY_IS_OFFERWALL.Value, premium_offerwall_conditions));
     Dictionary<string, Func<bool?>> sweepstakes_conditions = new Dictionary<string, Func<bool?>>();
     sweepstakes_conditions.Add("Sweepstakes Enabled", () => MonoBehaviourSingleton<SweepstakesClientManager>.Instance.Enabled ? (bool?) null : false);
     // Blocked only when there are neither pending results nor unclaimed entries. Either one is
     // enough to pass.
     sweepstakes_conditions.Add("Sweepstakes Offer Available", () => !MonoBehaviourSingleton<SweepstakesClientManager>.Instance.HasPendingResults && !MonoBehaviourSingleton<SweepstakesClientManager>.Instance.HasUnclaimedEntries ? new bool?(false) : (bool?) null);
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.SweepstakesOffer, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_SWEEPSTAKES).Value, sweepstakes_conditions));
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.SweepstakesOffer, ABVariables.WELCOME_BACK_PRIORITY_SWEEPSTAKES.Value, sweepstakes_conditions));
   }
 
   private void initialize_and_reset_dialog(bool use_minimum_time_only)
