@@ -119,7 +119,7 @@ public class DialogWelcomeBack : MonoBehaviour,
         else
           process = false;
       }
-      if (!(s_dialog != null))
+      if (s_dialog == null)
         return;
       s_dialog.update_active_item((int) current_item);
     }
@@ -129,7 +129,7 @@ public class DialogWelcomeBack : MonoBehaviour,
   [Conditional("DEBUG")]
   public static void debug_skip_dismiss_timer()
   {
-    if (!(s_dialog != null))
+    if (s_dialog == null)
       return;
     // The loading timer is expired before closing so that close is not held back by the loading
     // gate.
@@ -139,7 +139,7 @@ public class DialogWelcomeBack : MonoBehaviour,
 
   public static void update_max_regen_status()
   {
-    if (!(s_dialog != null))
+    if (s_dialog == null)
       return;
     // "At max regen" means no regenerated coins are waiting and the held primary currency has
     // reached the regen limit. Start applies the same test.
@@ -161,20 +161,20 @@ public class DialogWelcomeBack : MonoBehaviour,
   public void register_callbacks(bool for_validation = false)
   {
     // Callback names are looked up by string from UI setup, so they must match exactly.
-    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_help_button_click", (CallbackRegistryDelegate) ((index, button) => on_help_button_click_listener(index, button)));
-    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_close_click", (CallbackRegistryDelegate) ((force_close, button) => on_close_click_listener(force_close, button)));
-    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_add_coins_watch_video", (CallbackRegistryDelegate) ((index, button) => on_add_coins_watch_video_listener(index, button)));
-    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_spawn_crafting_event_keys_watch_video", (CallbackRegistryDelegate) ((index, button) => on_spawn_crafting_event_keys_watch_video_listener(index, button)));
-    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_purchase_offer_pack_listener", (CallbackRegistryDelegate) ((index, button) => on_purchase_offer_pack_listener(index, button)));
-    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_spin_wheel_video", (CallbackRegistryDelegate) ((index, button) => on_spin_wheel_video_listener(index, button)));
-    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_sweepstakes_offer", (CallbackRegistryDelegate) ((index, button) => on_sweepstakes_offer_listener(index, button)));
+    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_help_button_click", (index, button) => on_help_button_click_listener(index, button));
+    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_close_click", (force_close, button) => on_close_click_listener(force_close, button));
+    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_add_coins_watch_video", (index, button) => on_add_coins_watch_video_listener(index, button));
+    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_spawn_crafting_event_keys_watch_video", (index, button) => on_spawn_crafting_event_keys_watch_video_listener(index, button));
+    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_purchase_offer_pack_listener", (index, button) => on_purchase_offer_pack_listener(index, button));
+    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_spin_wheel_video", (index, button) => on_spin_wheel_video_listener(index, button));
+    DefaultCallbackRegistry.Instance.register_callback("WelcomeBack.on_sweepstakes_offer", (index, button) => on_sweepstakes_offer_listener(index, button));
   }
 
   private void Start()
   {
     // The reward amount comes from the AB variable. It is shown in the UI and later granted in
     // on_add_coins_video_complete_listener.
-    this.m_add_coins_video_reward_amt = ((ABVariable<int>) ABVariables.WELCOME_BACK_ADD_COINS_VIDEO_REWARD_AMT).Value;
+    this.m_add_coins_video_reward_amt = ABVariables.WELCOME_BACK_ADD_COINS_VIDEO_REWARD_AMT.Value;
     this.register_named_values();
     this.register_callbacks();
     this.m_add_coins_incentive_amt.set_value(this.m_add_coins_video_reward_amt);
@@ -184,10 +184,10 @@ public class DialogWelcomeBack : MonoBehaviour,
     this.m_is_at_max_regen.set_value(MonoBehaviourSingleton<RegenManagerUI>.Instance.CoinRegenAmount == 0 && MonoBehaviourSingleton<PlayerResourceManager>.Instance.get_amount(PlayerResourceType.PrimaryCurrency) >= MonoBehaviourSingleton<RegenManager>.Instance.RegenLimit);
     // Each subscription here is removed in OnDestroy with the same delegate target. Any new one
     // needs a matching removal there.
-    IncentiveRewardWelcomeDialogCraftingEventKey.on_video_complete_event += new Action(this.on_crafting_event_key_video_complete);
-    IncentiveRewardAddCoinsVideo.on_video_complete_event += new Action(this.on_add_coins_video_complete_listener);
-    IncentiveRewardSpinWheel.on_video_complete_event += new Action(this.on_spin_wheel_video_complete_listener);
-    SessionManager.OnApplicationResumeEvent += new Action<bool>(this.on_application_resume_listener);
+    IncentiveRewardWelcomeDialogCraftingEventKey.on_video_complete_event += this.on_crafting_event_key_video_complete;
+    IncentiveRewardAddCoinsVideo.on_video_complete_event += this.on_add_coins_video_complete_listener;
+    IncentiveRewardSpinWheel.on_video_complete_event += this.on_spin_wheel_video_complete_listener;
+    SessionManager.OnApplicationResumeEvent += this.on_application_resume_listener;
     this.m_auto_close_help_timer = new Timer();
     this.m_loading_timer = new Timer();
     // This runs before the displayed event fires, so listeners receive the item chosen by
@@ -207,49 +207,49 @@ public class DialogWelcomeBack : MonoBehaviour,
   private static void setup_conditionals()
   {
     DialogWelcomeBack.s_active_item_conditional_info = new List<DialogWelcomeBack.ShowConditionalInfo>();
-    Dictionary<string, Func<bool?>> dictionary2 = new Dictionary<string, Func<bool?>>();
-    dictionary2.Add("Incent Placement Available", (Func<bool?>) (() =>
+    Dictionary<string, Func<bool?>> crafting_event_conditions = new Dictionary<string, Func<bool?>>();
+    crafting_event_conditions.Add("Incent Placement Available", () =>
     {
       // A ternary produces 0 when the placement is available, so an available placement yields
       // null (pass) and an unavailable one yields false.
       if ((MonoBehaviourSingleton<IncentivizedInfo>.Instance.placement_available(IncentVideoPlacement.WelcomeBackCraftingEvent) ? 0 : 1) == 0)
         return new bool?();
       return new bool?(false);
-    }));
-    dictionary2.Add("Event Active", (Func<bool?>) (() => (CraftingEventManager.Instance.IsContentReadyForActiveDateRange ? 0 : 1) == 0 ? new bool?() : new bool?(false)));
-    dictionary2.Add("Event FTUE Shown", (Func<bool?>) (() => (CraftingEventManager.Instance.HasShownEventTutorial ? 0 : 1) == 0 ? new bool?() : new bool?(false)));
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.CraftingEvent, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_CRAFTING_EVENT).Value, dictionary2, (Action) null));
-    Dictionary<string, Func<bool?>> dictionary3 = new Dictionary<string, Func<bool?>>();
-    dictionary3.Add("Seasonal Event Welcome Display Active", (Func<bool?>) (() => (SeasonalContentManager.Instance.ShowSeasonalContentWelcomeBackImage ? 0 : 1) == 0 ? new bool?() : new bool?(false)));
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.SeasonalContent, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_SEASONAL_CONTENT).Value, dictionary3));
-    Dictionary<string, Func<bool?>> dictionary4 = new Dictionary<string, Func<bool?>>();
-    dictionary4.Add("CollectionsManagerUI: New Prizeline Available", (Func<bool?>) (() => (MonoBehaviourSingleton<CollectionsManagerUI>.Instance.IsNewPrizeLineAvailable ? 0 : 1) == 0 ? new bool?() : new bool?(false)));
+    });
+    crafting_event_conditions.Add("Event Active", () => CraftingEventManager.Instance.IsContentReadyForActiveDateRange ? (bool?) null : false);
+    crafting_event_conditions.Add("Event FTUE Shown", () => CraftingEventManager.Instance.HasShownEventTutorial ? (bool?) null : false);
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.CraftingEvent, ABVariables.WELCOME_BACK_PRIORITY_CRAFTING_EVENT.Value, crafting_event_conditions));
+    Dictionary<string, Func<bool?>> seasonal_content_conditions = new Dictionary<string, Func<bool?>>();
+    seasonal_content_conditions.Add("Seasonal Event Welcome Display Active", () => SeasonalContentManager.Instance.ShowSeasonalContentWelcomeBackImage ? (bool?) null : false);
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.SeasonalContent, ABVariables.WELCOME_BACK_PRIORITY_SEASONAL_CONTENT.Value, seasonal_content_conditions));
+    Dictionary<string, Func<bool?>> new_prize_line_conditions = new Dictionary<string, Func<bool?>>();
+    new_prize_line_conditions.Add("CollectionsManagerUI: New Prizeline Available", () => MonoBehaviourSingleton<CollectionsManagerUI>.Instance.IsNewPrizeLineAvailable ? (bool?) null : false);
     // A missing new prize line or an unavailable one yields false. Only an available one passes.
     // s_new_prize_line is filled by set_new_prize_line_object before the priorities are evaluated.
-    dictionary4.Add("Collection: New Prizeline Available", (Func<bool?>) (() => (DialogWelcomeBack.s_new_prize_line != null ? (DialogWelcomeBack.s_new_prize_line.IsAvailable ? 1 : 0) : 0) == 0 ? new bool?(false) : new bool?()));
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.NewPrizelineContent, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_NEW_PRIZE_CONTENT).Value, dictionary4));
-    Dictionary<string, Func<bool?>> dictionary5 = new Dictionary<string, Func<bool?>>();
-    dictionary5.Add("Offerpack Available", (Func<bool?>) (() => (MonoBehaviourSingleton<ShopManager>.Instance.IsOfferPackAvailable ? 0 : 1) == 0 ? new bool?() : new bool?(false)));
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.SpecialPacks, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_SPECIAL_PACKS).Value, dictionary5));
-    Dictionary<string, Func<bool?>> dictionary6 = new Dictionary<string, Func<bool?>>();
-    dictionary6.Add("Fortune Wheel Unlocked", (Func<bool?>) (() => (MonoBehaviourSingleton<SpinWheelManager>.Instance.IsUnlocked ? 0 : 1) == 0 ? new bool?() : new bool?(false)));
-    dictionary6.Add("Incent Placement Available", (Func<bool?>) (() => (MonoBehaviourSingleton<IncentivizedInfo>.Instance.placement_available(IncentVideoPlacement.SpinWheel) ? 0 : 1) == 0 ? new bool?() : new bool?(false)));
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.FortuneWheelVideo, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_SPIN_WHEEL_VIDEO).Value, dictionary6));
-    Dictionary<string, Func<bool?>> dictionary7 = new Dictionary<string, Func<bool?>>();
-    dictionary7.Add("Incent Placement Available", (Func<bool?>) (() => (MonoBehaviourSingleton<IncentivizedInfo>.Instance.placement_available(IncentVideoPlacement.WelcomeBack) ? 0 : 1) == 0 ? new bool?() : new bool?(false)));
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.PrimaryCurrencyVideo, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_ADD_COINS_VIDEO).Value, dictionary7, (Action) null));
-    Dictionary<string, Func<bool?>> dictionary8 = new Dictionary<string, Func<bool?>>();
-    dictionary8.Add("Primary Offerwall Or Video Available", (Func<bool?>) (() => (MonoBehaviourSingleton<OfferWallManagerCoinDozer>.Instance.IsFreePrimaryAvailable ? 0 : 1) == 0 ? new bool?() : new bool?(false)));
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.PrimaryCurrencyOfferwall, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_TJ_OFFERWALL).Value, dictionary8, (Action) null));
-    Dictionary<string, Func<bool?>> dictionary9 = new Dictionary<string, Func<bool?>>();
-    dictionary9.Add("Premium Offerwall Or Video Available", (Func<bool?>) (() => (MonoBehaviourSingleton<OfferWallManagerCoinDozer>.Instance.IsFreePremiumAvailable ? 0 : 1) == 0 ? new bool?() : new bool?(false)));
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.PremiumCurrencyOfferwall, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_IS_OFFERWALL).Value, dictionary9));
-    Dictionary<string, Func<bool?>> dictionary10 = new Dictionary<string, Func<bool?>>();
-    dictionary10.Add("Sweepstakes Enabled", (Func<bool?>) (() => (MonoBehaviourSingleton<SweepstakesClientManager>.Instance.Enabled ? 0 : 1) == 0 ? new bool?() : new bool?(false)));
+    new_prize_line_conditions.Add("Collection: New Prizeline Available", () => DialogWelcomeBack.s_new_prize_line != null && DialogWelcomeBack.s_new_prize_line.IsAvailable ? (bool?) null : false);
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.NewPrizelineContent, ABVariables.WELCOME_BACK_PRIORITY_NEW_PRIZE_CONTENT.Value, new_prize_line_conditions));
+    Dictionary<string, Func<bool?>> special_packs_conditions = new Dictionary<string, Func<bool?>>();
+    special_packs_conditions.Add("Offerpack Available", () => MonoBehaviourSingleton<ShopManager>.Instance.IsOfferPackAvailable ? (bool?) null : false);
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.SpecialPacks, ABVariables.WELCOME_BACK_PRIORITY_SPECIAL_PACKS.Value, special_packs_conditions));
+    Dictionary<string, Func<bool?>> spin_wheel_video_conditions = new Dictionary<string, Func<bool?>>();
+    spin_wheel_video_conditions.Add("Fortune Wheel Unlocked", () => MonoBehaviourSingleton<SpinWheelManager>.Instance.IsUnlocked ? (bool?) null : false);
+    spin_wheel_video_conditions.Add("Incent Placement Available", () => MonoBehaviourSingleton<IncentivizedInfo>.Instance.placement_available(IncentVideoPlacement.SpinWheel) ? (bool?) null : false);
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.FortuneWheelVideo, ABVariables.WELCOME_BACK_PRIORITY_SPIN_WHEEL_VIDEO.Value, spin_wheel_video_conditions));
+    Dictionary<string, Func<bool?>> add_coins_video_conditions = new Dictionary<string, Func<bool?>>();
+    add_coins_video_conditions.Add("Incent Placement Available", () => MonoBehaviourSingleton<IncentivizedInfo>.Instance.placement_available(IncentVideoPlacement.WelcomeBack) ? (bool?) null : false);
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.PrimaryCurrencyVideo, ABVariables.WELCOME_BACK_PRIORITY_ADD_COINS_VIDEO.Value, add_coins_video_conditions));
+    Dictionary<string, Func<bool?>> primary_offerwall_conditions = new Dictionary<string, Func<bool?>>();
+    primary_offerwall_conditions.Add("Primary Offerwall Or Video Available", () => MonoBehaviourSingleton<OfferWallManagerCoinDozer>.Instance.IsFreePrimaryAvailable ? (bool?) null : false);
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.PrimaryCurrencyOfferwall, ABVariables.WELCOME_BACK_PRIORITY_TJ_OFFERWALL.Value, primary_offerwall_conditions));
+    Dictionary<string, Func<bool?>> premium_offerwall_conditions = new Dictionary<string, Func<bool?>>();
+    premium_offerwall_conditions.Add("Premium Offerwall Or Video Available", () => MonoBehaviourSingleton<OfferWallManagerCoinDozer>.Instance.IsFreePremiumAvailable ? (bool?) null : false);
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.PremiumCurrencyOfferwall, ABVariables.WELCOME_BACK_PRIORITY_IS_OFFERWALL.Value, premium_offerwall_conditions));
+    Dictionary<string, Func<bool?>> sweepstakes_conditions = new Dictionary<string, Func<bool?>>();
+    sweepstakes_conditions.Add("Sweepstakes Enabled", () => MonoBehaviourSingleton<SweepstakesClientManager>.Instance.Enabled ? (bool?) null : false);
     // Blocked only when there are neither pending results nor unclaimed entries. Either one is
     // enough to pass.
-    dictionary10.Add("Sweepstakes Offer Available", (Func<bool?>) (() => !MonoBehaviourSingleton<SweepstakesClientManager>.Instance.HasPendingResults && !MonoBehaviourSingleton<SweepstakesClientManager>.Instance.HasUnclaimedEntries ? new bool?(false) : (bool?) null));
-    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.SweepstakesOffer, ((ABVariable<int>) ABVariables.WELCOME_BACK_PRIORITY_SWEEPSTAKES).Value, dictionary10));
+    sweepstakes_conditions.Add("Sweepstakes Offer Available", () => !MonoBehaviourSingleton<SweepstakesClientManager>.Instance.HasPendingResults && !MonoBehaviourSingleton<SweepstakesClientManager>.Instance.HasUnclaimedEntries ? new bool?(false) : (bool?) null);
+    DialogWelcomeBack.s_active_item_conditional_info.Add(new DialogWelcomeBack.ShowConditionalInfo(DialogWelcomeBack.ActiveItem.SweepstakesOffer, ABVariables.WELCOME_BACK_PRIORITY_SWEEPSTAKES.Value, sweepstakes_conditions));
   }
 
   private void initialize_and_reset_dialog(bool use_minimum_time_only)
@@ -301,10 +301,10 @@ public class DialogWelcomeBack : MonoBehaviour,
     DialogWelcomeBack.s_dialog = (DialogWelcomeBack) null;
     // The "WelcomeBack" tag must match whatever pause call uses the same key.
     MachineProxy.CurrentMachine.pause(false, false, "WelcomeBack");
-    IncentiveRewardWelcomeDialogCraftingEventKey.on_video_complete_event -= new Action(this.on_crafting_event_key_video_complete);
-    IncentiveRewardAddCoinsVideo.on_video_complete_event -= new Action(this.on_add_coins_video_complete_listener);
-    IncentiveRewardSpinWheel.on_video_complete_event -= new Action(this.on_spin_wheel_video_complete_listener);
-    SessionManager.OnApplicationResumeEvent -= new Action<bool>(this.on_application_resume_listener);
+    IncentiveRewardWelcomeDialogCraftingEventKey.on_video_complete_event -= this.on_crafting_event_key_video_complete;
+    IncentiveRewardAddCoinsVideo.on_video_complete_event -= this.on_add_coins_video_complete_listener;
+    IncentiveRewardSpinWheel.on_video_complete_event -= this.on_spin_wheel_video_complete_listener;
+    SessionManager.OnApplicationResumeEvent -= this.on_application_resume_listener;
     Menus.set_screen(ScreenType.Main, false);
     if (DialogWelcomeBack.on_welcome_back_dismissed_event == null)
       return;
@@ -411,7 +411,7 @@ public class DialogWelcomeBack : MonoBehaviour,
 
   private void try_to_spawn_new_prizeline()
   {
-    if (!(DialogWelcomeBack.s_new_prize_line != null))
+    if (DialogWelcomeBack.s_new_prize_line == null)
       return;
     if (DialogWelcomeBack.s_new_prize_line.FeaturedNewPrize != null)
       MonoBehaviourSingleton<CollectionsManager>.Instance.spawn_specific_prize(DialogWelcomeBack.s_new_prize_line.FeaturedNewPrize.GroupId, DialogWelcomeBack.s_new_prize_line.FeaturedNewPrize.ItemId, CollectionsManager.PrizeSpawnType.FeaturedNewPrizeLine, false);

@@ -181,9 +181,9 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 		this.m_spins_named_value = NamedValueRegistry.Root.set_int("JackpotSlotMachine.Spins", 0);
 		this.load();
 		MonoBehaviourSingleton<JackpotMachineAnimation>.Instance.set_default_icons(this.m_slot_default_primary, this.m_slot_default_secondary);
-		JackpotCameraAnimation.on_main_screen_to_slot_machine_event += new System.Action(this.on_main_screen_to_slot_machine_listener);
-		JackpotCameraAnimation.on_slot_machine_to_main_screen_event += new System.Action(this.on_slot_machine_to_main_screen_listener);
-		Main.on_before_save_event += new System.Action(this.on_before_save_listener);
+		JackpotCameraAnimation.on_main_screen_to_slot_machine_event += this.on_main_screen_to_slot_machine_listener;
+		JackpotCameraAnimation.on_slot_machine_to_main_screen_event += this.on_slot_machine_to_main_screen_listener;
+		Main.on_before_save_event += this.on_before_save_listener;
 	}
 
 	/// <summary>
@@ -193,9 +193,9 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 	public void shutdown()
 	{
 		this.save();
-		JackpotCameraAnimation.on_main_screen_to_slot_machine_event -= new System.Action(this.on_main_screen_to_slot_machine_listener);
-		JackpotCameraAnimation.on_slot_machine_to_main_screen_event -= new System.Action(this.on_slot_machine_to_main_screen_listener);
-		Main.on_before_save_event -= new System.Action(this.on_before_save_listener);
+		JackpotCameraAnimation.on_main_screen_to_slot_machine_event -= this.on_main_screen_to_slot_machine_listener;
+		JackpotCameraAnimation.on_slot_machine_to_main_screen_event -= this.on_slot_machine_to_main_screen_listener;
+		Main.on_before_save_event -= this.on_before_save_listener;
 	}
 
 	public void add_spins(int num_spins)
@@ -234,36 +234,36 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 		JackpotSlotMachineIcon.WeightType = JackpotSlotMachineWeightType.FreeSpinsSequence;
 		// Only queued results typed FreeSpins are consumed here. Ordinary queued spins are left
 		// for spin().
-		int num = this.m_queued_spins.FindIndex((JackpotSlotMachineResult x) => x.ResultType == JackpotSlotMachineResultType.FreeSpins);
+		int queued_spin_index = this.m_queued_spins.FindIndex((JackpotSlotMachineResult x) => x.ResultType == JackpotSlotMachineResultType.FreeSpins);
 		this.FinalIcons = null;
-		bool flag;
-		if (winning_payout == null && num >= 0) {
-			winning_payout = this.get_payout(this.m_queued_spins[num].Icons);
-			this.FinalIcons = this.m_queued_spins[num].Icons;
-			flag = (winning_payout != null);
-			this.m_queued_spins.RemoveAt(num);
+		bool is_win;
+		if (winning_payout == null && queued_spin_index >= 0) {
+			winning_payout = this.get_payout(this.m_queued_spins[queued_spin_index].Icons);
+			this.FinalIcons = this.m_queued_spins[queued_spin_index].Icons;
+			is_win = (winning_payout != null);
+			this.m_queued_spins.RemoveAt(queued_spin_index);
 		} else {
 			// With no explicit payout, the outcome uses the calibrated chance rather than the
 			// desired chance. This keeps the observed rate near its target.
-			flag = ((!(winning_payout != null)) ? GameHelper.chance_check(this.LastWinPercentageCalibration, string.Empty) : true);
+			is_win = ((winning_payout == null) ? GameHelper.chance_check(this.LastWinPercentageCalibration, string.Empty) : true);
 		}
-		JackpotSlotMachine.EndTypeData random_weighted_entry = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachine.EndTypeData>(this.m_spin_end_type_weights);
-		if (flag) {
+		JackpotSlotMachine.EndTypeData end_type_data = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachine.EndTypeData>(this.m_spin_end_type_weights);
+		if (is_win) {
 			if (winning_payout == null) {
 				winning_payout = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachinePayout>(this.Payouts);
 			}
 			this.WinningsPrimaryCurrency += winning_payout.PrimaryCurrency;
 			this.WinningsPremiumCurrency += winning_payout.PremiumCurrency;
 			if (this.FinalIcons == null) {
-				this.FinalIcons = winning_payout.generate_payout_icons(random_weighted_entry.EndType != SlotMachineAnimationEndType.Default);
+				this.FinalIcons = winning_payout.generate_payout_icons(end_type_data.EndType != SlotMachineAnimationEndType.Default);
 			}
 		} else if (this.FinalIcons == null) {
 			this.FinalIcons = this.generate_losing_payout_icons();
 		}
-		JackpotSlotMachineIcon[,] spin_icons = this.generate_spin_icons(this.FinalIcons, random_weighted_entry);
-		MonoBehaviourSingleton<JackpotMachineAnimation>.Instance.spin(spin_icons, random_weighted_entry.EndType);
+		JackpotSlotMachineIcon[,] spin_icons = this.generate_spin_icons(this.FinalIcons, end_type_data);
+		MonoBehaviourSingleton<JackpotMachineAnimation>.Instance.spin(spin_icons, end_type_data.EndType);
 		if (JackpotSlotMachine.on_spin_result != null) {
-			JackpotSlotMachine.on_spin_result(flag, true, winning_payout, random_weighted_entry.EndType);
+			JackpotSlotMachine.on_spin_result(is_win, true, winning_payout, end_type_data.EndType);
 		}
 	}
 
@@ -294,30 +294,30 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 	{
 		JackpotSlotMachinePayout.WeightType = JackpotSlotMachineWeightType.Default;
 		JackpotSlotMachineIcon.WeightType = JackpotSlotMachineWeightType.Default;
-		int num = this.m_queued_spins.FindIndex((JackpotSlotMachineResult x) => x.ResultType == JackpotSlotMachineResultType.Spin);
+		int queued_spin_index = this.m_queued_spins.FindIndex((JackpotSlotMachineResult x) => x.ResultType == JackpotSlotMachineResultType.Spin);
 		this.FinalIcons = null;
-		bool flag;
+		bool is_win;
 		if (UnityEngine.Debug.isDebugBuild && this.m_debug_force_loss) {
-			flag = false;
+			is_win = false;
 			this.m_debug_force_loss = false;
-		} else if (winning_payout == null && num >= 0) {
-			JackpotSlotMachineIconType[] icons = this.m_queued_spins[num].Icons;
+		} else if (winning_payout == null && queued_spin_index >= 0) {
+			JackpotSlotMachineIconType[] icons = this.m_queued_spins[queued_spin_index].Icons;
 			winning_payout = this.get_payout(icons);
 			this.FinalIcons = icons;
 			// A queued result containing a free-spins icon is never treated as a win, even when it
 			// matches a payout. Its free-spins icons only feed the meter below.
-			flag = (winning_payout != null && !icons.Contains(JackpotSlotMachineIconType.FreeSpins));
-			this.m_queued_spins.RemoveAt(num);
+			is_win = (winning_payout != null && !icons.Contains(JackpotSlotMachineIconType.FreeSpins));
+			this.m_queued_spins.RemoveAt(queued_spin_index);
 			this.add_free_spins_points(Array.FindAll<JackpotSlotMachineIconType>(this.FinalIcons, (JackpotSlotMachineIconType x) => x == JackpotSlotMachineIconType.FreeSpins).Length);
 			// Double-or-nothing results queued ahead of the consumed spin are removed. They were
 			// scripted for earlier rounds and would otherwise be played back out of order.
-			for (int i = num - 1; i >= 0; i--) {
+			for (int i = queued_spin_index - 1; i >= 0; i--) {
 				if (this.m_queued_spins[i].ResultType == JackpotSlotMachineResultType.DoubleOrNothing) {
 					this.m_queued_spins.RemoveAt(i);
 				}
 			}
 		} else {
-			flag = ((!(winning_payout != null)) ? GameHelper.chance_check(this.LastWinPercentageCalibration, string.Empty) : true);
+			is_win = ((winning_payout == null) ? GameHelper.chance_check(this.LastWinPercentageCalibration, string.Empty) : true);
 		}
 		JackpotSlotMachine.EndTypeData endTypeData = null;
 		if (end_type == SlotMachineAnimationEndType.Invalid) {
@@ -333,17 +333,17 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 		}
 		this.WinningsPrimaryCurrency = 0;
 		this.WinningsPremiumCurrency = 0;
-		if (flag) {
+		if (is_win) {
 			if (winning_payout == null) {
 				winning_payout = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachinePayout>(this.Payouts);
 			}
 			this.WinningsPrimaryCurrency = winning_payout.PrimaryCurrency;
 			this.WinningsPremiumCurrency = winning_payout.PremiumCurrency;
-			JackpotSlotMachinePayoutItems jackpotSlotMachinePayoutItems = winning_payout as JackpotSlotMachinePayoutItems;
-			if (jackpotSlotMachinePayoutItems != null) {
+			JackpotSlotMachinePayoutItems payout_items = winning_payout as JackpotSlotMachinePayoutItems;
+			if (payout_items != null) {
 				// Item rewards are appended and never cleared in spin(), so WinningsItems can
 				// build up across spins until the consumer clears it.
-				foreach (ItemCollectable current in jackpotSlotMachinePayoutItems.RewardObjects) {
+				foreach (ItemCollectable current in payout_items.RewardObjects) {
 					if (current != null) {
 						this.WinningsItems.Add(current.ItemCollectableID);
 					}
@@ -368,31 +368,31 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 		}
 		// Only spins that did not come from the scripted queue update the statistics, so forced
 		// results never skew the calibration.
-		if (num < 0) {
+		if (queued_spin_index < 0) {
 			this.SpinCount++;
-			int num2 = this.SpinCount % this.RecalibrationFrequency;
-			if (num2 == 0) {
-				num2 = this.RecalibrationFrequency;
+			int window_count = this.SpinCount % this.RecalibrationFrequency;
+			if (window_count == 0) {
+				window_count = this.RecalibrationFrequency;
 			}
-			// Running average over a window of RecalibrationFrequency spins: num2 cycles 1..10, so
+			// Running average over a window of RecalibrationFrequency spins: window_count cycles 1..10, so
 			// on the first spin of each window the old value gets weight 0 and is replaced. With
-			// num2 = 3, WinPercentage 0.5 and a win, the result is (0.5 * 2 + 1) / 3 = 0.667.
-			this.WinPercentage = (this.WinPercentage * (float)(num2 - 1) + ((!flag) ? 0f : 1f)) / (float)num2;
-			if (flag) {
+			// window_count = 3, WinPercentage 0.5 and a win, the result is (0.5 * 2 + 1) / 3 = 0.667.
+			this.WinPercentage = (this.WinPercentage * (float)(window_count - 1) + (is_win ? 1f : 0f)) / (float)window_count;
+			if (is_win) {
 				this.WinningSpinCount++;
-				num2 = this.WinningSpinCount % this.RecalibrationFrequency;
-				if (num2 == 0) {
-					num2 = this.RecalibrationFrequency;
+				window_count = this.WinningSpinCount % this.RecalibrationFrequency;
+				if (window_count == 0) {
+					window_count = this.RecalibrationFrequency;
 				}
 				// This uses the same windowed-average scheme as WinPercentage, but counted over
 				// winning spins only.
-				this.WinValueAverage = (this.WinValueAverage * (float)(num2 - 1) + winning_payout.WinValue) / (float)num2;
+				this.WinValueAverage = (this.WinValueAverage * (float)(window_count - 1) + winning_payout.WinValue) / (float)window_count;
 			}
-			this.update_value_recalibration(flag);
+			this.update_value_recalibration(is_win);
 		}
 		this.m_last_payout = winning_payout;
 		if (JackpotSlotMachine.on_spin_result != null) {
-			JackpotSlotMachine.on_spin_result(flag, false, winning_payout, endTypeData.EndType);
+			JackpotSlotMachine.on_spin_result(is_win, false, winning_payout, endTypeData.EndType);
 		}
 	}
 
@@ -552,18 +552,18 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 	{
 		this.m_double_or_nothing_results_index = 0;
 		this.m_double_or_nothing_results.Clear();
-		for (int i = 0; i < 4; i++) {
-			bool item;
-			int num = Mathf.FloorToInt(2f);
+		for (int i = 0; i < DOUBLE_OR_NOTHING_RESULTS_COUNT; i++) {
+			bool won;
+			int max_per_outcome = Mathf.FloorToInt(2f);
 			// The cap of 2 is half of the 4 results.
-			if (this.m_double_or_nothing_results.FindAll((bool x) => x == true).Count >= num) {
-				item = false;
-			} else if (this.m_double_or_nothing_results.FindAll((bool x) => !x).Count >= num) {
-				item = true;
+			if (this.m_double_or_nothing_results.FindAll((bool x) => x == true).Count >= max_per_outcome) {
+				won = false;
+			} else if (this.m_double_or_nothing_results.FindAll((bool x) => !x).Count >= max_per_outcome) {
+				won = true;
 			} else {
-				item = GameHelper.chance_check(0.5f, string.Empty);
+				won = GameHelper.chance_check(DOUBLE_OR_NOTHING_CHANCE, string.Empty);
 			}
-			this.m_double_or_nothing_results.Add(item);
+			this.m_double_or_nothing_results.Add(won);
 		}
 	}
 
@@ -576,27 +576,27 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 		if (StateScript.IsNewPlayer) {
 			this.m_queued_spins.AddRange(this.m_default_queued_payouts);
 		} else {
-			int count = SaveSystemHelper.get_int("SlotMachine::NumQueuedPayouts", 0);
+			int count = SaveSystemHelper.get_int(NUM_QUEUED_PAYOUTS_SAVE_KEY, 0);
 			for (int i = 0; i < count; i++) {
 				this.m_queued_spins.Add(new JackpotSlotMachineResult(i.ToString()));
 			}
 		}
-		this.Spins = SaveSystemHelper.get_int("SlotMachine::Spins", 0);
-		this.FreeSpinsPoints = SaveSystemHelper.get_int("SlotMachine::FreeSpinsPoints", 0);
+		this.Spins = SaveSystemHelper.get_int(SPINS_SAVE_KEY, 0);
+		this.FreeSpinsPoints = SaveSystemHelper.get_int(FREE_SPINS_POINTS_SAVE_KEY, 0);
 		this.FreeSpinsPointsPrevious = this.FreeSpinsPoints;
 		// RecalibrationFrequency must be nonzero because spin() takes a modulo by it.
 		this.RecalibrationFrequency = Mathf.FloorToInt(10f);
 		this.DesiredWinValueAverage = 10f;
 		this.FreeSpinsPointsMax = 50;
-		this.DoubleOrNothingSpinCount = SaveSystemHelper.get_int("SlotMachine::DoubleOrNothingSpinCount", 0);
-		this.SpinCount = SaveSystemHelper.get_int("SlotMachine::SpinCount", 0);
-		this.WinningSpinCount = SaveSystemHelper.get_int("SlotMachine::WinningSpinCount", 0);
+		this.DoubleOrNothingSpinCount = SaveSystemHelper.get_int(DOUBLE_OR_NOTHING_SPIN_COUNT_SAVE_KEY, 0);
+		this.SpinCount = SaveSystemHelper.get_int(SPIN_COUNT_SAVE_KEY, 0);
+		this.WinningSpinCount = SaveSystemHelper.get_int(WINNING_SPIN_COUNT_SAVE_KEY, 0);
 		// Missing keys default to the desired targets, so a fresh save starts at equilibrium.
-		this.WinPercentage = SaveSystemHelper.get_float("SlotMachine::WinPercentage", this.DesiredWinPercentage);
-		this.LastWinPercentageCalibration = SaveSystemHelper.get_float("SlotMachine::LastWinPercentageCalibration", this.DesiredWinPercentage);
-		this.WinValueAverage = SaveSystemHelper.get_float("SlotMachine::WinValueAverage", this.DesiredWinValueAverage);
-		this.DesiredWinValueAverage = SaveSystemHelper.get_float("SlotMachine::DesiredValueAverage", this.DesiredWinValueAverage);
-		this.LastWinValueModifier = SaveSystemHelper.get_float("SlotMachine::LastWinValueModifier", 0f);
+		this.WinPercentage = SaveSystemHelper.get_float(WIN_PERCENTAGE_SAVE_KEY, this.DesiredWinPercentage);
+		this.LastWinPercentageCalibration = SaveSystemHelper.get_float(LAST_WIN_PERCENTAGE_SAVE_KEY, this.DesiredWinPercentage);
+		this.WinValueAverage = SaveSystemHelper.get_float(WIN_VALUE_AVERAGE_SAVE_KEY, this.DesiredWinValueAverage);
+		this.DesiredWinValueAverage = SaveSystemHelper.get_float(DESIRED_VALUE_AVERAGE_SAVE_KEY, this.DesiredWinValueAverage);
+		this.LastWinValueModifier = SaveSystemHelper.get_float(LAST_WIN_VALUE_MODIFIER_SAVE_KEY, 0f);
 		Array.ForEach<JackpotSlotMachinePayout>(this.Payouts, delegate(JackpotSlotMachinePayout x) {
 			x.load();
 		});
@@ -615,10 +615,10 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 		}
 		// The block of 4 double-or-nothing results is only restored when the index key exists.
 		// Otherwise a fresh block is rolled, so the list always holds 4 entries for save().
-		if (SaveSystemHelper.has_key("SlotMachine::DoubleOrNothingResults::Index")) {
-			this.m_double_or_nothing_results_index = SaveSystemHelper.get_int("SlotMachine::DoubleOrNothingResults::Index", 0);
-			for (int k = 0; k < 4; k++) {
-				this.m_double_or_nothing_results.Add(SaveSystemHelper.load_bool(string.Format("SlotMachine::DoubleOrNothingResults::Array{0}", k.ToString()), false));
+		if (SaveSystemHelper.has_key(DOUBLE_OR_NOTHING_RESULTS_INDEX_SAVE_KEY)) {
+			this.m_double_or_nothing_results_index = SaveSystemHelper.get_int(DOUBLE_OR_NOTHING_RESULTS_INDEX_SAVE_KEY, 0);
+			for (int k = 0; k < DOUBLE_OR_NOTHING_RESULTS_COUNT; k++) {
+				this.m_double_or_nothing_results.Add(SaveSystemHelper.load_bool(string.Format(DOUBLE_OR_NOTHING_RESULTS_ARRAY_SAVE_KEY, k.ToString()), false));
 			}
 		} else {
 			this.reset_double_or_nothing_results();
@@ -629,28 +629,28 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 	{
 		// Queued results are saved by position, matching how load() recreates them from index
 		// strings.
-		SaveSystemHelper.set_int("SlotMachine::NumQueuedPayouts", this.m_queued_spins.Count);
+		SaveSystemHelper.set_int(NUM_QUEUED_PAYOUTS_SAVE_KEY, this.m_queued_spins.Count);
 		for (int i = 0; i < this.m_queued_spins.Count; i++) {
 			this.m_queued_spins[i].save(i.ToString());
 		}
-		SaveSystemHelper.set_int("SlotMachine::Spins", this.Spins);
-		SaveSystemHelper.set_int("SlotMachine::FreeSpinsPoints", this.FreeSpinsPoints);
-		SaveSystemHelper.set_int("SlotMachine::DoubleOrNothingSpinCount", this.DoubleOrNothingSpinCount);
-		SaveSystemHelper.set_int("SlotMachine::SpinCount", this.SpinCount);
-		SaveSystemHelper.set_int("SlotMachine::WinningSpinCount", this.WinningSpinCount);
-		SaveSystemHelper.set_float("SlotMachine::WinPercentage", this.WinPercentage);
-		SaveSystemHelper.set_float("SlotMachine::LastWinPercentageCalibration", this.LastWinPercentageCalibration);
-		SaveSystemHelper.set_float("SlotMachine::WinValueAverage", this.WinValueAverage);
-		SaveSystemHelper.set_float("SlotMachine::DesiredValueAverage", this.DesiredWinValueAverage);
-		SaveSystemHelper.set_float("SlotMachine::LastWinValueModifier", this.LastWinValueModifier);
+		SaveSystemHelper.set_int(SPINS_SAVE_KEY, this.Spins);
+		SaveSystemHelper.set_int(FREE_SPINS_POINTS_SAVE_KEY, this.FreeSpinsPoints);
+		SaveSystemHelper.set_int(DOUBLE_OR_NOTHING_SPIN_COUNT_SAVE_KEY, this.DoubleOrNothingSpinCount);
+		SaveSystemHelper.set_int(SPIN_COUNT_SAVE_KEY, this.SpinCount);
+		SaveSystemHelper.set_int(WINNING_SPIN_COUNT_SAVE_KEY, this.WinningSpinCount);
+		SaveSystemHelper.set_float(WIN_PERCENTAGE_SAVE_KEY, this.WinPercentage);
+		SaveSystemHelper.set_float(LAST_WIN_PERCENTAGE_SAVE_KEY, this.LastWinPercentageCalibration);
+		SaveSystemHelper.set_float(WIN_VALUE_AVERAGE_SAVE_KEY, this.WinValueAverage);
+		SaveSystemHelper.set_float(DESIRED_VALUE_AVERAGE_SAVE_KEY, this.DesiredWinValueAverage);
+		SaveSystemHelper.set_float(LAST_WIN_VALUE_MODIFIER_SAVE_KEY, this.LastWinValueModifier);
 		Array.ForEach<JackpotSlotMachinePayout>(this.Payouts, delegate(JackpotSlotMachinePayout x) {
 			x.save();
 		});
-		SaveSystemHelper.set_int("SlotMachine::DoubleOrNothingResults::Index", this.m_double_or_nothing_results_index);
+		SaveSystemHelper.set_int(DOUBLE_OR_NOTHING_RESULTS_INDEX_SAVE_KEY, this.m_double_or_nothing_results_index);
 		// This assumes the results list holds exactly 4 entries, which load() and the reset
 		// guarantee.
-		for (int j = 0; j < 4; j++) {
-			SaveSystemHelper.save_bool(string.Format("SlotMachine::DoubleOrNothingResults::Array{0}", j.ToString()), this.m_double_or_nothing_results[j]);
+		for (int j = 0; j < DOUBLE_OR_NOTHING_RESULTS_COUNT; j++) {
+			SaveSystemHelper.save_bool(string.Format(DOUBLE_OR_NOTHING_RESULTS_ARRAY_SAVE_KEY, j.ToString()), this.m_double_or_nothing_results[j]);
 		}
 	}
 
@@ -663,27 +663,27 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 			this.LastWinPercentageCalibration = this.DesiredWinPercentage - this.WinPercentage + this.LastWinPercentageCalibration;
 			this.LastWinPercentageCalibration = Mathf.Clamp(this.LastWinPercentageCalibration, this.m_win_percentage_min, this.m_win_percentage_max);
 			// The window restarts here, and the average in spin() also restarts on the next spin
-			// because num2 becomes 1.
+			// because window_count becomes 1.
 			this.WinPercentage = 0f;
 		}
 		if (winning_spin_count_changed && this.WinningSpinCount != 0 && this.WinningSpinCount % this.RecalibrationFrequency == 0) {
 			// The modifier is the gap between desired and observed average win value, scaled by
 			// 0.01. Desired 10 and observed 6 give +0.04, so high-value payouts gain 4% weight and
 			// low-value payouts lose 4%.
-			this.LastWinValueModifier = (this.DesiredWinValueAverage - this.WinValueAverage) * 0.01f;
+			this.LastWinValueModifier = (this.DesiredWinValueAverage - this.WinValueAverage) * WIN_VALUE_WEIGHT_MODIFIER_CONVERSION_FACTOR;
 			this.WinValueAverage = 0f;
 			for (int i = 0; i < this.Payouts.Length; i++) {
-				JackpotSlotMachinePayout jackpotSlotMachinePayout = this.Payouts[i];
+				JackpotSlotMachinePayout payout = this.Payouts[i];
 				// Payouts whose weight is not dynamic keep their configured weight.
-				if (!jackpotSlotMachinePayout.IsWeightDynamic) {
+				if (!payout.IsWeightDynamic) {
 					continue;
 				}
 				// Payouts at or above the desired value move the opposite way from those below it,
 				// which pulls the average toward the target.
-				if (jackpotSlotMachinePayout.WinValue >= this.DesiredWinValueAverage) {
-					jackpotSlotMachinePayout.Weight *= 1f + this.LastWinValueModifier;
+				if (payout.WinValue >= this.DesiredWinValueAverage) {
+					payout.Weight *= 1f + this.LastWinValueModifier;
 				} else {
-					jackpotSlotMachinePayout.Weight *= 1f - this.LastWinValueModifier;
+					payout.Weight *= 1f - this.LastWinValueModifier;
 				}
 			}
 		}
@@ -732,15 +732,12 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 
 	private JackpotSlotMachinePayout get_payout(JackpotSlotMachineIconType[] icons)
 	{
-		JackpotSlotMachinePayout result;
-		foreach (JackpotSlotMachinePayout jackpotSlotMachinePayout in this.Payouts) {
-			if (jackpotSlotMachinePayout.is_equal(icons)) {
-				result = jackpotSlotMachinePayout;
-				return result;
+		foreach (JackpotSlotMachinePayout payout in this.Payouts) {
+			if (payout.is_equal(icons)) {
+				return payout;
 			}
 		}
-		result = null;
-		return result;
+		return null;
 	}
 
 	/// <summary>
@@ -749,20 +746,20 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 	/// </summary>
 	private JackpotSlotMachineIconType[] generate_losing_payout_icons()
 	{
-		JackpotSlotMachineIconType[] array = new JackpotSlotMachineIconType[3];
-		bool flag = false;
+		JackpotSlotMachineIconType[] icons = new JackpotSlotMachineIconType[3];
+		bool is_losing = false;
 		do {
-			array[0] = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachineIcon>(this.m_icons).IconType;
-			array[1] = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachineIcon>(this.m_icons).IconType;
-			array[2] = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachineIcon>(this.m_icons).IconType;
-			flag = true;
-			foreach (JackpotSlotMachinePayout jackpotSlotMachinePayout in this.Payouts) {
-				if (jackpotSlotMachinePayout.is_equal(array)) {
-					flag = false;
+			icons[0] = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachineIcon>(this.m_icons).IconType;
+			icons[1] = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachineIcon>(this.m_icons).IconType;
+			icons[2] = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachineIcon>(this.m_icons).IconType;
+			is_losing = true;
+			foreach (JackpotSlotMachinePayout payout in this.Payouts) {
+				if (payout.is_equal(icons)) {
+					is_losing = false;
 				}
 			}
-		} while (!flag);
-		return array;
+		} while (!is_losing);
+		return icons;
 	}
 
 	/// <summary>
@@ -771,27 +768,27 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 	/// </summary>
 	private JackpotSlotMachineIcon[,] generate_spin_icons(JackpotSlotMachineIconType[] final_icons, JackpotSlotMachine.EndTypeData end_type_data)
 	{
-		JackpotSlotMachineIcon[,] array = new JackpotSlotMachineIcon[3, 30];
-		for (int i = 0; i < array.GetLength(0); i++) {
-			for (int j = 2; j < array.GetLength(1); j++) {
-				array[i, j] = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachineIcon>(this.m_icons);
+		JackpotSlotMachineIcon[,] spin_icons = new JackpotSlotMachineIcon[3, 30];
+		for (int i = 0; i < spin_icons.GetLength(0); i++) {
+			for (int j = 2; j < spin_icons.GetLength(1); j++) {
+				spin_icons[i, j] = WeightedObjectHelper.get_random_weighted_entry<JackpotSlotMachineIcon>(this.m_icons);
 			}
 		}
 		if (final_icons != null) {
 			for (int k = 0; k < 3; k++) {
 				// FirstOrDefault yields null when no child icon has this type.
 				JackpotSlotMachineIcon jackpotSlotMachineIcon = this.m_icons.FirstOrDefault((JackpotSlotMachineIcon x) => x.IconType == final_icons[k]);
-				array[end_type_data.FinalIconColumns[k], end_type_data.FinalIconRows[k]] = jackpotSlotMachineIcon;
+				spin_icons[end_type_data.FinalIconColumns[k], end_type_data.FinalIconRows[k]] = jackpotSlotMachineIcon;
 			}
 		}
-		return array;
+		return spin_icons;
 	}
 
 	private void on_main_screen_to_slot_machine_listener()
 	{
 		MachineProxy.CurrentMachine.Plow.disable();
 		this.m_moved_into_slot_machine = true;
-		Plow.on_plow_fully_retracted_event += new System.Action<Plow>(this.on_plow_fully_retracted_listener);
+		Plow.on_plow_fully_retracted_event += this.on_plow_fully_retracted_listener;
 	}
 
 	private void on_slot_machine_to_main_screen_listener()
@@ -809,7 +806,7 @@ public class JackpotSlotMachine : MonoBehaviourSingleton<JackpotSlotMachine> {
 	{
 		// This is a one-shot handler. The machine pauses only if the player is still in the slot
 		// machine when the plow finishes retracting.
-		Plow.on_plow_fully_retracted_event -= new System.Action<Plow>(this.on_plow_fully_retracted_listener);
+		Plow.on_plow_fully_retracted_event -= this.on_plow_fully_retracted_listener;
 		if (this.m_moved_into_slot_machine) {
 			MachineProxy.CurrentMachine.pause(true, false, "JackpotSlotMachine");
 			this.m_called_machine_pause = true;

@@ -18,11 +18,11 @@ public class NotificationSweepstakesDailyEntryAvailable : Notification
 	{
 		get
 		{
-			Sweepstake sweepstake_by_type = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_sweepstake_by_type(SweepstakesUIType.daily);
-			if (sweepstake_by_type != null)
+			Sweepstake daily_sweepstake = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_sweepstake_by_type(SweepstakesUIType.daily);
+			if (daily_sweepstake != null)
 			{
 				// An out-of-range index yields a default entry, which fails IsValidObject.
-				EntryInfo entryInfo = sweepstake_by_type.AvailableEntries.value_or_default(m_entry_index);
+				EntryInfo entryInfo = daily_sweepstake.AvailableEntries.value_or_default(m_entry_index);
 				if (entryInfo.IsValidObject)
 				{
 					// The entry start is converted to local time because local notifications are
@@ -42,15 +42,15 @@ public class NotificationSweepstakesDailyEntryAvailable : Notification
 	{
 		get
 		{
-			Sweepstake sweepstake_by_type = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_sweepstake_by_type(SweepstakesUIType.daily);
-			if (sweepstake_by_type == null)
+			Sweepstake daily_sweepstake = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_sweepstake_by_type(SweepstakesUIType.daily);
+			if (daily_sweepstake == null)
 			{
 				return string.Empty;
 			}
-			List<string> list = new List<string>();
+			List<string> body_texts = new List<string>();
 			// Two generic texts always exist, so the random pick never draws from an empty list.
-			list.Add(string.Format($"Over {sweepstake_by_type.TotalWinners} Winners Daily! Enter for YOUR chance to WIN!"));
-			list.Add("It’s YOUR lucky DAY! Enter and claim YOUR chance to WIN!");
+			body_texts.Add(string.Format($"Over {daily_sweepstake.TotalWinners} Winners Daily! Enter for YOUR chance to WIN!"));
+			body_texts.Add("It’s YOUR lucky DAY! Enter and claim YOUR chance to WIN!");
 			int grand_prize_amount = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_grand_prize_amount(SweepstakesUIType.daily);
 			// Prize texts are added only for a positive amount and a known prize type; the weekly
 			// prize is advertised too.
@@ -59,27 +59,27 @@ public class NotificationSweepstakesDailyEntryAvailable : Notification
 				string grand_prize_type = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_grand_prize_type(SweepstakesUIType.daily);
 				if (grand_prize_type == "AmazonGiftCard")
 				{
-					list.Add($"${grand_prize_amount} gift card? Enter daily for YOUR chance to WIN!");
+					body_texts.Add($"${grand_prize_amount} gift card? Enter daily for YOUR chance to WIN!");
 				}
 				else if (grand_prize_type == "PremiumCurrency")
 				{
-					list.Add($"{grand_prize_amount} Dozer Dollars? Enter daily for YOUR chance to WIN!");
+					body_texts.Add($"{grand_prize_amount} Dozer Dollars? Enter daily for YOUR chance to WIN!");
 				}
 			}
-			int grand_prize_amount2 = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_grand_prize_amount(SweepstakesUIType.weekly);
-			if (grand_prize_amount2 > 0)
+			int weekly_grand_prize_amount = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_grand_prize_amount(SweepstakesUIType.weekly);
+			if (weekly_grand_prize_amount > 0)
 			{
-				string grand_prize_type2 = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_grand_prize_type(SweepstakesUIType.weekly);
-				if (grand_prize_type2 == "AmazonGiftCard")
+				string weekly_grand_prize_type = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_grand_prize_type(SweepstakesUIType.weekly);
+				if (weekly_grand_prize_type == "AmazonGiftCard")
 				{
-					list.Add($"${grand_prize_amount2} gift card? Enter daily for YOUR chance to WIN!");
+					body_texts.Add($"${weekly_grand_prize_amount} gift card? Enter daily for YOUR chance to WIN!");
 				}
-				else if (grand_prize_type2 == "PremiumCurrency")
+				else if (weekly_grand_prize_type == "PremiumCurrency")
 				{
-					list.Add($"{grand_prize_amount2} Dozer Dollars? Enter daily for YOUR chance to WIN!");
+					body_texts.Add($"{weekly_grand_prize_amount} Dozer Dollars? Enter daily for YOUR chance to WIN!");
 				}
 			}
-			return list.get_random_entry();
+			return body_texts.get_random_entry();
 		}
 	}
 
@@ -99,12 +99,12 @@ public class NotificationSweepstakesDailyEntryAvailable : Notification
 			{
 				return false;
 			}
-			Sweepstake sweepstake_by_type = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_sweepstake_by_type(SweepstakesUIType.daily);
-			if (sweepstake_by_type == null)
+			Sweepstake daily_sweepstake = MonoBehaviourSingleton<SweepstakesClientManager>.Instance.get_sweepstake_by_type(SweepstakesUIType.daily);
+			if (daily_sweepstake == null)
 			{
 				return false;
 			}
-			EntryInfo entryInfo = sweepstake_by_type.AvailableEntries.value_or_default(m_entry_index);
+			EntryInfo entryInfo = daily_sweepstake.AvailableEntries.value_or_default(m_entry_index);
 			// Compared against projected network time rather than the device clock, so a changed
 			// device clock does not affect the check.
 			return entryInfo.IsValidObject && entryInfo.StartDate > NetworkTime.ProjectedDate;
