@@ -736,13 +736,21 @@ public class RewardedChestManager : MonoBehaviourSingleton<RewardedChestManager>
 			MachineProxy.CurrentMachine.activate_flush_surface(false);
 			MonoBehaviourSingleton<AdSystemCoinDozer>.Instance.enable_banner(false);
 			MachineProxy.CurrentMachine.pause(false, false, SAVE_KEY_PREFIX);
-			Menus.IsScreenLocked = false;
-			MonoBehaviourSingleton<RateUsSystem>.Instance.IsEnabled = true;
-			MonoBehaviourSingleton<ShakeSystem>.Instance.ShakeEnabled = true;
-			MonoBehaviourSingleton<HUDManager>.Instance.show_hud();
-			MonoBehaviourSingleton<PopupManager>.Instance.enable_popups(false);
-			m_turned_off_hud = false;
+			restore_screens();
 		}
+	}
+
+	/**
+	 Unlocks the screens and brings back what show_rewarded_chest turned off for the chests
+	 **/
+	private void restore_screens()
+	{
+		Menus.IsScreenLocked = false;
+		MonoBehaviourSingleton<RateUsSystem>.Instance.IsEnabled = true;
+		MonoBehaviourSingleton<ShakeSystem>.Instance.ShakeEnabled = true;
+		MonoBehaviourSingleton<HUDManager>.Instance.show_hud();
+		MonoBehaviourSingleton<PopupManager>.Instance.enable_popups(false);
+		m_turned_off_hud = false;
 	}
 
 	/**
@@ -1067,12 +1075,7 @@ public class RewardedChestManager : MonoBehaviourSingleton<RewardedChestManager>
 		if (m_turned_off_hud)
 		{
 			//unlock screens back to their original state
-			Menus.IsScreenLocked = false;
-			MonoBehaviourSingleton<RateUsSystem>.Instance.IsEnabled = true;
-			MonoBehaviourSingleton<ShakeSystem>.Instance.ShakeEnabled = true;
-			MonoBehaviourSingleton<HUDManager>.Instance.show_hud();
-			MonoBehaviourSingleton<PopupManager>.Instance.enable_popups(false);
-			m_turned_off_hud = false;
+			restore_screens();
 		}
 
 		m_reward_in_progress = false;
