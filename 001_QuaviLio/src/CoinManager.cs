@@ -242,14 +242,15 @@ public class CoinManager : MonoBehaviourSingleton<CoinManager>
 			return;
 		}
 
-		// The coin goes back to the pool before the gutter activators and listeners receive it.
-		remove_coin(coin.gameObject);
 		Activator.activate_all_activators(coin, Activator.TriggerType.OnGutter);
 
 		if (on_coin_guttered_event != null)
 		{
 			on_coin_guttered_event(coin);
 		}
+
+		// Removal comes last, so the activators and listeners still get a live coin.
+		remove_coin(coin.gameObject);
 	}
 
 	void remove_coin(GameObject coin_object)
