@@ -75,14 +75,16 @@ public class GachaTreasureBoxUI : MonoBehaviour, IDialogCallbacks, ICallbackRegi
     {
         if (MachineProxy.HasCurrentMachine)
         {
+            // Set before the wait, so a second click during the appear animation fast-forwards
+            // instead of starting a second opening.
+            m_box_is_opening_value.set_value(true);
+
             // An appear animation still playing is sped up so the opening is not held back.
             if (m_box_animation.IsPlaying(APPEAR_ANIMATION))
                 m_box_animation[APPEAR_ANIMATION].speed = m_fast_forward_speed;
 
             while (m_box_animation.isPlaying)
                 yield return new WaitForEndOfFrame();
-
-            m_box_is_opening_value.set_value(true);
 
             // Opens one box per pending reward until there are none left. collect_treasure must
             // advance CurrentReward, or the loop never ends.
