@@ -274,13 +274,13 @@ public class MysteryBoxManager : MonoBehaviourSingleton<MysteryBoxManager>
 			CurrentReward = WeightedObjectHelper.get_random_weighted_entry(reward_pool);
 		}
 		
-		// show the dialog after some delay
-		if (!m_coroutine_running)
-			StartCoroutine(show_reward_dialog_coroutine());
-
 		// send event
 		if (on_mystery_box_collected_event != null)
 			on_mystery_box_collected_event(CurrentReward);
+
+		// show the dialog after some delay
+		if (!m_coroutine_running)
+			StartCoroutine(show_reward_dialog_coroutine());
 	}
 	
 	/*================================================================================================*/
