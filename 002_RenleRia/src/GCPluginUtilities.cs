@@ -25,15 +25,18 @@ public class GCPluginUtilities
     public static void set_log_level(LOG_LEVEL level)
     {
         GCPluginUtilitiesAndroid.set_log_level(level);
+        GCPluginUtilitiesiOS.set_log_level(level);
     }
     
     public static void set_default_event_target(string target)
     {
         GCPluginUtilitiesAndroid.set_default_event_target(target);
+        GCPluginUtilitiesiOS.set_default_event_target(target);
     }
     
     public static void log_message(LOG_LEVEL level, string message)
     {
         GCPluginUtilitiesAndroid.log_msg(level,message);
+        GCPluginUtilitiesiOS.log_msg(level,message);
     }
 }
