@@ -225,8 +225,8 @@ public class AutomationSetup : MonoBehaviourSingleton<AutomationSetup>
 		if (TimesToRepeat < 1)
 		{
 			TimesToRepeat = 1;
-			ForceInput = true;
 		}
+		ForceInput = true;
 	}
 
 	private void Update()
