@@ -306,8 +306,8 @@ IDialogCallbacks
 	}
 
 	/// <summary>
-	/// The callback and cost are read from spawn_timer, so a board reaching this path must carry a
-	/// PuzzleBoardSpawnTimer.
+	/// The callback and cost are read from spawn_timer; a board without a PuzzleBoardSpawnTimer
+	/// gives neither, so the dialog's pay button does nothing.
 	/// </summary>
 	public static void open_dozer_dollar_unlocked_board_dialog(PuzzleBoard board, FeatureUnlockWithDozerDollars feature_unlock_with_dozer_dollars, GameObject unlocked_dialog)
 	{
@@ -330,7 +330,7 @@ IDialogCallbacks
 		MonoBehaviourSingleton<DialogManager>.Instance.open_from_prefab(unlocked_dialog,
 			new Dictionary<DialogParamType, object>
 			{
-				{ DialogParamType.PieceSpawnedWithDozerDollarCallback,	new Action<int>(spawn_timer.pay_to_override_spawn_timer)},
+				{ DialogParamType.PieceSpawnedWithDozerDollarCallback,	null != spawn_timer ? new Action<int>(spawn_timer.pay_to_override_spawn_timer) : null},
 				{ DialogParamType.PuzzleBoardSpawnTimer,				timer},
 				{ DialogParamType.PuzzleBoardPercentComplete,			board.PercentComplete},
 				{ DialogParamType.PuzzleBoardUI,						board.PuzzleBoardUIResource},
@@ -339,7 +339,7 @@ IDialogCallbacks
 				{ DialogParamType.GameIconTextureRound,					feature_unlock_with_dozer_dollars.GameIconRound},
 				{ DialogParamType.PuzzleBoardPayToUnlockHeaderText,		feature_unlock_with_dozer_dollars.IsLockedHeaderText},
 				{ DialogParamType.PuzzleBoardIdentifier,				board.Identifier},
-				{ DialogParamType.DozerDollarCost,						spawn_timer.TimerOverrideDozerDollarCost},
+				{ DialogParamType.DozerDollarCost,						null != spawn_timer ? spawn_timer.TimerOverrideDozerDollarCost : 0},
 				{ DialogParamType.PuzzleBoardInternalAdType,			board.InternalAdType},
 			}
 		);
