@@ -318,10 +318,14 @@ IDialogCallbacks
 
 		PuzzleBoardSpawnTimer spawn_timer = board.GetComponent<PuzzleBoardSpawnTimer>();
 		Timer timer = null;
+		Action<int> pay_callback = null;
+		int dozer_dollar_cost = 0;
 
 		if (null != spawn_timer)
 		{
 			timer = spawn_timer.SpawnTimer;
+			pay_callback = spawn_timer.pay_to_override_spawn_timer;
+			dozer_dollar_cost = spawn_timer.TimerOverrideDozerDollarCost;
 		}
 
 		// Written before the dialog opens so that bound UI sees the current spawn availability.
@@ -330,7 +334,7 @@ IDialogCallbacks
 		MonoBehaviourSingleton<DialogManager>.Instance.open_from_prefab(unlocked_dialog,
 			new Dictionary<DialogParamType, object>
 			{
-				{ DialogParamType.PieceSpawnedWithDozerDollarCallback,	null != spawn_timer ? new Action<int>(spawn_timer.pay_to_override_spawn_timer) : null},
+				{ DialogParamType.PieceSpawnedWithDozerDollarCallback,	pay_callback},
 				{ DialogParamType.PuzzleBoardSpawnTimer,				timer},
 				{ DialogParamType.PuzzleBoardPercentComplete,			board.PercentComplete},
 				{ DialogParamType.PuzzleBoardUI,						board.PuzzleBoardUIResource},
@@ -339,7 +343,7 @@ IDialogCallbacks
 				{ DialogParamType.GameIconTextureRound,					feature_unlock_with_dozer_dollars.GameIconRound},
 				{ DialogParamType.PuzzleBoardPayToUnlockHeaderText,		feature_unlock_with_dozer_dollars.IsLockedHeaderText},
 				{ DialogParamType.PuzzleBoardIdentifier,				board.Identifier},
-				{ DialogParamType.DozerDollarCost,						null != spawn_timer ? spawn_timer.TimerOverrideDozerDollarCost : 0},
+				{ DialogParamType.DozerDollarCost,						dozer_dollar_cost},
 				{ DialogParamType.PuzzleBoardInternalAdType,			board.InternalAdType},
 			}
 		);
